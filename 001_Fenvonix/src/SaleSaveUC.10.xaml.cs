@@ -1,0 +1,76 @@
+namespace Fenvonix
+{
+    #region using
+
+    using System;
+    using System.Windows.Controls;
+    using System.Windows;
+    using DevExpress.XtraPrinting;
+    using DevExpress.Xpf.Printing;
+    using ZalneVia.DB;
+
+    using Fenvonix.Networks;
+    using Fenvonix.Modules;
+    using Fenvonix.UserControls;
+    using System.ComponentModel;
+    using DevExpress.Xpf.Grid;
+    using DevExpress.Xpf.Editors.Settings;
+    using DevExpress.Xpf.Editors;
+
+    using Fenvonix.Models;
+    #endregion
+
+    /// <summary>
+    /// SaleSaveUC.xaml에 대한 상호 작용 논리
+    /// </summary>
+    [DesignTimeVisible(false)]
+    public partial class SaleSaveUC : MdiChildCommon
+    {
+        #region 필드
+        
+        /// <summary>
+        /// Issue state of the current sale's tax invoices. Starts at NONE until the sale is loaded.
+        /// </summary>
+        private TaxIssuedType m_taxIssuedStatus = TaxIssuedType.NONE;
+
+        #endregion
+
+        #region 객체
+
+        /// <summary>
+        /// Opening parameters for this screen. The defaults mark "nothing chosen": an index of -1
+        /// and empty text.
+        /// </summary>
+        public class Params
+        {
+            public Int32 MasterIdx { get; set; }
+            public Int32 ActiveDetailSeq { get; set; }
+            public String DealYearMonth { get; set; }
+            public Int32 CustomerCarCode { get; set; }
+            public String CustomerCarName { get; set; }
+
+            public Params() 
+            { 
+                // -1 means no existing master record, so the screen starts as a new entry.
+                MasterIdx = -1;
+                // -1 means no detail row is to be activated.
+                ActiveDetailSeq = -1;
+                DealYearMonth = String.Empty;
+                CustomerCarCode = 0;
+                CustomerCarName = String.Empty;
+            }
+        }
+
+        /// <summary>
+        /// The numeric values 0, 1 and 2 run from none issued, to some issued, to all issued.
+        /// </summary>
+        private enum TaxIssuedType : int
+        {
+            NONE = 0,
+            PART_ISSUED = 1,
+            ALL_ISSUED = 2,
+        }
+
+        #endregion
+    }
+}

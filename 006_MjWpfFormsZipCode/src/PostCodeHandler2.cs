@@ -1,0 +1,88 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows;
+using Windows = System.Windows;
+
+using PostCodeJSON = Newtonsoft.Json.JsonConvert;
+
+namespace MjWpfForms.ZipCode
+{
+    [ComVisible(true)]
+    [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE1006:명명 스타일", Justification = "<보류 중>")]
+    public class PostCodeHandler2
+    {
+        private PostCodeData _pcData;
+
+        private PostCodeSearchByDaum _postCodeBrowser;
+        private string _postCodeURL;
+        private string _wasServerURI;
+        public bool IsPostCodeSearchOk;
+
+        public string ZipCodeValue { get; private set; }
+
+        public string AddrM { get; private set; }
+
+        public string AddrD { get; private set; }
+        
+
+
+        public PostCodeHandler2()
+        {
+            ZipCodeValue = string.Empty;
+            AddrM = string.Empty;
+            AddrD = string.Empty ;
+            _postCodeURL = "http://postcode.example/api/PostCodeSearchByDaum.php";
+            _wasServerURI = "postcode.example";
+        }
+
+        public void OpenDaumPostBrowser()
+        {
+            _postCodeBrowser = new PostCodeSearchByDaum(this, _postCodeURL);
+            _postCodeBrowser.ShowDialog();
+        }
+
+        public bool PingTest()
+        {
+            bool test = false;
+
+            try
+            {
+                System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
+                System.Net.NetworkInformation.PingReply reply = ping.Send(_wasServerURI, 500);
+
+                if (reply.Status == System.Net.NetworkInformation.IPStatus.Success) { test = true; }
+                return test;
+            }
+            catch (System.Net.NetworkInformation.PingException)
+            {
+                return test;
+            }
+        }
+
+        public void throwWebToCsharp_data(object data)
+        {
+            _pcData = PostCodeJSON.DeserializeObject<PostCodeData>(Convert.ToString(data));
+
+            if (_pcData.userSelectedType == "R")//도로명
+            {
+                if (_pcData.userLanguageType == "K") { AddrM = _pcData.roadAddress; }
+                else { AddrM = _pcData.roadAddressEnglish; }
+            }
+            else
+            {
+                if (_pcData.userLanguageType == "K") { AddrM = _pcData.jibunAddress; }
+                else { AddrM = _pcData.jibunAddressEnglish; }
+            }
+
+            ZipCodeValue = _pcData.zonecode;
+
+            IsPostCodeSearchOk = true;            
+            _postCodeBrowser.Close();
+        }
+
+        public void throwWebToCsharp_size(object width, object height)
+        {
+
+        }
+    }
+}
