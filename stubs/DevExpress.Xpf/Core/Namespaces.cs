@@ -1,0 +1,5 @@
+// Stand-in for DevExpress WPF 15.2 (namespaces that the program imports but takes no type from): not served by any registry here.
+// A namespace exists in an assembly only through a type in it, so each holds one internal, unused marker.
+namespace DevExpress.Xpf.Core.Native { internal static class NamespaceMarker { } }
+namespace DevExpress.Xpf.LayoutControl { internal static class NamespaceMarker { } }
+namespace DevExpress.Xpf.Utils { internal static class NamespaceMarker { } }
