@@ -5,12 +5,8 @@ namespace DevExpress.Data
     public enum SummaryItemType
     {
         Sum,
-        Min,
-        Max,
         Count,
-        Average,
-        Custom,
-        None
+        Custom
     }
 
     /// <summary>The direction a column sorts the rows in.</summary>
@@ -25,9 +21,7 @@ namespace DevExpress.Data
     public enum UnboundColumnType
     {
         Bound,
-        Integer,
         Decimal,
-        DateTime,
         String,
         Boolean,
         Object

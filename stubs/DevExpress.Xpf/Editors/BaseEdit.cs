@@ -70,16 +70,9 @@ namespace DevExpress.Xpf.Editors
     /// <summary>The picture a ButtonInfo shows.</summary>
     public enum GlyphKind
     {
-        None,
-        User,
-        DropDown,
         Regular,
         Search,
-        Cancel,
-        Apply,
-        Plus,
-        Minus,
-        Edit
+        Cancel
     }
 
     /// <summary>An extra button of a button editor; Click is raised when it is pressed.</summary>
@@ -110,10 +103,6 @@ namespace DevExpress.Xpf.Editors
                 {
                     case GlyphKind.Cancel: return "✕";
                     case GlyphKind.Search: return "🔍";
-                    case GlyphKind.Plus: return "+";
-                    case GlyphKind.Minus: return "-";
-                    case GlyphKind.DropDown: return "▼";
-                    case GlyphKind.Apply: return "✓";
                     default: return "…";
                 }
             }

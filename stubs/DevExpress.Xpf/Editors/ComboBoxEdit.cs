@@ -98,6 +98,17 @@ namespace DevExpress.Xpf.Editors
             IsEditable = true;
             AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(OnItemCheckChanged));
             AddHandler(ToggleButton.UncheckedEvent, new RoutedEventHandler(OnItemCheckChanged));
+            AddHandler(TextBoxBase.TextChangedEvent, new TextChangedEventHandler(OnEditableTextChanged));
+        }
+
+        /// <summary>Text typed that matches no item is the value itself.</summary>
+        void OnEditableTextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (_syncing || IsChecked || !IsEditable || SelectedItem != null)
+                return;
+            _syncing = true;
+            EditValue = string.IsNullOrEmpty(Text) ? null : Text;
+            _syncing = false;
         }
 
         public object EditValue
@@ -284,7 +295,7 @@ namespace DevExpress.Xpf.Editors
         protected override void OnDropDownClosed(EventArgs e)
         {
             base.OnDropDownClosed(e);
-            RaiseEvent(new ClosePopupEventArgs(PopupClosedEvent, PopupCloseMode.Normal, EditValue));
+            RaiseEvent(new ClosePopupEventArgs(PopupClosedEvent, PopupCloseMode.Normal));
         }
 
         void OnItemCheckChanged(object sender, RoutedEventArgs e)

@@ -28,8 +28,7 @@ namespace DevExpress.Xpf.Editors
     /// <summary>How a drop-down was closed.</summary>
     public enum PopupCloseMode
     {
-        Normal,
-        Cancel
+        Normal
     }
 
     public delegate void ClosePopupEventHandler(object sender, ClosePopupEventArgs e);
@@ -37,24 +36,19 @@ namespace DevExpress.Xpf.Editors
     /// <summary>Raised when an editor's drop-down closes.</summary>
     public class ClosePopupEventArgs : RoutedEventArgs
     {
-        public ClosePopupEventArgs(RoutedEvent routedEvent, PopupCloseMode closeMode, object editValue)
+        public ClosePopupEventArgs(RoutedEvent routedEvent, PopupCloseMode closeMode)
             : base(routedEvent)
         {
             CloseMode = closeMode;
-            EditValue = editValue;
         }
 
         public PopupCloseMode CloseMode { get; private set; }
-        public object EditValue { get; set; }
     }
 
     /// <summary>The kind of input mask a text editor applies.</summary>
     public enum MaskType
     {
         None,
-        Simple,
-        Regular,
-        RegEx,
         Numeric,
         DateTime
     }

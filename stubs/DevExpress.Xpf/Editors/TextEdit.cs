@@ -8,9 +8,10 @@ using System.Windows.Input;
 namespace DevExpress.Xpf.Editors
 {
     /// <summary>
-    /// A text box whose EditValue is its value. With MaskType DateTime the text is read as a time/date
-    /// in the Mask pattern; with Numeric as a number. Validate runs when the text is committed
-    /// (focus leaves or Enter); a refused value puts the last good value back.
+    /// A text box whose EditValue is its value. With MaskType DateTime the typed text is read as a
+    /// time/date and kept as text in the Mask pattern ("9:5" becomes "09:05" for HH:mm); with Numeric as
+    /// a number. Typed masked text is taken when it is committed (focus leaves or Enter): Validate is
+    /// asked first, and a refused value puts the last good value back.
     /// </summary>
     public class TextEdit : TextBox
     {
@@ -94,10 +95,12 @@ namespace DevExpress.Xpf.Editors
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
             base.OnTextChanged(e);
-            if (_syncing || MaskType == MaskType.DateTime || MaskType == MaskType.Numeric)
-                return;     // masked values are read when the text is committed
+            if (_syncing)
+                return;
+            if (MaskType != MaskType.None && IsKeyboardFocusWithin)
+                return;     // typed masked text is read when it is committed
             _syncing = true;
-            EditValue = Text;
+            EditValue = MaskType == MaskType.None ? Text : ParseText(Text);
             _syncing = false;
         }
 
@@ -117,9 +120,17 @@ namespace DevExpress.Xpf.Editors
         /// <summary>Reads the typed text as a value, asks Validate, and keeps or refuses it.</summary>
         void CommitText()
         {
+            if (MaskType == MaskType.None)
+            {
+                var check = new ValidationEventArgs(ValidateEvent, this, Text);
+                RaiseEvent(check);
+                ToolTip = check.IsValid ? null : check.ErrorContent;
+                return;
+            }
             object value = ParseText(Text);
             var args = new ValidationEventArgs(ValidateEvent, this, value);
             RaiseEvent(args);
+            ToolTip = args.IsValid ? null : args.ErrorContent;
             _syncing = true;
             if (args.IsValid)
                 EditValue = value;
@@ -130,15 +141,13 @@ namespace DevExpress.Xpf.Editors
         object ParseText(string text)
         {
             if (string.IsNullOrEmpty(text))
-                return MaskType == MaskType.None ? text : null;
+                return text;
             if (MaskType == MaskType.DateTime)
             {
                 DateTime dt;
-                if (!string.IsNullOrEmpty(Mask) &&
-                    DateTime.TryParseExact(text, Mask, CultureInfo.CurrentCulture, DateTimeStyles.None, out dt))
-                    return dt;
-                if (DateTime.TryParse(text, out dt))
-                    return dt;
+                if ((!string.IsNullOrEmpty(Mask) && DateTime.TryParseExact(text, Mask, CultureInfo.CurrentCulture, DateTimeStyles.None, out dt))
+                    || DateTime.TryParse(text, out dt))
+                    return string.IsNullOrEmpty(Mask) ? dt.ToString(CultureInfo.CurrentCulture) : dt.ToString(Mask, CultureInfo.CurrentCulture);
                 return EditValue;
             }
             if (MaskType == MaskType.Numeric)

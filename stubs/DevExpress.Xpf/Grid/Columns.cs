@@ -53,11 +53,25 @@ namespace DevExpress.Xpf.Grid
         static void OnColumnPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var column = (ColumnBase)d;
+            if (e.Property == EditSettingsProperty)
+            {
+                if (e.OldValue is BaseEditSettings oldSettings)
+                    oldSettings.Changed -= column.OnEditSettingsChanged;
+                if (e.NewValue is BaseEditSettings newSettings)
+                    newSettings.Changed += column.OnEditSettingsChanged;
+            }
             if (column.Owner != null)
                 column.Owner.OnColumnChanged(column, e.Property);
         }
 
         BindingBase _binding;
+
+        /// <summary>The editor's look changed (a display format, the items of a drop-down): the cells are drawn again.</summary>
+        void OnEditSettingsChanged(object sender, EventArgs e)
+        {
+            if (Owner != null)
+                Owner.View.RefreshCells();
+        }
 
         /// <summary>The grid the column belongs to.</summary>
         internal GridControl Owner { get; set; }
@@ -406,13 +420,11 @@ namespace DevExpress.Xpf.Grid
     /// <summary>What lies under a point of a table view.</summary>
     public class TableViewHitInfo
     {
-        internal TableViewHitInfo(int rowHandle, GridColumn column)
+        internal TableViewHitInfo(int rowHandle)
         {
             RowHandle = rowHandle;
-            Column = column;
         }
 
         public int RowHandle { get; private set; }
-        public GridColumn Column { get; private set; }
     }
 }

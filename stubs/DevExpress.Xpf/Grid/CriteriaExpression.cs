@@ -29,7 +29,16 @@ namespace DevExpress.Xpf.Grid
             return value == null || value is DBNull;
         }
 
+        static readonly System.Collections.Concurrent.ConcurrentDictionary<string, CriteriaExpression> Parsed =
+            new System.Collections.Concurrent.ConcurrentDictionary<string, CriteriaExpression>();
+
+        /// <summary>The parsed criteria of a text (each text is parsed once).</summary>
         public static CriteriaExpression Parse(string text)
+        {
+            return Parsed.GetOrAdd(text ?? string.Empty, ParseText);
+        }
+
+        static CriteriaExpression ParseText(string text)
         {
             var parser = new Parser(text);
             var result = parser.ParseOr();

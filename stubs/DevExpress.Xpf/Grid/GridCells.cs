@@ -9,32 +9,47 @@ using DevExpress.Xpf.Editors.Settings;
 
 namespace DevExpress.Xpf.Grid
 {
-    /// <summary>What a column's CellTemplate is given: the cell value, its column and its row (RowData.Row).</summary>
+    /// <summary>What a column's CellTemplate is given: its row (RowData.Row).</summary>
     public class GridCellData
     {
-        internal GridCellData(RowData rowData, GridColumn column, object value)
+        internal GridCellData(RowData rowData)
         {
             RowData = rowData;
-            Column = column;
-            Value = value;
         }
 
         public RowData RowData { get; private set; }
-        public GridColumn Column { get; private set; }
-        public object Value { get; private set; }
     }
 
-    /// <summary>A drawn row: its data item and handle.</summary>
+    /// <summary>A drawn row: its data item.</summary>
     public class RowData
     {
-        internal RowData(object row, int rowHandle)
+        internal RowData(object row)
         {
             Row = row;
-            RowHandle = rowHandle;
         }
 
         public object Row { get; private set; }
-        public int RowHandle { get; private set; }
+    }
+
+    /// <summary>A drawn column of the view: each of its cells is a GridCellPresenter of the grid column.</summary>
+    sealed class GridHostColumn : DataGridColumn
+    {
+        readonly GridColumn _column;
+
+        public GridHostColumn(GridColumn column)
+        {
+            _column = column;
+        }
+
+        protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
+        {
+            return new GridCellPresenter { Column = _column };
+        }
+
+        protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
+        {
+            return GenerateElement(cell, dataItem);
+        }
     }
 
     /// <summary>
@@ -92,7 +107,7 @@ namespace DevExpress.Xpf.Grid
             if (column.CellTemplate != null)
             {
                 ContentTemplate = column.CellTemplate;
-                Content = new GridCellData(new RowData(row, handle), column, value);
+                Content = new GridCellData(new RowData(row));
             }
             else if (column.EditSettings is CheckEditSettings)
             {
@@ -246,10 +261,24 @@ namespace DevExpress.Xpf.Grid
         }
     }
 
-    /// <summary>The list of hidden columns a user can bring back into a grid.</summary>
-    public class ColumnChooserControl : Control
+    /// <summary>The list of hidden columns a user can bring back into a grid (by double-clicking one).</summary>
+    public class ColumnChooserControl : ContentControl
     {
         readonly ObservableCollection<ColumnBase> _columns = new ObservableCollection<ColumnBase>();
+
+        public ColumnChooserControl()
+        {
+            var list = new ListBox { ItemsSource = _columns, DisplayMemberPath = "HeaderCaption" };
+            list.MouseDoubleClick += (s, e) =>
+            {
+                if (list.SelectedItem is ColumnBase column)
+                {
+                    _columns.Remove(column);
+                    column.Visible = true;
+                }
+            };
+            Content = list;
+        }
 
         public ObservableCollection<ColumnBase> Columns
         {

@@ -189,6 +189,7 @@ namespace DevExpress.Xpf.Grid
         int _selectionLock;
         bool _selectionChangedWhileLocked;
         bool _refreshPending;
+        bool _dirty;
         bool _syncing;
 
         public GridControl()
@@ -199,7 +200,15 @@ namespace DevExpress.Xpf.Grid
             _totalSummary.CollectionChanged += (s, e) => UpdateTotalSummary();
             _groupSummary.CollectionChanged += (s, e) => UpdateGroupSummary();
             _sortInfo = new GridSortInfoCollection(this);
-            Focusable = false;
+            IsTabStop = false;
+        }
+
+        /// <summary>Focus given to the grid goes on to its focused cell.</summary>
+        protected override void OnGotKeyboardFocus(System.Windows.Input.KeyboardFocusChangedEventArgs e)
+        {
+            base.OnGotKeyboardFocus(e);
+            if (e.NewFocus == this)
+                View.FocusCurrentCell();
         }
 
         public DataViewBase View
@@ -251,7 +260,11 @@ namespace DevExpress.Xpf.Grid
         /// <summary>The number of shown rows, group rows included.</summary>
         public int VisibleRowCount
         {
-            get { return _shown.Count + _groups.Count; }
+            get
+            {
+                EnsureCurrent();
+                return _shown.Count + _groups.Count;
+            }
         }
 
         public event GridColumnDataEventHandler CustomUnboundColumnData;
@@ -377,12 +390,8 @@ namespace DevExpress.Xpf.Grid
             if (mode == AutoGenerateColumnsMode.RemoveOld)
                 _columns.Clear();
             foreach (var field in fields)
-            {
-                if (mode == AutoGenerateColumnsMode.KeepOld && _columns.Count > 0)
-                    break;
                 if (_columns.GetColumnByFieldName(field) == null)
                     _columns.Add(new GridColumn { FieldName = field, Header = field });
-            }
         }
 
         IEnumerable<string> FieldNamesOfSource()
@@ -404,11 +413,13 @@ namespace DevExpress.Xpf.Grid
             if (e.ListChangedType == ListChangedType.PropertyDescriptorAdded || e.ListChangedType == ListChangedType.PropertyDescriptorChanged
                 || e.ListChangedType == ListChangedType.PropertyDescriptorDeleted)
                 return;
+            _dirty = true;
             ScheduleRefresh();
         }
 
         void OnSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            _dirty = true;
             ScheduleRefresh();
         }
 
@@ -417,10 +428,12 @@ namespace DevExpress.Xpf.Grid
             if (_refreshPending)
                 return;
             _refreshPending = true;
-            // A row added to a DataTable is announced before its values are set; sort once they are.
+            // Many changes in a row (a table being filled) are drawn once; a caller that asks for rows
+            // before then gets them read at once (EnsureCurrent).
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (_refreshPending)
+                _refreshPending = false;
+                if (_dirty)
                     RefreshData();
             }), System.Windows.Threading.DispatcherPriority.DataBind);
         }
@@ -457,9 +470,24 @@ namespace DevExpress.Xpf.Grid
         /// <summary>Reads the rows again: filter, grouping, sorting, summaries; the focused row stays focused.</summary>
         public override void RefreshData()
         {
-            _refreshPending = false;
+            RefreshCore(true);
+        }
+
+        /// <summary>Reads the rows again when the source changed since they were last read.</summary>
+        void EnsureCurrent()
+        {
+            if (_dirty && _dataUpdateLock == 0)
+                RefreshCore(false);
+        }
+
+        void RefreshCore(bool restoreFocus)
+        {
             if (_dataUpdateLock > 0)
+            {
+                _dirty = true;
                 return;
+            }
+            _dirty = false;
 
             object focused = CurrentItem;
             var selected = Host.SelectedItems.Cast<object>().ToList();
@@ -518,12 +546,16 @@ namespace DevExpress.Xpf.Grid
                     SelectHostItem(item);
             _syncing = false;
 
-            if (focused != null && _handleOf.ContainsKey(focused))
-                view.FocusRow(_handleOf[focused]);
-            else if (_rows.Count > 0)
-                view.FocusRow(Math.Min(Math.Max(view.FocusedRowHandle, 0), _rows.Count - 1));
-            else
-                view.FocusRow(InvalidRowHandle);
+            // Asked for rows in the middle of other work (EnsureCurrent), the focused handle stays as it is.
+            if (restoreFocus)
+            {
+                if (focused != null && _handleOf.ContainsKey(focused))
+                    view.FocusRow(_handleOf[focused]);
+                else if (_rows.Count > 0)
+                    view.FocusRow(Math.Min(Math.Max(view.FocusedRowHandle, 0), _rows.Count - 1));
+                else
+                    view.FocusRow(InvalidRowHandle);
+            }
 
             UpdateTotalSummary();
             UpdateGroupSummary();
@@ -533,10 +565,22 @@ namespace DevExpress.Xpf.Grid
         {
             if (GetValue(ViewProperty) == null)
                 return;
-            _rowsView = new ListCollectionView(_rows);
-            if (_groups.Count > 0)
-                _rowsView.GroupDescriptions.Add(new RowGroupDescription(this));
-            Host.ItemsSource = _rowsView;
+            if (_rowsView == null)
+                _rowsView = new ListCollectionView(_rows);
+            bool grouped = _groups.Count > 0;
+            if (grouped != (_rowsView.GroupDescriptions.Count > 0))
+            {
+                _rowsView.GroupDescriptions.Clear();
+                if (grouped)
+                    _rowsView.GroupDescriptions.Add(new RowGroupDescription(this));
+            }
+            View.Quietly(() =>
+            {
+                if (Host.ItemsSource != _rowsView)
+                    Host.ItemsSource = _rowsView;
+                else
+                    _rowsView.Refresh();
+            });
         }
 
         List<GridColumn> GroupedColumns()
@@ -561,7 +605,7 @@ namespace DevExpress.Xpf.Grid
                 object vb = GetListSourceFieldValue(b, column.DataName);
                 int result;
                 var args = column.SortMode == ColumnSortMode.Custom
-                    ? new CustomColumnSortEventArgs(CustomColumnSortEvent, this, column, a, b, va, vb, order)
+                    ? new CustomColumnSortEventArgs(CustomColumnSortEvent, this, a, b, order)
                     : null;
                 if (args != null)
                     RaiseEvent(args);
@@ -597,6 +641,8 @@ namespace DevExpress.Xpf.Grid
 
         internal void OnColumnChanged(ColumnBase column, DependencyProperty property)
         {
+            if (property == ColumnBase.VisibleProperty && !column.Visible && column is GridColumn hidden)
+                View.OnColumnHidden(hidden);
             if (property == ColumnBase.SortOrderProperty || property == ColumnBase.SortIndexProperty
                 || property == ColumnBase.GroupIndexProperty || property == ColumnBase.SortModeProperty)
             {
@@ -619,7 +665,6 @@ namespace DevExpress.Xpf.Grid
             if (e.NewItems != null)
                 foreach (GridControlBand band in e.NewItems)
                 {
-                    AddLogicalChild(band);
                     foreach (var column in band.Columns)
                         if (!_columns.Contains(column))
                             _columns.Add(column);
@@ -659,18 +704,24 @@ namespace DevExpress.Xpf.Grid
 
         internal int ShownCount
         {
-            get { return _shown.Count; }
+            get
+            {
+                EnsureCurrent();
+                return _shown.Count;
+            }
         }
 
         /// <summary>The row handle of a shown data item, -1 when it is not shown.</summary>
         internal int HandleOf(object row)
         {
             int handle;
+            EnsureCurrent();
             return row != null && _handleOf.TryGetValue(row, out handle) ? handle : -1;
         }
 
         public override object GetRow(int rowHandle)
         {
+            EnsureCurrent();
             return rowHandle >= 0 && rowHandle < _rows.Count ? _rows[rowHandle] : null;
         }
 
@@ -688,11 +739,13 @@ namespace DevExpress.Xpf.Grid
 
         public int GetListIndexByRowHandle(int rowHandle)
         {
+            EnsureCurrent();
             return rowHandle >= 0 && rowHandle < _shown.Count ? _shown[rowHandle] : -1;
         }
 
         public int GetRowHandleByListIndex(int listIndex)
         {
+            EnsureCurrent();
             int handle = _shown.IndexOf(listIndex);
             return handle < 0 ? InvalidRowHandle : handle;
         }
@@ -705,6 +758,7 @@ namespace DevExpress.Xpf.Grid
         /// <summary>The row handle at a position of the shown list, where group rows count too.</summary>
         public int GetRowHandleByVisibleIndex(int visibleIndex)
         {
+            EnsureCurrent();
             if (_groups.Count == 0)
                 return visibleIndex >= 0 && visibleIndex < _shown.Count ? visibleIndex : InvalidRowHandle;
             int position = 0;
@@ -722,17 +776,19 @@ namespace DevExpress.Xpf.Grid
 
         public bool IsValidRowHandle(int rowHandle)
         {
-            return (rowHandle >= 0 && rowHandle < _shown.Count) || IsGroupRowHandle(rowHandle);
+            return (rowHandle >= 0 && rowHandle < ShownCount) || IsGroupRowHandle(rowHandle);
         }
 
         public bool IsGroupRowHandle(int rowHandle)
         {
+            EnsureCurrent();
             return rowHandle < 0 && rowHandle != InvalidRowHandle && -rowHandle <= _groups.Count;
         }
 
         /// <summary>The group row a data row is in, or InvalidRowHandle when the grid is not grouped.</summary>
         public int GetParentRowHandle(int rowHandle)
         {
+            EnsureCurrent();
             for (int g = 0; g < _groups.Count; g++)
                 if (rowHandle >= _groups[g].Start && rowHandle < _groups[g].Start + _groups[g].Count)
                     return -(g + 1);
@@ -756,14 +812,6 @@ namespace DevExpress.Xpf.Grid
         public void ExpandAllGroups()
         {
             View.ExpandGroups();
-        }
-
-        /// <summary>Groups the rows by a column.</summary>
-        public void GroupBy(string fieldName)
-        {
-            var column = _columns.GetColumnByFieldName(fieldName);
-            if (column != null)
-                column.GroupIndex = _columns.Count(c => c.GroupIndex >= 0);
         }
 
         /// <summary>Takes every column out of the grouping.</summary>
@@ -794,11 +842,6 @@ namespace DevExpress.Xpf.Grid
             return column == null ? string.Empty : DisplayText(rowHandle, (GridColumn)column, GetCellValue(rowHandle, column));
         }
 
-        public string GetCellDisplayText(int rowHandle, string fieldName)
-        {
-            return GetCellDisplayText(rowHandle, _columns.GetColumnByFieldName(fieldName));
-        }
-
         internal string DisplayText(int rowHandle, GridColumn column, object value)
         {
             var settings = column.EditSettings;
@@ -806,7 +849,7 @@ namespace DevExpress.Xpf.Grid
             var handler = CustomColumnDisplayText;
             if (handler != null)
             {
-                var args = new CustomColumnDisplayTextEventArgs(column, rowHandle, GetListIndexByRowHandle(rowHandle), GetRow(rowHandle), value, text);
+                var args = new CustomColumnDisplayTextEventArgs(column, GetRow(rowHandle), text);
                 handler(this, args);
                 text = args.DisplayText;
             }
@@ -854,7 +897,7 @@ namespace DevExpress.Xpf.Grid
         {
             if (row is DataRowView drv)
             {
-                if (!drv.Row.Table.Columns.Contains(fieldName))
+                if (drv.Row.RowState == DataRowState.Detached && !drv.IsNew || !drv.Row.Table.Columns.Contains(fieldName))
                     return null;
                 return drv.Row.RowState == DataRowState.Deleted ? drv.Row[fieldName, DataRowVersion.Original] : drv[fieldName];
             }
@@ -980,7 +1023,7 @@ namespace DevExpress.Xpf.Grid
                 SelectHostItem(newValue);
                 _syncing = false;
             }
-            RaiseEvent(new SelectedItemChangedEventArgs(this, oldValue, newValue));
+            RaiseEvent(new SelectedItemChangedEventArgs(this));
         }
 
         /// <summary>Called by the view when the drawn selection changed.</summary>
@@ -1119,14 +1162,8 @@ namespace DevExpress.Xpf.Grid
                     return listIndexes.Count;
                 case SummaryItemType.Sum:
                     return values.Sum(v => ToDecimal(v));
-                case SummaryItemType.Average:
-                    return values.Count == 0 ? 0m : values.Average(v => ToDecimal(v));
-                case SummaryItemType.Min:
-                    return values.Count == 0 ? null : values.OrderBy(v => v, ValueComparer.Instance).First();
-                case SummaryItemType.Max:
-                    return values.Count == 0 ? null : values.OrderBy(v => v, ValueComparer.Instance).Last();
                 default:
-                    return null;
+                    return null;    // Custom: the owner computes it
             }
         }
 
@@ -1151,22 +1188,12 @@ namespace DevExpress.Xpf.Grid
         {
             if (!string.IsNullOrEmpty(item.DisplayFormat))
                 return BaseEditSettings.FormatValue(value, item.DisplayFormat);
-            GridControlStringId id;
-            switch (item.SummaryType)
-            {
-                case SummaryItemType.Count: id = GridControlStringId.SummaryCount; break;
-                case SummaryItemType.Min: id = GridControlStringId.SummaryMin; break;
-                case SummaryItemType.Max: id = GridControlStringId.SummaryMax; break;
-                case SummaryItemType.Average: id = GridControlStringId.SummaryAvg; break;
-                default: id = GridControlStringId.SummarySum; break;
-            }
-            var localizer = DevExpress.Utils.Localization.XtraLocalizer<GridControlStringId>.Active ?? DefaultLocalizer;
-            return string.Format(CultureInfo.CurrentCulture, localizer.GetLocalizedString(id), BaseEditSettings.FormatValue(value, null));
+            var id = item.SummaryType == SummaryItemType.Count ? GridControlStringId.SummaryCount : GridControlStringId.SummarySum;
+            return string.Format(CultureInfo.CurrentCulture, GridControlLocalizer.Text(id), BaseEditSettings.FormatValue(value, null));
         }
 
         // ---------------------------------------------------------------- helpers
 
-        static readonly GridControlLocalizer DefaultLocalizer = new GridControlLocalizer();
 
         internal sealed class GroupInfo
         {

@@ -5,8 +5,7 @@ namespace DevExpress.Xpf.Grid
     public enum FixedStyle
     {
         None,
-        Left,
-        Right
+        Left
     }
 
     /// <summary>How many rows the user may select: None keeps one (the focused row), Row and MultipleRow several.</summary>
@@ -14,8 +13,7 @@ namespace DevExpress.Xpf.Grid
     {
         None,
         Row,
-        MultipleRow,
-        Cell
+        MultipleRow
     }
 
     /// <summary>Whether the grid makes columns for the fields of its ItemsSource.</summary>
@@ -23,7 +21,6 @@ namespace DevExpress.Xpf.Grid
     {
         None,
         AddNew,
-        KeepOld,
         RemoveOld
     }
 
@@ -31,7 +28,6 @@ namespace DevExpress.Xpf.Grid
     public enum ShowSearchPanelMode
     {
         Default,
-        Always,
         Never
     }
 
@@ -44,7 +40,6 @@ namespace DevExpress.Xpf.Grid
         Greater,
         GreaterOrEqual,
         Less,
-        LessOrEqual,
-        Expression
+        LessOrEqual
     }
 }

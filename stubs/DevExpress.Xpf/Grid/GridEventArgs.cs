@@ -43,20 +43,16 @@ namespace DevExpress.Xpf.Grid
     /// <summary>The grid's SelectedItem changed.</summary>
     public class SelectedItemChangedEventArgs : RoutedEventArgs
     {
-        public SelectedItemChangedEventArgs(DataControlBase source, object oldItem, object newItem)
+        public SelectedItemChangedEventArgs(DataControlBase source)
             : base(DataControlBase.SelectedItemChangedEvent, source)
         {
-            OldItem = oldItem;
-            NewItem = newItem;
         }
 
+        /// <summary>The grid whose SelectedItem changed.</summary>
         public new DataControlBase Source
         {
             get { return (DataControlBase)base.Source; }
         }
-
-        public object OldItem { get; private set; }
-        public object NewItem { get; private set; }
     }
 
     /// <summary>The grid's current column changed.</summary>
@@ -90,14 +86,12 @@ namespace DevExpress.Xpf.Grid
     /// <summary>The view's focused row changed.</summary>
     public class FocusedRowChangedEventArgs : RoutedEventArgs
     {
-        public FocusedRowChangedEventArgs(RoutedEvent routedEvent, object source, object oldRow, object newRow)
+        public FocusedRowChangedEventArgs(RoutedEvent routedEvent, object source, object newRow)
             : base(routedEvent, source)
         {
-            OldRow = oldRow;
             NewRow = newRow;
         }
 
-        public object OldRow { get; private set; }
         public object NewRow { get; private set; }
     }
 
@@ -167,23 +161,17 @@ namespace DevExpress.Xpf.Grid
     /// <summary>Lets a handler compare two rows of a column whose SortMode is Custom.</summary>
     public class CustomColumnSortEventArgs : RoutedEventArgs
     {
-        public CustomColumnSortEventArgs(RoutedEvent routedEvent, object source, GridColumn column,
-            int listSourceRowIndex1, int listSourceRowIndex2, object value1, object value2, ColumnSortOrder sortOrder)
+        public CustomColumnSortEventArgs(RoutedEvent routedEvent, object source,
+            int listSourceRowIndex1, int listSourceRowIndex2, ColumnSortOrder sortOrder)
             : base(routedEvent, source)
         {
-            Column = column;
             ListSourceRowIndex1 = listSourceRowIndex1;
             ListSourceRowIndex2 = listSourceRowIndex2;
-            Value1 = value1;
-            Value2 = value2;
             SortOrder = sortOrder;
         }
 
-        public GridColumn Column { get; private set; }
         public int ListSourceRowIndex1 { get; private set; }
         public int ListSourceRowIndex2 { get; private set; }
-        public object Value1 { get; private set; }
-        public object Value2 { get; private set; }
         public ColumnSortOrder SortOrder { get; private set; }
         public int Result { get; set; }
     }
@@ -191,36 +179,28 @@ namespace DevExpress.Xpf.Grid
     /// <summary>Lets a handler change the text a cell shows.</summary>
     public class CustomColumnDisplayTextEventArgs : EventArgs
     {
-        internal CustomColumnDisplayTextEventArgs(GridColumn column, int rowHandle, int listSourceIndex, object row, object value, string displayText)
+        internal CustomColumnDisplayTextEventArgs(GridColumn column, object row, string displayText)
         {
             Column = column;
-            RowHandle = rowHandle;
-            ListSourceIndex = listSourceIndex;
             Row = row;
-            Value = value;
             DisplayText = displayText;
         }
 
         public GridColumn Column { get; private set; }
-        public int RowHandle { get; private set; }
-        public int ListSourceIndex { get; private set; }
         public object Row { get; private set; }
-        public object Value { get; private set; }
         public string DisplayText { get; set; }
     }
 
     /// <summary>A row was double-clicked.</summary>
     public class RowDoubleClickEventArgs : RoutedEventArgs
     {
-        public RowDoubleClickEventArgs(RoutedEvent routedEvent, object source, MouseButton changedButton, int rowHandle)
+        public RowDoubleClickEventArgs(RoutedEvent routedEvent, object source, MouseButton changedButton)
             : base(routedEvent, source)
         {
             ChangedButton = changedButton;
-            RowHandle = rowHandle;
         }
 
         public MouseButton ChangedButton { get; private set; }
-        public int RowHandle { get; private set; }
     }
 
     /// <summary>A cell value changed (or, for CellValueChanging, is changing in the open editor).</summary>
@@ -265,19 +245,15 @@ namespace DevExpress.Xpf.Grid
     /// <summary>The view opened an editor in a cell.</summary>
     public class EditorEventArgs : RoutedEventArgs
     {
-        public EditorEventArgs(RoutedEvent routedEvent, object source, BaseEdit editor, object row, int rowHandle, GridColumn column)
+        public EditorEventArgs(RoutedEvent routedEvent, object source, BaseEdit editor, object row)
             : base(routedEvent, source)
         {
             Editor = editor;
             Row = row;
-            RowHandle = rowHandle;
-            Column = column;
         }
 
         public BaseEdit Editor { get; private set; }
         public object Row { get; private set; }
-        public int RowHandle { get; private set; }
-        public GridColumn Column { get; private set; }
     }
 
     /// <summary>A column header was clicked.</summary>

@@ -112,6 +112,7 @@ namespace DevExpress.Xpf.Grid
             Host.PreviewMouseLeftButtonDown += OnHostPreviewMouseLeftButtonDown;
             Host.AddHandler(UIElement.PreviewMouseLeftButtonUpEvent, new MouseButtonEventHandler(OnHostPreviewMouseLeftButtonUp), true);
             Host.PreviewKeyDown += OnHostPreviewKeyDown;
+            Host.PreviewMouseRightButtonUp += OnHostPreviewMouseRightButtonUp;
             Host.PreviewTextInput += OnHostPreviewTextInput;
             CommandManager.AddPreviewExecutedHandler(Host, OnHostPreviewExecuted);
 
@@ -122,7 +123,15 @@ namespace DevExpress.Xpf.Grid
             _root.Children.Add(Host);
             AddVisualChild(_root);
             AddLogicalChild(_root);
-            Focusable = false;
+            IsTabStop = false;
+        }
+
+        /// <summary>Focus given to the view goes on to its focused cell.</summary>
+        protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnGotKeyboardFocus(e);
+            if (e.NewFocus == this)
+                FocusCurrentCell();
         }
 
         // ---------------------------------------------------------------- visual child
@@ -268,7 +277,7 @@ namespace DevExpress.Xpf.Grid
                     return new List<GridColumn>();
                 return _grid.Columns.Where(c => c.Visible)
                     .Select((c, n) => new { c, n })
-                    .OrderBy(x => x.c.Fixed == FixedStyle.Left ? 0 : x.c.Fixed == FixedStyle.Right ? 2 : 1)
+                    .OrderBy(x => x.c.Fixed == FixedStyle.Left ? 0 : 1)
                     .ThenBy(x => (int)x.c.GetValue(ColumnBase.VisibleIndexProperty) >= 0 ? (int)x.c.GetValue(ColumnBase.VisibleIndexProperty) : x.n)
                     .ThenBy(x => x.n)
                     .Select(x => x.c).ToList();
@@ -379,6 +388,34 @@ namespace DevExpress.Xpf.Grid
         {
             if (_grid == null)
                 return;
+            HideEditor();
+            Quietly(RebuildColumnsCore);
+        }
+
+        /// <summary>
+        /// Runs a change of the drawn grid (its columns or rows) without taking the drawn grid's passing
+        /// loss of its current cell for a move of the focus; the focused cell is drawn again afterwards.
+        /// </summary>
+        internal void Quietly(Action change)
+        {
+            bool syncing = _syncing;
+            _syncing = true;
+            try
+            {
+                change();
+                object row = _grid?.GetRow(FocusedRowHandle);
+                var hostColumn = HostColumnOf(FocusedColumn) ?? Host.Columns.FirstOrDefault(c => _columnOf.ContainsKey(c));
+                if (row != null && hostColumn != null)
+                    Host.CurrentCell = new DataGridCellInfo(row, hostColumn);
+            }
+            finally
+            {
+                _syncing = syncing;
+            }
+        }
+
+        void RebuildColumnsCore()
+        {
             Host.Columns.Clear();
             _columnOf.Clear();
             _hostColumnOf.Clear();
@@ -411,16 +448,14 @@ namespace DevExpress.Xpf.Grid
             bool autoWidth = this is TableView table && table.AutoWidth;
             foreach (var column in VisibleColumns)
             {
-                var cell = new FrameworkElementFactory(typeof(GridCellPresenter));
-                cell.SetValue(GridCellPresenter.ColumnProperty, column);
                 var headerStyle = new Style(typeof(DataGridColumnHeader));
                 headerStyle.Setters.Add(new Setter(HorizontalContentAlignmentProperty, column.HorizontalHeaderContentAlignment));
                 double width = column.Width;
-                var hostColumn = new DataGridTemplateColumn
+                var hostColumn = new GridHostColumn(column)
                 {
                     Header = column.HeaderCaption,
+                    SortMemberPath = column.DataName,
                     HeaderStyle = headerStyle,
-                    CellTemplate = new DataTemplate { VisualTree = cell },
                     CanUserSort = column.AllowSorting != DefaultBoolean.False,
                     CanUserResize = !column.FixedWidth,
                     Width = autoWidth ? new DataGridLength(double.IsNaN(width) ? 1 : width, DataGridLengthUnitType.Star)
@@ -445,12 +480,8 @@ namespace DevExpress.Xpf.Grid
         {
             if (!_syncing)
                 ApplyFocus();
-            object oldRow = _grid == null ? null : _lastFocusedRow;
-            _lastFocusedRow = _grid == null ? null : _grid.GetRow(newValue);
-            RaiseEvent(new FocusedRowChangedEventArgs(FocusedRowChangedEvent, this, oldRow, _lastFocusedRow));
+            RaiseEvent(new FocusedRowChangedEventArgs(FocusedRowChangedEvent, this, _grid == null ? null : _grid.GetRow(newValue)));
         }
-
-        object _lastFocusedRow;
 
         /// <summary>Focuses a row from code (the grid after its rows were read again).</summary>
         internal void FocusRow(int rowHandle)
@@ -482,6 +513,7 @@ namespace DevExpress.Xpf.Grid
                     Host.CurrentCell = new DataGridCellInfo(row, hostColumn);
                 else
                     Host.CurrentItem = row;
+                Host.ScrollIntoView(row);
                 if (_grid.SelectionMode == MultiSelectMode.None)
                     Host.SelectedItem = row;
             }
@@ -643,20 +675,20 @@ namespace DevExpress.Xpf.Grid
             object row = _grid.GetRow(handle);
             if (row == null || !CanEdit(column))
                 return;
+            if (FocusedColumn != column)
+                FocusedColumn = column;
             object value = _grid.GetCellValue(handle, column);
             var showing = new ShowingEditorEventArgs(ShowingEditorEvent, this, row, handle, column, value);
             RaiseEvent(showing);
             if (showing.Cancel)
                 return;
 
-            var editor = new BaseEdit { EditValue = value is DBNull ? null : value, Focusable = true };
+            var editor = new BaseEdit { EditValue = value, Focusable = true };
             var settings = column.EditSettings ?? new TextEditSettings();
             editor.Content = settings.CreateInput(editor);
             _editor = editor;
             _editRow = row;
             _editColumn = column;
-            if (FocusedColumn != column)
-                FocusedColumn = column;
 
             var presenter = FindPresenter(row, column);
             if (presenter == null)
@@ -679,7 +711,7 @@ namespace DevExpress.Xpf.Grid
                     box.SelectAll();
                 }
             }
-            RaiseEvent(new EditorEventArgs(ShownEditorEvent, this, editor, row, handle, column));
+            RaiseEvent(new EditorEventArgs(ShownEditorEvent, this, editor, row));
         }
 
         static TextBox FirstTextBox(DependencyObject d)
@@ -723,25 +755,49 @@ namespace DevExpress.Xpf.Grid
         {
             if (_editor == null || _grid == null)
                 return true;
-            int handle = IndexOfRow(_editRow);
+            if (_posting)
+                return false;   // a Validate handler's own window took the focus: the first post goes on
+            _posting = true;
+            try
+            {
+                return PostEditorCore();
+            }
+            finally
+            {
+                _posting = false;
+            }
+        }
+
+        bool _posting;
+
+        bool PostEditorCore()
+        {
+            var editor = _editor;
+            object row = _editRow;
+            var column = _editColumn;
+            int handle = IndexOfRow(row);
             if (handle < 0)
                 return true;
-            var column = _editColumn;
             object oldValue = _grid.GetCellValue(handle, column);
-            object newValue = _editor.EditValue;
+            object newValue = editor.EditValue;
             object compared = oldValue == null || oldValue is DBNull ? newValue : GridControl.ConvertTo(newValue, oldValue.GetType());
             bool bothEmpty = (oldValue == null || oldValue is DBNull) && (newValue == null || newValue is DBNull || (newValue is string s && s.Length == 0));
             if (bothEmpty || (compared != null && Equals(compared, oldValue)))
                 return true;
 
-            var validation = new GridCellValidationEventArgs(this, newValue, _editRow, handle, column, oldValue);
+            var validation = new GridCellValidationEventArgs(this, newValue, row, handle, column, oldValue);
             column.RaiseValidate(validation);
+            if (_editor != editor)
+                return true;    // the handler closed the editor itself
             if (!validation.IsValid)
             {
-                _editor.ToolTip = validation.ErrorContent;
+                editor.ToolTip = validation.ErrorContent;
                 return false;
             }
-            _editor.ToolTip = null;
+            editor.ToolTip = null;
+            handle = IndexOfRow(row);
+            if (handle < 0)
+                return true;
             try
             {
                 _grid.SetCellValue(handle, column, newValue);
@@ -750,10 +806,10 @@ namespace DevExpress.Xpf.Grid
                 || ex is System.Data.NoNullAllowedException || ex is System.Data.ReadOnlyException)
             {
                 // a value the row's field cannot hold: the editor stays open with the reason
-                _editor.ToolTip = ex.Message;
+                editor.ToolTip = ex.Message;
                 return false;
             }
-            RaiseEvent(new CellValueChangedEventArgs(CellValueChangedEvent, this, _editRow, handle, column, _grid.GetCellValue(handle, column), oldValue));
+            RaiseEvent(new CellValueChangedEventArgs(CellValueChangedEvent, this, row, handle, column, _grid.GetCellValue(handle, column), oldValue));
             return true;
         }
 
@@ -783,7 +839,7 @@ namespace DevExpress.Xpf.Grid
                 FocusCurrentCell();
         }
 
-        void FocusCurrentCell()
+        internal void FocusCurrentCell()
         {
             var info = Host.CurrentCell;
             if (info.Column != null && info.Item != null)
@@ -821,6 +877,13 @@ namespace DevExpress.Xpf.Grid
             return _presenters.FirstOrDefault(p => p.DataContext == row && p.Column == column);
         }
 
+        /// <summary>Draws every drawn cell again.</summary>
+        internal void RefreshCells()
+        {
+            foreach (var presenter in _presenters.ToList())
+                presenter.Refresh();
+        }
+
         /// <summary>Draws the cells of a row again after its values changed.</summary>
         internal void RefreshRowCells(object row)
         {
@@ -854,6 +917,63 @@ namespace DevExpress.Xpf.Grid
             }
         }
 
+        /// <summary>The column menu of a header: hide the column, or open the column chooser.</summary>
+        void OnHostPreviewMouseRightButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            var header = FindAncestor<DataGridColumnHeader>(e.OriginalSource as DependencyObject);
+            var column = header == null ? null : ColumnOf(header.Column);
+            if (column == null || !IsColumnMenuEnabled)
+                return;
+            var hide = new MenuItem { Header = GridControlLocalizer.Text(GridControlStringId.MenuColumnHideColumn), IsEnabled = column.ShowInColumnChooser };
+            hide.Click += (s, a) => column.Visible = false;
+            var chooser = new MenuItem { Header = GridControlLocalizer.Text(GridControlStringId.MenuColumnShowColumnChooser) };
+            chooser.Click += (s, a) => ShowColumnChooser();
+            var menu = new ContextMenu { PlacementTarget = header };
+            menu.Items.Add(hide);
+            menu.Items.Add(chooser);
+            menu.IsOpen = true;
+            e.Handled = true;
+        }
+
+        Window _columnChooser;
+
+        /// <summary>Opens the window of hidden columns; closing it raises HiddenColumnChooser.</summary>
+        void ShowColumnChooser()
+        {
+            if (_columnChooser != null)
+            {
+                _columnChooser.Activate();
+                return;
+            }
+            var chooser = new ColumnChooserControl();
+            foreach (var c in _grid.Columns.Where(c => c.ShowInColumnChooser && !c.Visible))
+                chooser.Columns.Add(c);
+            _columnChooser = new Window
+            {
+                Title = GridControlLocalizer.Text(GridControlStringId.ColumnChooserCaption),
+                Content = chooser,
+                Width = 220,
+                Height = 300,
+                ShowInTaskbar = false,
+                WindowStyle = WindowStyle.ToolWindow,
+                Owner = Window.GetWindow(this),
+            };
+            _columnChooser.Closed += (s, a) =>
+            {
+                _columnChooser = null;
+                RaiseEvent(new RoutedEventArgs(HiddenColumnChooserEvent, this));
+            };
+            _columnChooser.Show();
+        }
+
+        /// <summary>A column hidden while the column chooser is open joins its list.</summary>
+        internal void OnColumnHidden(GridColumn column)
+        {
+            if (_columnChooser != null && _columnChooser.Content is ColumnChooserControl chooser
+                && column.ShowInColumnChooser && !chooser.Columns.Contains(column))
+                chooser.Columns.Add(column);
+        }
+
         void OnHostMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var rowElement = FindAncestor<DataGridRow>(e.OriginalSource as DependencyObject);
@@ -861,8 +981,7 @@ namespace DevExpress.Xpf.Grid
                 return;
             if (_editor != null && _editor.IsAncestorOf(e.OriginalSource as DependencyObject))
                 return;
-            int handle = IndexOfRow(rowElement.Item);
-            RaiseEvent(new RowDoubleClickEventArgs(RowDoubleClickEvent, this, e.ChangedButton, handle));
+            RaiseEvent(new RowDoubleClickEventArgs(RowDoubleClickEvent, this, e.ChangedButton));
         }
 
         void OnHostPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -1140,12 +1259,11 @@ namespace DevExpress.Xpf.Grid
         public TableViewHitInfo CalcHitInfo(Point point)
         {
             var hit = InputHitTest(point) as DependencyObject;
-            var cell = FindAncestor<DataGridCell>(hit);
             var row = FindAncestor<DataGridRow>(hit);
             int handle = DataControlBase.InvalidRowHandle;
             if (row != null && GridOwner != null && GridOwner.HandleOf(row.Item) >= 0)
                 handle = GridOwner.HandleOf(row.Item);
-            return new TableViewHitInfo(handle, cell == null ? null : ColumnOf(cell.Column));
+            return new TableViewHitInfo(handle);
         }
 
         /// <summary>The selected cells: the focused cell of the view.</summary>

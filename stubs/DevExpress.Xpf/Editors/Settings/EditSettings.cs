@@ -18,7 +18,15 @@ namespace DevExpress.Xpf.Editors.Settings
     public abstract class BaseEditSettings : DependencyObject
     {
         public static readonly DependencyProperty DisplayFormatProperty = DependencyProperty.Register(
-            "DisplayFormat", typeof(string), typeof(BaseEditSettings), new PropertyMetadata(null));
+            "DisplayFormat", typeof(string), typeof(BaseEditSettings), new PropertyMetadata(null, OnSettingChanged));
+
+        /// <summary>Raised when a setting that changes how cells look changed.</summary>
+        internal event EventHandler Changed;
+
+        internal static void OnSettingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((BaseEditSettings)d).Changed?.Invoke(d, EventArgs.Empty);
+        }
 
         public string DisplayFormat
         {
@@ -57,7 +65,7 @@ namespace DevExpress.Xpf.Editors.Settings
     public class TextEditSettings : BaseEditSettings
     {
         public static readonly DependencyProperty TextWrappingProperty = DependencyProperty.Register(
-            "TextWrapping", typeof(TextWrapping), typeof(TextEditSettings), new PropertyMetadata(TextWrapping.NoWrap));
+            "TextWrapping", typeof(TextWrapping), typeof(TextEditSettings), new PropertyMetadata(TextWrapping.NoWrap, OnSettingChanged));
 
         public TextWrapping TextWrapping
         {
@@ -134,13 +142,13 @@ namespace DevExpress.Xpf.Editors.Settings
     public class ComboBoxEditSettings : ButtonEditSettings
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
-            "ItemsSource", typeof(object), typeof(ComboBoxEditSettings), new PropertyMetadata(null));
+            "ItemsSource", typeof(object), typeof(ComboBoxEditSettings), new PropertyMetadata(null, OnSettingChanged));
 
         public static readonly DependencyProperty DisplayMemberProperty = DependencyProperty.Register(
-            "DisplayMember", typeof(string), typeof(ComboBoxEditSettings), new PropertyMetadata(null));
+            "DisplayMember", typeof(string), typeof(ComboBoxEditSettings), new PropertyMetadata(null, OnSettingChanged));
 
         public static readonly DependencyProperty ValueMemberProperty = DependencyProperty.Register(
-            "ValueMember", typeof(string), typeof(ComboBoxEditSettings), new PropertyMetadata(null));
+            "ValueMember", typeof(string), typeof(ComboBoxEditSettings), new PropertyMetadata(null, OnSettingChanged));
 
         readonly ObservableCollection<object> _items = new ObservableCollection<object>();
 
