@@ -159,7 +159,7 @@ namespace lorlano
 
         private void btnPrice_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("http://ralnetia.co/html/millennium/programbanner/sms_price.html");
+            Process.Start(new ProcessStartInfo("http://ralnetia.co/html/millennium/programbanner/sms_price.html") { UseShellExecute = true });
         }
 
         /// <summary>
@@ -169,9 +169,9 @@ namespace lorlano
         /// <param name="e"></param>
         private void btnDownload_Click(object sender, RoutedEventArgs e)
         {
-            if (MsgBoxResult.Yes == MsgBox.ShowYesNo("[발신번호 사전 등록 동의서]를 다운로드 하시겠습니까?", "MJ SMS"))
+            if (MessageBoxResult.Yes == MsgBox.ShowYesNo("[발신번호 사전 등록 동의서]를 다운로드 하시겠습니까?", "MJ SMS"))
             {
-                Process.Start("IEXPLORE.EXE", "http://www.ralnetia.co/download/agree_sms.pdf");
+                Process.Start(new ProcessStartInfo("IEXPLORE.EXE", "http://www.ralnetia.co/download/agree_sms.pdf") { UseShellExecute = true });
             }
         }
 

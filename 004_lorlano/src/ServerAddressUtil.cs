@@ -35,7 +35,7 @@ namespace lorlano
 
     public static class ServerAddressUtil
     {
-        private const String phpUrl = @"http://203.0.113.10/serverinfo/server-address-checker.php";
+        private static String phpUrl { get { return Properties.Settings.Default.ServerAddressCheckerUrl; } }
         private const String jsonFileName = @"server_address_setting.json";
         private static JsonSerializerSettings jsonSerializerSetting;
 

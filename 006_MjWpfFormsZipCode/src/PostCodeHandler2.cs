@@ -14,6 +14,7 @@ namespace MjWpfForms.ZipCode
         private PostCodeData _pcData;
 
         private PostCodeSearchByDaum _postCodeBrowser;
+        private Action _closeBrowser;   // 검색창 닫기 (결과 처리에 WPF 형식이 나오지 않게 따로 둔다)
         private string _postCodeURL;
         private string _wasServerURI;
         public bool IsPostCodeSearchOk;
@@ -38,6 +39,7 @@ namespace MjWpfForms.ZipCode
         public void OpenDaumPostBrowser()
         {
             _postCodeBrowser = new PostCodeSearchByDaum(this, _postCodeURL);
+            _closeBrowser = _postCodeBrowser.Close;
             _postCodeBrowser.ShowDialog();
         }
 
@@ -77,7 +79,7 @@ namespace MjWpfForms.ZipCode
             ZipCodeValue = _pcData.zonecode;
 
             IsPostCodeSearchOk = true;            
-            _postCodeBrowser.Close();
+            if (_closeBrowser != null) _closeBrowser();
         }
 
         public void throwWebToCsharp_size(object width, object height)
