@@ -2,20 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using ZalneVia;
-using ZalneVia.Object.Data;
-using ZalneVia.Object.DB;
-using ZalneVia.Object.Log;
-using ZalneVia.Object.Manager;
-using ZalneVia.Manager;
-using ZalneVia.Object.DataView;
-using ZalneVia.MainForm;
-using ZalneVia.Control;
-using ZalneVia.FoclipForm;
-using ZalneVia.Object.Data.Biz;
-using Farm.Control;
-using ZalneVia.Object.Data.Frm;
 using System.Windows.Threading;
-using ZalneVia.Object.Data.Trade;
 
 namespace Fenvonix
 {

@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using System.Web.UI;
 using System.Windows;
 using System.Windows.Controls;
 using ZalneVia;

@@ -1,13 +1,6 @@
-using Fenvonix.Setting;
 using ZalneVia;
-using ZalneVia.Button;
 using ZalneVia.DB;
-using ZalneVia.Dictionary;
 using ZalneVia.Email;
-using ZalneVia.LogManager;
-using ZalneVia.ProgramData;
-using ZalneVia.Settings;
-using MjWpfControls.TextControls;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,8 +1,6 @@
 using System.Windows;
 using ZalneVia;
 using ZalneVia.DB;
-using ZalneVia.Cmn;
-using ZalneVia.Etc;
 using MjWpfForms;
 using ZalneVia.Email;
 using System.Drawing.Imaging;

@@ -1,8 +1,6 @@
 using FluentFTP;
 using System.Windows;
 using System.Windows.Controls;
-using Utils = ZalneVia.Util;
-using Fenvonix.DB;
 
 namespace Fenvonix
 {

@@ -554,6 +554,38 @@ namespace Fenvonix
             return true;
         }
 
+        // 창고그룹관리: 창고그룹 테이블과 창고의 그룹코드 칼럼 추가
+        private bool DbUpdate_StoreGroup()
+        {
+            string sql = string.Empty;
+
+            sql = "CREATE TABLE IF NOT EXISTS `storehouses_category` (";
+            sql += " `code` INT(11) NOT NULL COMMENT '코드',";
+            sql += " `name` VARCHAR(100) NOT NULL DEFAULT '' COMMENT '창고그룹명',";
+            sql += " `remarks` VARCHAR(200) NOT NULL DEFAULT '' COMMENT '비고',";
+            sql += " `data_created` DATETIME NULL DEFAULT NULL COMMENT '자료등록일시',";
+            sql += " `data_creator` INT(11) NOT NULL DEFAULT '0' COMMENT '자료등록자',";
+            sql += " `data_updated` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP COMMENT '자료수정일시',";
+            sql += " `data_updater` INT(11) NOT NULL DEFAULT '0' COMMENT '자료수정자',";
+            sql += " PRIMARY KEY (`code`)";
+            sql += ") COMMENT='창고그룹'";
+            GVar.Db.ExecuteNonQuery(sql);
+
+            if (!GVar.Db.AddColumn(true, "storehouses", "store_cate_code", "INT", false, "1", "창고그룹코드"))
+            {
+                return false;
+            }
+
+            // 창고 조회는 창고그룹과 INNER JOIN 하므로, 기존 창고가 속할 기본 그룹을 둔다.
+            if (!GVar.Db.IsExistRow("storehouses_category", "code = 1"))
+            {
+                GVar.Db.ExecuteNonQuery("INSERT INTO storehouses_category (code, name, data_created) VALUES (1, '기본', NOW())");
+            }
+            GVar.Db.ExecuteNonQuery("UPDATE storehouses SET store_cate_code = 1 WHERE store_cate_code = 0");
+
+            return true;
+        }
+
         // SQL 문자열 리터럴용 이스케이프
         private static string EscapeSqlLiteral(string value)
         {
@@ -650,4 +682,16 @@ namespace Fenvonix
         }
     }
 
+    /// <summary>
+    /// 추가기능 한 항목: 설정키(KeyName)에 등록번호(RegNum)가 저장되어 있으면 등록된 기능이다.
+    /// </summary>
+    public class AddonItem
+    {
+        public string KeyName { get; set; }
+        public string RegNum { get; set; }
+        public string Text { get; set; }
+        public bool IsRemoveable { get; set; }
+        public bool IsCustom { get; set; }
+        public bool IsHidden { get; set; }
+    }
 }

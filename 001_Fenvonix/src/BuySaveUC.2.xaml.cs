@@ -13,8 +13,6 @@ using MjWpfForms;
 using Fenvonix.BaseClasses;
 using Fenvonix.DbObject;
 using Fenvonix.Modules;
-using Fenvonix.Modules.ErpXU;
-using Fenvonix.WpfControls;
 
 namespace Fenvonix {
   /// <summary>
@@ -22,7 +20,6 @@ namespace Fenvonix {
   /// </summary>
   public partial class BuySaveUC : MdiChildCommon {
 
-        private bool m_isReadOnlyAuth = false; // true 이면, 조회, 인쇄, Excel 변환만 가능 하도록 합니다.
 
     #region 정의부
 

@@ -9,9 +9,7 @@ using System.Data;
 
 using ZalneVia;
 using MjWpfForms;
-using MjZenrevoItemView.UserControls;
 using Fenvonix.Modules;
-using Fenvonix.Print;
 using Fenvonix.DbObject;
 using DevExpress.Xpf.Grid;
 using DevExpress.XtraPrinting;

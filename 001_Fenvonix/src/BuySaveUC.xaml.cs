@@ -71,7 +71,6 @@ namespace Fenvonix
         private int m_InsertedSeq2;   //Grid2에서 추가된 Row Index
 
         private GridColumn[] m_qtyColumns;   //수량입력칸 컬럼모음
-        private string[] m_gridTabStops;
 
         private bool m_isReadOnlyAuth = false;  //전표입력자만 수정하는가
         private int m_fbboxType = 0; //--  접근권한이 없는 fbbox를 닫아주기 위한 변수

@@ -366,7 +366,7 @@ namespace Fenvonix
             if (DeleteDetail(false) > 0)
             {
                 FloatMsg.Show(
-                    Resources.MSG_DEL_SUCC, this, false, 1000);
+                    Properties.Resources.MSG_DEL_SUCC, this, false, 1000);
 
                 if (!m_isNewMaster)
                 {
@@ -419,7 +419,7 @@ namespace Fenvonix
             if (DeleteDetail(true) > 0)
             {
                 FloatMsg.Show(
-                    Resources.MSG_DEL_SUCC, this, false, 1000);
+                    Properties.Resources.MSG_DEL_SUCC, this, false, 1000);
                 DoNewSlip();
             }
         }
@@ -438,7 +438,7 @@ namespace Fenvonix
             if (DeleteDetail_Raw(false) > 0)
             {
                 FloatMsg.Show(
-                    Resources.MSG_DEL_SUCC, this, false, 1000);
+                    Properties.Resources.MSG_DEL_SUCC, this, false, 1000);
             }
         }
         private void btnRowInserdt_Raw_Click(object sender, RoutedEventArgs e)
@@ -1363,7 +1363,7 @@ namespace Fenvonix
             {
                 if (dataGrid1.GetSelectedRowHandles()[0] == newRowHandle)
                 {
-                    MsgBox.ShowInformation(Resources.MSG_DEL_LAST_ROW);
+                    MsgBox.ShowInformation(Properties.Resources.MSG_DEL_LAST_ROW);
 
                     if (selection)
                     {
@@ -1393,13 +1393,13 @@ namespace Fenvonix
             {
                 caption = "선택삭제";
                 msgYn = string.Format("{0}({1}건 선택됨)",
-                    Resources.MSG_DEL_YN, dataGrid1.SelectedItems.Count);
+                    Properties.Resources.MSG_DEL_YN, dataGrid1.SelectedItems.Count);
             }
             else
             {
                 caption = "전체삭제";
                 msgYn = string.Format("{0}",
-                    Resources.MSG_DEL_ALL_YN);
+                    Properties.Resources.MSG_DEL_ALL_YN);
             }
 
             if (MsgBox.ShowYesNo(msgYn, caption) == MessageBoxResult.No)
@@ -1480,7 +1480,7 @@ namespace Fenvonix
             {
                 if (dataGrid2.GetSelectedRowHandles()[0] == newRowHandle)
                 {
-                    MsgBox.ShowInformation(Resources.MSG_DEL_LAST_ROW);
+                    MsgBox.ShowInformation(Properties.Resources.MSG_DEL_LAST_ROW);
 
                     if (selection)
                     {
@@ -1508,13 +1508,13 @@ namespace Fenvonix
             {
                 caption = "선택삭제";
                 msgYn = string.Format("{0}({1}건 선택됨)",
-                    Resources.MSG_DEL_YN, dataGrid2.SelectedItems.Count);
+                    Properties.Resources.MSG_DEL_YN, dataGrid2.SelectedItems.Count);
             }
             else
             {
                 caption = "전표삭제";
                 msgYn = string.Format("{0}",
-                    Resources.MSG_DEL_ALL_YN);
+                    Properties.Resources.MSG_DEL_ALL_YN);
             }
 
             if (_isShowMsg && MsgBox.ShowYesNo(msgYn, caption) == MessageBoxResult.No)

@@ -273,7 +273,7 @@ namespace Fenvonix {
             }
 
             if (DeleteDetail(false) > 0) {
-                FloatMsg.Show(Resources.MSG_DEL_SUCC, this, false, 1000);
+                FloatMsg.Show(Properties.Resources.MSG_DEL_SUCC, this, false, 1000);
                 if (!m_isNewMaster) {
                     this.UpdateMaster("data_updated"); //수정일자만 갱신
                 }
@@ -311,7 +311,7 @@ namespace Fenvonix {
             }
 
             if (DeleteDetail(true) > 0) {
-                FloatMsg.Show(Resources.MSG_DEL_SUCC, this, false, 1000);
+                FloatMsg.Show(Properties.Resources.MSG_DEL_SUCC, this, false, 1000);
                 this.DoNewSlip();
             }
         }
@@ -321,7 +321,7 @@ namespace Fenvonix {
             if (this.m_dtTableRaw.Rows.Count == 0) { return; }
 
             if (DeleteDetail_Raw(false) > 0) {
-                FloatMsg.Show(Resources.MSG_DEL_SUCC, this, false, 1000);
+                FloatMsg.Show(Properties.Resources.MSG_DEL_SUCC, this, false, 1000);
             }
         }
         // 기타부속품 줄삽입 버튼 클릭
@@ -1075,7 +1075,7 @@ namespace Fenvonix {
             //선택개수가 1이면서 마지막행이면 삭제 안됨
             if (this.dataGrid1.SelectedItems.Count == 1) {
                 if (this.dataGrid1.GetSelectedRowHandles()[0] == lastHandle) {
-                    MsgBox.ShowInformation(Resources.MSG_DEL_LAST_ROW);
+                    MsgBox.ShowInformation(Properties.Resources.MSG_DEL_LAST_ROW);
 
                     if (bBackupSelected) {
                         this.dataGrid1.UnselectAll();
@@ -1098,11 +1098,11 @@ namespace Fenvonix {
             string delTitle, delMessage;
             if (!_isAllDelete) {
                 delTitle = "선택삭제";
-                delMessage = string.Format("{0}({1}건 선택됨)", Resources.MSG_DEL_YN, this.dataGrid1.SelectedItems.Count);
+                delMessage = string.Format("{0}({1}건 선택됨)", Properties.Resources.MSG_DEL_YN, this.dataGrid1.SelectedItems.Count);
             }
             else {
                 delTitle = "전체삭제";
-                delMessage = string.Format("{0}", Resources.MSG_DEL_ALL_YN);
+                delMessage = string.Format("{0}", Properties.Resources.MSG_DEL_ALL_YN);
             }
 
             if (MsgBox.ShowYesNo(delMessage, delTitle) == MessageBoxResult.No) {
@@ -1164,7 +1164,7 @@ namespace Fenvonix {
             //선택개수가 1이면서 마지막행이면 삭제 안됨
             if (this.dataGrid2.SelectedItems.Count == 1) {
                 if (this.dataGrid2.GetSelectedRowHandles()[0] == lastHandle) {
-                    MsgBox.ShowInformation(Resources.MSG_DEL_LAST_ROW);
+                    MsgBox.ShowInformation(Properties.Resources.MSG_DEL_LAST_ROW);
 
                     if (bBackupSelected) {
                         this.dataGrid2.UnselectAll();
@@ -1185,11 +1185,11 @@ namespace Fenvonix {
             string delTitle, delMessage;
             if (!_isAllDelete) {
                 delTitle = "선택삭제";
-                delMessage = string.Format("{0}({1}건 선택됨)", Resources.MSG_DEL_YN, this.dataGrid2.SelectedItems.Count);
+                delMessage = string.Format("{0}({1}건 선택됨)", Properties.Resources.MSG_DEL_YN, this.dataGrid2.SelectedItems.Count);
             }
             else {
                 delTitle = "전표삭제";
-                delMessage = string.Format("{0}", Resources.MSG_DEL_ALL_YN);
+                delMessage = string.Format("{0}", Properties.Resources.MSG_DEL_ALL_YN);
             }
 
             if (_isShowMsg) {

@@ -12,7 +12,6 @@ using DevExpress.Xpf.Editors;
 using MjWpfForms;
 using Fenvonix.BaseClasses;
 using Fenvonix.DbObject;
-using Fenvonix.utils;
 using Fenvonix.UserControls;
 using Fenvonix.Modules;
 

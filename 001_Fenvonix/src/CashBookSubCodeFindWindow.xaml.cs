@@ -65,7 +65,7 @@ namespace Fenvonix {
 			// select from the rows already loaded.
 			RefreshSheet(true);
 			switch (m_helper.FormShownCommon(m_parms)) {
-				case FindWindowHelper.FindResult.NORMAL:
+				case FindWindowHelper.FindResult.NONE:
 					break;
 				case FindWindowHelper.FindResult.CLOSE:
 					Close();

@@ -237,7 +237,7 @@ namespace Fenvonix
             UpdateProgressUtil.SetValue(m_totalProgressBar, 0);
 
             // '최종 기초잔액 년월'보다 이전 날짜부터는 조회할 필요가 없기 때문에 'dealdate' 날짜를 구해 두기
-            sLastmon = DbObject.Options.GetLastBeginMonth(GVar.Db);
+            sLastmon = DbObject.Options.GetLastBeginMonth(GVar.Db, DateTime.MinValue);
             // "0000-00" means no opening month is set. In that case each method drops its dealdate
             // lower bound rather than filtering from this sentinel.
             if (sLastmon != "0000-00")

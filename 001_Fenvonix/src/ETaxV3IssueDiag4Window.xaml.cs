@@ -3,12 +3,8 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using ZalneVia;
-using ZalneVia.DB.SQL;
-using ZalneVia.DB.Oracle;
-using ZalneVia.Util;
 using MjWpfControls;
 
-using Fenvonix.Etc;
 
 namespace Fenvonix
 {

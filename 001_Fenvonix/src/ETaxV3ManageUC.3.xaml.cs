@@ -7,13 +7,10 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Effects;
 using DevExpress.Xpf.Grid;
 using ZalneVia.DB;
-using Fenvonix.Lib;
 using Fenvonix.DbObject;
 using Fenvonix.BaseClasses;
-using Fenvonix.Factory;
 using MjWpfControls;
 using ICSharpCode.SharpZipLib.Zip;
-using ZalneVia.Common;
 using Newtonsoft.Json;
 
 namespace Fenvonix

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
 using MjWpfControls;
-using Fenvonix.DS;
 using Fenvonix.BaseClasses;
 using DevExpress.Xpf.Grid;
 using System.Printing;

@@ -9,18 +9,11 @@ using ZalneVia;
 using MjWpfControls;
 using MjWpfForms;
 using Fenvonix.DbObject;
-using Fenvonix.WpfControls;
-using Fenvonix.WpfControls.Report;
-using Fenvonix.WpfForms;
-using MjWpfForms.Contact;
 using Microsoft.Win32;
 using ZalneVia.Email;
 using System.Printing;
-using Fenvonix.UCs;
-using Fenvonix.ReportInfo;
 using ZalneVia.DB;
 using System.Web;
-using Fenvonix.WpfForms.Esero;
 
 namespace Fenvonix
 {

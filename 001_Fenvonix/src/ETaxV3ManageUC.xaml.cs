@@ -13,7 +13,6 @@ using ZalneVia.DB;
 using MjWpfForms;
 using MjWpfControls;
 using Fenvonix.Modules;
-using Fenvonix.Reports;
 using Fenvonix.DbObject;
 using Fenvonix.Properties;
 using Fenvonix.UserControls;

@@ -28,7 +28,6 @@ using Fenvonix.BaseClasses;
 using Fenvonix.DbObject;
 using Fenvonix.Modules;
 using Fenvonix.Properties;
-using MjWpfControls.UserControls;
 using Fenvonix.UserControls;
 
 namespace Fenvonix
@@ -1459,7 +1458,7 @@ namespace Fenvonix
             return data;
         }
 
-        public static string AddDay(DateTime date, int dayIndex, string format)
+        public static string AddDay(DateTime date, int dayIndex, string format = "yyyy-MM-dd")
         {
             string sReturn = "";
             try
@@ -2228,7 +2227,7 @@ namespace Fenvonix
             return _originTableName;
         }
 
-        public static string GetTransWhr(string _tableAlias)
+        public static string GetTransWhr(string _tableAlias = "")
         {
             return string.Empty;
         }

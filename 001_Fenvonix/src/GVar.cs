@@ -43,6 +43,11 @@ namespace Fenvonix
 
         public static string ExcelFileName;
 
+        /// <summary>
+        /// 일시를 SQL 에 쓸 때의 형식
+        /// </summary>
+        public const string DefDateTimeFmt = "yyyy-MM-dd HH:mm:ss";
+
 
 
         public static bool MJ_CONNECT_EXCLUDE = true; // 연결 API 사용 여부

@@ -1032,7 +1032,9 @@ namespace Fenvonix
                         pdf_page.Height = XUnit.FromMillimeter(297);
                         pdf_doc.AddPage(pdf_page);
 
-                        XImage image = XImage.FromGdiPlusImage(btta);
+                        System.IO.MemoryStream pngStream = new System.IO.MemoryStream();
+                        btta.Save(pngStream, System.Drawing.Imaging.ImageFormat.Png);
+                        XImage image = XImage.FromStream(pngStream);
                         XGraphics.FromPdfPage(pdf_page).DrawImage(image, 0, 0);
                     }
                 }

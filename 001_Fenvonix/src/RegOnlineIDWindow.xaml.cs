@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Diagnostics;
 
-using Fenvonix.Dao;
 using Fenvonix.Modules;
 using ZalneVia;
 using ZalneVia.DB;

@@ -24,6 +24,12 @@ namespace Fenvonix
         /// </summary>
         public int m_iDialogType = 0; //0:샵링커 주문번호 1:천년 부품코드
 
+        /// <summary>m_iDialogType 값 (예약번호 = 19)</summary>
+        public enum TableType
+        {
+            RESERVEOVERHEADER = 19,
+        }
+
         public SLinkerErrDialog(int _iDialogType = 0)
         {
             InitializeComponent();

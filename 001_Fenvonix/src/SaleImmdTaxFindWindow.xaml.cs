@@ -12,9 +12,7 @@ using MjWpfForms;
 using Fenvonix.Properties;
 
 using Fenvonix.Modules;
-using MjWpfForms.SelectWindows;
 
-using GVar = Fenvonix.Modules.GlobalVar;
 
 namespace Fenvonix
 {

@@ -9,7 +9,6 @@ namespace Fenvonix
     using DevExpress.Xpf.Printing;
     using ZalneVia.DB;
 
-    using Fenvonix.Networks;
     using Fenvonix.Modules;
     using Fenvonix.UserControls;
     using System.ComponentModel;
@@ -17,13 +16,11 @@ namespace Fenvonix
     using DevExpress.Xpf.Editors.Settings;
     using DevExpress.Xpf.Editors;
 
-    using Fenvonix.Models;
     #endregion
 
     /// <summary>
     /// SaleSaveUC.xaml에 대한 상호 작용 논리
     /// </summary>
-    [DesignTimeVisible(false)]
     public partial class SaleSaveUC : MdiChildCommon
     {
         #region 필드

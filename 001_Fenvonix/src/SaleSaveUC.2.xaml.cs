@@ -3,7 +3,6 @@ using System.Data;
 using System.Linq;
 
 namespace Fenvonix {
-    [System.ComponentModel.DesignTimeVisible(false)]
     public partial class SaleSaveUC : MdiChildCommon {
 
         #region Member Functions

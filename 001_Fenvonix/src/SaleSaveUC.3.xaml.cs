@@ -8,14 +8,11 @@ using System.Windows.Input;
 
 using ZalneVia;
 using MjWpfControls;
-using MjWpfControls.Print;
 using MjWpfForms;
 using MjWpfForms.ZipCode;
 using Fenvonix.Modules;
-using Fenvonix.Modules.ETax;
 
 using Fenvonix.DbObject;
-using Fenvonix.DbObject.Modules;
 
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
@@ -25,7 +22,6 @@ namespace Fenvonix
     /// <summary>
     /// 전표등록창 (판매 및 구매등록)
     /// </summary>
-    [System.ComponentModel.DesignTimeVisible(false)]
     public partial class SaleSaveUC : MdiChildCommon
     {
 

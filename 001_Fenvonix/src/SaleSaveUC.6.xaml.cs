@@ -6,23 +6,11 @@ using System.Windows.Controls;
 using DevExpress.Xpf.Grid;
 using Fenvonix.DbObject;
 using Fenvonix.Modules;
-using Fenvonix.Report;
 using Fenvonix.UserControls;
-using Fenvonix.Helpers;
 
 using ZalneVia;
 using DevExpress.Xpf.Core;
 using MjWpfControls;
-using ZalneVia.Container;
-using Fenvonix.WpfForms;
-using ZalneVia.MjData;
-using Fenvonix.Services.Shared;
-using ZalneVia.MjJson;
-using Fenvonix.Wcf.Excel;
-using WcfExcelInterface.Models;
-using FenvoNixMolitInterface;
-using FenvoNixTerminalInterface;
-using FenvoNixTerminalInterface.Models;
 
 namespace Fenvonix
 {

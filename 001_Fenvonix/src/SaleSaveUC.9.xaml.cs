@@ -9,12 +9,9 @@ using ZalneVia;
 using MjWpfControls;
 using MjWpfForms;
 using DevExpress.Xpf.Grid;
-using MjBaseClasses;
 using Fenvonix;
 using Fenvonix.DbObject;
 using Fenvonix.UserControls;
-using Fenvonix.ShowForms;
-using Fenvonix.Tabs;
 using Fenvonix.BaseClasses;
 
 namespace Fenvonix

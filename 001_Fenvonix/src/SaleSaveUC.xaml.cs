@@ -75,11 +75,6 @@ namespace Fenvonix
 		bool m_isReadOnlyAuth;
 		int m_fbboxType = 0;
 
-		int m_oldSumCCode;
-		int m_oldSumMidx;
-		DateTime m_oldSumDate;
-		DateTime m_oldSumMonth;
-		int m_oldSumYear;
 		int m_lastMidx = -1;
 
 

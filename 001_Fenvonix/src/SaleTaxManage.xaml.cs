@@ -6,7 +6,6 @@ using System.Printing;
 using DevExpress.Xpf.Printing;
 using System.Windows.Media;
 using System.Windows.Markup;
-using PrintDocument = MjWpfControls.PrintDocument;
 using Fenvonix.DbObject;
 
 namespace Fenvonix

@@ -1,6 +1,4 @@
 using Fenvonix.DbObject;
-using Fenvonix.Droppable;
-using Fenvonix.Settings;
 using Fenvonix.UserControls;
 using DevExpress.Xpf.Grid;
 using ZalneVia;

@@ -4,7 +4,6 @@ using DevExpress.Data;
 using ZalneVia;
 using ZalneVia.DB;
 using ZalneVia.Email;
-using ZalneVia.Net;
 using MjWpfControls;
 using MjWpfForms;
 using Newtonsoft.Json;
@@ -22,19 +21,8 @@ namespace Fenvonix
     /// <summary>
     /// SaleTaxManageUC.xaml에 대한 상호 작용 논리
     /// </summary>
-    [System.ComponentModel.DesignTimeVisible(false)]
     public partial class SaleTaxManageUC : MdiChildCommon
     {
-        private int m_key_code = -1;
-        private int m_SaleMastUpdateNo = -1;
-        private DataTable m_dtTable = null;
-        private IConfigManager m_cfgForm = new ConfigPC(DBConnections.Default);
-        private bool m_bchkUseSaleBigo;
-        private bool m_bBigoBankbookYn;
-
-        private string m_sSel_Stand = string.Empty;
-        private string m_sSel_Take = string.Empty;
-
         #region SQL문 생성 : GetSqlSelect_Share()
         /// <summary>
         /// SQL문 생성

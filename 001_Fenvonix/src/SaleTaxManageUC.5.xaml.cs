@@ -95,7 +95,7 @@ namespace Fenvonix
                     // In summary view, a row with cnt 0 shows the per-piece quantity and price
                     // when the PC setting is on. This overwrites the grid row before the values
                     // are read below.
-                    if (bool.Parse(this.GVar.ConfigPC.GetValue("집계발행상품한건수량_단가표기", "False")) && Convert.ToInt32(drv.Row["cnt"].ToString()) == 0)
+                    if (bool.Parse(GVar.ConfigPC.GetValue("집계발행상품한건수량_단가표기", "False")) && Convert.ToInt32(drv.Row["cnt"].ToString()) == 0)
                     {
                         drv.Row["price"] = drv.Row["piceprice"];
                         drv.Row["qty"] = drv.Row["piceqty"];
@@ -593,7 +593,7 @@ namespace Fenvonix
             // with capacity 3 give two full batches and one batch of 1. The batches run one after
             // another, and the threads within a batch run in parallel.
             int iNumOne;
-            int iCapcity = Convert.ToInt32(this.GVar.ConfigDB.GetValue("매출세금계산서멀티개수", "3"));
+            int iCapcity = Convert.ToInt32(GVar.ConfigDB.GetValue("매출세금계산서멀티개수", "3"));
             int iTotCnt;
             int iRow = _sDdkey_array_real.Length;
             iNumOne = iRow / iCapcity;

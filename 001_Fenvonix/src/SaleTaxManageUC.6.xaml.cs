@@ -251,7 +251,7 @@ using ZalneVia;
                 //화면에 출력할 페이지수 인덱스 값
                 _wnd.Document.CurrentPageIndex = i;
                 //화면에 출력할 페이지수
-                DocumentPage page = _wnd.Document.CurrentPage;
+                var page = _wnd.Document.CurrentPage;
                 //Sql 설정
                 Print_SQL(int.Parse(prn_sn[i]), "", true);
 
@@ -345,7 +345,7 @@ using ZalneVia;
                 //화면에 출력할 페이지수 인덱스 값
                 _wnd.Document.CurrentPageIndex = i;
                 //화면에 출력할 페이지수
-                DocumentPage page = _wnd.Document.CurrentPage;
+                var page = _wnd.Document.CurrentPage;
 
                 //Sql 설정
                 Print_SQL(int.Parse(bsn[i]), csn[i], false, _bMail, i);

@@ -11,7 +11,6 @@ using ZalneVia.DB;
 using MjWpfControls;
 using MjWpfForms;
 using ZalneVia.Email;
-using ZalneVia.Excel;
 using DevExpress.Data;
 using ICSharpCode.SharpZipLib.Zip;
 using DevExpress.Xpf.Printing;
@@ -23,7 +22,6 @@ namespace Fenvonix
     /// <summary>
     /// SaleTaxManageUC.xaml에 대한 상호 작용 논리
     /// </summary>
-    [System.ComponentModel.DesignTimeVisible(false)]
     public partial class SaleTaxManageUC : MdiChildCommon, System.Windows.Markup.IComponentConnector
     {
         /// <summary>

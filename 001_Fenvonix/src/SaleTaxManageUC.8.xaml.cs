@@ -2,23 +2,14 @@ using System;
 using System.Linq;
 
 using MjWpfForms;
-using MjWpfForms.Views;
-using MjWpfForms.Helpers;
 using System.Data;
 using System.Windows;
 using System.Windows.Controls;
-using MjWpfForms.Common.Views;
-using MjWpfForms.ZipCode.Views;
-using MjWpfForms.MPhone.Helpers;
 using DevExpress.Xpf.Grid;
 using Fenvonix.Properties;
 using DevExpress.Xpf.Editors;
-using MjWpfForms.MPhone;
 using MjWpfForms.PhpBridge;
-using Fenvonix.Helpers;
 using Fenvonix.BaseClasses;
-using MjWpfForms.EtaxIssues;
-using MjWpfForms.Helpers.Converters;
 namespace Fenvonix
 {
     // <summary>

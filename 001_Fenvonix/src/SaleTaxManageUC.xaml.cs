@@ -9,11 +9,9 @@
   using System.Windows.Controls;
   using Fenvonix.DbObject;
   using Fenvonix.Modules;
-  using ETAX;
   using ZalneVia;
   using ZalneVia.DB;
   using MjWpfControls;
-  using MjWpfControls.Spreads;
 
   namespace Fenvonix
   {

@@ -19,7 +19,6 @@ using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
 using Fenvonix.Properties;
 using System.Collections.Generic;
-using ZalneVia.Compression;
 
 namespace Fenvonix
 {

@@ -27,7 +27,6 @@ using ZalneVia;
 using MjWpfForms;
 using Fenvonix.DbObject;
 using Fenvonix.BaseClasses;
-using Fenvonix.Extensions;
 using Fenvonix.Modules;
 using ZalneVia.DB;
 using ZalneVia.Email;
@@ -37,7 +36,6 @@ namespace Fenvonix
 	/// <summary>
 	/// SaleTaxManageUC.xaml에 대한 상호 작용 논리
 	/// </summary>
-	[System.ComponentModel.DesignTimeVisible(false)]
 	public partial class SaleTaxManageUC : MdiChildCommon
 	{
         //20170823 e세로 기능 추가

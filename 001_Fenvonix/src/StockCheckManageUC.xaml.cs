@@ -551,7 +551,7 @@ namespace Fenvonix
                 return;
             }
             if (m_dtTable.Rows.Count == 0)
-                FloatMsg.Show(Resources.MSG_ROWS_ZERO, false, 1000);
+                FloatMsg.Show(Properties.Resources.MSG_ROWS_ZERO, false, 1000);
             GVar.Db.CreateTablePrimaryKey(m_dtTable, new string[] { "pcode" });
             try
             {
@@ -618,7 +618,7 @@ namespace Fenvonix
                 return;
             }
             if (m_dtTable.Rows.Count == 0)
-                FloatMsg.Show(Resources.MSG_ROWS_ZERO, false, 1000);
+                FloatMsg.Show(Properties.Resources.MSG_ROWS_ZERO, false, 1000);
             else
                 FloatMsg.Show("검색이 완료 되었습니다.", false, 1000);
             if (m_dtTable.Rows.Count > 0)
@@ -860,7 +860,7 @@ namespace Fenvonix
                         // 재고조정 단가 리턴
                         if (cmbPriceType.SelectedIndex == 0)
                         {
-                            _buyPrice = ProductTable.GetPrice(GVar.Db, _pcode, _ocode);
+                            _buyPrice = ProductTable.GetPrice(GVar.Db, _pcode, _ocode, 0);
                             remarks = "재고실사(기본매입가)";
                         }
                         else
@@ -879,7 +879,7 @@ namespace Fenvonix
                             var table = GVar.Db.GetDataTable(sqlSearch, true, false);
                             if (table.Rows.Count == 0)
                             {
-                                _buyPrice = ProductTable.GetPrice(GVar.Db, _pcode, _ocode);
+                                _buyPrice = ProductTable.GetPrice(GVar.Db, _pcode, _ocode, 0);
                                 remarks = "재고실사(기본매입가)";
                             }
                             else
@@ -990,7 +990,7 @@ namespace Fenvonix
                         // 재고조정 단가 리턴 ProductCheckOption.PriceType
                         if (cmbPriceType.SelectedIndex == 0)
                         {
-                            _buyPrice = ProductTable.GetPrice(GVar.Db, _pcode, _ocode);
+                            _buyPrice = ProductTable.GetPrice(GVar.Db, _pcode, _ocode, 0);
                             remarks = "재고실사(기본매입가)";
                         }
                         else
@@ -1019,7 +1019,7 @@ namespace Fenvonix
                             var table = GVar.Db.GetDataTable(sqlSearch, true, false);
                             if (table.Rows.Count == 0)
                             {
-                                _buyPrice = ProductTable.GetPrice(GVar.Db, _pcode, _ocode);
+                                _buyPrice = ProductTable.GetPrice(GVar.Db, _pcode, _ocode, 0);
                                 remarks = "재고실사(기본매입가)";
                             }
                             else

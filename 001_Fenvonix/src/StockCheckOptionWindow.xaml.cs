@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using Fenvonix.BaseClasses;
 using Fenvonix.Properties;
-using Fenvonix.Query;
 using Fenvonix.Modules;
 
 namespace Fenvonix

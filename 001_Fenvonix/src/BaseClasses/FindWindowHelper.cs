@@ -37,7 +37,7 @@ namespace Fenvonix.BaseClasses
 
         public enum FindResult
         {
-            NONE, CLOSE, SELECTED, SHOW_DIALOG, SHOW_ADDNEW, SHOW_PRODADDNEW
+            NONE, NORMAL = NONE, CLOSE, SELECTED, SHOW_DIALOG, SHOW_ADDNEW, SHOW_PRODADDNEW
         }
 
         public FindWindowHelper(Window _win, MjWpfControls.MjDataGrid _mjDataGrid, string _caption,

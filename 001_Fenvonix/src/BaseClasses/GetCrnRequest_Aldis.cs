@@ -14,7 +14,6 @@ namespace Fenvonix.BaseClasses
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using Fenvonix.Properties;
-    using System.Runtime.Remoting.Contexts;
     using System.Windows;
 
     public static class GetCrnRequest_Aldis

@@ -529,7 +529,7 @@ namespace Fenvonix.BaseClasses
             sSql += " order by m.pcode, m.scode, m.dealdate, m.part, m.midx, m.seq";
 
             // On a query error the failure is logged and null is returned.
-            try { dtTemp = m_db.GetDataTable(sSql, true, false); } catch (System.Exception ex) { Fenvonix.BaseClasses.GMod.ExceptionCommon(ex, true, ""); return null; }
+            try { dtTemp = m_db.GetDataTable(sSql, true, false); } catch (System.Exception ex) { GMod.ExceptionCommon(ex, true, ""); return null; }
 
             return dtTemp;
         }
@@ -644,7 +644,7 @@ namespace Fenvonix.BaseClasses
             // Sorts by pcode, then the third column (scode), then the first (part).
             sSql += " order by pcode, 3, 1";
 
-            try { dtTemp = m_db.GetDataTable(sSql, true, false); } catch (System.Exception ex) { Fenvonix.BaseClasses.GMod.ExceptionCommon(ex, true, ""); return null; }
+            try { dtTemp = m_db.GetDataTable(sSql, true, false); } catch (System.Exception ex) { GMod.ExceptionCommon(ex, true, ""); return null; }
 
             return dtTemp;
         }
@@ -675,8 +675,8 @@ namespace Fenvonix.BaseClasses
             if (dtTable != null && dtTable.Rows.Count == 1)
             {
                 iRcv = int.Parse(dtTable.Rows[0]["nidx"].ToString());
-                _dPrice = Fenvonix.BaseClasses.GMod.ConvertToDouble(dtTable.Rows[0]["price"].ToString());
-                _dQty = Fenvonix.BaseClasses.GMod.ConvertToDouble(dtTable.Rows[0]["qty"].ToString());
+                _dPrice = GMod.ConvertToDouble(dtTable.Rows[0]["price"].ToString());
+                _dQty = GMod.ConvertToDouble(dtTable.Rows[0]["qty"].ToString());
             }
 
             return iRcv;

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Windows;
-using static Fenvonix.BaseClasses.GVar;
 
 namespace Fenvonix.BaseClasses
 {

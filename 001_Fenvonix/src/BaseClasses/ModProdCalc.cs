@@ -6,16 +6,10 @@ using ZalneVia;
 
 using Fenvonix;
 using Fenvonix.BaseClasses;
-using Fenvonix.DbBaseClasses;
-using Fenvonix.DbControls;
-using Fenvonix.Control;
 
-using Fenvonix.DbObject.ProdCalc;
 using ZalneVia.DB;
 using Fenvonix.DbObject;
-using Fenvonix.PreBatch;
 using System.Data.Common;
-using Fenvonix.Reporting.Xtra.Book;
 
 namespace Fenvonix.BaseClasses
 {

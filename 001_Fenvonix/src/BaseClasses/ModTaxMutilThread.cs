@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Data;
 using System.Threading;
 
-using Fenvonix.ClassArrangeOption;
 
 using ZalneVia;
 using ZalneVia.DB;

@@ -52,7 +52,7 @@ namespace Fenvonix.BaseClasses
         /// </summary>
         static SolidColorBrush BRUSH_CHANGED = Brushes.Blue;
 
-        public void LoadSettingCheckBox(CheckBox _chkBox, string _saveKey, bool _defaultValue, ZalneVia.IConfigManager _config = null)
+        public void LoadSettingCheckBox(CheckBox _chkBox, string _saveKey, bool _defaultValue = false, ZalneVia.IConfigManager _config = null)
         {
             var cfg = _config == null ? m_cfgForm : _config;
 
@@ -130,7 +130,7 @@ namespace Fenvonix.BaseClasses
             }
         }
 
-        public void LoadSettingComboBox(MjWpfControls.MjComboBox _comboBox, string _saveKey, string _defaultValue, ZalneVia.IConfigManager _config = null)
+        public void LoadSettingComboBox(MjWpfControls.MjComboBox _comboBox, string _saveKey, string _defaultValue = "", ZalneVia.IConfigManager _config = null)
         {
             var cfg = _config == null ? m_cfgForm : _config;
 
@@ -169,7 +169,7 @@ namespace Fenvonix.BaseClasses
             }
         }
 
-        public void LoadSettingComboBoxIndex(MjWpfControls.MjComboBox _comboBox, string _saveKey, string _defaultValue, ZalneVia.IConfigManager _config = null)
+        public void LoadSettingComboBoxIndex(MjWpfControls.MjComboBox _comboBox, string _saveKey, string _defaultValue = "", ZalneVia.IConfigManager _config = null)
         {
             var cfg = _config == null ? m_cfgForm : _config;
 

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Documents;
 using System.Windows.Shapes;
-using Fenvonix.DB;
 
 namespace Fenvonix.BaseClasses
 {

@@ -1,4 +1,4 @@
-using Fenvonix.Modules.FillComboBoxUtil;
+using static Fenvonix.Modules.FillComboBoxUtil;
 using ZalneVia;
 using ZalneVia.DB;
 using System;

@@ -1,4 +1,4 @@
-using Fenvonix.Modules.FillComboBoxUtil;
+using static Fenvonix.Modules.FillComboBoxUtil;
 using ZalneVia.DB;
 using System.Text;
 using System.Windows;

@@ -10,8 +10,7 @@ using Fenvonix.BaseClasses;
 
 namespace Fenvonix.DbObject {
   using BaseClasses;
-  using BasicCodeMasterForms;
-  using Modules.FillComboBoxUtil;
+  using static Fenvonix.Modules.FillComboBoxUtil;
 
   /// <summary>
   /// Bank account master table; one account spans three tables: bankbook, bankbook_begin (opening

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Data;
 
 using ZalneVia.DB;
-using ZalneVia.Util;
 
 namespace Fenvonix.DbObject
 {

@@ -6,7 +6,6 @@ using Fenvonix.Properties;
 using Fenvonix.Modules;
 using Fenvonix.BaseClasses;
 using System.Windows;
-using Fenvonix.Commons;
 
 namespace Fenvonix.DbObject
 {

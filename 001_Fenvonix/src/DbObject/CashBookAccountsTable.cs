@@ -6,7 +6,6 @@ using Fenvonix.Properties;
 using Fenvonix.Modules;
 using Fenvonix.BaseClasses;
 using System.Windows;
-using Fenvonix.Commons;
 
 namespace Fenvonix.DbObject
 {
@@ -207,11 +206,11 @@ namespace Fenvonix.DbObject
         {
             public System.Windows.Window GetFindWindow(object _parms)
             {
-                return new Fenvonix.Windows.LookupWindow.CashBookAccountsFindWindow(_parms);
+                return new CashBookAccountsFindWindow(_parms);
             }
             public Fenvonix.BaseClasses.FindWindowParamsBase GetFindParams()
             {
-                return new Fenvonix.Windows.LookupWindow.CashBookAccountsFindWindow.Params("");
+                return new CashBookAccountsFindWindow.Params("");
             }
             public void SetFindedData(out string _code, out string _name, DataRow _dtRow)
             {

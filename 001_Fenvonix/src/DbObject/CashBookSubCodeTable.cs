@@ -2,12 +2,9 @@ using ZalneVia.DB;
 using System.Data;
 using Fenvonix.Properties;
 using Fenvonix.Modules;
-using Fenvonix.Windows.LookupWindow;
 using Fenvonix.BaseClasses;
 using System.Windows;
-using Fenvonix.Models;
 using ZalneVia;
-using Fenvonix.DB;
 
 namespace Fenvonix.DbObject
 {

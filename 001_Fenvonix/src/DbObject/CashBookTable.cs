@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using ZalneVia.DB;
 using Fenvonix.Modules;
 using DevExpress.Xpf.Editors;
-using Fenvonix.Printing;
 using DevExpress.XtraPrinting;
 
 namespace Fenvonix.DbObject

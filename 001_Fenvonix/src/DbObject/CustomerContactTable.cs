@@ -2,10 +2,8 @@ using System.Data;
 using System.Text;
 using System.Windows;
 using Fenvonix.BaseClasses;
-using Fenvonix.Modules.FillComboBoxUtil;
-using Fenvonix.Modules.LogInOut;
+using static Fenvonix.Modules.FillComboBoxUtil;
 using Fenvonix.UserControls;
-using Fenvonix.WindowsForms.FindBox;
 using ZalneVia;
 using ZalneVia.DB;
 

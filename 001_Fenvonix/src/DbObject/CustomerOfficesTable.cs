@@ -10,10 +10,9 @@ using ZalneVia;
 using ZalneVia.DB;
 
 using Fenvonix;
-using Fenvonix.ConstDatas;
 using Fenvonix.Modules;
 using Fenvonix.BaseClasses;
-using Fenvonix.Modules.FillComboBoxUtil;
+using static Fenvonix.Modules.FillComboBoxUtil;
 
 namespace Fenvonix.DbObject
 {

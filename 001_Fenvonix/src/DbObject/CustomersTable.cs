@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using Fenvonix;
-using Fenvonix.Modules.FillComboBoxUtil;
+using static Fenvonix.Modules.FillComboBoxUtil;
 using ZalneVia;
 using ZalneVia.DB;
 using Fenvonix.BaseClasses;
@@ -116,19 +116,16 @@ namespace Fenvonix.DbObject
 			{
 				if (_bizMode.Equals(BizMode.BUY))
 				{
-					Fenvonix.Modules.DbMgr.CustomerBalance
-						.OfficeXCustomerBalanceTable.UpdateOfficeXCustomerCurrentBalance(_db, _ccode, _ocode, "arrear", _addAmount);
+					OfficeXCustomerBalanceTable.UpdateOfficeXCustomerCurrentBalance(_db, _ccode, _ocode, "arrear", _addAmount);
 				}
 				else
 				{
-					Fenvonix.Modules.DbMgr.CustomerBalance
-						.OfficeXCustomerBalanceTable.UpdateOfficeXCustomerCurrentBalance(_db, _ccode, _ocode, "recvbl", _addAmount);
+					OfficeXCustomerBalanceTable.UpdateOfficeXCustomerCurrentBalance(_db, _ccode, _ocode, "recvbl", _addAmount);
 				}
 
 				if (_AddPoint != 0)
 				{
-					Fenvonix.Modules.DbMgr.CustomerBalance
-						.OfficeXCustomerBalanceTable.UpdateOfficeXCustomerCurrentBalance(_db, _ccode, _ocode, "pt", _AddPoint);
+					OfficeXCustomerBalanceTable.UpdateOfficeXCustomerCurrentBalance(_db, _ccode, _ocode, "pt", _AddPoint);
 				}
 			}
 
@@ -1431,10 +1428,8 @@ namespace Fenvonix.DbObject
 
 			if (GVar.ConfigDB.AddonOfficeCustomerBalanceManage)
 			{
-				Fenvonix.Modules.DbMgr.CustomerBalance
-					.OfficeXCustomerBalanceTable.InsertOfficeXCustomerBeginBalanceTable(m_db, GMod.ConvertToInt(_dtRow[KeyField]), null);
-				Fenvonix.Modules.DbMgr.CustomerBalance
-					.OfficeXCustomerBalanceTable.InsertOfficeXCustomerCurrentBalanceTable(m_db, GMod.ConvertToInt(_dtRow[KeyField]), null);
+				OfficeXCustomerBalanceTable.InsertOfficeXCustomerBeginBalanceTable(m_db, GMod.ConvertToInt(_dtRow[KeyField]), null);
+				OfficeXCustomerBalanceTable.InsertOfficeXCustomerCurrentBalanceTable(m_db, GMod.ConvertToInt(_dtRow[KeyField]), null);
 			}
 
 			return true;
@@ -2230,8 +2225,7 @@ namespace Fenvonix.DbObject
 			// 본점 or 공유 거래처일경우
 			if (GVar.ConfigDB.AddonOfficeCustomerBalanceManage && _Ocode > 0)
 			{
-				Fenvonix.Modules.DbMgr.CustomerBalance
-					.OfficeXCustomerBalanceTable.UpdateOfficeXCustomerCurrentBalance(_db, _Ccode, _Ocode, "pt", _AddPoint);
+				OfficeXCustomerBalanceTable.UpdateOfficeXCustomerCurrentBalance(_db, _Ccode, _Ocode, "pt", _AddPoint);
 			}
 
 			return true;

@@ -6,7 +6,7 @@ using System.Data;
 using ZalneVia.DB;
 using ZalneVia;
 using MjWpfControls;
-using Fenvonix.Modules.FillComboBoxUtil;
+using static Fenvonix.Modules.FillComboBoxUtil;
 
 namespace Fenvonix.DbObject
 {

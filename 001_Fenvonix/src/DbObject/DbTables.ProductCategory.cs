@@ -5,7 +5,7 @@ using System.Windows;
 using System.Data;
 using ZalneVia.DB;
 using Fenvonix.Modules;
-using Fenvonix.Modules.FillComboBoxUtil;
+using static Fenvonix.Modules.FillComboBoxUtil;
 
 namespace Fenvonix.DbObject
 {

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 using ZalneVia.DB;
 using System.Data;
-using Fenvonix.Modules.FillComboBoxUtil;
+using static Fenvonix.Modules.FillComboBoxUtil;
 using System.Windows;
 using System.Windows.Controls;
 using Fenvonix.BaseClasses;

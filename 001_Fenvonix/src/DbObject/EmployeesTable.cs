@@ -1,6 +1,5 @@
 using Fenvonix.BaseClasses;
-using Fenvonix.Forms;
-using Fenvonix.Modules.FillComboBoxUtil;
+using static Fenvonix.Modules.FillComboBoxUtil;
 using ZalneVia;
 using ZalneVia.DB;
 using System;

@@ -4,10 +4,8 @@ using System.Data.Common;
 using System.Windows;
 using System.Text;
 using ZalneVia.DB;
-using ZalneVia.DB.pgsql;
 using Fenvonix.DbObject;
-using Fenvonix.Modules.FillComboBoxUtil;
-using static ZalneVia.MjUtil;
+using static Fenvonix.Modules.FillComboBoxUtil;
 
 namespace Fenvonix.DbObject
 {

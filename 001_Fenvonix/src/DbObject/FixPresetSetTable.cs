@@ -1,7 +1,5 @@
 using Fenvonix.BaseClasses;
-using ZalneVia.CtrlUtil;
 using ZalneVia.DB;
-using ZalneVia.ExceptionCatch;
 using System.Data;
 using System.Text;
 using System.Windows;

@@ -1,5 +1,4 @@
 using Fenvonix.BaseClasses;
-using Fenvonix.WindowForms;
 using ZalneVia.DB;
 using System;
 using System.Data;

@@ -8,7 +8,6 @@ using ZalneVia;
 using ZalneVia.DB;
 
 using Fenvonix;
-using Fenvonix.ConstDatas;
 using Fenvonix.BaseClasses;
 using Fenvonix.Modules;
 

@@ -6,10 +6,8 @@ using System.Text;
 
 using ZalneVia;
 using ZalneVia.DB;
-using ZalneVia.Wpf;
 
 using Fenvonix;
-using Fenvonix.ConstDatas;
 using Fenvonix.BaseClasses;
 using Fenvonix.Modules;
 

@@ -10,7 +10,7 @@ using ZalneVia.DB;
 
 using Fenvonix.BaseClasses;
 using Fenvonix.Modules;
-using Fenvonix.Modules.FillComboBoxUtil;
+using static Fenvonix.Modules.FillComboBoxUtil;
 
 namespace Fenvonix.DbObject
 {
@@ -38,7 +38,7 @@ namespace Fenvonix.DbObject
 
         public override bool InsertRow(DataRow _dtRow, bool _isCheckedValidity = false)
         {
-            if (_isCheckedValidity == false && this.IsValidInput(TableBase.SaveMode.ADDNEW, _dtRow) == false)
+            if (_isCheckedValidity == false && this.IsValidInput(SaveMode.ADDNEW, _dtRow) == false)
             {
                 return false;
             }
@@ -83,7 +83,7 @@ namespace Fenvonix.DbObject
 
         public override bool UpdateRow(DataRow _dtRow, bool _isCheckedValidity = false)
         {
-            if (_isCheckedValidity == false && this.IsValidInput(TableBase.SaveMode.EDIT, _dtRow) == false)
+            if (_isCheckedValidity == false && this.IsValidInput(SaveMode.EDIT, _dtRow) == false)
             {
                 return false;
             }

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ZalneVia;
 using ZalneVia.DB;
-using MjWpfForms.ZipCode.Table;
 
 namespace Fenvonix.DbObject
 {
@@ -473,6 +472,14 @@ namespace Fenvonix.DbObject
 			}
 
 			return strName;
+		}
+
+		/// <summary>
+		/// GetFillComboBoxData 의 _iType 값
+		/// </summary>
+		public enum SpecialValue
+		{
+			NONE = 0
 		}
 
 		public static Modules.FillComboBoxUtil.FillComboBoxData GetFillComboBoxData(bool _isFillHiddenData = false, int _iType = 0)

@@ -5,9 +5,7 @@ using System.Data.Common;
 using System.Text;
 using Fenvonix.Modules;
 using System.Collections.Generic;
-using Fenvonix.Utility;
 using System.Windows;
-using Fenvonix.Pos.SettingDevExpress;
 
 namespace Fenvonix.DbObject
 {
@@ -411,7 +409,7 @@ namespace Fenvonix.DbObject
         /// Reads only the cached m_data; use the three-argument overload with _isRealTime true to
         /// go to the database.
         /// </summary>
-        public string GetValue(string _key, string _defaultValue)
+        public string GetValue(string _key, string _defaultValue = "")
         {
             return GetValue(_key, _defaultValue, false);
         }

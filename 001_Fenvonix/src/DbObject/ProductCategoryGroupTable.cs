@@ -5,7 +5,7 @@ using System.Windows;
 using System.Text;
 using ZalneVia.DB;
 using Fenvonix.DbObject;
-using Fenvonix.Modules.FillComboBoxUtil;
+using static Fenvonix.Modules.FillComboBoxUtil;
 
 namespace Fenvonix.DbObject
 {

@@ -1900,7 +1900,7 @@ namespace Fenvonix.DbObject
         /// 옵션에 추가로 부품번호와 사업장을 지정할수 있습니다.
         /// </summary>
         /// <param name="dt"></param>
-        public static void inputPriceType(DataRow dt, int type, string add = "", int multino = 0, BizMode bizMode = BizMode.BOTH)
+        public static void inputPriceType(DataRow dt, int type, string add = "", int multiPriceNo = 0, BizMode _biz_type = BizMode.BOTH)
         {
             string sPriceType = string.Empty;
 

@@ -6,9 +6,7 @@
 using System;
 using System.Linq;
 
-using ZalneVia.String;
 using System.Data;
-using Fenvonix.GMod;
 
 namespace Fenvonix.DbObject
 {

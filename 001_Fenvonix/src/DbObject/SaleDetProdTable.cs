@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using ZalneVia.String;
 using System.Data;
 
 namespace Fenvonix.DbObject

@@ -4,7 +4,6 @@ using System.Text;
 using System.Windows;
 using ZalneVia.DB;
 using MjWpfControls;
-using MjWpfForms.MessageBoxEx;
 using System.Data;
 
 namespace Fenvonix.DbObject

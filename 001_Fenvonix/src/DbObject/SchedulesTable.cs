@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using ZalneVia.DB;
-using ZalneVia.Msg;
 using ZalneVia;
 
 // 追加の名前空間

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using ZalneVia.DB;
-using ZalneVia.Msg;
 using ZalneVia;
 
 namespace Fenvonix.DbObject

@@ -6,7 +6,7 @@ using System.Text;
 using System.Windows;
 
 using Fenvonix.BaseClasses;
-using Fenvonix.Modules.FillComboBoxUtil;
+using static Fenvonix.Modules.FillComboBoxUtil;
 
 using ZalneVia.DB;
 
