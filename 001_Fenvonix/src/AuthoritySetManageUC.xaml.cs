@@ -3,7 +3,6 @@ using System.Data;
 using System.Windows;
 using System.Windows.Input;
 
-using Fenvonix.Base;
 using Fenvonix.DbObject;
 using Fenvonix.Modules;
 

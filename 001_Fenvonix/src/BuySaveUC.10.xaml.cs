@@ -44,7 +44,7 @@ namespace Fenvonix {
 				DataColumn dcPriceType = new DataColumn("pricetype", typeof(string));
 				m_prodFindedTable.Columns.Add(dcPriceType);
 				// 2012-11-30 미등록상품 처리시 상품검색으로 넘어갈 수 있도록 수정
-				if (!InputProduct(_iIndex, m_prodFindedTable.Rows[0])) {
+				if (!InputProduct(_iIndex, m_prodFindedTable.Rows[0], true)) {
 					m_bForceCellValueChanged = false;
 					dataGrid1.View.HideEditor();
 					dataGrid1.CurrentColumn = dataGrid1.Columns["pname"];
@@ -176,7 +176,7 @@ namespace Fenvonix {
 				drMast = m_dtTableMst.Rows.Find(dr["midx"]);
 			}
 
-			if (!CheckEditable(drMast, 0)) {
+			if (!CheckEditable(drMast, 0, true, true)) {
 				RowRejectChanges(dr, _iIndex);
 				return;
 			}
@@ -315,7 +315,7 @@ namespace Fenvonix {
 								dr = m_dtTableDet.Rows[idx_in_view];
 								drNewDetailSale = dr;
 								int hIndex = dataGrid1.GetRowHandleByListIndex(idx_in_view);
-								if (!InputProduct(hIndex, m_prodFindedTable.Rows[j])) {	// 다음 상품으로 등록
+								if (!InputProduct(hIndex, m_prodFindedTable.Rows[j], false)) {	// 다음 상품으로 등록
 									break;
 								}
 								if (pgDialog != null) {

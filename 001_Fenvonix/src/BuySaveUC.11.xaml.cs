@@ -333,7 +333,7 @@ namespace Fenvonix
         if (m_dtTableDet == null || m_dtTableDet.Rows.Count <= 1)
         {
           m_isFirstQuery = true;
-          RefreshDataTable();
+          RefreshDataTable(-1);
           fbCustomer.SetTextCode(_customerCode, _customerName);
         }
 

@@ -90,6 +90,36 @@ namespace Fenvonix
             /// </summary>
             ALL_ISSUED = 2,
         }
+
+        /// <summary>
+        /// 명세(buy_d.slip_type) 구분
+        /// </summary>
+        enum SaleSlipType : byte
+        {
+            NONE = 0,
+        }
+
+        /// <summary>
+        /// 명세(buy_d) 필드명
+        /// </summary>
+        static class DET
+        {
+            public const string midx = "midx";
+            public const string seq = "seq";
+            public const string dealdate = "dealdate";
+            public const string ocode = "ocode";
+            public const string scode = "scode";
+            public const string slip_type = "slip_type";
+            public const string qty = "qty";
+            public const string price = "price";
+            public const string buyprice = "buyprice";
+            public const string sup_amt = "sup_amt";
+            public const string vat = "vat";
+            public const string dc = "dc";
+            public const string tot_amt = "tot_amt";
+            public const string cost_self = "cost_self";
+            public const string unit_det = "unit_det";
+        }
         #endregion
     }
 }

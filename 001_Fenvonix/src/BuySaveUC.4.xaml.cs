@@ -34,8 +34,8 @@ namespace Fenvonix
       stringBuilder.Append(", CONCAT('_', m.dealdate) as dealdate_real");
       stringBuilder.Append(", CONCAT('_', m.midx) as midx_real");
       stringBuilder.Append(",p.prod_cate_code, '' AS pclassnm1, '' AS pclassnm2, '' AS pclassnm3");
-      stringBuilder.AppendFormat(" from {0} m", (object)BuySaveUC.MST_TABLE_NAME);
-      stringBuilder.AppendFormat(" inner join {0} d on m.midx=d.midx", (object)BuySaveUC.DET_TABLE_NAME);
+      stringBuilder.AppendFormat(" from {0} m", (object)this.MST_TABLE_NAME);
+      stringBuilder.AppendFormat(" inner join {0} d on m.midx=d.midx", (object)this.DET_TABLE_NAME);
       stringBuilder.Append(" inner join product_m p on d.pcode=p.code");
       stringBuilder.AppendFormat(" inner join product_d pd on (p.code=pd.pcode and pd.ocode={0})", (object)GVar.LoginUser.OfficeCode);
       stringBuilder.Append(" inner join employees e on d.charge_code=e.code");
@@ -328,7 +328,7 @@ namespace Fenvonix
         // With shared stock, quantities are summed over all offices for the same product and
         // storehouse. Otherwise only the slip office's row counts.
         stringBuilder.Append("select d.midx, d.seq, SUM(s.qty) AS qty");
-        stringBuilder.AppendFormat(" from {0} d", (object) BuySaveUC.DET_TABLE_NAME);
+        stringBuilder.AppendFormat(" from {0} d", (object) this.DET_TABLE_NAME);
         stringBuilder.AppendFormat(" left join stock_current s on s.pcode=d.pcode and s.scode=d.scode", Array.Empty<object>());
         // Stock is read for every slip on the sheet in one query, using the midx list. With no
         // slips, the method returns before building SQL.
@@ -338,7 +338,7 @@ namespace Fenvonix
       else
       {
         stringBuilder.Append("select d.midx, d.seq, s.qty");
-        stringBuilder.AppendFormat(" from {0} d", (object) BuySaveUC.DET_TABLE_NAME);
+        stringBuilder.AppendFormat(" from {0} d", (object) this.DET_TABLE_NAME);
         // The office is taken from the first detail row, so every slip shown is assumed to belong
         // to that office.
         stringBuilder.AppendFormat(" left join stock_current s on (s.pcode=d.pcode and s.ocode={0} and s.scode=d.scode)", (object) (int) this.m_dtTableDet.Rows[0]["ocode"]);

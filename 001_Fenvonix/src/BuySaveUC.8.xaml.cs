@@ -31,7 +31,7 @@ namespace Fenvonix
             if (_dtRow["midx"] != DBNull.Value)
             {
                 row = this.m_dtTableMst.Rows.Find(_dtRow["midx"]);
-                this.m_dbDet.IsSkipLog = base.IsNewMaster((int) _dtRow["midx"]);
+                this.m_dbDet.IsSkipLog = this.IsNewMaster((int) _dtRow["midx"]);
             }
             else
             {
@@ -750,7 +750,7 @@ namespace Fenvonix
                 DataRowView focusedRow = (DataRowView)this.dataGrid1.GetFocusedRow();
                 if (focusedRow != null)
                 {
-                    string rowRemarks = base.GetRowRemarks(focusedRow.Row);
+                    string rowRemarks = this.GetRowRemarks(focusedRow.Row);
                     this.txtRemarks.Text = rowRemarks;
                 }
             }

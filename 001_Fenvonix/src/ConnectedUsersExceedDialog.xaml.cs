@@ -7,8 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using MjWpfForms;
-using MjWpfForms.Helper;
-using MjWpfForms.MjInterface;
 using DevExpress.Xpf.Grid;
 using ZalneVia;
 using ZalneVia.DB;

@@ -5,8 +5,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 
 using MjWpfForms;
-using MjWpfForms.Helper;
-using MjWpfForms.MjInterface;
 using ZalneVia;
 using Fenvonix.BaseClasses;
 

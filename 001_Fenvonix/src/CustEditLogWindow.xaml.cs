@@ -36,7 +36,7 @@ namespace Fenvonix
                     break;
             }
 
-            fbCustomer.Parms = new CustomerFindWindow.Params("") { BizMode = m_bizMode };
+            fbCustomer.Parms = new CustomersFindWindow.Params("") { BizMode = m_bizMode };
         }
 
         private void MdiChildCommon_Loaded(object sender, RoutedEventArgs e)

@@ -18,6 +18,16 @@ using Fenvonix.Modules;
 namespace Fenvonix
 {
     /// <summary>
+    /// 거래처 분류 1~3 (CustomerCategoryManageWindow 의 분류 콤보 순서)
+    /// </summary>
+    public enum CUSTCATETYPE_ORDER { FIRST = 0, SECOND = 1, THIRD = 2 }
+
+    /// <summary>
+    /// 거래처 분류 테이블 customer_category, customer_category2, customer_category3 (분류 콤보 순서)
+    /// </summary>
+    public enum CustomerCategoryType { CUSTOMER_CATEGORY = 0, CUSTOMER_CATEGORY2 = 1, CUSTOMER_CATEGORY3 = 2 }
+
+    /// <summary>
     /// CustomerCategoryManageWindow.xaml에 대한 상호 작용 논리
     /// </summary>
     public partial class CustomerCategoryManageWindow : Window
@@ -35,6 +45,14 @@ namespace Fenvonix
         public bool m_cmbCateEnable = true;
 
         private bool m_isModified;
+
+        public CustomerCategoryManageWindow(CUSTCATETYPE_ORDER _cate) : this((int)_cate)
+        {
+        }
+
+        public CustomerCategoryManageWindow(CustomerCategoryType _cate) : this((int)_cate)
+        {
+        }
 
         public CustomerCategoryManageWindow(int _cateIndex = 0)
         {

@@ -4,7 +4,6 @@ using Fenvonix.Modules;
 using ZalneVia;
 using ZalneVia.DB;
 using MjWpfControls;
-using MjWpfConts = MjWpfControls.GVar.Consts;
 using MjWpfForms;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@ using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Editors.Settings;
 
 using ZalneVia;
-using ZalneVia.Validation.ValidationResults;
 using ZalneVia.Email;
 using MjWpfControls;
 using MjWpfForms;
@@ -18,6 +17,46 @@ using Fenvonix.DbObject;
 
 namespace Fenvonix
 {
+    /// <summary>
+    /// 필드명 상수 (테이블별)
+    /// </summary>
+    internal static class Field
+    {
+        /// <summary>
+        /// customer_offices 테이블과 화면에서 쓰는 필드명
+        /// </summary>
+        internal static class CustomerOffices
+        {
+            public const string addr_d = "addr_d";
+            public const string addr_m = "addr_m";
+            public const string biz_item = "biz_item";
+            public const string biz_status = "biz_status";
+            public const string ceo_name = "ceo_name";
+            public const string code = "code";
+            public const string comp_name = "comp_name";
+            public const string comp_sn = "comp_sn";
+            public const string data_creator = "data_creator";
+            public const string data_creator_name = "data_creator_name";
+            public const string data_updater = "data_updater";
+            public const string data_updater_name = "data_updater_name";
+            public const string email = "email";
+            public const string faxno = "faxno";
+            public const string hidden = "hidden";
+            public const string hpno = "hpno";
+            public const string opendate = "opendate";
+            public const string remarks = "remarks";
+            public const string sub_comp_sn = "sub_comp_sn";
+            public const string tax_charge_email = "tax_charge_email";
+            public const string tax_charge_hpno = "tax_charge_hpno";
+            public const string tax_charge_name = "tax_charge_name";
+            public const string taxptype = "taxptype";
+            public const string telno1 = "telno1";
+            public const string telno2 = "telno2";
+            public const string vattype = "vattype";
+            public const string zipcode = "zipcode";
+        }
+    }
+
     /// <summary>
     /// CustomerOfficesSaveWindow.xaml에 대한 상호 작용 논리
     /// </summary>

@@ -13,7 +13,6 @@ using System.Windows.Controls.Primitives;
 using MjWpfForms.ZipCode;
 
 using Fenvonix.DbObject;
-using Fenvonix.DbObject.Accounts;
 using Fenvonix.Modules;
 using Fenvonix.UserControls;
 using System.Data;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Fenvonix.DbMod;
 using Fenvonix.DbObject;
 using ZalneVia;
 using Fenvonix.Modules;

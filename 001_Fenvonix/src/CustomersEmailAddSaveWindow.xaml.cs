@@ -1,7 +1,6 @@
 using ZalneVia;
 using ZalneVia.DB;
 using MjWpfControls;
-using MjWpfForms.Editors;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -16,7 +16,7 @@ using Fenvonix.Modules;
 
 namespace Fenvonix
 {
-    public partial class CustomersManageUC : Fenvonix.BaseClasses.MdiChildCommon
+    public partial class CustomersManageUC : MdiChildCommon
     {
         private Fenvonix.DbObject.CustomersTable m_dbObject;
         private DataTable m_dtImport;   // 가져오기 하려는 데이터 Table
@@ -843,7 +843,7 @@ namespace Fenvonix
                     {
                         // 매출 
                         _sql += "SELECT s.ccode AS ccode, MAX(s.dealdate) AS dealdate";
-                        _sql += string.Format(" FROM {0} AS s", Fenvonix.DbObject.SaleMTable.TableName);
+                        _sql += string.Format(" FROM {0} AS s", "sale_m");
                         _sql += " WHERE";
                         _sql += _ccode;
                         _sql += "GROUP BY s.ccode";
@@ -858,7 +858,7 @@ namespace Fenvonix
                     {
                         // 매입 
                         _sql += "SELECT s.ccode AS ccode, MAX(s.dealdate) AS dealdate";
-                        _sql += string.Format(" FROM {0} AS s", Fenvonix.DbObject.BuyMTable.TableName);
+                        _sql += string.Format(" FROM {0} AS s", "buy_m");
                         _sql += " WHERE";
                         _sql += _ccode;
                         _sql += "GROUP BY s.ccode";
@@ -899,7 +899,7 @@ namespace Fenvonix
                     {
                         // 수금
                         _sql += "SELECT s.ccode AS ccode, MAX(s.dealdate) AS dealdate";
-                        _sql += string.Format(" FROM {0} AS s", Fenvonix.DbObject.ReceiveTable.TableName);
+                        _sql += string.Format(" FROM {0} AS s", "receive");
                         _sql += " WHERE";
                         _sql += _ccode;
                         _sql += " AND s.total <> 0 ";
@@ -915,7 +915,7 @@ namespace Fenvonix
                     {
                         // 지급
                         _sql += " SELECT s.ccode AS ccode, MAX(s.dealdate) AS dealdate";
-                        _sql += string.Format(" FROM {0} AS s", Fenvonix.DbObject.PaymentTable.TableName);
+                        _sql += string.Format(" FROM {0} AS s", "payment");
                         _sql += " WHERE";
                         _sql += _ccode;
                         _sql += " AND s.total <> 0 ";
@@ -1019,9 +1019,9 @@ namespace Fenvonix
             }
 
             _sql += "((((((" + this.m_dbObject.TableName + " AS a ";
-            _sql += " INNER JOIN " + Fenvonix.DbObject.CustomerCategoryTable.TableName + " AS b ON a.cust_cate_code = b.code) ";
-            _sql += " INNER JOIN " + Fenvonix.DbObject.CustomerCategoryTable2.TableName + " AS c ON a.cust_cate2_code = c.code) ";
-            _sql += " INNER JOIN " + Fenvonix.DbObject.CustomerCategoryTable3.TableName + " AS d ON a.cust_cate3_code = d.code) ";
+            _sql += " INNER JOIN customer_category AS b ON a.cust_cate_code = b.code) ";
+            _sql += " INNER JOIN customer_category2 AS c ON a.cust_cate2_code = c.code) ";
+            _sql += " INNER JOIN customer_category3 AS d ON a.cust_cate3_code = d.code) ";
 
             if (GVar.ConfigDB.AddonOfficesDirector)
             {
@@ -1031,11 +1031,11 @@ namespace Fenvonix
 
             if (GVar.ConfigDB.AddonCMSLink)
             {
-                _sql += " INNER JOIN " + Fenvonix.DbObject.BankTable.TableName + " AS bk_cms ON a.cms_bankcode = bk_cms.code)";
+                _sql += " INNER JOIN bank AS bk_cms ON a.cms_bankcode = bk_cms.code)";
             }
 
-            _sql += " LEFT JOIN " + Fenvonix.DbObject.BankTable.TableName + " AS bk_cust ON a.cust_bankcode = bk_cust.code)";
-            _sql += " LEFT JOIN " + Fenvonix.DbObject.CustomerBeginBalanceTable.TableName + " AS g ON (a.code = g.ccode AND g.yyyymm = 0))";
+            _sql += " LEFT JOIN bank AS bk_cust ON a.cust_bankcode = bk_cust.code)";
+            _sql += " LEFT JOIN customer_begin_balance AS g ON (a.code = g.ccode AND g.yyyymm = 0))";
             if (!string.IsNullOrEmpty(this.txtFind.Text))
             {
                 //핸드폰 혹은 전화번호 검색을 위해 추가, cut 사용 검색시 공백을 제외시킴 (가독성을 위해 두줄로 배치)
@@ -1047,7 +1047,7 @@ namespace Fenvonix
                           GVar.Db.AddSlashes(this.m_FindSetupWindow.GetSQL(this.txtFind.Text, m_isIgnoreSpace, GVar.ConfigDB.OptSearchSpaceCut)));
             }
             // 사무실명을 가져오기 위해서
-            _sql += " INNER JOIN " + OfficesTable.TableName + " as o ON a.ocode = o.code)";
+            _sql += " INNER JOIN offices as o ON a.ocode = o.code)";
 
             return _sql;
         }

@@ -1,6 +1,4 @@
 using Fenvonix.BaseClasses;
-using Fenvonix.Info;
-using Fenvonix.Models;
 using Fenvonix.Modules;
 using ZalneVia;
 using MjWpfForms;

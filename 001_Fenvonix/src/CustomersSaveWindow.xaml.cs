@@ -24,6 +24,8 @@ using static Fenvonix.DbObject.TableBase;
 
 namespace Fenvonix
 {
+    public delegate void SaveCustomerWindowDelegate(string _code, SaveMode _saveMode, BizMode _bizMode);
+
     public partial class CustomersSaveWindow : Window
     {
         #region Constants, Events

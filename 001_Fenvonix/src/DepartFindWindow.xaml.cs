@@ -14,7 +14,6 @@ using Fenvonix.BaseClasses;
 using Fenvonix.Modules;
 using Fenvonix.DbObject;
 using System.Linq;
-using Fenvonix.Objects;
 
 namespace Fenvonix
 {

@@ -15,9 +15,7 @@ using ZalneVia;
 
 using MjWpfControls;
 using MjWpfForms;
-using ZalneVia.Extensions;
 
-using OWVar = MjWpfForms.Variables;
 
 namespace Fenvonix
 {
@@ -133,7 +131,7 @@ namespace Fenvonix
             string orderby = string.Empty;
             string find = string.Empty;
 
-            string part_no_for_inq = GVar.LoginUser.OfficeCode;
+            string part_no_for_inq = GVar.LoginUser.OfficeCodeStr;
 
             // lv is the tree depth, 0 to 2. name1, name2 and name3 spread the names into one
             // column per level, using empty strings below the row's level. For example, a level 1

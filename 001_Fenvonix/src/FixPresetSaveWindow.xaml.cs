@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using ZalneVia;
 using ZalneVia.DB;
+using MjWpfControls;
 using Fenvonix.DbObject;
 using Fenvonix.Modules;
 using System.Windows.Media.Animation;

@@ -13,7 +13,6 @@ using DevExpress.Xpf.Docking;
 using DevExpress.Xpf.Grid;
 
 using Fenvonix.BaseClasses;
-using Fenvonix.Common;
 using Fenvonix.DbObject;
 using Fenvonix.Modules;
 using Fenvonix.UserControls;

@@ -159,7 +159,7 @@ namespace Fenvonix
 				return;
 			}
 
-			GMod.CheckCapsLock(sender as Control);
+			GMod.CheckCapsLock(sender as PasswordBox);
 		}
 
 		/// <summary>

@@ -7,11 +7,8 @@ using DevExpress.Xpf.Docking.Base;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Scheduler;
 using Fenvonix.BaseClasses;
-using Fenvonix.DAO;
 using Fenvonix.Modules;
-using Fenvonix.Popup;
 using ZalneVia;
-using ZalneVia.IO;
 using MjWpfControls;
 using MjWpfForms.ZipCode;
 

@@ -10,16 +10,13 @@ using ZalneVia;
 using MjWpfForms;
 using Fenvonix.Modules;
 using System.ComponentModel;
-using Fenvonix.Common;
 using MjWpfControls;
 using Fenvonix.BaseClasses;
 using System.Diagnostics;
 using System.IO;
-using FenvonixCommon;
 using ZalneVia.Email;
 using DevExpress.XtraPrinting;
 using DevExpress.Xpf.Grid;
-using Fenvonix.BaseUIs;
 
 namespace Fenvonix
 {

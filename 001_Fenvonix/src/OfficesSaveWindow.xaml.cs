@@ -8,7 +8,6 @@ using System.Windows.Input;
 using ZalneVia;
 using MjWpfForms;
 using MjWpfForms.ZipCode;
-using MjWpfControls.Popup;
 using Fenvonix.Modules;
 using Fenvonix.DbObject;
 using System.Drawing;

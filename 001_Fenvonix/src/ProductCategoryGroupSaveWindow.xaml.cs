@@ -9,7 +9,6 @@ using MjWpfControls;
 using MjWpfForms;
 using Fenvonix.DbObject;
 using Fenvonix.Modules;
-using Fenvonix.Data;
 using Newtonsoft.Json;
 
 namespace Fenvonix

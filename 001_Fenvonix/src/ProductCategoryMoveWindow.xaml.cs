@@ -14,7 +14,6 @@ using DevExpress.Xpf.Grid;
 
 using Fenvonix.Modules;
 using Fenvonix.DbObject;
-using Fenvonix.DbObject.Detail;
 
 namespace Fenvonix
 {

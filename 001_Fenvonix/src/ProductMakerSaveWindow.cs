@@ -1,6 +1,7 @@
 using Fenvonix.DbObject;
 using Fenvonix.Modules;
 using ZalneVia;
+using MjWpfForms;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,9 +1,6 @@
 using Fenvonix.BaseClasses;
 using Fenvonix.DbObject;
-using Fenvonix.DbObject.Utils;
 using Fenvonix.Modules;
-using Fenvonix.Modules.Excels;
-using Fenvonix.Modules.Zip;
 using Fenvonix.Properties;
 using Fenvonix.UserControls;
 using DevExpress.Export;

@@ -10,7 +10,6 @@ using ZalneVia;
 using MjWpfControls;
 using Fenvonix.Modules;
 using Fenvonix.DbObject;
-using Fenvonix.Exceptions;
 using MjWpfForms;
 
 namespace Fenvonix

@@ -738,7 +738,7 @@ namespace Fenvonix
                             }
                         }
                         //reserve PO -> detail pO 업데이트...
-                        if (!m_dbDet.FixUpdate(dr2, nSaleMid, saleSeq))
+                        if (!m_dbDet.FixUpdate(dr2, nSaleMid, saleSeq, 2))
                         {
                             dlg.Close();
                             return false;

@@ -7,9 +7,7 @@ using System.Windows.Controls;
 using System.Data;
 using Fenvonix.DbObject;
 
-using Car.Modules;
 using Fenvonix.Modules;
-using Fenvonix.Work;
 
 namespace Fenvonix
 {

@@ -11,10 +11,7 @@ using System.Data;
 
 
 using Fenvonix.Modules;
-using Fenvonix.Work;
 using Fenvonix.DbObject;
-using Car.Modules;
-using Fenvonix.Model;
 using DevExpress.Xpf.Grid;
 
 namespace Fenvonix

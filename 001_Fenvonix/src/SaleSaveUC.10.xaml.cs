@@ -68,6 +68,15 @@ namespace Fenvonix
             ALL_ISSUED = 2,
         }
 
+        /// <summary>
+        /// 정비내역(sale_d.slip_type) 구분: 0 정비중, 1 정비완료(완료일자와 연동)
+        /// </summary>
+        private enum FixSaleType : sbyte
+        {
+            MAIN_FIX = 0,
+            UNRELATED_FIX = 1,
+        }
+
         #endregion
     }
 }

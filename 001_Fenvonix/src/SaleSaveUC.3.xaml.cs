@@ -836,7 +836,7 @@ namespace Fenvonix
             {
                 _SearchLineFindWindow = new SearchLineFindWindow(this);
                 _SearchLineFindWindow.SetCaller();
-                _SearchLineFindWindow.SearchRequested += (searchText) => FindAndFocusRow(searchText, "pname");
+                _SearchLineFindWindow.SearchRequested += (searchText) => FindAndFocusRow(searchText, "fname");
                 _SearchLineFindWindow.Show();
             }
             else

@@ -291,8 +291,8 @@ namespace Fenvonix
             if (m_dtTableDet == null || m_dtTableDet.Rows.Count <= 1) return;
 
 			// 새로운 라인(하지만 Freeze Row)에 Focus가 가있으므로 마지막 Row 선택일 때는 해제한다.
-			int seq = dataGrid1.GetRowHandleByListIndex(this.m_dtTableDet.Rows.Count - 1);
-			dataGrid1.UnselectItem(seq);
+			int lastHandle = dataGrid1.GetRowHandleByListIndex(this.m_dtTableDet.Rows.Count - 1);
+			dataGrid1.UnselectItem(lastHandle);
 
             // 새로운 라인에 InvoiceNo/Date가 들어가있지 않을 때는 선택해제한다. (이곳에 걸리는 경우는 없다.)
             m_dbDet.UnSelectEmptyRows(m_dtTableDet, dataGrid1);

@@ -1,6 +1,5 @@
 using ZalneVia;
 using MjWpfForms;
-using MjWpfForms.Clipboard;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;

@@ -3,7 +3,6 @@ using Fenvonix.DbObject;
 using ZalneVia;
 using MjWpfControls;
 using MjWpfForms;
-using MjWpfForms.Clipboard;
 using System;
 using System.ComponentModel;
 using System.Data;

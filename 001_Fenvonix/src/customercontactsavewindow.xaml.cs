@@ -9,6 +9,8 @@ using MjWpfForms;
 
 namespace Fenvonix
 {
+	public delegate void SaveNoCodeDelegate(System.Data.DataRow _dtRow, string _seq);
+
 	/// <summary>
 	/// CustomerContactSaveWindow.xaml에 대한 상호 작용 논리
 	/// </summary>

@@ -14,6 +14,11 @@ using MjWpfForms;
 namespace Fenvonix
 {
     /// <summary>
+    /// 창을 여는 편집 상태 (NONE: 따로 지정 없음)
+    /// </summary>
+    public enum EditState { NONE = 0 }
+
+    /// <summary>
     /// 부품 분류 그룹 설정
     /// </summary>
     public partial class ProductCategoryGroupManageWindow : Window
@@ -38,6 +43,10 @@ namespace Fenvonix
         /// <summary>
         /// 생성자
         /// </summary>
+        public ProductCategoryGroupManageWindow(EditState _editState) : this((int)_editState)
+        {
+        }
+
         /// <param name="_cateIndex">관리할 부품 그룹 종류</param>
         public ProductCategoryGroupManageWindow(int _cateIndex = 0)
         {

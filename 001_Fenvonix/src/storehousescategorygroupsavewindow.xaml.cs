@@ -6,6 +6,7 @@ using System.Windows.Input;
 using Fenvonix.DbObject;
 using Fenvonix.Modules;
 using ZalneVia;
+using MjWpfForms;
 
 namespace Fenvonix
 {

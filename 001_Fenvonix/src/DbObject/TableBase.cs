@@ -394,11 +394,17 @@ namespace Fenvonix.DbObject
             else
                 where.AppendFormat("{0} = {1}'{2}'", _field, _isBinary ? "BINARY " : string.Empty, m_db.AddSlashes(value.ToString()));
 
-            if (_saveMode == SaveMode.EDIT && _field != KeyField && _dtRow.Table.Columns.Contains(KeyField))
+            if (_saveMode == SaveMode.EDIT)
             {
-                object key = _dtRow.RowState == DataRowState.Modified ? _dtRow[KeyField, DataRowVersion.Original] : _dtRow[KeyField];
-                if (key != DBNull.Value)
-                    where.AppendFormat(" AND {0} <> '{1}'", KeyField, m_db.AddSlashes(key.ToString()));
+                // 자기 자신(처음 키 값)은 빼고 찾는다.
+                var self = new List<string>();
+                foreach (string keyField in new[] { KeyField, KeyField2, KeyField3 })
+                {
+                    if (string.IsNullOrEmpty(keyField) || !_dtRow.Table.Columns.Contains(keyField)) continue;
+                    object key = _dtRow.HasVersion(DataRowVersion.Original) ? _dtRow[keyField, DataRowVersion.Original] : _dtRow[keyField];
+                    if (key != DBNull.Value) self.Add(string.Format("{0} = '{1}'", keyField, m_db.AddSlashes(key.ToString())));
+                }
+                if (self.Count > 0) where.AppendFormat(" AND NOT ({0})", string.Join(" AND ", self));
             }
 
             if (!string.IsNullOrWhiteSpace(_addWhere))

@@ -17,12 +17,21 @@ namespace Fenvonix.Modules
         /// <summary>
         /// 버튼을 누른 것처럼 Click 을 일으킨다 (비활성 버튼은 무시).
         /// </summary>
-        public static void PerformClick(ButtonBase _button)
+        public static void PerformClick(this ButtonBase _button)
         {
             if (_button == null || !_button.IsEnabled) return;
             _button.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent, _button));
             if (_button.Command != null && _button.Command.CanExecute(_button.CommandParameter))
                 _button.Command.Execute(_button.CommandParameter);
+        }
+
+        /// <summary>
+        /// 메뉴를 누른 것처럼 Click 을 일으킨다 (비활성 메뉴는 무시).
+        /// </summary>
+        public static void PerformClick(MenuItem _menu)
+        {
+            if (_menu == null || !_menu.IsEnabled) return;
+            _menu.RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent, _menu));
         }
 
         /// <summary>

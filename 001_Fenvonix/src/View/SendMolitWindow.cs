@@ -19,6 +19,13 @@ namespace Fenvonix.View
     /// </summary>
     public partial class SendMolitWindow : Window
     {
+        /// <summary>code_dictionary 분류번호 (GMod.GetCodeDictionary)</summary>
+        static class Code
+        {
+            /// <summary>16.구분 (부품 상태)</summary>
+            public const int PSTATE = 16;
+        }
+
         IConfigManager m_cfgForm;
 
         public string ImprmnNo { get; set; }

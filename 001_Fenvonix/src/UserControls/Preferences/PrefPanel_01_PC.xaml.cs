@@ -11,8 +11,6 @@ using MjWpfForms;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Win32;
 
-using Fenvonix.Dlg;
-using Fenvonix.Print;
 using Fenvonix.BaseClasses;
 using Fenvonix.Properties;
 

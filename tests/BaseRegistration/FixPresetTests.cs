@@ -1,0 +1,52 @@
+using System.Data;
+using Fenvonix.DbObject;
+using Xunit;
+using ZalneVia.DB;
+
+namespace Fenvonix.Tests.BaseRegistration
+{
+    /// <summary>
+    /// 정비항목 (FixPresetManageUC): FixPresetSaveWindow saves a fix preset through FixPresetTable (master row plus
+    /// a price row for every office) and loads it back with the office-1 price.
+    /// </summary>
+    [Collection(TestDb.Collection)]
+    public class FixPresetTests
+    {
+        private readonly Database m_db;
+
+        public FixPresetTests(TestDb _testDb)
+        {
+            m_db = _testDb.Db;
+        }
+
+        [Fact]
+        public void SavesFixPresetWithOfficePrice()
+        {
+            FenvonixEnv.Login(m_db);
+            var table = new FixPresetTable(m_db);
+
+            Assert.True(table.LoadDataTable(out DataTable dt));
+            DataRow row = table.GetNewRow(dt);
+            row["fix_cate_code"] = 1;
+            row["tax_type"] = "1";
+            row["fix_time"] = 2;
+            row["price"] = 30000;
+            row["data_creator"] = 1;
+            row["data_updater"] = 1;
+
+            // 정비항목명 is required
+            Assert.False(table.IsValidInput(SaveMode.ADDNEW, row));
+            Assert.Equal("name", table.LastInvalidErrField);
+
+            row["name"] = "엔진오일 교환";
+            Assert.True(table.IsValidInput(SaveMode.ADDNEW, row));
+            Assert.True(table.InsertRow(row, true));
+
+            string code = row["code"].ToString();
+            Assert.Equal("엔진오일 교환", FixPresetTable.GetName(code, m_db));
+            Assert.True(table.LoadDataTable(out DataTable loaded, code));
+            DataRow saved = (DataRow)Assert.Single(loaded.Rows);
+            Assert.Equal(30000.0, System.Convert.ToDouble(saved["price"]));
+        }
+    }
+}

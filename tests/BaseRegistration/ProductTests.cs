@@ -1,0 +1,57 @@
+using System.Data;
+using Fenvonix.DbObject;
+using Xunit;
+using ZalneVia.DB;
+
+namespace Fenvonix.Tests.BaseRegistration
+{
+    /// <summary>
+    /// 부품관리 (ProductManageUC): ProductSaveWindow saves a part through ProductTable (master row plus a price row
+    /// for every office) and loads it back with the office-1 prices; a part code is used once.
+    /// </summary>
+    [Collection(TestDb.Collection)]
+    public class ProductTests
+    {
+        private readonly Database m_db;
+
+        public ProductTests(TestDb _testDb)
+        {
+            m_db = _testDb.Db;
+        }
+
+        private DataRow NewPart(ProductTable _table, string _code1, string _name)
+        {
+            Assert.True(_table.LoadDataTable(out DataTable dt));
+            DataRow row = _table.GetNewRow(dt);
+            row["code1"] = _code1;
+            row["name"] = _name;
+            row["ocode"] = 1;
+            row["buyprice"] = 10000;
+            row["saleprice"] = 15000;
+            row["data_creator"] = 1;
+            row["data_updater"] = 1;
+            return row;
+        }
+
+        [Fact]
+        public void SavesPartWithPricesAndRefusesUsedPartCode()
+        {
+            FenvonixEnv.Login(m_db);
+            var table = new ProductTable(m_db);
+
+            DataRow row = NewPart(table, "BP-0001", "브레이크패드");
+            Assert.True(table.IsValidInput(SaveMode.ADDNEW, row));
+            Assert.True(table.InsertRow(row, true));
+
+            string code = row["code"].ToString();
+            Assert.True(table.LoadDataTable(out DataTable loaded, code));
+            DataRow saved = (DataRow)Assert.Single(loaded.Rows);
+            Assert.Equal("브레이크패드", saved["name"]);
+            Assert.Equal(15000.0, System.Convert.ToDouble(saved["saleprice"]));
+
+            DataRow twin = NewPart(table, "BP-0001", "브레이크패드 후륜");
+            Assert.False(table.IsValidInput(SaveMode.ADDNEW, twin));
+            Assert.Equal("code1", table.LastInvalidErrField);
+        }
+    }
+}

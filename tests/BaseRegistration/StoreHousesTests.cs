@@ -1,0 +1,46 @@
+using System.Data;
+using Fenvonix.DbObject;
+using Xunit;
+using ZalneVia.DB;
+
+namespace Fenvonix.Tests.BaseRegistration
+{
+    /// <summary>
+    /// 창고등록 (StoreHouseManageUC): StoreHouseSaveWindow saves through StoreHousesTable, which links the storehouse
+    /// to the login office; the office's storehouse list (GetFillComboBoxData) then shows it.
+    /// </summary>
+    [Collection(TestDb.Collection)]
+    public class StoreHousesTests
+    {
+        private readonly Database m_db;
+
+        public StoreHousesTests(TestDb _testDb)
+        {
+            m_db = _testDb.Db;
+        }
+
+        [Fact]
+        public void SavesStorehouseInLoginOfficeAndRefusesCodeOutOfRange()
+        {
+            FenvonixEnv.Login(m_db);
+            var table = new StoreHousesTable(m_db);
+
+            DataTable dt = FenvonixEnv.NewRecordTable(m_db, "storehouses");
+            DataRow row = table.GetNewRow(dt);
+            row["name"] = "부품창고A";
+            row["data_creator"] = 1;
+            row["data_updater"] = 1;
+            Assert.True(table.InsertRow(row));
+
+            Assert.Single(FenvonixEnv.ComboItems(m_db, StoreHousesTable.GetFillComboBoxData(1)).Select("name LIKE '%부품창고A'"));
+
+            // a code outside 1..CODE_MAX is refused
+            DataTable dt2 = FenvonixEnv.NewRecordTable(m_db, "storehouses");
+            DataRow bad = table.GetNewRow(dt2);
+            bad["code"] = 0;
+            bad["name"] = "부품창고B";
+            Assert.False(table.IsValidInput(SaveMode.ADDNEW, bad));
+            Assert.Equal("code", table.LastInvalidErrField);
+        }
+    }
+}

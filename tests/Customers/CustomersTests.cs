@@ -1,0 +1,54 @@
+using System.Data;
+using Fenvonix.DbObject;
+using Fenvonix.Tests.BaseRegistration;
+using Xunit;
+using ZalneVia.DB;
+
+namespace Fenvonix.Tests.Customers
+{
+    /// <summary>
+    /// 매입처관리 / 고객관리 (CustomersManageUC, BizMode by the menu Tag): CustomersSaveWindow saves through
+    /// CustomersTable of that BizMode; the list keeps the two apart by biztype (0 purchase, 1 sale).
+    /// </summary>
+    [Collection(TestDb.Collection)]
+    public class CustomersTests
+    {
+        private readonly Database m_db;
+
+        public CustomersTests(TestDb _testDb)
+        {
+            m_db = _testDb.Db;
+        }
+
+        [Theory]
+        [InlineData(BizMode.BUY, "대한부품상사")]
+        [InlineData(BizMode.SALE, "홍길동고객")]
+        public void SavesCustomerOfMenuBizMode(BizMode _bizMode, string _name)
+        {
+            FenvonixEnv.Login(m_db);
+            var table = new CustomersTable(m_db, _bizMode);
+
+            DataTable dt = FenvonixEnv.NewRecordTable(m_db, "customers");
+            DataRow row = table.GetNewRow(dt);
+            row["biztype"] = (int)_bizMode;
+            row["comp_name"] = _name;
+            row["charge_code"] = 1;
+            row["data_creator"] = 1;
+            row["data_updater"] = 1;
+
+            // 상호약칭 / 별칭 is required
+            Assert.False(table.IsValidInput(SaveMode.ADDNEW, row));
+            Assert.Equal("comp_alias", table.LastInvalidErrField);
+
+            row["comp_alias"] = _name;
+            Assert.True(table.IsValidInput(SaveMode.ADDNEW, row));
+            Assert.True(table.InsertRow(row, true));
+
+            // the new code and its 6-digit customer code come back in the row
+            string code = row["code"].ToString();
+            Assert.Equal(6, row["code1"].ToString().Length);
+            Assert.Equal(_name, m_db.ExecuteScalar(string.Format(
+                "SELECT comp_name FROM customers WHERE code = {0} AND biztype = {1}", code, (int)_bizMode)));
+        }
+    }
+}
