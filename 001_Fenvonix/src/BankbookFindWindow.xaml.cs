@@ -123,7 +123,7 @@ namespace Fenvonix
 				case FindWindowHelper.FindResult.SHOW_ADDNEW:
 					// Without input authority the window closes without showing the add dialog and
 					// without a message.
-					if (!GVar.Auth.CheckAuth("BankbookManageUC", AuthorityType.INPUT, showMsg: false, manageAdmin: true)) {
+					if (!GVar.Auth.CheckAuth("BankbookManageUC", AuthorityType.INPUT, _isShowMsg: false, _adminValue: true)) {
 						Close();
 					}
 					else {
@@ -325,13 +325,13 @@ namespace Fenvonix
 			orderby += "a.nidx";
 
 			m_helper.RefreshSheetCommon(
-				sql: GetSqlSelect(),
-				where1: where1,
-				strFind: txtFind.Text,
-				searchLimitbox: searchLimitBox,
+				_sqlSelect: GetSqlSelect(),
+				_sqlWhere: where1,
+				_findWord: txtFind.Text,
+				_searchLimitBox: searchLimitBox,
 				isFirstQuery: _isFirstQuery,
-				orderby: orderby,
-				isCut: isCut
+				_orderBy: orderby,
+				_isIgnoreSpace: isCut
 			);
 		}
 
@@ -344,10 +344,9 @@ namespace Fenvonix
 			string orderby = "a.nidx";
 
 			m_helper.RefreshSheetRowCommon(
-				sql: GetSqlSelect(),
-				code: _code,
-				savemode: _savemode,
-				orderby: orderby
+				_sqlSelect: GetSqlSelect(),
+				_code: _code,
+				_savemode: _savemode
 			);
 		}
 

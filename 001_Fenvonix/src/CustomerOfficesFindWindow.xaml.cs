@@ -268,7 +268,7 @@ namespace Fenvonix
             // The option is read on every query, so a change saved in the option dialog applies to
             // the next search without reopening this window.
             bool bCheckSpace = bool.Parse(m_cfgForm.GetValue("검색시공백무시", "False"));
-            m_helper.RefreshSheetCommon(GetSqlSelect(), sqlWhere, txtFind.Text, searchLimitBox, _isFirstQuery, checkSpace: bCheckSpace);
+            m_helper.RefreshSheetCommon(GetSqlSelect(), sqlWhere, txtFind.Text, searchLimitBox, _isFirstQuery, _isIgnoreSpace: bCheckSpace);
         }
 
         /// <summary>

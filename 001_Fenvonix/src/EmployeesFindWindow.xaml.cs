@@ -296,7 +296,7 @@ namespace Fenvonix
                 }
             }
 
-            m_helper.RefreshSheetCommon(GetSqlSelect(), sqlWhere, txtFind.Text, searchLimitBox, _isFirstQuery, isMultiFrom: true);
+            m_helper.RefreshSheetCommon(GetSqlSelect(), sqlWhere, txtFind.Text, searchLimitBox, _isFirstQuery);
         }
 
         private void RefreshSheetRow(string _code, Fenvonix.SaveMode _savemode)

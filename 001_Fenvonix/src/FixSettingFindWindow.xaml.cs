@@ -333,19 +333,12 @@ namespace Fenvonix
             // bool.Parse throws if the stored setting is anything other than "True" or "False".
             var ignoreSpaces = bool.Parse(m_cfgForm.GetValue<string>("검색시공백무시", "False"));
 
-            m_helper.RefreshSheetCommon(sqlSelect: GetSqlSelect(),
-                sqlWhere: find1,
-                findText: txtFind.Text,
-                searchLimitBox: searchLimitBox,
-                queryAll: _isFirstQuery,
-                assignedTo: "",
-                searchFieldSelectLike: false,
-                spaceGroupBy: "",
-                selResidence: "",
-                selPowerOnOff: null,
-                ignoreSpaces: ignoreSpaces,
-                hightLightWord: false,
-                isFindSetup: true
+            m_helper.RefreshSheetCommon(_sqlSelect: GetSqlSelect(),
+                _sqlWhere: find1,
+                _findWord: txtFind.Text,
+                _searchLimitBox: searchLimitBox,
+                isFirstQuery: _isFirstQuery,
+                _isIgnoreSpace: ignoreSpaces
                 );
         }
 
@@ -355,11 +348,9 @@ namespace Fenvonix
             // Refreshes only the row with this code and reuses the list's SELECT, so the row's
             // columns match the grid.
             m_helper.RefreshSheetRowCommon(
-                    sqlSelect: GetSqlSelect(),
-                    code: _code,
-                    savemode: _savemode,
-                    assignto: "",
-                    hlword: false
+                    _sqlSelect: GetSqlSelect(),
+                    _code: _code,
+                    _savemode: _savemode
                 );
         }
 

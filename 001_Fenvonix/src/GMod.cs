@@ -2387,5 +2387,15 @@ namespace Fenvonix
             // The default index 1 selects "exclude hidden data".
             _cmb.SelectedIndex = _defaultSelectedIndex;
         }
+
+        /// <summary>
+        /// 부품 그리드의 칼럼 FieldName
+        /// </summary>
+        public static class DGridCol_Product
+        {
+            public const string pcode = "pcode";
+            public const string name = "name";
+            public const string qty = "qty";
+        }
     }
 }

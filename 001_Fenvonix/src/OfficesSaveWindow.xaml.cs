@@ -78,7 +78,7 @@ namespace Fenvonix
                 return;
             }
 
-            FillComboBoxUtil.Fill(cmbOfficeCategory, OfficeCategoryTable.GetFillComboBoxData());
+            FillComboBoxUtil.Fill(cmbOfficeCategory, OfficeCategoryTable.GetFillComboBoxData(), FillComboBoxUtil.TopItemType.NONE);
 
             txtCode.MaxLength = CODE_MAX_LENGTH;
             txtCompName.MaxLength = 70;

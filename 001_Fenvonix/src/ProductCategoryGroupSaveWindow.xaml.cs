@@ -54,7 +54,7 @@ namespace Fenvonix
         {
             // The INPUT permission is checked against the manage window's name, so this dialog
             // shares that screen's authority; the window closes when the check returns false.
-            if (GVar.Auth.CheckAuth(typeof(ProductCategoryGroupManageWindow).Name, AuthorityType.INPUT, isShowMessage: false, isThrowException: true, isEmail: true) == false)
+            if (GVar.Auth.CheckAuth(typeof(ProductCategoryGroupManageWindow).Name, AuthorityType.INPUT, _isShowMsg: false) == false)
             {
                 this.Close();
                 return;

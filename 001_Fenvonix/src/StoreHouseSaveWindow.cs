@@ -75,7 +75,7 @@ namespace Fenvonix
             if (GVar.ConfigDB.AddonStoreGroup)
             {
                 dpStoreGroup.Visibility = System.Windows.Visibility.Visible;
-                FillComboBoxUtil.Fill(cmbStoreCateGroup, StorehousesCategoryGroupTable.GetFillComboBoxData());
+                FillComboBoxUtil.Fill(cmbStoreCateGroup, StorehousesCategoryGroupTable.GetFillComboBoxData(), FillComboBoxUtil.TopItemType.NONE);
             }
 
             // table 자료 준비

@@ -376,7 +376,7 @@ namespace Fenvonix
             bool _isOTH = bool.Parse(m_cfgForm.GetValue("검색시공백무시", "False"));
 
             m_helper.RefreshSheetCommon(GetSqlSelect(), whereQ, txtFind.Text, searchLimitBox, _isFirstQuery,
-                _isOTH: _isOTH);
+                _isIgnoreSpace: _isOTH);
         }
 
 

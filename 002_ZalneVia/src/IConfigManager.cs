@@ -17,6 +17,14 @@ namespace ZalneVia
         string GetValue(string _key, string _defaultValue = "");
 
         /// <summary>
+        /// 설정값을 T 형으로 바꾸어 읽는다. 저장된 값이 없으면 기본값을 바꾸어 돌려준다.
+        /// </summary>
+        T GetValue<T>(string _key, string _defaultValue = "")
+        {
+            return (T)System.Convert.ChangeType(GetValue(_key, _defaultValue), typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// 설정값을 저장한다.
         /// </summary>
         bool SetValue(string _key, string _value);

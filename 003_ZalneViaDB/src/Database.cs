@@ -1251,7 +1251,7 @@ namespace ZalneVia.DB
             }
         }
 
-        public DataTable GetDataTable(string sSQL, bool isConvertSqlSyntax = true, bool isSilentYn = false)
+        public DataTable GetDataTable(string sSQL, bool isConvertSqlSyntax = true, bool isSilentYn = false, bool excepctionRethrow = false)
         {
             if (isConvertSqlSyntax && (this is DbMySQL) == false)
             {
@@ -1292,6 +1292,12 @@ namespace ZalneVia.DB
                 catch (System.Exception ex)
                 {
                     m_logWriter.Write(sSQL, "[ERR]" + ex.Message, TimeSpan.Zero, false);
+
+                    // 호출자가 예외를 직접 받겠다고 하면 그대로 던진다.
+                    if (excepctionRethrow)
+                    {
+                        throw;
+                    }
 
                     if (!isSilentYn && !ex.Message.StartsWith("Fatal error encountered"))
                     {

@@ -39,7 +39,7 @@ namespace Fenvonix.Tests.BaseRegistration
             FenvonixEnv.Login(m_db);
             var table = new ProductTable(m_db);
 
-            DataRow row = NewPart(table, "BP-0001", "브레이크패드");
+            DataRow row = NewPart(table, "BP0001", "브레이크패드");
             Assert.True(table.IsValidInput(SaveMode.ADDNEW, row));
             Assert.True(table.InsertRow(row, true));
 
@@ -49,7 +49,7 @@ namespace Fenvonix.Tests.BaseRegistration
             Assert.Equal("브레이크패드", saved["name"]);
             Assert.Equal(15000.0, System.Convert.ToDouble(saved["saleprice"]));
 
-            DataRow twin = NewPart(table, "BP-0001", "브레이크패드 후륜");
+            DataRow twin = NewPart(table, "BP0001", "브레이크패드 후륜");
             Assert.False(table.IsValidInput(SaveMode.ADDNEW, twin));
             Assert.Equal("code1", table.LastInvalidErrField);
         }

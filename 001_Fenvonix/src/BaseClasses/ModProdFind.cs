@@ -188,7 +188,7 @@ namespace Fenvonix.BaseClasses
 
             // Supplier limit applies only to purchases with a supplier set, the option on and
             // supplier info visible. It uses the login office, not m_iOcode.
-            if (m_parms.BizMode == ModuleAuthItem.BizMode.BUY && bool.Parse(GVar.ConfigPC.GetValue("주매입처부품만검색", "False")) && m_parms.Ccode != 0 && GVar.Auth.IsVisibleCustBuyInfo)
+            if (m_parms.BizMode == BizMode.BUY && bool.Parse(GVar.ConfigPC.GetValue("주매입처부품만검색", "False")) && m_parms.Ccode != 0 && GVar.Auth.IsVisibleCustBuyInfo)
             {
                 sWhere += @" AND a.code in ( SELECT pcode FROM product_buy WHERE ocode = " + GVar.LoginUser.OfficeCode.ToString() + @" AND ccode = " + m_parms.Ccode.ToString() + @" ) ";
             }
@@ -459,15 +459,15 @@ namespace Fenvonix.BaseClasses
             multi_price = double.Parse(_dtrow_multi["price"].ToString());
             price_type = int.Parse(_dtrow_multi["price_type"].ToString());
 
-            if (m_parms.BizMode == ModuleAuthItem.BizMode.BOTH)
+            if (m_parms.BizMode == BizMode.BOTH)
             {
                 iPriceMod = int.Parse(GVar.ConfigDB.GetValue("다중단가계산기준Sale", "0")); // 정보
             }
-            else if (m_parms.BizMode == ModuleAuthItem.BizMode.SALE)
+            else if (m_parms.BizMode == BizMode.SALE)
             {
                 iPriceMod = int.Parse(GVar.ConfigDB.GetValue("다중단가계산기준Sale", "0")); // 매출
             }
-            else if (m_parms.BizMode == ModuleAuthItem.BizMode.BUY)
+            else if (m_parms.BizMode == BizMode.BUY)
             {
                 iPriceMod = int.Parse(GVar.ConfigDB.GetValue("다중단가계산기준Buy", "0")); // 매입
             }

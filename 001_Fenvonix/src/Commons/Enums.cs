@@ -252,6 +252,14 @@ namespace Fenvonix
     }
 
     /// <summary>
+    /// 수령/지급의 거래 구분 (receive/payment.dealtype): 4 상계 (계산서 발행건, 전표 창에서 고친다)
+    /// </summary>
+    public enum DealType
+    {
+        COMPUTE = 4
+    }
+
+    /// <summary>
     /// 전표 구분 값 (sale_d.slip_type): 재고 계산에서 빼는 폐기(11)
     /// </summary>
     public static class EnumData

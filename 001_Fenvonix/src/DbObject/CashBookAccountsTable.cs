@@ -15,7 +15,7 @@ namespace Fenvonix.DbObject
     class CashBookAccountsTable : TableBase
     {
         // 1. 테이블명 선언
-        private const string TABLE_NAME = "cashbook_accounts";
+        public const string TABLE_NAME = "cashbook_accounts";
         /// <summary>
         /// The code is an auto-number, so insert leaves it out and reads it back after the insert.
         /// </summary>

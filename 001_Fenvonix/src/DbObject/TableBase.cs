@@ -955,7 +955,7 @@ namespace Fenvonix.DbObject
         /// 지울 행을 정한다. _isAllDelete 면 저장된 행을 모두, 선택이 없으면 포커스된 행을 선택한다
         /// (_isSelectMode : 여기서 선택했는지). 지울 저장된 행이 없으면 false.
         /// </summary>
-        public static bool SelectRowsToDelete(MjDataGrid _dataGrid, DataTable _dtTable, out bool _isSelectMode, bool _isAllDelete, string _keyField)
+        public static bool SelectRowsToDelete(MjDataGrid _dataGrid, DataTable _dtTable, out bool _isSelectMode, bool _isAllDelete = false, string _keyField = "code")
         {
             _isSelectMode = false;
             Func<DataRow, bool> isSaved = r => r != null && r.Table.Columns.Contains(_keyField) && !IsNewKey(r[_keyField]);

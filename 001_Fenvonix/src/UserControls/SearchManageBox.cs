@@ -72,7 +72,7 @@ namespace Fenvonix.UserControls
         /// <summary>
         /// 검색 항목을 채우고, 저장된 항목(없으면 _defaultIndex)을 고른다.
         /// </summary>
-        public void Setting(List<SearchItem> _items, int _defaultIndex, IConfigManager _cfg)
+        public void Setting(System.Collections.IEnumerable _items, int _defaultIndex, IConfigManager _cfg)
         {
             m_cfg = null;
             m_cmb.Items.Clear();

@@ -814,6 +814,15 @@ namespace DevExpress.Xpf.Grid
             View.ExpandGroups();
         }
 
+        /// <summary>Groups the rows by the column of this field, after the columns already grouped.</summary>
+        public void GroupBy(string fieldName)
+        {
+            var column = _columns.GetColumnByFieldName(fieldName);
+            if (column == null || column.GroupIndex >= 0)
+                return;
+            column.GroupIndex = _columns.Count(c => c.GroupIndex >= 0);
+        }
+
         /// <summary>Takes every column out of the grouping.</summary>
         public void ClearGrouping()
         {
