@@ -1632,15 +1632,12 @@ CREATE TABLE `product_log` (
 
 CREATE TABLE `product_m` (
   `code` INT NOT NULL AUTO_INCREMENT,
-  `baseprice` DOUBLE NULL DEFAULT 0,
   `boru_code` VARCHAR(100) NULL DEFAULT '',
   `box_code` VARCHAR(100) NULL DEFAULT '',
-  `buyprice` DOUBLE NULL DEFAULT 0,
   `code1` VARCHAR(100) NULL DEFAULT '',
   `code2` VARCHAR(100) NULL DEFAULT '',
   `color_code` INT NULL DEFAULT 0,
   `color_name` VARCHAR(100) NULL DEFAULT '',
-  `cust_buy_code_d` INT NULL DEFAULT 0,
   `data_created` DATETIME NULL DEFAULT NULL,
   `data_creator` INT NULL DEFAULT 0,
   `data_updated` DATETIME NULL DEFAULT NULL,
@@ -1671,7 +1668,6 @@ CREATE TABLE `product_m` (
   `prod_type` INT NULL DEFAULT 0,
   `qty` DOUBLE NULL DEFAULT 0,
   `remarks` TEXT NULL DEFAULT '',
-  `saleprice` DOUBLE NULL DEFAULT 0,
   `scode` INT NULL DEFAULT 0,
   `seq` INT NULL DEFAULT 0,
   `set_yn` TINYINT NULL DEFAULT 0,

@@ -1,0 +1,37 @@
+// Compiled once 001_Fenvonix builds: tests/Fenvonix.Tests.csproj then references ../001_Fenvonix/Fenvonix.csproj and defines FENVONIX_CORE.
+#if FENVONIX_CORE
+using Fenvonix.DbObject;
+using Xunit;
+using ZalneVia.DB;
+
+namespace Fenvonix.Tests.Addon
+{
+    /// <summary>
+    /// 추가기능 등록 (AddonRegisterWindow.btnSave_Click): the add-on's key is stored in the options with the number
+    /// typed; at the next start (Options.LoadAllOptions) an add-on whose number is not its registration number stays off.
+    /// </summary>
+    [Collection(TestDb.Collection)]
+    public class AddonRegisterTests
+    {
+        private readonly Database m_db;
+
+        public AddonRegisterTests(TestDb _testDb)
+        {
+            m_db = _testDb.Db;
+        }
+
+        [Fact]
+        public void StoredKeyWithAnotherNumber_LeavesTheAddonOff()
+        {
+            m_db.ExecuteNonQuery("DELETE FROM options");
+            AddonEnv.Login(m_db);
+            Assert.True(GVar.ConfigDB.SetValue("addon_포인트관리", "123456"));
+
+            var options = new Options(m_db);
+            Assert.True(options.LoadAllOptions());
+            Assert.Equal("123456", options.GetValue("addon_포인트관리", ""));
+            Assert.False(options.AddonPointManage);
+        }
+    }
+}
+#endif

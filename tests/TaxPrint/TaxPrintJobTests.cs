@@ -1,0 +1,158 @@
+using System;
+using System.Data;
+using Fenvonix.DbObject;
+using Xunit;
+using ZalneVia.DB;
+
+namespace Fenvonix.Tests.TaxPrint
+{
+    /// <summary>
+    /// The jobs of the 출력/보고서 menu, through the DbObject calls their screens make on their main
+    /// action: tax invoices (SaleTaxManageUC: start serial), free-form invoices (SaleImmdTaxManageUC:
+    /// save), work orders (CarWorkOrdManageUC: save), estimates (CarEstimateManageUC: save) and work
+    /// receipts (WorkReceiptListManageUC: the customer's balance printed on the receipt).
+    /// GVar.Db is set because CustomersTable.GetCurnBalance reads it, so the class runs in the shared collection.
+    /// </summary>
+    [Collection(TestDb.Collection)]
+    public class TaxPrintJobTests
+    {
+        private readonly Database m_db;
+
+        public TaxPrintJobTests(TestDb testDb)
+        {
+            m_db = testDb.Db;
+        }
+
+        private DataTable EmptyTable(string _table)
+        {
+            return m_db.GetDataTable("SELECT * FROM " + _table + " WHERE 1 = 0", true, false);
+        }
+
+        [Fact]
+        public void TaxInvoice_StartSerialFollowsTheOfficeAndYear()
+        {
+            var tax = new SaleTaxTable(m_db);
+            DataTable dt = EmptyTable("sale_tax_m");
+            foreach (int sn in new[] { 5, 7 })
+            {
+                DataRow row = tax.GetNewRow(dt);
+                row["ocode"] = 901; row["taxsn"] = sn; row["bookno1"] = 2; row["bookno2"] = sn;
+                row["ccode_o"] = 1; row["writedate"] = new DateTime(2026, 3, sn);
+                Assert.True(tax.InsertRow_Mast(row), tax.LastInvalidErrMessage);
+                Assert.True(Convert.ToInt32(row["midx"]) > 0);
+            }
+
+            // SetStartSerial: next serial of 6 digits, highest book of 3 digits, per office and year
+            Assert.Equal("000008", tax.GetNextCode(" ocode = 901 and writedate like '2026%'", "taxsn", 6));
+            Assert.Equal("002", tax.GetMaxCode(" ocode = 901 and writedate like '2026%'", "bookno1", 3));
+            // a year with no invoice: the screen starts book 001 when the highest book is 0
+            Assert.Equal("000001", tax.GetNextCode(" ocode = 901 and writedate like '2025%'", "taxsn", 6));
+            Assert.Equal("000", tax.GetMaxCode(" ocode = 901 and writedate like '2025%'", "bookno1", 3));
+
+            // a key out of the 1 ~ 1000000 range is refused before anything is written
+            DataRow bad = tax.GetNewRow(dt);
+            bad["midx"] = 0; bad["ocode"] = 901; bad["writedate"] = new DateTime(2026, 3, 9);
+            Assert.False(tax.InsertRow_Mast(bad));
+            Assert.Equal(TableBase.InvalidErrorType.RANGE, tax.LastInvalidErrCode);
+            Assert.Equal("2", m_db.ExecuteScalar("SELECT COUNT(*) FROM sale_tax_m WHERE ocode = 901"));
+        }
+
+        [Fact]
+        public void FreeFormInvoice_SavesMasterAndLines()
+        {
+            var mst = new SaleTaxMstTable(m_db);
+            var det = new SaleTaxDetTable(m_db);
+
+            DataTable dtM = EmptyTable("sale_tax_m");
+            DataRow m = mst.GetNewRow(dtM);
+            m["ocode"] = 902; m["ccode_o"] = 3; m["immd_yn"] = 1; m["tax_type"] = 1;
+            m["writedate"] = new DateTime(2026, 4, 1); m["remarks"] = "임의발행";
+            Assert.True(mst.InsertRow(m), mst.LastInvalidErrMessage);
+            int midx = Convert.ToInt32(m["midx"]);
+
+            DataTable dtD = EmptyTable("sale_tax_d");
+            DataRow d = det.GetNewRow(dtD);
+            d["midx"] = midx; d["dealdate"] = new DateTime(2026, 4, 1); d["pname"] = "엔진오일 교환";
+            d["qty"] = 2; d["price"] = 15000; d["sup_amt"] = 30000; d["vat"] = 3000;
+            Assert.True(det.InsertRow(d, null), det.LastInvalidErrMessage);
+
+            DataTable saved = m_db.GetDataTable("SELECT pname, sup_amt, vat FROM sale_tax_d WHERE midx = " + midx, true, false);
+            Assert.Single(saved.Rows);
+            Assert.Equal("엔진오일 교환", saved.Rows[0]["pname"]);
+            Assert.Equal(30000d, Convert.ToDouble(saved.Rows[0]["sup_amt"]));
+
+            // a line without an item name is refused
+            DataRow noName = det.GetNewRow(dtD);
+            noName["midx"] = midx; noName["pname"] = "";
+            Assert.False(det.InsertRow(noName, null));
+            Assert.Equal(TableBase.InvalidErrorType.REQUIRED, det.LastInvalidErrCode);
+        }
+
+        [Fact]
+        public void WorkOrder_SavesMasterAndItems()
+        {
+            var mst = new CarWorkOrdMstTable(m_db);
+            var det = new CarWorkOrdDetTable(m_db);
+
+            DataTable dtM = EmptyTable("car_workord_m");
+            DataRow m = mst.GetNewRow(dtM);
+            m["dealdate"] = new DateTime(2026, 5, 2); m["ocode"] = 903; m["ccode"] = 4; m["car_code"] = 40;
+            Assert.True(mst.InsertRow(m), mst.LastInvalidErrMessage);
+            int midx = Convert.ToInt32(m["midx"]);
+
+            DataTable dtD = EmptyTable("car_workord_d");
+            DataRow d = det.GetNewRow(dtD);
+            d["midx"] = midx; d["fname"] = "브레이크 패드"; d["sup_amt"] = 50000; d["vat"] = 5000; d["tot_amt"] = 55000;
+            Assert.True(det.InsertRow(d, null), det.LastInvalidErrMessage);
+            Assert.Equal("55000", m_db.ExecuteScalar("SELECT tot_amt FROM car_workord_d WHERE midx = " + midx));
+
+            // an order without a car is refused
+            DataRow noCar = mst.GetNewRow(dtM);
+            noCar["dealdate"] = new DateTime(2026, 5, 2); noCar["ocode"] = 903; noCar["car_code"] = DBNull.Value;
+            Assert.False(mst.InsertRow(noCar));
+            Assert.Equal("car_code", mst.LastInvalidErrField);
+        }
+
+        [Fact]
+        public void Estimate_SavesMasterAndItems()
+        {
+            var mst = new CarEstimateMstTable(m_db);
+            var det = new CarEstimateDetTable(m_db);
+
+            DataTable dtM = EmptyTable("car_estimate_m");
+            DataRow m = mst.GetNewRow(dtM);
+            m["estidate"] = new DateTime(2026, 6, 3); m["ocode"] = 904; m["ccode"] = 5; m["car_code"] = 50; m["title"] = "판금 견적";
+            Assert.True(mst.InsertRow(m), mst.LastInvalidErrMessage);
+            int midx = Convert.ToInt32(m["midx"]);
+
+            DataTable dtD = EmptyTable("car_estimate_d");
+            DataRow d = det.GetNewRow(dtD);
+            d["midx"] = midx; d["fname"] = "앞범퍼 도장"; d["sup_amt"] = 200000; d["vat"] = 20000; d["tot_amt"] = 220000;
+            Assert.True(det.InsertRow(d, null), det.LastInvalidErrMessage);
+            Assert.Equal("앞범퍼 도장", m_db.ExecuteScalar("SELECT fname FROM car_estimate_d WHERE midx = " + midx));
+
+            // an estimate without a date is refused
+            DataRow noDate = mst.GetNewRow(dtM);
+            noDate["estidate"] = DBNull.Value; noDate["ocode"] = 904; noDate["car_code"] = 50;
+            Assert.False(mst.InsertRow(noDate));
+            Assert.Equal("estidate", mst.LastInvalidErrField);
+        }
+
+        [Fact]
+        public void WorkReceipt_BalanceIsSalesLessReceipts()
+        {
+            GVar.Db = m_db;
+            m_db.ExecuteNonQuery("INSERT INTO sale_m (midx, ccode, ocode, dealdate) VALUES (9051, 905, 1, '2026-07-01')");
+            m_db.ExecuteNonQuery("INSERT INTO sale_d (midx, seq, dealdate, tot_amt) VALUES (9051, 1, '2026-07-01', 110000)");
+            m_db.ExecuteNonQuery("INSERT INTO sale_d_prod (midx, seq, subseq, tot_amt) VALUES (9051, 1, 1, 22000)");
+            m_db.ExecuteNonQuery("INSERT INTO receive (ccode, dealdate, total) VALUES (905, '2026-07-02', 30000)");
+
+            // labour 110000 + parts 22000 - received 30000
+            Assert.Equal(102000d, CustomersTable.GetCurnBalance(m_db, 905, BizMode.SALE, new DateTime(2026, 7, 31)));
+            // before the receipt only the sale counts
+            Assert.Equal(132000d, CustomersTable.GetCurnBalance(m_db, 905, BizMode.SALE, new DateTime(2026, 7, 1)));
+            // BOTH is no side of the books: no balance
+            Assert.Equal(0d, CustomersTable.GetCurnBalance(m_db, 905, BizMode.BOTH, new DateTime(2026, 7, 31)));
+        }
+    }
+}
