@@ -1051,7 +1051,7 @@ namespace Fenvonix
                 return false;
             }
 
-            if(m_dbObject.DeleteRow_Biz(_nidx, bSave_DealType:false, m_BizMode: m_BizMode, bDeleteB_Log:true, _b_logcode: _b_logcode) == false)
+            if(m_dbObject.DeleteRow_Biz(_nidx, false, m_BizMode, true, _b_logcode) == false)
             {
                 return false;
             }
@@ -1130,7 +1130,7 @@ namespace Fenvonix
                 return false;
             }
             // 삭제처리결과            
-            if (m_dbObject.DeleteRow_Biz(sNidx, bSave_DealType: false, m_BizMode: m_BizMode, bDeleteB_Log: true, _b_logcode: b_logcode) == false)
+            if (m_dbObject.DeleteRow_Biz(sNidx, false, m_BizMode, true, b_logcode) == false)
             {
                 return false;
             }
@@ -1192,7 +1192,7 @@ namespace Fenvonix
             }
 
             // 2. 오프셋 거래면 입금 삭제시 출금(수금)까지 삭제한다. =======
-            if (m_dbObject.DeleteRow_Biz(sNidx.ToString(), bSave_DealType: false, m_BizMode: BizMode.SALE, bDeleteB_Log: true, _b_logcode: 0) == false)
+            if (m_dbObject.DeleteRow_Biz(sNidx.ToString(), false, BizMode.SALE, true, 0) == false)
             {
                 return false;
             }
@@ -1212,7 +1212,7 @@ namespace Fenvonix
                 return false;
             }
             //입금 오프셋(출금) 자료 삭제
-            if (m_dbObject.DeleteRow_Biz(_nSearchIdx.ToString(), bSave_DealType: false, m_BizMode: BizMode.BUY, bDeleteB_Log: false, _b_logcode: 0) == false)
+            if (m_dbObject.DeleteRow_Biz(_nSearchIdx.ToString(), false, BizMode.BUY, false, 0) == false)
             {
                 return false;
             }

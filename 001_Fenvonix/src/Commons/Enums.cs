@@ -293,3 +293,41 @@ namespace Fenvonix.Modules
         상계 = 4
     }
 }
+
+namespace Fenvonix
+{
+    /// <summary>
+    /// 거래처구분 (customers.biztype): 1 판매, 2 매입정비, 3 매입
+    /// </summary>
+    public enum CustomersType
+    {
+        PURCHASE_AS = 2
+    }
+
+    /// <summary>
+    /// 코드사전 분류 (code_dictionary.cate_code): 8 예약경로
+    /// </summary>
+    public enum CodeHelpID
+    {
+        RESERV_ROUTE_TYPE_INPUT = 8
+    }
+
+    /// <summary>
+    /// ModSMSLink.GetSMSMessage 의 문구 종류: 0 예약접수, 1 정비완료
+    /// </summary>
+    public enum SMS_SEND_MESSAGE_TYPE
+    {
+        RESERVATION = 0
+    }
+}
+
+namespace Fenvonix.DbObject
+{
+    /// <summary>
+    /// 수령/지급의 거래 구분 (receive/payment.dealtype): 4 상계
+    /// </summary>
+    public enum TaxTypeAddRow
+    {
+        상계 = 4
+    }
+}

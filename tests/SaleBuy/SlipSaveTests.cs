@@ -1,0 +1,124 @@
+using System;
+using System.Data;
+using Fenvonix.DbObject;
+using Fenvonix.Tests.BaseRegistration;
+using Xunit;
+using ZalneVia.DB;
+
+namespace Fenvonix.Tests.SaleBuy
+{
+    /// <summary>
+    /// 정비등록 (SaleSaveUC) and 매입등록 (BuySaveUC): a new line first saves its slip (SaleMstTable.IsValidInput +
+    /// InsertRow, which numbers the slip), then the line itself (SaleDetTable.IsValidInput + InsertRow) under it.
+    /// </summary>
+    [Collection(TestDb.Collection)]
+    public class SlipSaveTests
+    {
+        private readonly Database m_db;
+
+        public SlipSaveTests(TestDb _testDb)
+        {
+            m_db = _testDb.Db;
+        }
+
+        /// <summary>The slip row as the screen's AssignMasterData fills it, for customer 1 in office 1.</summary>
+        private DataRow NewSlip(SaleMstTable _dbMst, string _table, DateTime _dealdate)
+        {
+            DataRow mst = _dbMst.GetNewRow(m_db.GetDataTable("SELECT * FROM " + _table + " WHERE midx = -1"));
+            mst["dealdate"] = _dealdate;
+            mst["ccode"] = 1;
+            mst["ocode"] = 1;
+            mst["input_type"] = 1;
+            mst["data_creator"] = 1;
+            mst["data_updater"] = 1;
+            return mst;
+        }
+
+        [Fact]
+        public void SaleSavesSlipAndFixLine()
+        {
+            FenvonixEnv.Login(m_db);
+            var dbMst = new SaleMstTable(m_db, BizMode.SALE);
+            var dbDet = new SaleDetTable(m_db, BizMode.SALE);
+
+            DataRow mst = NewSlip(dbMst, "sale_m", new DateTime(2026, 3, 15));
+            mst["km"] = 12000;
+            mst["charge_code"] = 1;
+            mst["car_number"] = "12가3456";
+
+            // the slip needs its car
+            mst["car_code"] = DBNull.Value;
+            Assert.False(dbMst.IsValidInput(SaveMode.ADDNEW, mst));
+            Assert.Equal("car_code", dbMst.LastInvalidErrField);
+
+            mst["car_code"] = 1;
+            Assert.True(dbMst.IsValidInput(SaveMode.ADDNEW, mst));
+            Assert.True(dbMst.InsertRow(mst, true));
+            int midx = (int)mst["midx"];
+            Assert.Equal("260315000101", m_db.ExecuteScalar("SELECT dealnum FROM sale_m WHERE midx = " + midx));
+
+            DataRow det = dbDet.GetNewRow(m_db.GetDataTable("SELECT * FROM sale_d WHERE midx = -1"), -1);
+            det["midx"] = midx;
+            det["input_type"] = 1;
+            det["fname"] = "엔진오일 교환";
+            det["tax_type"] = 1;
+            det["price"] = 30000.0;
+            det["sup_amt"] = 27273.0;
+            det["vat"] = 2727.0;
+            det["tot_amt"] = 30000.0;
+            det["charge_code"] = 1;
+            det["data_creator"] = 1;
+            det["data_updater"] = 1;
+
+            // a fix line needs its fix code
+            det["fcode"] = DBNull.Value;
+            Assert.False(dbDet.IsValidInput(SaveMode.ADDNEW, det));
+            Assert.Equal("fcode", dbDet.LastInvalidErrField);
+
+            det["fcode"] = 1;
+            Assert.True(dbDet.IsValidInput(SaveMode.ADDNEW, det));
+            Assert.True(((TableBase)dbDet).InsertRow(det, mst, true, false));
+            Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM sale_d WHERE midx = " + midx + " AND fname = '엔진오일 교환'"));
+        }
+
+        [Fact]
+        public void BuySavesSlipAndPartLine()
+        {
+            FenvonixEnv.Login(m_db);
+            var dbMst = new SaleMstTable(m_db, BizMode.BUY);
+            var dbDet = new SaleDetTable(m_db, BizMode.BUY);
+
+            DataRow mst = NewSlip(dbMst, "buy_m", new DateTime(2026, 3, 16));
+            Assert.True(dbMst.IsValidInput(SaveMode.ADDNEW, mst));
+            Assert.True(dbMst.InsertRow(mst, true));
+            int midx = (int)mst["midx"];
+            Assert.Equal("260316000101", m_db.ExecuteScalar("SELECT dealnum FROM buy_m WHERE midx = " + midx));
+
+            DataRow det = dbDet.GetNewRow(m_db.GetDataTable("SELECT * FROM buy_d WHERE midx = -1"), -1);
+            det["midx"] = midx;
+            det["input_type"] = 1;
+            det["pcode"] = 1;
+            det["pname"] = "엔진오일";
+            det["qty"] = 2.0;
+            det["scode"] = 1;
+            det["tax_type"] = 1;
+            det["price"] = 10000.0;
+            det["sup_amt"] = 18182.0;
+            det["vat"] = 1818.0;
+            det["tot_amt"] = 20000.0;
+            det["charge_code"] = 1;
+            det["data_creator"] = 1;
+            det["data_updater"] = 1;
+
+            // a return line takes a negative quantity only
+            det["slip_type"] = (int)SaleType.Return;
+            Assert.False(dbDet.IsValidInput(SaveMode.ADDNEW, det));
+            Assert.Equal(TableBase.InvalidErrorType.BUSINESS_RULE_ERR, dbDet.LastInvalidErrCode);
+
+            det["slip_type"] = (int)SaleType.Normal;
+            Assert.True(dbDet.IsValidInput(SaveMode.ADDNEW, det));
+            Assert.True(((TableBase)dbDet).InsertRow(det, mst, true, false));
+            Assert.Equal("2", m_db.ExecuteScalar("SELECT qty FROM buy_d WHERE midx = " + midx + " AND pname = '엔진오일'"));
+        }
+    }
+}
