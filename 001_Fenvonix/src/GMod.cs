@@ -480,7 +480,7 @@ namespace Fenvonix
         }
 
         // DB -> Double
-        public static double ConvertDbToDouble(object _value)
+        public static double ConvertDbToDouble(this object _value)
         {
             // Expects a boxed double. A DB value of another numeric type throws on the unbox.
             return (_value == null || _value == DBNull.Value) ? default(double) : (double)_value;

@@ -1,6 +1,7 @@
 // Compiled once 001_Fenvonix builds: tests/Fenvonix.Tests.csproj then references ../001_Fenvonix/Fenvonix.csproj and defines FENVONIX_CORE.
 #if FENVONIX_CORE
 using Fenvonix.DbObject;
+using Fenvonix.Tests.BaseRegistration;
 using Xunit;
 using ZalneVia.DB;
 
@@ -24,7 +25,7 @@ namespace Fenvonix.Tests.Addon
         public void StoredKeyWithAnotherNumber_LeavesTheAddonOff()
         {
             m_db.ExecuteNonQuery("DELETE FROM options");
-            AddonEnv.Login(m_db);
+            FenvonixEnv.Login(m_db);
             Assert.True(GVar.ConfigDB.SetValue("addon_포인트관리", "123456"));
 
             var options = new Options(m_db);

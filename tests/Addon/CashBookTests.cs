@@ -3,6 +3,7 @@
 using System;
 using System.Data;
 using Fenvonix.DbObject;
+using Fenvonix.Tests.BaseRegistration;
 using Xunit;
 using ZalneVia.DB;
 
@@ -55,7 +56,7 @@ namespace Fenvonix.Tests.Addon
         [Fact]
         public void EntriesOnAnAccount_MakeTheBalance_TwinNameUnchangedEditAndUsedAccountRefused()
         {
-            AddonEnv.Login(m_db);
+            FenvonixEnv.Login(m_db);
             var accounts = new CashBookAccountsTable(m_db);
             DataTable dtAcc = m_db.GetDataTable("SELECT * FROM cashbook_accounts WHERE code = -1");
             DataRow acc = NewAccount(accounts, dtAcc, "소모품비");

@@ -3,6 +3,7 @@
 using System;
 using System.Data;
 using Fenvonix.DbObject;
+using Fenvonix.Tests.BaseRegistration;
 using Xunit;
 using ZalneVia.DB;
 
@@ -32,7 +33,7 @@ namespace Fenvonix.Tests.Addon
         public void DifferenceGoesOnTheBalance_NoCustomerOrBothSidesChangeNothing()
         {
             m_db.ExecuteNonQuery("DELETE FROM options");
-            AddonEnv.Login(m_db);
+            FenvonixEnv.Login(m_db);
             Assert.Equal("0000-00", Options.GetLastBeginMonth(m_db, DateTime.MinValue));
 
             m_db.ExecuteNonQuery("INSERT INTO customers (code, comp_name, cur_recvbl, cur_arrear) VALUES (931, '한빛카센터', 1000, 500)");

@@ -4,6 +4,7 @@ using System;
 using System.Data;
 using DevExpress.XtraScheduler;
 using Fenvonix.DbObject;
+using Fenvonix.Tests.BaseRegistration;
 using Xunit;
 using ZalneVia.DB;
 
@@ -26,7 +27,7 @@ namespace Fenvonix.Tests.Addon
         [Fact]
         public void SavesEditsAndDeletesAnAppointment_BadKeyRefused()
         {
-            AddonEnv.Login(m_db);
+            FenvonixEnv.Login(m_db);
             var table = new SchedulesTable(m_db);
 
             // what ScheduleSaveWindow.SyncAppointment puts on the appointment

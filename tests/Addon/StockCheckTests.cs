@@ -4,6 +4,7 @@ using System;
 using System.Data;
 using System.Linq;
 using Fenvonix.DbObject;
+using Fenvonix.Tests.BaseRegistration;
 using Xunit;
 using ZalneVia.DB;
 
@@ -26,7 +27,7 @@ namespace Fenvonix.Tests.Addon
         [Fact]
         public void SavesCountedQtyOncePerDay_UpdateRefusesBadKey()
         {
-            AddonEnv.Login(m_db);
+            FenvonixEnv.Login(m_db);
             var table = new StockCheckTable(m_db);
             // the screen's grid row: counted quantity and remark
             var grid = new DataTable();

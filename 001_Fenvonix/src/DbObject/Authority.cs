@@ -249,6 +249,13 @@ namespace Fenvonix.DbObject
             return CheckAuth(_authItemCode + "_" + _authItemSubCode, _authType, _defaultValue, _adminValue, _isShowMsg);
         }
         /// <summary>
+        /// 권한을 체크(단일코드, 조회/사용, 메세지 없음)
+        /// </summary>
+        public bool CheckAuth(string _authItemCode)
+        {
+            return CheckAuth(_authItemCode, AuthorityType.VIEW_OR_USE, false, true, false);
+        }
+        /// <summary>
         /// 매입가격 보기
         /// </summary>
         public bool IsShowBuyPrice

@@ -58,6 +58,14 @@ namespace Fenvonix.DbObject
         const string CAT_TABLE_PK = "code";
 
         const string LOG_TABLE_NAME = "product_log";
+
+        /// <summary>
+        /// 테이블명 (화면에서 쓰는 이름)
+        /// </summary>
+        public static class T
+        {
+            public const string TABLE_NAME_d = DET_TABLE_NAME;
+        }
         #endregion
 
         #region column관련 명칭 그룹

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Text;
 using System.Windows;
 using ZalneVia.DB;
@@ -17,6 +18,52 @@ namespace Fenvonix.DbObject {
         private const string DET_SEQ = "seq";
         private BizMode m_bizMode;
         public bool m_bChkNewRow = true;
+
+        /// <summary>
+        /// 필드명
+        /// </summary>
+        public static class Fields
+        {
+            public const string midx = MAST_CODE;
+            public const string seq = DET_SEQ;
+            public const string pcode = "pcode";
+            public const string pname = "pname";
+            public const string pnorm = "pnorm";
+            public const string qty = "qty";
+            public const string price = "price";
+            public const string sup_amt = "sup_amt";
+            public const string vat = "vat";
+            public const string dc = "dc";
+            public const string tot_amt = "tot_amt";
+            public const string tax_type = "tax_type";
+            public const string scode = "scode";
+            public const string charge_code = "charge_code";
+            public const string remarks = "remarks";
+            public const string taxno = "taxno";
+            public const string slip_type = "slip_type";
+            public const string input_type = "input_type";
+            public const string data_created = "data_created";
+            public const string data_creator = "data_creator";
+            public const string data_updated = "data_updated";
+            public const string data_updater = "data_updater";
+        }
+
+        /// <summary>
+        /// 저장된 행들 사이에 끼워 넣고 아직 저장하지 않은 빈 행(행삽입 중)이 있는지
+        /// </summary>
+        public bool IsExistEmptyRow(DataTable _dtTable)
+        {
+            return _dtTable.Rows.Cast<DataRow>().Any(r => r.RowState != DataRowState.Deleted && r.RowState != DataRowState.Detached && IsMidInsertedRow(r));
+        }
+
+        /// <summary>
+        /// 저장된 행들 사이에 끼워 넣고 아직 저장하지 않은 빈 행을 모두 지운다 (끝의 입력 행은 남는다)
+        /// </summary>
+        public void DeleteAllEmptyRows(DataTable _dtTable)
+        {
+            foreach (DataRow row in _dtTable.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted && r.RowState != DataRowState.Detached && IsMidInsertedRow(r)).ToList())
+                _dtTable.Rows.Remove(row);
+        }
 
         public SaleDetTable(Database _db, BizMode _bizMode)
             : base(_db, TABLE_NAMES[(int) _bizMode], MAST_CODE, true, DET_SEQ, true) {
@@ -1531,5 +1578,15 @@ namespace Fenvonix.DbObject {
         }
 
         #endregion
+    }
+
+    /// <summary>
+    /// 명세(sale_d/buy_d) 필드명
+    /// </summary>
+    internal static class DetColumn
+    {
+        public const string MIDX = SaleDetTable.Fields.midx;
+        public const string SEQ = SaleDetTable.Fields.seq;
+        public const string DATA_CREATED = SaleDetTable.Fields.data_created;
     }
 }

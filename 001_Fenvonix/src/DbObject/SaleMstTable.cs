@@ -28,6 +28,30 @@ namespace Fenvonix.DbObject
         private BizMode m_bizMode = BizMode.SALE;
 
         /// <summary>
+        /// 필드명
+        /// </summary>
+        public static class Fields
+        {
+            public const string midx = CODE_FIELD;
+            public const string dealdate = "dealdate";
+            public const string ccode = "ccode";
+            public const string ocode = "ocode";
+            public const string input_type = "input_type";
+            public const string remarks = "remarks";
+            public const string data_creator = "data_creator";
+            public const string data_updater = "data_updater";
+            public const string data_updater_name = "data_updater_name";
+        }
+
+        /// <summary>
+        /// 전표(_midx) 한 건을 담은 DataTable
+        /// </summary>
+        public DataTable GetDataTable(string _midx)
+        {
+            return m_db.GetDataRow(TableName, KeyField, _midx, false)?.Table;
+        }
+
+        /// <summary>
         /// The base constructor needs the table name before the fields are set, so it reads
         /// TABLE_NAMES directly; this is why that array is static and the other two are not.
         /// </summary>

@@ -53,6 +53,10 @@ namespace Fenvonix.DbObject
         {
             public const string midx = "midx";
             public const string seq = "seq";
+            public const string code = "code";
+            public const string name = "name";
+            public const string buyprice = "buyprice";
+            public const string saleprice = "saleprice";
         }
 
         /// <summary>

@@ -17,12 +17,12 @@ namespace Fenvonix.Modules
             return new DateTime(_date.Year, _date.Month, DateTime.DaysInMonth(_date.Year, _date.Month));
         }
 
-        public static string FirstDayOfMonthToString(DateTime _date)
+        public static string FirstDayOfMonthToString(this DateTime _date)
         {
             return FirstDayOfMonth(_date).ToString("yyyy-MM-dd");
         }
 
-        public static string LastDayOfMonthToString(DateTime _date)
+        public static string LastDayOfMonthToString(this DateTime _date)
         {
             return LastDayOfMonth(_date).ToString("yyyy-MM-dd");
         }
@@ -30,7 +30,7 @@ namespace Fenvonix.Modules
         /// <summary>
         /// 날짜를 "yyyy-MM-dd" 문자열로. 날짜가 아니면 값 그대로의 문자열 (null 이면 빈 문자열)
         /// </summary>
-        public static string GetDate(object _value)
+        public static string GetDate(this object _value)
         {
             if (_value == null || _value == DBNull.Value) return string.Empty;
             if (_value is DateTime) return ((DateTime)_value).ToString("yyyy-MM-dd");
