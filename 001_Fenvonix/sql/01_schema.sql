@@ -1066,7 +1066,7 @@ CREATE TABLE `employees` (
   `joindate` DATE NULL DEFAULT NULL,
   `leavedate` DATE NULL DEFAULT NULL,
   `login_id` VARCHAR(100) NULL DEFAULT '',
-  `login_passwd` INT NULL DEFAULT 0,
+  `login_passwd` VARCHAR(100) NULL DEFAULT NULL,
   `name` VARCHAR(100) NULL DEFAULT '',
   `ocode` INT NULL DEFAULT 0,
   `rejoindate` DATE NULL DEFAULT NULL,
@@ -1124,12 +1124,9 @@ CREATE TABLE `fix_preset_m` (
   `data_updated` DATETIME NULL DEFAULT NULL,
   `data_updater` INT NULL DEFAULT 0,
   `fix_cate_code` INT NULL DEFAULT 0,
-  `fix_time` INT NULL DEFAULT 0,
   `hidden` TINYINT(1) NULL DEFAULT 0,
   `name` VARCHAR(100) NULL DEFAULT '',
-  `price` DOUBLE NULL DEFAULT 0,
   `remarks` TEXT NULL DEFAULT '',
-  `tax_type` INT NULL DEFAULT 0,
   PRIMARY KEY (`code`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

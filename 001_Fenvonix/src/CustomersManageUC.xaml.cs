@@ -242,19 +242,7 @@ namespace Fenvonix
         private void btnExcel_Click(object sender, RoutedEventArgs e)
         {
             GMod.ExportToExcel(
-                  sender: this.dataGrid1
-                , dlg_ask: false
-                , _title: ""
-                , _HeaderAndSummaryUseColumnChooseVisible: false
-                , _autoWidth: false
-                , _hideDefaultVisibleFalseColumns: false
-                , _remove_fixed_group: true
-                , _merge_dst_line: false
-                , _match_view_width: false
-                , _optmz: ""
-                , _optmz_title: ""
-                , _split: false
-                , _splitAcc: null
+                  _dataGrid: this.dataGrid1
             );
         }
 

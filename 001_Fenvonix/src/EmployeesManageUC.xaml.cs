@@ -244,8 +244,7 @@ namespace Fenvonix
             GMod.ExportToExcel
             (
                 dataGrid1,
-                false,
-                reorderVisibleIndices: true
+                false
             );
         }
 

@@ -134,6 +134,7 @@ namespace Fenvonix
             return true;
         }
 
+        public static class UserCfgType { public const int ITEM = (int)ConfigType.Integrated; }
         public static IConfigManager GetUserConfig(string _formName, int _configType = (int)ConfigType.Integrated)
         {
             switch (_configType)

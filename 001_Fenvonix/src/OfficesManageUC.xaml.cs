@@ -109,7 +109,7 @@ namespace Fenvonix
         {
             // The permission check runs after rendering, not in Loaded. A user without permission
             // sees the screen close before any query runs.
-            if (GVar.Auth.CheckAuth(this.GetType().Name, AuthorityType.VIEW_OR_USE, useErrMsg: true, showErrMsg: true) == false) { Close(); return; }
+            if (GVar.Auth.CheckAuth(this.GetType().Name, AuthorityType.VIEW_OR_USE, _isShowMsg: true) == false) { Close(); return; }
 
             // 전체 자료수 가져오기
             m_countAll = GVar.Db.GetRowCount(m_dbObject.TableName);

@@ -1455,7 +1455,7 @@ namespace Fenvonix
 
 		private void btnPrint_Click(object sender, RoutedEventArgs e)
 		{
-			if (!GVar.Auth.GetValue("(GV)PrintYn"))
+			if (!GVar.Auth.GetValue("(GV)PrintYn", AuthorityType.VIEW_OR_USE))
 			{
 				MsgBox.ShowInformation("[인쇄] 권한이 없습니다.\n프로그램 관리자에게 사용권한에 대해 문의바랍니다.");
 				return;

@@ -264,7 +264,7 @@ namespace Fenvonix
         private void Window_ContentRendered(object sender, EventArgs e)
         {
             if (!GVar.Auth.CheckAuth(this.GetType().Name, AuthorityType.VIEW_OR_USE,
-                getSummaryErrorArea: true))
+                _isShowMsg: true))
             {
                 this.Close();
                 return;

@@ -1,5 +1,3 @@
-// Compiled once 001_Fenvonix builds: tests/Fenvonix.Tests.csproj then references ../001_Fenvonix/Fenvonix.csproj and defines FENVONIX_CORE.
-#if FENVONIX_CORE
 using System;
 using System.Data;
 using Fenvonix.DbObject;
@@ -90,4 +88,3 @@ namespace Fenvonix.Tests.Addon
         }
     }
 }
-#endif

@@ -61,7 +61,7 @@ namespace Fenvonix.Tests.BaseRegistration
             Assert.Equal(deptcode, saved["deptcode"]);
             // the password is stored hashed and never read back into the edit row
             Assert.Equal(string.Empty, saved["login_passwd"]);
-            Assert.Equal(ZalneVia.Crypto.GetSHA256Hash("pw1234"), saved["chkpasswd"]);
+            Assert.Equal(global::ZalneVia.Crypto.GetSHA256Hash("pw1234"), saved["chkpasswd"]);
         }
     }
 }

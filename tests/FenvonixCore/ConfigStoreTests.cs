@@ -1,5 +1,3 @@
-// Compiled once 001_Fenvonix builds: tests/Fenvonix.Tests.csproj then references ../001_Fenvonix/Fenvonix.csproj and defines FENVONIX_CORE.
-#if FENVONIX_CORE
 using System;
 using Fenvonix.Modules;
 using Xunit;
@@ -71,7 +69,7 @@ namespace Fenvonix.Tests.FenvonixCore
             // the layout is stored zipped in base64 and a fresh store of that user and menu unzips it
             string stored = db.ExecuteScalar("SELECT layout_xml FROM user_grid_config WHERE " + where + " AND grid_name = 'dataGrid1'");
             Assert.NotEqual(layout, stored);
-            Assert.Equal(layout, ZalneVia.CompressUtil.UnZipFromBase64String(stored));
+            Assert.Equal(layout, global::ZalneVia.CompressUtil.UnZipFromBase64String(stored));
             db.ExecuteNonQuery(string.Format("INSERT INTO user_grid_config (user_code, menu_name, grid_name, layout_xml) SELECT {0}, menu_name, grid_name, layout_xml FROM user_grid_config WHERE {1}", user + 1, where));
             Assert.Equal(layout, new UserGridConfig(db, user + 1, "ProductManageUC").GetValue("dataGrid1", ""));
 
@@ -80,4 +78,3 @@ namespace Fenvonix.Tests.FenvonixCore
         }
     }
 }
-#endif

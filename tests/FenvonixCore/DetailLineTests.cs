@@ -1,5 +1,3 @@
-// Compiled once 001_Fenvonix builds: tests/Fenvonix.Tests.csproj then references ../001_Fenvonix/Fenvonix.csproj and defines FENVONIX_CORE.
-#if FENVONIX_CORE
 using System.Data;
 using System.Linq;
 using Fenvonix.DbObject;
@@ -63,4 +61,3 @@ namespace Fenvonix.Tests.FenvonixCore
         }
     }
 }
-#endif

@@ -1,5 +1,3 @@
-// Compiled once 001_Fenvonix builds: tests/Fenvonix.Tests.csproj then references ../001_Fenvonix/Fenvonix.csproj and defines FENVONIX_CORE.
-#if FENVONIX_CORE
 using Fenvonix.DbObject;
 using Fenvonix.Modules;
 using Xunit;
@@ -162,4 +160,3 @@ namespace Fenvonix.Tests.FenvonixCore
         }
     }
 }
-#endif

@@ -1,8 +1,8 @@
-// Compiled once 001_Fenvonix builds: tests/Fenvonix.Tests.csproj then references ../001_Fenvonix/Fenvonix.csproj and defines FENVONIX_CORE.
-#if FENVONIX_CORE
 using System;
 using System.Linq;
 using Fenvonix.DbObject;
+using global::ZalneVia;
+using global::ZalneVia.DB;
 using Xunit;
 
 namespace Fenvonix.Tests.Start
@@ -13,16 +13,32 @@ namespace Fenvonix.Tests.Start
     /// (GMod.LoadLoginUserInfo) and the user log written at login and logout (GMod.WriteUserLog).
     /// </summary>
     [Collection(TestDb.Collection)]
-    public class StartTests
+    public class StartTests : IDisposable
     {
         private readonly TestDb m_testDb;
+        // the program's globals as the other tests of the collection left them; put back afterwards
+        private readonly Database m_db = GVar.Db;
+        private readonly LoginUserInfo m_loginUser = GVar.LoginUser;
+        private readonly Options m_configDB = GVar.ConfigDB;
+        private readonly IConfigManager m_configPC = GVar.ConfigPC;
+        private readonly IConfigManager m_configEmail = GVar.ConfigEmail;
+        private readonly Authority m_auth = GVar.Auth;
 
         public StartTests(TestDb testDb)
         {
             m_testDb = testDb;
             GVar.Db = testDb.Db;
             GVar.LoginUser = null;
-            GVar.ConfigDB = null;
+        }
+
+        public void Dispose()
+        {
+            GVar.Db = m_db;
+            GVar.LoginUser = m_loginUser;
+            GVar.ConfigDB = m_configDB;
+            GVar.ConfigPC = m_configPC;
+            GVar.ConfigEmail = m_configEmail;
+            GVar.Auth = m_auth;
         }
 
         private static string Unique(string _name)
@@ -131,4 +147,3 @@ namespace Fenvonix.Tests.Start
         }
     }
 }
-#endif

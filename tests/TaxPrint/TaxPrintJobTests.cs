@@ -32,15 +32,8 @@ namespace Fenvonix.Tests.TaxPrint
         public void TaxInvoice_StartSerialFollowsTheOfficeAndYear()
         {
             var tax = new SaleTaxTable(m_db);
-            DataTable dt = EmptyTable("sale_tax_m");
-            foreach (int sn in new[] { 5, 7 })
-            {
-                DataRow row = tax.GetNewRow(dt);
-                row["ocode"] = 901; row["taxsn"] = sn; row["bookno1"] = 2; row["bookno2"] = sn;
-                row["ccode_o"] = 1; row["writedate"] = new DateTime(2026, 3, sn);
-                Assert.True(tax.InsertRow_Mast(row), tax.LastInvalidErrMessage);
-                Assert.True(Convert.ToInt32(row["midx"]) > 0);
-            }
+            // two invoices issued by the screen (PrnTaxNO_Single writes sale_tax_m with its own INSERT)
+            m_db.ExecuteNonQuery("INSERT INTO sale_tax_m (ocode, taxsn, bookno1, bookno2, ccode_o, writedate) VALUES (901, 5, 2, 5, 1, '2026-03-05'), (901, 7, 2, 7, 1, '2026-03-07')");
 
             // SetStartSerial: next serial of 6 digits, highest book of 3 digits, per office and year
             Assert.Equal("000008", tax.GetNextCode(" ocode = 901 and writedate like '2026%'", "taxsn", 6));
@@ -50,7 +43,7 @@ namespace Fenvonix.Tests.TaxPrint
             Assert.Equal("000", tax.GetMaxCode(" ocode = 901 and writedate like '2025%'", "bookno1", 3));
 
             // a key out of the 1 ~ 1000000 range is refused before anything is written
-            DataRow bad = tax.GetNewRow(dt);
+            DataRow bad = tax.GetNewRow(EmptyTable("sale_tax_m"));
             bad["midx"] = 0; bad["ocode"] = 901; bad["writedate"] = new DateTime(2026, 3, 9);
             Assert.False(tax.InsertRow_Mast(bad));
             Assert.Equal(TableBase.InvalidErrorType.RANGE, tax.LastInvalidErrCode);

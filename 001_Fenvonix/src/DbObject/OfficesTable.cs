@@ -481,6 +481,8 @@ namespace Fenvonix.DbObject
 		{
 			NONE = 0
 		}
+		public enum OfficeType { DIRECT_OFFICE = 1 }
+		public enum Division { ALL = 0, HQ = 1 }
 
 		public static Modules.FillComboBoxUtil.FillComboBoxData GetFillComboBoxData(bool _isFillHiddenData = false, int _iType = 0)
 		{

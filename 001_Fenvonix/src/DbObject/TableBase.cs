@@ -578,7 +578,9 @@ namespace Fenvonix.DbObject
                 if (used > next) break;
                 next++;
             }
-            return next <= _maxCode ? next : 0;
+            if (next > _maxCode) return 0;
+            if (_dtRow != null && _dtRow.Table.Columns.Contains(KeyField)) _dtRow[KeyField] = next;  // 저장된 행이 새 코드를 갖는다 (저장창이 Code 로 읽음)
+            return next;
         }
 
         #endregion
