@@ -42,12 +42,12 @@ namespace Fenvonix.Tests.TaxPrint
             Assert.Equal("000001", tax.GetNextCode(" ocode = 901 and writedate like '2025%'", "taxsn", 6));
             Assert.Equal("000", tax.GetMaxCode(" ocode = 901 and writedate like '2025%'", "bookno1", 3));
 
-            // a key out of the 1 ~ 1000000 range is refused before anything is written
-            DataRow bad = tax.GetNewRow(EmptyTable("sale_tax_m"));
-            bad["midx"] = 0; bad["ocode"] = 901; bad["writedate"] = new DateTime(2026, 3, 9);
-            Assert.False(tax.InsertRow_Mast(bad));
-            Assert.Equal(TableBase.InvalidErrorType.RANGE, tax.LastInvalidErrCode);
-            Assert.Equal("2", m_db.ExecuteScalar("SELECT COUNT(*) FROM sale_tax_m WHERE ocode = 901"));
+            // issue numbers run inside the highest book (002 holds 5 and 7)
+            string inBook = " ocode = 901 and writedate like '2026%' and bookno1 = 2";
+            Assert.Equal("008", tax.GetNextCode(inBook, "bookno2", 3));
+            // a full book (issue 999) gives a 4-digit next issue, which the screen turns into book 003, issue 001
+            m_db.ExecuteNonQuery("INSERT INTO sale_tax_m (ocode, taxsn, bookno1, bookno2, ccode_o, writedate) VALUES (901, 8, 2, 999, 1, '2026-03-09')");
+            Assert.Equal("1000", tax.GetNextCode(inBook, "bookno2", 3));
         }
 
         [Fact]
@@ -60,25 +60,26 @@ namespace Fenvonix.Tests.TaxPrint
             DataRow m = mst.GetNewRow(dtM);
             m["ocode"] = 902; m["ccode_o"] = 3; m["immd_yn"] = 1; m["tax_type"] = 1;
             m["writedate"] = new DateTime(2026, 4, 1); m["remarks"] = "임의발행";
-            Assert.True(mst.InsertRow(m), mst.LastInvalidErrMessage);
+            Assert.True(mst.InsertRow(m, false), mst.LastInvalidErrMessage);
             int midx = Convert.ToInt32(m["midx"]);
 
             DataTable dtD = EmptyTable("sale_tax_d");
             DataRow d = det.GetNewRow(dtD);
             d["midx"] = midx; d["dealdate"] = new DateTime(2026, 4, 1); d["pname"] = "엔진오일 교환";
             d["qty"] = 2; d["price"] = 15000; d["sup_amt"] = 30000; d["vat"] = 3000;
-            Assert.True(det.InsertRow(d, null), det.LastInvalidErrMessage);
+            Assert.True(det.InsertRow(d, m, true, false), det.LastInvalidErrMessage);
 
             DataTable saved = m_db.GetDataTable("SELECT pname, sup_amt, vat FROM sale_tax_d WHERE midx = " + midx, true, false);
             Assert.Single(saved.Rows);
             Assert.Equal("엔진오일 교환", saved.Rows[0]["pname"]);
             Assert.Equal(30000d, Convert.ToDouble(saved.Rows[0]["sup_amt"]));
 
-            // a line without an item name is refused
-            DataRow noName = det.GetNewRow(dtD);
-            noName["midx"] = midx; noName["pname"] = "";
-            Assert.False(det.InsertRow(noName, null));
-            Assert.Equal(TableBase.InvalidErrorType.REQUIRED, det.LastInvalidErrCode);
+            // an invoice without a customer is refused (InsertMaster checks the master on insert)
+            DataRow noCust = mst.GetNewRow(dtM);
+            noCust["ocode"] = 902; noCust["ccode_o"] = DBNull.Value; noCust["writedate"] = new DateTime(2026, 4, 1);
+            Assert.False(mst.InsertRow(noCust, false));
+            Assert.Equal(TableBase.InvalidErrorType.REQUIRED, mst.LastInvalidErrCode);
+            Assert.Equal("ccode_o", mst.LastInvalidErrField);
         }
 
         [Fact]
