@@ -8,7 +8,7 @@ namespace Fenvonix.Modules
 {
     public static class ServerAddressUtil
     {
-        private const string phpUrl = "http://203.0.113.10/serverinfo/server-address-checker.php";
+        private static string phpUrl { get { return Properties.Settings.Default.ServerAddressCheckerUrl; } }
         private const string jsonFileName = "server_address_setting.json";
 
         private static JsonSerializerSettings jsonSerializerSetting;

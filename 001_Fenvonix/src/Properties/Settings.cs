@@ -483,5 +483,13 @@ namespace Fenvonix.Properties
             get { return ((int)(this["MainWindowBackgroundTileMode"])); }
             set { this["MainWindowBackgroundTileMode"] = value; }
         }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1/serverinfo/server-address-checker.php")]
+        public string ServerAddressCheckerUrl
+        {
+            get { return ((string)(this["ServerAddressCheckerUrl"])); }
+            set { this["ServerAddressCheckerUrl"] = value; }
+        }
     }
 }

@@ -92,7 +92,7 @@ namespace lorlano.Properties
         /// 서버주소 목록을 받아오는 url (ServerAddressUtil)
         /// </summary>
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://203.0.113.10/serverinfo/server-address-checker.php")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1/serverinfo/server-address-checker.php")]
         public string ServerAddressCheckerUrl
         {
             get { return ((string)(this["ServerAddressCheckerUrl"])); }
