@@ -135,7 +135,23 @@ namespace DevExpress.Xpf.Grid
             }
             ApplyFormat(view as TableView, grid, handle, column);
             if (column.CellStyle != null && column.CellStyle.TargetType != null && column.CellStyle.TargetType.IsInstanceOfType(this))
-                Style = column.CellStyle;
+            {
+                // A cell style binds as a cell template does: to the cell data (RowData.Row ...).
+                object content = Content;
+                DataTemplate template = ContentTemplate;
+                Content = null;
+                ContentTemplate = null;
+                Content = new ContentControl
+                {
+                    DataContext = new GridCellData(new RowData(row)),
+                    Style = column.CellStyle,
+                    Content = content,
+                    ContentTemplate = template,
+                    Focusable = false,
+                    VerticalContentAlignment = VerticalAlignment.Center,
+                    HorizontalContentAlignment = HorizontalAlignment.Stretch,
+                };
+            }
         }
 
         void ApplyFormat(TableView view, GridControl grid, int handle, GridColumn column)
