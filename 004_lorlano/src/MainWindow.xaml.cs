@@ -190,6 +190,7 @@ namespace lorlano
         //번호 가져오기: 상세 목록의 번호를 받는 사람에 더한다.
         private void DetailWindow_dtSendEvent(DataTable returnDt)
         {
+            if (returnDt == null) return; // 상세 목록 조회에 실패한 창은 표 없이 보낸다
             foreach (DataRow row in returnDt.Rows)
             {
                 m_recvDt.Rows.Add(row["RCV_NAME"], row["RCV_PHONE"]);

@@ -318,6 +318,14 @@ namespace MjWpfControls
             SubTotalRows.AddGrand(_dt, m_summaryRows, _labelField, _sumFields, _label);
         }
 
+        protected override void OnInitialized(EventArgs e)
+        {
+            base.OnInitialized(e);
+            // 열을 선언하지 않은 그리드는 자료의 열을 보인다(열을 선언한 그리드는 그대로).
+            if (Columns.Count == 0 && AutoGenerateColumns == AutoGenerateColumnsMode.None)
+                AutoGenerateColumns = AutoGenerateColumnsMode.AddNew;
+        }
+
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);
