@@ -9,7 +9,7 @@ using DevExpress.Xpf.Editors.Settings;
 
 namespace DevExpress.Xpf.Grid
 {
-    /// <summary>What a column's CellTemplate is given: its row (RowData.Row).</summary>
+    /// <summary>What a column's CellTemplate and CellStyle are given: its row (RowData.Row).</summary>
     public class GridCellData
     {
         internal GridCellData(RowData rowData)
