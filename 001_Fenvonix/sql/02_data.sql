@@ -4,8 +4,63 @@ INSERT INTO db_version (code, ver) VALUES ('main', 4);
 INSERT INTO db_version_history (code, ver, ver_name, worker_pc_name, data_created) VALUES ('main', 4, '26.04.29', '', NOW());
 -- The rows the code takes as given: authority groups 1 (administrator) and 2 (office administrator, see
 -- Authority.IsAdmin / IsOfficeAdmin; AuthorityPatch names them), and office 1 with storehouse 1 (the default
--- ocode and scode). Employees with a login are entered by the user.
+-- ocode and scode). The office list joins its category and its reservation setting: fix_setting 1 '기본 지정'
+-- is the one a new office takes (OfficesSaveWindow) and that can't be deleted (FixSettingTable), with the
+-- defaults of a new setting (FixSettingSaveWindow).
 INSERT INTO authority_user_group (code, name, data_created) VALUES (1, '관리자', NOW()), (2, '직원', NOW());
-INSERT INTO offices (code, name, comp_name, data_created) VALUES (1, '본사', '본사', NOW());
+INSERT INTO office_category (code, name, data_created) VALUES (1, '기본', NOW());
+INSERT INTO fix_setting (code, name, start_time, end_time, `interval`, day0, day1, day2, day3, day4, day5, day6, data_created)
+  VALUES (1, '기본 지정', '09:00', '18:00', 30, 0, 1, 1, 1, 1, 1, 1, NOW());
+INSERT INTO offices (code, name, comp_name, office_cate_code, fix_code, data_created) VALUES (1, '본사', '본사', 1, 1, NOW());
 INSERT INTO storehouses (code, name, data_created) VALUES (1, '기본창고', NOW());
 INSERT INTO office_x_storehouse (ocode, scode) VALUES (1, 1);
+-- First login (LoginWindow): ADMIN with an empty password, stored as EmployeesTable stores one
+-- (Crypto.GetSHA256Hash of the text, lower-case hex) and as LoginWindow.IsLoginOk compares it. Code 1 is the
+-- super user (EmployeesManageUC, ReserveSaveUC) that can't be deleted or imported over.
+INSERT INTO employees (code, name, login_id, login_passwd, ocode, scode, deptcode, auth_group_code, data_created)
+  VALUES (1, '관리자', 'ADMIN', 'e3b0c44298fc1c149afbf4c8996fb92427ae41e4649b934ca495991b7852b855', 1, 1, 0, 1, NOW());
+-- Code 0 rows, '(미지정)' as the add-ons name theirs: the employee of a customer saved with no 담당 (charge_code
+-- "0", CustomersSaveWindow; lists take code > 0), the department every office lists (DepartTable "OR s.code = 0"),
+-- the maker on top of the maker list (DbTables.Maker), and the first (default) customer categories. The lists
+-- join them, and user rows get codes from 1 (TableBase.GetNewCode).
+SET SESSION sql_mode = CONCAT(@@sql_mode, ',NO_AUTO_VALUE_ON_ZERO');
+INSERT INTO employees (code, name, ocode, scode, data_created) VALUES (0, '(미지정)', 1, 1, NOW());
+INSERT INTO depart (code, name, data_created) VALUES (0, '(미지정)', NOW());
+INSERT INTO product_maker (code, name, data_created) VALUES (0, '(미지정)', NOW());
+INSERT INTO customer_category (code, name, data_created) VALUES (0, '(미지정)', NOW());
+INSERT INTO customer_category2 (code, name) VALUES (0, '(미지정)');
+INSERT INTO customer_category3 (code, name) VALUES (0, '(미지정)');
+-- Codes the program keeps for itself, so user rows start after them: part 1 임의부품 and service item 1
+-- 임의정비 (left out of every list, not editable; the finders take them for an unregistered name), each in a
+-- category tree of its own under prefix 000 (a part or item sits in a level-2 category), and cash book account 2
+-- (매출 수금: left out of the list and balance when receipts and payments are shown with it).
+INSERT INTO product_category (code, parent_code, code2, name, lv, cate1_name, cate2_name, data_created) VALUES
+  (1, NULL, '000000000', '(미지정)', 0, '', '', NOW()),
+  (2, 1, '000001000', '(미지정)', 1, '(미지정)', '', NOW()),
+  (3, 2, '000001001', '(미지정)', 2, '(미지정)', '(미지정)', NOW());
+INSERT INTO product_m (code, name, prod_cate_code, tax_yn, data_created) VALUES (1, '임의부품', 3, 1, NOW());
+INSERT INTO product_d (pcode, ocode) VALUES (1, 1);
+INSERT INTO fix_category (code, parent_code, code2, name, lv, cate1_name, cate2_name, data_created) VALUES
+  (1, NULL, '000000000', '(미지정)', 0, '', '', NOW()),
+  (2, 1, '000001000', '(미지정)', 1, '(미지정)', '', NOW()),
+  (3, 2, '000001001', '(미지정)', 2, '(미지정)', '(미지정)', NOW());
+INSERT INTO fix_preset_m (code, name, fix_cate_code, data_created) VALUES (1, '임의정비', 3, NOW());
+INSERT INTO fix_preset_d (fcode, ocode, tax_type) VALUES (1, 1, 1);
+INSERT INTO cashbook_accounts (code, name, `section`, data_created) VALUES (2, '매출 수금', 1, NOW());
+-- code_dictionary: the values the code compares with, named as it names them. 4 과세구분 of parts and 5 of
+-- service items (TaxType), 6 결제방법 (ReceiveType; 5 and up are the user's own), 7 입력구분 (DataInputPath),
+-- 8 예약경로 (ReserveSaveUC), 13 매입 전표구분 (SaleType; 0 shows as GVar.BizModeTitle), 16 작업구분 (PState),
+-- 17 예약상태 (ReserveListReportUC), 20 국산/수입 (car_origin), 26 정비 전표구분 (SaleSaveUC).
+INSERT INTO code_dictionary (cate_code, code, name) VALUES
+  (4, 0, '면세'), (4, 1, '과세'), (4, 2, '영세'),
+  (5, 0, '면세'), (5, 1, '과세'),
+  (6, 0, '현금'), (6, 1, '카드'), (6, 2, '통장'), (6, 3, '어음'), (6, 4, '상계'),
+  (7, 1, '기본 입력'), (7, 2, '전표 이동'), (7, 3, '일자 변경'), (7, 4, '거래처 변경'), (7, 5, '전표 복사'),
+  (7, 6, '조회 화면에서 삭제'), (7, 7, '전표 합치기'), (7, 20, '세금계산서에서 자동 생성'), (7, 30, '예약(주문) 내보내기'),
+  (7, 31, '주문 상세 -> 정비'), (7, 32, '예약 상세 -> 정비'), (7, 33, '확정 -> 정비'), (7, 34, '확정 -> 접수'),
+  (8, 0, '정비예약'), (8, 1, '방문예약'),
+  (13, 0, '매입'), (13, 10, '반품'), (13, 11, '폐기'), (13, 12, '교환'), (13, 20, '무상(자재)'), (13, 21, '무상(주문부품)'), (13, 22, '무상(교체)'),
+  (16, 0, '일반'), (16, 1, '판금'), (16, 2, '교환'), (16, 3, '도색'), (16, 4, '수리'),
+  (17, 0, '신청'), (17, 1, '접수'), (17, 2, '정비중'), (17, 3, '정비완료'), (17, 4, '취소'),
+  (20, 0, '국산'), (20, 1, '수입'),
+  (26, 0, '정비중'), (26, 1, '정비완료');

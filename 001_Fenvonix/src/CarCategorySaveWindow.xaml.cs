@@ -428,9 +428,9 @@ namespace Fenvonix
             if (get_code == "0")
             {
                 // Top level: the largest first segment plus one, left-padded to 3 digits, followed
-                // by "000000". For example, the largest "004" gives "005000000". With an empty
-                // table the max is NULL, so code2 is left empty.
-                sQuery = " select concat(lpad(max(a.code2) + 1,3,0),'000000') as new_code2 from (";
+                // by "000000". For example, the largest "004" gives "005000000"; on an empty table,
+                // "001000000".
+                sQuery = " select concat(lpad(ifnull(max(a.code2), 0) + 1,3,0),'000000') as new_code2 from (";
                 sQuery += " select left(code2,3) as code2 from car_category";
                 sQuery += " group by left(code2,3)) as a";
 

@@ -403,9 +403,9 @@ namespace Fenvonix
             if (szlv == "0")
             {
                 // The new top-level code2 is one more than the highest three-digit prefix,
-                // zero-padded, followed by "000000". A prefix of "004" gives "005000000". With no
-                // rows, max is NULL and the result is NULL, so txtCode2_Total is left empty.
-                string strSql =  " select concat(lpad(max(a.code2) + 1,3,0),'000000') as new_code2 from (";
+                // zero-padded, followed by "000000". A prefix of "004" gives "005000000"; with no
+                // rows, "001000000".
+                string strSql =  " select concat(lpad(ifnull(max(a.code2), 0) + 1,3,0),'000000') as new_code2 from (";
                 strSql += " select left(code2,3) as code2 from fix_category";
                 strSql += " group by left(code2,3)) as a";
 

@@ -446,10 +446,10 @@ namespace Fenvonix
             if (lv == "0")
             {
                 // A top-level code2 is the next three-digit prefix followed by "000000". If the
-                // highest prefix is "004", the result is "005000000". lpad keeps the width at
+                // highest prefix is "004", the result is "005000000" (none: "001000000"). lpad keeps the width at
                 // three digits, so prefix 999 plus one gives four digits and breaks the 3+3+3
                 // layout.
-                strSql = " select concat(lpad(max(a.code2) + 1,3,0),'000000') as new_code2 from (";
+                strSql = " select concat(lpad(ifnull(max(a.code2), 0) + 1,3,0),'000000') as new_code2 from (";
                 strSql += " select left(code2,3) as code2 from product_category";
                 strSql += " group by left(code2,3)) as a";
 

@@ -32,7 +32,7 @@ namespace Fenvonix.Tests.Customers
             DataRow row = table.GetNewRow(dt);
             row["biztype"] = (int)_bizMode;
             row["comp_name"] = _name;
-            row["charge_code"] = 1;
+            row["charge_code"] = 0;   // no 담당: CustomersSaveWindow stores "0"
             row["data_creator"] = 1;
             row["data_updater"] = 1;
 
@@ -49,6 +49,10 @@ namespace Fenvonix.Tests.Customers
             Assert.Equal(6, row["code1"].ToString().Length);
             Assert.Equal(_name, m_db.ExecuteScalar(string.Format(
                 "SELECT comp_name FROM customers WHERE code = {0} AND biztype = {1}", code, (int)_bizMode)));
+
+            // and it opens again for editing (the load joins employees on charge_code)
+            Assert.True(table.LoadDataTable(out DataTable loaded, code));
+            Assert.Single(loaded.Rows);
         }
     }
 }

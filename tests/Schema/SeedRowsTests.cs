@@ -1,0 +1,70 @@
+using System;
+using System.Data;
+using Fenvonix.DbObject;
+using Fenvonix.Tests.BaseRegistration;
+using global::ZalneVia;
+using global::ZalneVia.DB;
+using Xunit;
+
+namespace Fenvonix.Tests.Schema
+{
+    /// <summary>
+    /// The rows of 001_Fenvonix/sql/02_data.sql that the jobs take as given on a fresh database:
+    /// the first login as ADMIN and the 결제방법 of receipts and payments.
+    /// </summary>
+    [Collection(TestDb.Collection)]
+    public class SeedRowsTests : IDisposable
+    {
+        private readonly Database m_db;
+        // the program's globals as the other tests of the collection left them; put back afterwards
+        private readonly Database m_prevDb = GVar.Db;
+        private readonly LoginUserInfo m_loginUser = GVar.LoginUser;
+        private readonly Options m_configDB = GVar.ConfigDB;
+        private readonly IConfigManager m_configPC = GVar.ConfigPC;
+        private readonly IConfigManager m_configEmail = GVar.ConfigEmail;
+        private readonly Authority m_auth = GVar.Auth;
+
+        public SeedRowsTests(TestDb _testDb)
+        {
+            m_db = _testDb.Db;
+        }
+
+        public void Dispose()
+        {
+            GVar.Db = m_prevDb;
+            GVar.LoginUser = m_loginUser;
+            GVar.ConfigDB = m_configDB;
+            GVar.ConfigPC = m_configPC;
+            GVar.ConfigEmail = m_configEmail;
+            GVar.Auth = m_auth;
+        }
+
+        [Fact]
+        public void FirstLogin_AdminWithEmptyPassword_IsTheAdministratorOfTheSeededOffice()
+        {
+            GVar.Db = m_db;
+            GVar.ConfigDB = new Options(m_db);
+            Assert.True(GVar.ConfigDB.LoadAllOptions());
+
+            // LoginWindow.IsLoginOk: ID "ADMIN", the password box left empty
+            string code = m_db.ExecuteScalar("SELECT e.code FROM employees e INNER JOIN offices o ON e.ocode = o.code"
+                + " WHERE e.hidden=0 AND o.hidden=0 AND e.login_id = 'ADMIN'"
+                + string.Format(" AND e.login_passwd = '{0}'", Crypto.GetSHA256Hash(string.Empty)));
+            Assert.Equal("1", code);
+
+            Assert.True(GMod.LoadLoginUserInfo(int.Parse(code)));
+            Assert.True(GVar.LoginUser.IsAdmin);
+            Assert.Equal(1, GVar.LoginUser.OfficeCode);
+            Assert.Equal(1, GVar.LoginUser.StoreHouseCode);
+        }
+
+        [Fact]
+        public void ReceiptDealTypes_ListCashCardAndBankbook()
+        {
+            // RecvPaySaveWindow fills cmbDealType from this, and IsValid parses its SelectedValue
+            DataTable items = FenvonixEnv.ComboItems(m_db, RecvPayTable.GetFillComboBoxData());
+            Assert.Equal(new[] { "0:현금", "1:카드", "2:통장" },
+                Array.ConvertAll(items.Select(), r => r["code"] + ":" + r["name"]));
+        }
+    }
+}
