@@ -8,8 +8,9 @@ using ZalneVia.DB;
 namespace Fenvonix.Tests.SaleBuy
 {
     /// <summary>
-    /// 정비등록 (SaleSaveUC) and 매입등록 (BuySaveUC): a new line first saves its slip (SaleMstTable.IsValidInput +
-    /// InsertRow, which numbers the slip), then the line itself (SaleDetTable.IsValidInput + InsertRow) under it.
+    /// 정비등록 (SaleSaveUC) and 매입등록 (BuySaveUC): the first line of a new slip (AddNewRow: SaleDetTable.GetNewRow)
+    /// has no slip yet (midx DBNull), so the screen first saves its slip (SaleMstTable.IsValidInput + InsertRow, which
+    /// numbers the slip), then the line itself (SaleDetTable.IsValidInput + InsertRow) under it.
     /// </summary>
     [Collection(TestDb.Collection)]
     public class SlipSaveTests
@@ -40,6 +41,8 @@ namespace Fenvonix.Tests.SaleBuy
             FenvonixEnv.Login(m_db);
             var dbMst = new SaleMstTable(m_db, BizMode.SALE);
             var dbDet = new SaleDetTable(m_db, BizMode.SALE);
+            DataRow det = dbDet.GetNewRow(m_db.GetDataTable("SELECT * FROM sale_d WHERE midx = -1"), -1);
+            Assert.Equal(DBNull.Value, det["midx"]);
 
             DataRow mst = NewSlip(dbMst, "sale_m", new DateTime(2026, 3, 15));
             mst["km"] = 12000;
@@ -57,8 +60,6 @@ namespace Fenvonix.Tests.SaleBuy
             int midx = (int)mst["midx"];
             Assert.Equal("260315000101", m_db.ExecuteScalar("SELECT dealnum FROM sale_m WHERE midx = " + midx));
 
-            DataRow det = dbDet.GetNewRow(m_db.GetDataTable("SELECT * FROM sale_d WHERE midx = -1"), -1);
-            det["midx"] = midx;
             det["input_type"] = 1;
             det["fname"] = "엔진오일 교환";
             det["tax_type"] = 1;
@@ -77,6 +78,13 @@ namespace Fenvonix.Tests.SaleBuy
 
             det["fcode"] = 1;
             Assert.True(dbDet.IsValidInput(SaveMode.ADDNEW, det));
+
+            // a line whose slip is not saved (or deleted meanwhile) is not saved, and the screen is told so
+            det["midx"] = 0;
+            Assert.False(((TableBase)dbDet).InsertRow(det, mst, true, false));
+            Assert.Equal("0", m_db.ExecuteScalar("SELECT COUNT(*) FROM sale_d WHERE midx = 0"));
+
+            det["midx"] = midx;
             Assert.True(((TableBase)dbDet).InsertRow(det, mst, true, false));
             Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM sale_d WHERE midx = " + midx + " AND fname = '엔진오일 교환'"));
         }
@@ -87,6 +95,8 @@ namespace Fenvonix.Tests.SaleBuy
             FenvonixEnv.Login(m_db);
             var dbMst = new SaleMstTable(m_db, BizMode.BUY);
             var dbDet = new SaleDetTable(m_db, BizMode.BUY);
+            DataRow det = dbDet.GetNewRow(m_db.GetDataTable("SELECT * FROM buy_d WHERE midx = -1"), -1);
+            Assert.Equal(DBNull.Value, det["midx"]);
 
             DataRow mst = NewSlip(dbMst, "buy_m", new DateTime(2026, 3, 16));
             Assert.True(dbMst.IsValidInput(SaveMode.ADDNEW, mst));
@@ -94,7 +104,6 @@ namespace Fenvonix.Tests.SaleBuy
             int midx = (int)mst["midx"];
             Assert.Equal("260316000101", m_db.ExecuteScalar("SELECT dealnum FROM buy_m WHERE midx = " + midx));
 
-            DataRow det = dbDet.GetNewRow(m_db.GetDataTable("SELECT * FROM buy_d WHERE midx = -1"), -1);
             det["midx"] = midx;
             det["input_type"] = 1;
             det["pcode"] = 1;

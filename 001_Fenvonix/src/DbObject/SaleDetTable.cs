@@ -130,8 +130,7 @@ namespace Fenvonix.DbObject {
         /// <summary>
         /// _parm is either the master DataRow itself or an object[] holding { master row, bool
         /// insertProd }. With the array form and a false flag, the preset part expansion is
-        /// skipped. The result of the sale or buy insert is ignored, so this method always returns
-        /// true.
+        /// skipped. It returns the result of the sale or buy insert.
         /// </summary>
         public override bool InsertRow(DataRow _dtRow, object _parm, bool _isCheckedValidity = false, bool _isCreatedTime = false) {
             DataRow dtRowMaster = null;
@@ -149,11 +148,10 @@ namespace Fenvonix.DbObject {
             }
 
             if (this.m_bizMode == BizMode.SALE) {
-                this.InsertRow_Sale(_dtRow, dtRowMaster, _isCheckedValidity, _isCreatedTime, _bInsertProd);
+                return this.InsertRow_Sale(_dtRow, dtRowMaster, _isCheckedValidity, _isCreatedTime, _bInsertProd);
             } else {
-                this.InsertRow_Buy(_dtRow, dtRowMaster, _isCheckedValidity, _isCreatedTime);
+                return this.InsertRow_Buy(_dtRow, dtRowMaster, _isCheckedValidity, _isCreatedTime);
             }
-            return true;
         }
 
         public bool InsertRow_Sale(DataRow _dtRow, object _parm, bool _isCheckedValidity = false, bool _isCreatedTime = false, bool _isInsertProd = true) {

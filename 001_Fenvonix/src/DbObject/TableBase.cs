@@ -160,18 +160,15 @@ namespace Fenvonix.DbObject
 
         /// <summary>
         /// 기본값을 채운 새 행을 _insertPos 위치(음수면 끝)에 추가한다.
-        /// 키가 하나면 키는 DBNull(저장할 때 GetNewCode 로 정함)이고,
+        /// 키(KeyField)는 DBNull(저장할 때 정함; 상세 테이블이면 아직 마스터가 없음)이고,
         /// 상세 테이블(KeyField2)이면 KeyField2 에 아직 저장되지 않았음을 뜻하는 음수 순번을 넣는다.
         /// </summary>
         public virtual DataRow GetNewRow(DataTable _dtTable, int _insertPos)
         {
             DataRow row = NewDefaultRow(_dtTable);
 
-            if (string.IsNullOrEmpty(KeyField2))
-            {
-                if (_dtTable.Columns.Contains(KeyField)) row[KeyField] = DBNull.Value;
-            }
-            else if (_dtTable.Columns.Contains(KeyField2))
+            if (_dtTable.Columns.Contains(KeyField)) row[KeyField] = DBNull.Value;
+            if (!string.IsNullOrEmpty(KeyField2) && _dtTable.Columns.Contains(KeyField2))
             {
                 row[KeyField2] = GetMinNegative(_dtTable, KeyField2);
             }
