@@ -405,9 +405,9 @@ namespace Fenvonix
                 this.cmbOcode.IsEnabled = false;
             }
             // The index is the stored value, so item order matters. The config default "1" selects
-            // the second item, 부가세포함 (VAT included). The value must parse as an int, or int.Parse
+            // the second item, 부가세별도 (VAT separate). The value must parse as an int, or int.Parse
             // throws.
-            this.cmbVattype.SelectedIndex = int.Parse(m_cfgForm2.GetValue("거래처관리설정_VAT구분", "1").ToString());// 부가부과구분 초기값 : 부가세포함
+            this.cmbVattype.SelectedIndex = int.Parse(m_cfgForm2.GetValue("거래처관리설정_VAT구분", "1").ToString());// 부가부과구분 초기값 : 부가세별도
             // cmbPrintRecvbl.SelectedValue :
             //    0: "기본설정",
             //    1: "항상인쇄",

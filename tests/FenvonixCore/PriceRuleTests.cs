@@ -68,19 +68,19 @@ namespace Fenvonix.Tests.FenvonixCore
             FnPrice.GetAmtVatTot(10000, TaxType.NORMAL_TAX, TaxCalculateType.NO_TAX, out supl, out vat, out tot);
             Assert.Equal(new[] { 10000.0, 0, 10000 }, new[] { supl, vat, tot });
 
-            // ADD_TAX splits the discounted amount into supply and VAT
-            FnPrice.GetAmtVatTot(11000, TaxType.NORMAL_TAX, TaxCalculateType.ADD_TAX, out supl, out vat, out tot, 0);
+            // INCLUDE (포함) splits the discounted amount into supply and VAT
+            FnPrice.GetAmtVatTot(11000, TaxType.NORMAL_TAX, TaxCalculateType.INCLUDE, out supl, out vat, out tot, 0);
             Assert.Equal(new[] { 10000.0, 1000, 11000 }, new[] { supl, vat, tot });
 
-            // INCLUDE adds VAT on top of the amount
-            FnPrice.GetAmtVatTot(10000, TaxType.NORMAL_TAX, TaxCalculateType.INCLUDE, out supl, out vat, out tot);
-            Assert.Equal(new[] { 10000.0, 1000, 11000 }, new[] { supl, vat, tot });
+            // ADD_TAX adds VAT on top of the amount: labour 20,000 for a customer whose vattype is 1 (별도 in CustomersSaveWindow)
+            FnPrice.GetAmtVatTot(20000, TaxType.NORMAL_TAX, (TaxCalculateType)1, out supl, out vat, out tot);
+            Assert.Equal(new[] { 20000.0, 2000, 22000 }, new[] { supl, vat, tot });
 
             // ... with a discount taken from the VAT-inclusive total (DC계산금액필드 0) or from the supply (1)
-            FnPrice.GetAmtVatTot(10000, TaxType.NORMAL_TAX, TaxCalculateType.INCLUDE, out supl, out vat, out tot, 1100);
+            FnPrice.GetAmtVatTot(10000, TaxType.NORMAL_TAX, TaxCalculateType.ADD_TAX, out supl, out vat, out tot, 1100);
             Assert.Equal(new[] { 9000.0, 900, 9900 }, new[] { supl, vat, tot });
             LoadOptions("DC계산금액필드", "1");
-            FnPrice.GetAmtVatTot(10000, TaxType.NORMAL_TAX, TaxCalculateType.INCLUDE, out supl, out vat, out tot, 1000);
+            FnPrice.GetAmtVatTot(10000, TaxType.NORMAL_TAX, TaxCalculateType.ADD_TAX, out supl, out vat, out tot, 1000);
             Assert.Equal(new[] { 9000.0, 900, 9900 }, new[] { supl, vat, tot });
 
             // 1원절사 for sales drops the units digit, for purchases only when its own option is on

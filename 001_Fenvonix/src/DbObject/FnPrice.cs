@@ -637,7 +637,19 @@ namespace Fenvonix.DbObject
                     resultSpl = tempAmt;
                     break;
 
-                case TaxCalculateType.ADD_TAX:      // VAT 규정에 따른 VAT 별도
+                case TaxCalculateType.INCLUDE:      // VAT 규정에 따른 VAT 포함
+                    #region 가능한 가격의 설계
+                    // ============================================================================ 
+                    //     VAT포함단가                             VAT포함  (+1원으로 딱맞는경우)       VAT포함 (-1원으로 딱 맞는 경우)             VAT포함 (딱맞음)
+                    //        1000                                    1000                            1300                                 700
+                    // ============================================================================  
+                    //   공급가,VAT    (계산출력)                  909,91                         1181,1181                             636,63                             
+                    //                 (다시 합계계산)             909,91                         1182                                  637                                   
+                    // ============================================================================
+                    //   결과                                       1001                            1301                                 700      <--- 이 경우 정상     
+                    // ============================================================================
+
+                    # endregion
                     tempAmt = _amount - _dc;
                     #region 1원절사
                     if (isOneWonFloor == true)
@@ -658,22 +670,7 @@ namespace Fenvonix.DbObject
 
                 // In this branch _amount is a VAT-exclusive supply. VAT is added on top, and the
                 // total is only recomputed from the sum when a discount or unit-digit cut applies.
-                // The table below lists cases where supply and VAT do not add up to the intended
-                // price.
-                case TaxCalculateType.INCLUDE:      // VAT 규정에 따른 VAT 포함
-
-                    #region 가능한 가격의 설계
-                    // ============================================================================ 
-                    //     VAT포함단가                             VAT포함  (+1원으로 딱맞는경우)       VAT포함 (-1원으로 딱 맞는 경우)             VAT포함 (딱맞음)
-                    //        1000                                    1000                            1300                                 700
-                    // ============================================================================  
-                    //   공급가,VAT    (계산출력)                  909,91                         1181,1181                             636,63                             
-                    //                 (다시 합계계산)             909,91                         1182                                  637                                   
-                    // ============================================================================
-                    //   결과                                       1001                            1301                                 700      <--- 이 경우 정상     
-                    // ============================================================================
-
-                    # endregion
+                case TaxCalculateType.ADD_TAX:      // VAT 규정에 따른 VAT 별도
                     
                         tempAmt = _amount;
                         // OptDcApplyAmtType 1 subtracts the discount from the supply before VAT is
