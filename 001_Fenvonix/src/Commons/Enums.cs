@@ -42,8 +42,8 @@ namespace Fenvonix
         ORDER_EXPORT = 30,          // 예약(주문) 내보내기
         ORDER_DETAIL_TO_SALE = 31,  // 주문 상세 -> 정비
         RESERVE_DETAIL_TO_SALE = 32,// 예약 상세 -> 정비
-        DEST_TO_SALE = 33,          // 확정 -> 정비
-        DEST_TO_RECEIPT = 34        // 확정 -> 접수
+        DEST_TO_SALE = 2,           // 확정 -> 정비: reserve_m.reserve_state 2 (정비중)
+        DEST_TO_RECEIPT = 3         // 확정 -> 수납: reserve_m.reserve_state 3 (정비완료)
     }
 
     /// <summary>
