@@ -1197,7 +1197,7 @@ namespace Fenvonix
 
             // 거래처코드, 고객차량코드
             TableBase.ChangedAssign(m_dtRowMst, "ccode", m_ccode);
-            TableBase.ChangedAssign(m_dtRowMst, "car_code", fbCustomerCar.GetCodeToInt());
+            TableBase.ChangedAssign(m_dtRowMst, "car_code", string.IsNullOrEmpty(fbCustomerCar.Code) ? (object)DBNull.Value : fbCustomerCar.GetCodeToInt());
 
             // 과제구분
             TableBase.ChangedAssign(m_dtRowMst, "vattype", cmbVattype.SelectedIndex);
