@@ -604,7 +604,6 @@ namespace Fenvonix
                         sbQryTemp.Append(", NULL AS data_created, NULL AS data_creator, NULL AS data_updated, NULL AS data_updater");
                         sbQryTemp.AppendFormat(", '{0}' AS acntname", (i == 0) ? "매입대금 지불" : "매출대금 수금");
                         sbQryTemp.Append(", -1 AS rowtype");
-                        sbQryTemp.Append(", s.bl_gubun");
                         if (i == 1)
                         {
                             sbQryTemp.Append(", s.depositor_name");
@@ -700,9 +699,8 @@ namespace Fenvonix
                     }
 
                     // The number of opening parentheses must match the joins appended below: one
-                    // for the base FROM, one more for the customers join, and one more for
-                    // office_x_office.
-                    string thisFrom = "(";
+                    // for the customers join and one for office_x_office.
+                    string thisFrom = "";
                     if (isFee == 1)  // 계산서별을 보겠다면
                         thisFrom += "(";    
                     if (GVar.ConfigDB.AddonOfficesDirector)
@@ -819,7 +817,7 @@ namespace Fenvonix
                         // 서브쿼리 내용 추가
                         if (m_cfgForm.GetValue("마이너스금액반대로표기", "False") == "False")
                         {
-                            sbQry.Append(" GROUP BY s.ocode, s.dealdate, s.dealtype, s.subcode, bl.gubun");
+                            sbQry.Append(" GROUP BY s.ocode, s.dealdate, s.dealtype, s.subcode");
 
                             if (i == 1)
                             {
@@ -835,15 +833,12 @@ namespace Fenvonix
                                 sbQry.Append(", s.fee");
                             }
 
-                            // 간이계산서 체크
-                            sbQry.Append(", bl.gubun");
-
                             if (i == 1)
                             {
                                 sbQry.Append(", s.depositor_name");
                             }
                             sbQry.Append(" ) AS s");
-                            sbQry.Append(" GROUP BY s.ocode, sdate, ctype, s.subcode, s.bl_gubun");
+                            sbQry.Append(" GROUP BY s.ocode, sdate, ctype, s.subcode");
                             if (i == 1)
                             {
                                 sbQry.Append(", s.depositor_name");

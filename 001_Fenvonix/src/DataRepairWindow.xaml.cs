@@ -1476,7 +1476,7 @@ namespace Fenvonix
                     }
 
                     sSql = "SELECT d.midx, d.seq, d.pname, m.ccode, d.sup_amt, d.vat, d.dc, d.tot_amt, c.comp_alias AS cname, m.ccode";
-                    sSql += " m.ocode";
+                    sSql += ", m.ocode";
                     sSql = sSql + " FROM " + sTable + " AS m";
                     sSql = sSql + " INNER JOIN " + sDetail + " AS d  ON m.midx = d.midx ";
                     sSql += " INNER JOIN customers AS c ON m.ccode = c.code";

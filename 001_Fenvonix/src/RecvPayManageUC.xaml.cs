@@ -612,7 +612,7 @@ namespace Fenvonix
             // b_loggubun is selected only while its grid column is visible.
             if (b_loggubun.Visible)
             {
-                tmp += ", bl.gubun AS b_loggubun";
+                tmp += ", NULL AS b_loggubun";
             }
             tmp += ", c.code2 AS ccode2 ";//CHIMATE-812
 

@@ -382,7 +382,7 @@ namespace Fenvonix {
             sb.AppendFormat(" order by m.dealdate, m.midx");
             switch (this.cmbSort.SelectedIndex) {
                 case 1: sb.AppendFormat(", d.fname, d.seq"); break;
-                case 5: sb.AppendFormat(", p.remarks, d.seq"); break;
+                case 2: sb.AppendFormat(", d.remarks, d.seq"); break;
                 default: sb.AppendFormat(", d.seq"); break;
             }
 

@@ -197,7 +197,7 @@ namespace Fenvonix
                 rowDet = m_dtTableDet.Rows.Find(new object[] { rowProd[m_dbDet.KeyField], rowProd[m_dbDet.KeyField2] });
 
             // null 값이 입력 되었으면 컬럼 타입의 기본값으로 채운다.
-            if (oEditValue == DBNull.Value)
+            if (oEditValue == null || oEditValue == DBNull.Value)
             {
                 oEditValue = Fenvonix.GVar.Db.GetDbNotNullValue(m_dtTableDetProd.Columns[e.Column.FieldName].DataType);
                 rowProd[e.Column.FieldName] = oEditValue;
