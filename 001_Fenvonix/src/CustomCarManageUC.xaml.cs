@@ -527,7 +527,7 @@ namespace Fenvonix {
 			try {
 				// Opening the file requires excel.exe to be resolvable. The exported file stays in
 				// ExpExcel even when this fails.
-				System.Diagnostics.Process.Start("excel.exe", filePath);
+				System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("excel.exe", filePath) { UseShellExecute = true });
 			} catch (Exception _ex) {
 				MessageBox.Show("엑셀이 내컴퓨터에 설치되어 있는지 확인바랍니다.\n" + _ex.Message, "ExportToExcel Error!");
 			}

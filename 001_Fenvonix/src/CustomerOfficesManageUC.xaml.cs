@@ -447,7 +447,7 @@ namespace Fenvonix
 
             try
             {
-                Process.Start("excel.exe", fileFullName);
+                Process.Start(new ProcessStartInfo("excel.exe", fileFullName) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

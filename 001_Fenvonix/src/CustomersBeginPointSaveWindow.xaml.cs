@@ -536,7 +536,7 @@ namespace Fenvonix
 
         private void btnEditRemainPointHelp_Click(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start("http://guide.example/manage/guide_view.php?code=96");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://guide.example/manage/guide_view.php?code=96") { UseShellExecute = true });
         }
         
         System.Data.DataRow LoadOfficeCustomerCurrentBalanceRow(int _ccode, int _ocode)

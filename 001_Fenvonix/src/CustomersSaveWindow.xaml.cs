@@ -2472,7 +2472,7 @@ namespace Fenvonix
                     sPath = src.UriSource.LocalPath;
                     if (System.IO.File.Exists(sPath))
                     {
-                        System.Diagnostics.Process.Start(sFileName + sPath);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(sFileName + sPath) { UseShellExecute = true });
                     }
                 }
             }

@@ -203,7 +203,7 @@ namespace Fenvonix
             // 2. MJ인증서 등록 툴이 설치되어있지 않아서 웹다운로드 받도록 
             if (bErr == false)
             {
-                System.Diagnostics.Process.Start("http://" + ModETax_OpenNet.EBILL_DB_HOST + ":7000/applet.jsp");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://" + ModETax_OpenNet.EBILL_DB_HOST + ":7000/applet.jsp") { UseShellExecute = true });
             }
         }
 
@@ -248,7 +248,7 @@ namespace Fenvonix
 
         private void btnFindIDPwd_Click(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start("http://www.vendor.example/html/millennium/findidpw.php");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://www.vendor.example/html/millennium/findidpw.php") { UseShellExecute = true });
         }
 
         private void Label_Mousemove(object sender, System.Windows.Input.MouseEventArgs e)

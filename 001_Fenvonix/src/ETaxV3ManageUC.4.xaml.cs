@@ -101,7 +101,7 @@ namespace Fenvonix
                 MessageBoxResult.No)
                 return;
 
-            System.Diagnostics.Process.Start("http://vendor.example/html/points/pointoutlogin.php"); 
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://vendor.example/html/points/pointoutlogin.php") { UseShellExecute = true }); 
         }
 
         private void dataview_RowDoubleClick(object sender, RowDoubleClickEventArgs e)

@@ -411,7 +411,7 @@ namespace Fenvonix
 
         private void btnHelp_Click(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start(@"https://vendor.example/manage/guide_view.php?code=95");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(@"https://vendor.example/manage/guide_view.php?code=95") { UseShellExecute = true });
         }
 
         #endregion EVENT PROCEDURE

@@ -175,7 +175,7 @@ namespace Fenvonix
 
         private void btnHelp_Click(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start("IEXPLORE.EXE", m_helpAddr); // 도움말 호출
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("IEXPLORE.EXE", m_helpAddr) { UseShellExecute = true }); // 도움말 호출
         }
 
         private void btnImport_Click(object sender, RoutedEventArgs e)

@@ -1900,14 +1900,14 @@ namespace Fenvonix
                 {
                     // The quotes keep paths with spaces as one argument. If Excel cannot be
                     // started by name, the file is opened with its associated program.
-                    Process.Start("excel.exe", "\"" + _fileName + "\"");
+                    Process.Start(new ProcessStartInfo("excel.exe", "\"" + _fileName + "\"") { UseShellExecute = true });
                 }
             }
             catch (Exception)
             {
                 try
                 {
-                    Process.Start(@_fileName);
+                    Process.Start(new ProcessStartInfo(@_fileName) { UseShellExecute = true });
                 }
                 catch (Exception ex)
                 {

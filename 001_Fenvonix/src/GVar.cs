@@ -134,6 +134,7 @@ namespace Fenvonix
                     // working directory rather than the base folder that was checked above.
                     si.FileName = filename;
                     si.Arguments = arguments;
+                    si.UseShellExecute = true;
 
                     process.StartInfo = si;
                     try
@@ -155,7 +156,7 @@ namespace Fenvonix
                
                 // The 32-bit branch opens the download in the default browser and returns at once
                 // without waiting for any install.
-                System.Diagnostics.Process.Start("http://www.ralnetia.example/download/util/AccessDatabaseEngine.exe");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://www.ralnetia.example/download/util/AccessDatabaseEngine.exe") { UseShellExecute = true });
             }
         }
 

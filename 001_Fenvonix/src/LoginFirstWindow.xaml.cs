@@ -711,12 +711,12 @@ namespace Fenvonix
 
         private void btnJoin_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("http://vendor.example/html/millennium/join_terms.php");
+            Process.Start(new ProcessStartInfo("http://vendor.example/html/millennium/join_terms.php") { UseShellExecute = true });
         }
 
         private void btnFindIdPw_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("http://vendor.example/html/millennium/findidpw2.php");
+            Process.Start(new ProcessStartInfo("http://vendor.example/html/millennium/findidpw2.php") { UseShellExecute = true });
         }
 
         private void btnUpdate_Click(object sender, RoutedEventArgs e)
@@ -884,7 +884,7 @@ namespace Fenvonix
 
         private void btnResearch_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("http://vendor.example/html/millennium/customer_satisfaction.php");
+            Process.Start(new ProcessStartInfo("http://vendor.example/html/millennium/customer_satisfaction.php") { UseShellExecute = true });
         }
 
         private void txtPromptID_MouseDown(object sender, MouseButtonEventArgs e)

@@ -750,17 +750,17 @@ namespace Fenvonix
 
         private void btnSmartLink_Click(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start("http://www.vendor.example/html/millennium/smart_main.php");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://www.vendor.example/html/millennium/smart_main.php") { UseShellExecute = true });
         }
 
         private void btnPdaLink_Click(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start("https://www.vendor.example/html/millennium/order_main.php");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/html/millennium/order_main.php") { UseShellExecute = true });
         }
 
         private void btnPosLink_Click(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start("http://www.shop.example/");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://www.shop.example/") { UseShellExecute = true });
         }
 
         private void cmbLanguage_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -781,7 +781,7 @@ namespace Fenvonix
 
         private void btnResearch_Click(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start("http://www.vendor.example/html/millennium/customer_satisfaction.php");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://www.vendor.example/html/millennium/customer_satisfaction.php") { UseShellExecute = true });
         }
 
         private void MjPl6960HideStart()
@@ -904,14 +904,14 @@ namespace Fenvonix
 
             if (notice != null)
             {
-                Process.Start(notice.Link);
+                Process.Start(new ProcessStartInfo(notice.Link) { UseShellExecute = true });
                 NoticeList.SelectedItem = null;
             }
         }
 
         private void btnUpdateLink_Click(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start("https://www.vendor.example/html/millennium/customerupgrade.php?site=cs3");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/html/millennium/customerupgrade.php?site=cs3") { UseShellExecute = true });
         }
 
         class NoticeItem

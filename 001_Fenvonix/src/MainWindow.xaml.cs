@@ -370,19 +370,19 @@ namespace Fenvonix
         {
             if (MsgBox.ShowYesNo(this, "웹페이지를 열어 의견 접수를 하시겠습니까?", "웹페이지 연결", true) == MessageBoxResult.No)
                 return;
-            Process.Start("http://www.vendor.example/html/millennium/cs3_request.php?id=" + GVar.Db.DbUser);
+            Process.Start(new ProcessStartInfo("http://www.vendor.example/html/millennium/cs3_request.php?id=" + GVar.Db.DbUser) { UseShellExecute = true });
         }
         private void mnumnuUseAfter_Click(object sender, RoutedEventArgs e)//사용후기
         {
             if (MsgBox.ShowYesNo(this, "웹페이지를 열어 사용후기 등록을 하시겠습니까?", "웹페이지 연결", true) == MessageBoxResult.No)
                 return;
-            Process.Start("http://www.vendor.example/html/millennium/use_after.php");
+            Process.Start(new ProcessStartInfo("http://www.vendor.example/html/millennium/use_after.php") { UseShellExecute = true });
         }
         private void mnuHomepage_Click(object sender, RoutedEventArgs e)
         {
             if (MsgBox.ShowYesNo(this, "홈페이지에 접속하시겠습니까?", "웹페이지 연결", true) == MessageBoxResult.No)
                 return;
-            Process.Start("http://www.vendor.example/");
+            Process.Start(new ProcessStartInfo("http://www.vendor.example/") { UseShellExecute = true });
         }
         #endregion
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
@@ -718,7 +718,7 @@ namespace Fenvonix
             if (MsgBox.ShowYesNo(this, "용지 구매 화면으로 이동하시겠습니까?", "용지구매", true) == MessageBoxResult.No)
                 return;
 
-            Process.Start("https://www.vendor.example/html/millennium/buypaper.php");
+            Process.Start(new ProcessStartInfo("https://www.vendor.example/html/millennium/buypaper.php") { UseShellExecute = true });
         }
          
         private void mnuPointCharge_Click(object sender, RoutedEventArgs e)
@@ -733,7 +733,7 @@ namespace Fenvonix
             // database before it is passed in the page URL.
             sQuery = string.Format("SELECT SHA1(MD5('{0}')) FROM DUAL", (GVar.Db.DbUser ?? string.Empty).Replace("\\", "\\\\").Replace("'", "''"));
             sConvertUserID = GVar.Db.ExecuteScalar(sQuery);
-            Process.Start("https://www.vendor.example/html/millennium/pointbuynow_sub.php?fromcs3=Y&fromcs3_id=" + sConvertUserID);
+            Process.Start(new ProcessStartInfo("https://www.vendor.example/html/millennium/pointbuynow_sub.php?fromcs3=Y&fromcs3_id=" + sConvertUserID) { UseShellExecute = true });
         }
  
         private void gcTimer_Tick(object sender, EventArgs e)

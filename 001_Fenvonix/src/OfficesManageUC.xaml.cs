@@ -594,7 +594,7 @@ namespace Fenvonix
             {
                 // A failure here does not change the return value, because the file has already
                 // been written.
-                Process.Start("excel.exe", fileName);
+                Process.Start(new ProcessStartInfo("excel.exe", fileName) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

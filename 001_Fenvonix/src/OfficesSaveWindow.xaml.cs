@@ -844,7 +844,7 @@ namespace Fenvonix
                 return;
             }
 
-            Process.Start(strFile);
+            Process.Start(new ProcessStartInfo(strFile) { UseShellExecute = true });
         }
 
         #endregion

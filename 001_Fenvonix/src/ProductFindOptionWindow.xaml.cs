@@ -320,7 +320,7 @@ namespace Fenvonix
 
         private void btnNextRow_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("http://guide.example/manage/guide_view.php?code=81");
+            Process.Start(new ProcessStartInfo("http://guide.example/manage/guide_view.php?code=81") { UseShellExecute = true });
         }
 
 

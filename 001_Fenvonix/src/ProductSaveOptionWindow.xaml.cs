@@ -132,7 +132,7 @@ namespace Fenvonix {
 		}
 
 		private void bntLoadPlaceAll_Click(object sender, RoutedEventArgs e) {
-			System.Diagnostics.Process.Start("http://guide.example/manage/guide_view.php?code=98");
+			System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://guide.example/manage/guide_view.php?code=98") { UseShellExecute = true });
 		}
 
 		private void bntManualView_Click(object sender, RoutedEventArgs e) {

@@ -128,7 +128,7 @@ namespace Fenvonix
 
         private void btnNowBuy_Click(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start("http://vendor.example/html/millennium/buy.php");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://vendor.example/html/millennium/buy.php") { UseShellExecute = true });
         }
 
         private void RegBasic()

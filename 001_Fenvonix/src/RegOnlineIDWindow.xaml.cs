@@ -57,12 +57,12 @@ namespace Fenvonix
 
         private void btnLinkURL_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("http://www.vendor.example/html/millennium/join.php");
+            Process.Start(new ProcessStartInfo("http://www.vendor.example/html/millennium/join.php") { UseShellExecute = true });
         }
 
         private void btnFindIDPwd_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("http://www.vendor.example//html/millennium/findidpw.php");
+            Process.Start(new ProcessStartInfo("http://www.vendor.example//html/millennium/findidpw.php") { UseShellExecute = true });
         }
 
         private void txtPassword_KeyDown(object sender, KeyEventArgs e)

@@ -504,7 +504,7 @@ namespace Fenvonix
 
         private void btnCustUptEach_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("http://vendor.example/manage/guide_view.php?code=78");
+            Process.Start(new ProcessStartInfo("http://vendor.example/manage/guide_view.php?code=78") { UseShellExecute = true });
         }
 
         private void cmbDivision_SelectionChanged(object sender, SelectionChangedEventArgs e)

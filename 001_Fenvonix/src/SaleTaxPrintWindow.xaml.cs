@@ -1209,7 +1209,7 @@ namespace Fenvonix
         private void Image_expand(string path)
         {
             string execute = @"" + path + @"";
-            Process.Start(execute);
+            Process.Start(new ProcessStartInfo(execute) { UseShellExecute = true });
         }
 
         #endregion
@@ -1243,7 +1243,7 @@ namespace Fenvonix
 
         private void btnPaperSample_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("http://paper-shop.example/html/buypaper.php?category_code=07");
+            Process.Start(new ProcessStartInfo("http://paper-shop.example/html/buypaper.php?category_code=07") { UseShellExecute = true });
         }
 
         private void btnMargin_Click(object sender, RoutedEventArgs e)

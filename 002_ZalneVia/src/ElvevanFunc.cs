@@ -21,7 +21,7 @@ namespace ZalneVia
                     return;
             }
             
-            System.Diagnostics.Process.Start(sURL);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(sURL) { UseShellExecute = true });
         }
 
         /// <summary>

@@ -971,7 +971,7 @@ namespace MjWpfForms.ZipCode
         {
             try
             {
-                Process.Start("http://www.juso.go.kr");
+                Process.Start(new ProcessStartInfo("http://www.juso.go.kr") { UseShellExecute = true });
             }
             catch (Exception ex)
             {

@@ -204,7 +204,7 @@ namespace Fenvonix.UserControls.Preferences
         {
             // A Hyperlink outside a navigation host does not open anything by itself, so the URI
             // goes to the shell. Handled stops further routing.
-            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
 
