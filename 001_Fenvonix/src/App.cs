@@ -528,6 +528,8 @@ namespace Fenvonix
         private void Application_Startup(object sender, StartupEventArgs e)
         {
             // This is wired to the Startup event in App.xaml.
+            // euc-kr (51949), 949
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             if (Application_Startup_Common(sender, e) == false) return;
 
             LoginFirstWindow wndLogin = new LoginFirstWindow();

@@ -565,22 +565,22 @@ namespace Fenvonix
 
             byte[] arrTargetByte, arrResultByte;
 
-            // The result always has exactly length bytes in the system default code page,
+            // The result always has exactly length bytes in the Korean code page 949,
             // pre-filled with spaces, so a short text comes back padded to the full field width.
             arrResultByte = new byte[length];
             for (int i = 0; i < arrResultByte.Length; i++)
             {
-                arrResultByte[i] = System.Text.Encoding.Default.GetBytes(" ")[0];
+                arrResultByte[i] = System.Text.Encoding.GetEncoding(949).GetBytes(" ")[0];
             }
 
             // A null text yields a field made only of spaces, not an empty string.
             if (text == null)
             {
-                return System.Text.Encoding.Default.GetString(arrResultByte, 0, arrResultByte.Length);
+                return System.Text.Encoding.GetEncoding(949).GetString(arrResultByte, 0, arrResultByte.Length);
             }
             try
             {
-                arrTargetByte = System.Text.Encoding.Default.GetBytes(text);
+                arrTargetByte = System.Text.Encoding.GetEncoding(949).GetBytes(text);
             }
             catch (System.Exception)
             {
@@ -623,7 +623,7 @@ namespace Fenvonix
                 // kept. With length 4 the run is K3, K2, K1 (count 3, odd), so K3 becomes a space.
                 if (tempCount % 2 == 1)
                 {
-                    arrTargetByte[length - 1] = System.Text.Encoding.Default.GetBytes(" ")[0];
+                    arrTargetByte[length - 1] = System.Text.Encoding.GetEncoding(949).GetBytes(" ")[0];
                 }
 
                 System.Array.Copy(arrTargetByte, 0, arrResultByte, 0, length);
@@ -631,7 +631,7 @@ namespace Fenvonix
 
             try
             {
-                return System.Text.Encoding.Default.GetString(arrResultByte, 0, arrResultByte.Length);
+                return System.Text.Encoding.GetEncoding(949).GetString(arrResultByte, 0, arrResultByte.Length);
             }
             catch (System.Exception)
             {

@@ -1540,7 +1540,7 @@ namespace Fenvonix
         }
 
         /// <summary>
-        /// Pads or cuts text to an exact byte length in the system default code page, not a
+        /// Pads or cuts text to an exact byte length in the Korean code page 949, not a
         /// character length. Text too long is always cut from the right, whatever isLeftPad says.
         /// Null text yields all spaces, and a zero length yields "".
         /// </summary>
@@ -1553,14 +1553,14 @@ namespace Fenvonix
             byte[] buffer = new byte[length];
 
             for (int i = 0; i < buffer.Length; i++)
-                buffer[i] = Encoding.Default.GetBytes(@" ")[0];
+                buffer[i] = Encoding.GetEncoding(949).GetBytes(@" ")[0];
 
             if (text == null)
-                return Encoding.Default.GetString(buffer, 0, buffer.Length);
+                return Encoding.GetEncoding(949).GetString(buffer, 0, buffer.Length);
 
             try
             {
-                bytes = Encoding.Default.GetBytes(text);
+                bytes = Encoding.GetEncoding(949).GetBytes(text);
             }
             catch (Exception)
             {
@@ -1591,14 +1591,14 @@ namespace Fenvonix
                 }
 
                 if (twoByte % 2 == 1)
-                    bytes[length - 1] = Encoding.Default.GetBytes(" ")[0];
+                    bytes[length - 1] = Encoding.GetEncoding(949).GetBytes(" ")[0];
 
                 Array.Copy(bytes, 0, buffer, 0, length);
             }
 
             try
             {
-                return Encoding.Default.GetString(buffer, 0, buffer.Length);
+                return Encoding.GetEncoding(949).GetString(buffer, 0, buffer.Length);
             }
             catch (Exception)
             {

@@ -406,18 +406,18 @@ namespace Fenvonix
 
             for (int i = 0; i < spaceBytes.Length; i++)
             {
-                spaceBytes[i] = System.Text.Encoding.Default.GetBytes(" ")[0];
+                spaceBytes[i] = System.Text.Encoding.GetEncoding(949).GetBytes(" ")[0];
             }
 
             if (text == null)
             {
                 // Null text yields a string of length spaces rather than an empty string.
-                return System.Text.Encoding.Default.GetString(spaceBytes, 0, spaceBytes.Length);
+                return System.Text.Encoding.GetEncoding(949).GetString(spaceBytes, 0, spaceBytes.Length);
             }
 
             try
             {
-                bytes = System.Text.Encoding.Default.GetBytes(text);
+                bytes = System.Text.Encoding.GetEncoding(949).GetBytes(text);
             }
             catch (System.Exception)
             {
@@ -460,7 +460,7 @@ namespace Fenvonix
                 // character.
                 if ((etcCount % 2) == 1) // 1/1/2/2/4/4/8/8
                 {
-                    bytes[length - 1] = System.Text.Encoding.Default.GetBytes(" ")[0];
+                    bytes[length - 1] = System.Text.Encoding.GetEncoding(949).GetBytes(" ")[0];
                 }
 
                 System.Array.Copy(bytes, 0, spaceBytes, 0, length);
@@ -468,7 +468,7 @@ namespace Fenvonix
 
             try
             {
-                return System.Text.Encoding.Default.GetString(spaceBytes, 0, spaceBytes.Length);
+                return System.Text.Encoding.GetEncoding(949).GetString(spaceBytes, 0, spaceBytes.Length);
             }
             catch (System.Exception)
             {

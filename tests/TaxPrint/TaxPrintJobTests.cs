@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Text;
 using Fenvonix.DbObject;
 using Xunit;
 using ZalneVia.DB;
@@ -48,6 +49,18 @@ namespace Fenvonix.Tests.TaxPrint
             // a full book (issue 999) gives a 4-digit next issue, which the screen turns into book 003, issue 001
             m_db.ExecuteNonQuery("INSERT INTO sale_tax_m (ocode, taxsn, bookno1, bookno2, ccode_o, writedate) VALUES (901, 8, 2, 999, 1, '2026-03-09')");
             Assert.Equal("1000", tax.GetNextCode(inBook, "bookno2", 3));
+        }
+
+        [Fact]
+        public void TaxInvoicePrint_PadsKoreanTextInCodePage949()
+        {
+            // registered as App.Application_Startup does; GMod.KorPad is the padding that the tax invoice
+            // prints (SaleTaxManageUC, ETaxV3ManageUC) hold as their own copies inside WPF controls
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            // a Korean letter takes two bytes, so right-aligned in 4 bytes it leaves two spaces
+            Assert.Equal("  가", GMod.KorPad("가", 4, true));
+            // a cut inside a letter leaves a space, not half a letter
+            Assert.Equal("가나 ", GMod.KorPad("가나다라", 5, false));
         }
 
         [Fact]

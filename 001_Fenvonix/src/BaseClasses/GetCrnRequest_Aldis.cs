@@ -2007,7 +2007,7 @@ namespace Fenvonix.BaseClasses
             }
 
             //설정파일을 작성합니다.
-            File.WriteAllText(filePath, _xml, Encoding.Default);
+            File.WriteAllText(filePath, _xml, Encoding.GetEncoding(949));
 
             if (File.Exists(resultPath))
             {
@@ -2053,17 +2053,17 @@ namespace Fenvonix.BaseClasses
             }
 
             // 실패항 항목도 잇어서 서로 확인해적을 때 보기 확인할 수 있도록 - SFT_180329
-            _result = File.ReadAllText(resultPath, Encoding.Default);
+            _result = File.ReadAllText(resultPath, Encoding.GetEncoding(949));
             var _sPath = rootPath + "\\result_hometax_back.txt";
             var _sData = "\r\n\r\n날짜: " + DateTime.Now.ToString("yy-MM-dd_hh:mm:ss") + "\r\n" + _xmlBackup + "\r\n\r\n" + _result;
             if (!File.Exists(_sPath))
             {
                 //설정파일을 작성합니다.
-                File.WriteAllText(_sPath, _sData, Encoding.Default);
+                File.WriteAllText(_sPath, _sData, Encoding.GetEncoding(949));
             }
             else
             {
-                File.AppendAllText(_sPath, _sData, Encoding.Default);
+                File.AppendAllText(_sPath, _sData, Encoding.GetEncoding(949));
             }
             return true;
         }
