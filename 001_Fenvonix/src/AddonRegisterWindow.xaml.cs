@@ -10,7 +10,7 @@ namespace Fenvonix
     public partial class AddonRegisterWindow : Window
     {
         int m_tryCount = 0;
-        List<AddonItem> m_addonItemsAll = new List<AddonItem>();
+        List<AddonItem> m_addonItemsAll = AddonItem.GetAll();
         List<AddonItem> m_addonItemsNew = new List<AddonItem>();
         List<AddonItem> m_addonItemsOld = new List<AddonItem>();
 
@@ -693,5 +693,26 @@ namespace Fenvonix
         public bool IsRemoveable { get; set; }
         public bool IsCustom { get; set; }
         public bool IsHidden { get; set; }
+
+        /// <summary>
+        /// 등록번호를 코드가 가진 추가기능 (Options.LoadAllOptions 가 설정키의 값과 비교하는 번호). 표시명은 설정키의 이름.
+        /// </summary>
+        public static List<AddonItem> GetAll()
+        {
+            string[] keyAndNums =
+            {
+                "addon_포인트관리", "931745", "addon_사용자로그기록", "214778", "addon_국세청홈텍스연동", "190424",
+                "addon_총판관리옵션", "190426", "addon_정비세금계산서일괄", "960707", "addon_원장다중메일", "210112",
+                "addon_묶음할인", "210504", "addon_카드매입내역조회", "210614", "addon_카드입금내역조회", "210615",
+                "addon_거래처복사", "220502", "addon_반품일자변경", "230119", "addon_전표행이동", "230921",
+                "addon_입금엑셀가져오기", "240110", "addon_정비자료송장출력", "240311",
+            };
+            List<AddonItem> items = new List<AddonItem>();
+            for (int i = 0; i < keyAndNums.Length; i += 2)
+            {
+                items.Add(new AddonItem { KeyName = keyAndNums[i], RegNum = keyAndNums[i + 1], Text = keyAndNums[i].Substring("addon_".Length), IsRemoveable = true });
+            }
+            return items;
+        }
     }
 }

@@ -31,5 +31,27 @@ namespace Fenvonix.Tests.Addon
             Assert.Equal("123456", options.GetValue("addon_포인트관리", ""));
             Assert.False(options.AddonPointManage);
         }
+
+        [Fact]
+        public void AddonList_EachRegistrationNumberTurnsItsAddonOn()
+        {
+            m_db.ExecuteNonQuery("DELETE FROM options");
+            FenvonixEnv.Login(m_db);
+            var items = AddonItem.GetAll();
+            foreach (var item in items)
+            {
+                Assert.True(GVar.ConfigDB.SetValue(item.KeyName, item.RegNum));   // btnSave_Click 이 저장하는 값
+            }
+
+            var options = new Options(m_db);
+            Assert.True(options.LoadAllOptions());
+            bool[] on = { options.AddonPointManage, options.AddonUserLog, options.AddonHomeTax, options.AddonOfficesDirector,
+                options.AddonSaleTaxBatchYn, options.AddonLedgerReportMultiEmail, options.AddonBundleDisCount, options.AddonCardBuyReport,
+                options.AddonCardSaleReport, options.AddonCopyCustomer, options.AddonChangeReturnDate, options.AddonRowMove,
+                options.AddonRecvExcel, options.AddonSaleInvoiceYn };
+            Assert.Equal(on.Length, items.Count);
+            Assert.All(on, Assert.True);
+            Assert.Equal("포인트관리", items.Find(i => i.KeyName == "addon_포인트관리").Text);
+        }
     }
 }
