@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
@@ -42,6 +43,55 @@ namespace Fenvonix.UserControls.Preferences
         public static double ConvertToDouble(this string _value)
         {
             return GMod.ConvertToDouble(_value);
+        }
+    }
+
+    /// <summary>
+    /// 설정키 하나를 읽고 쓰는 체크박스. 켬/끔 값은 그 키를 읽는 코드가 비교하는 값이다 (기본: True/False, 없으면 끔).
+    /// </summary>
+    public class PrefCheckBox : CheckBox
+    {
+        private string m_key, m_on, m_off;
+
+        public PrefCheckBox(string _key, string _text, string _on = "True", string _off = "False")
+        {
+            m_key = _key;
+            m_on = _on;
+            m_off = _off;
+            Content = _text;
+            Margin = new Thickness(0, 3, 0, 3);
+        }
+
+        public bool IsChanged(ZalneVia.IConfigManager _config)
+        {
+            return IsChecked != (_config.GetValue(m_key, m_off) == m_on);
+        }
+
+        public void Save(ZalneVia.IConfigManager _config)
+        {
+            if (IsChanged(_config))
+            {
+                _config.SetValue(m_key, IsChecked == true ? m_on : m_off);
+            }
+        }
+
+        public void LoadSettings(ZalneVia.IConfigManager _config)
+        {
+            IsChecked = _config.GetValue(m_key, m_off) == m_on;
+            PrefPanelHelper.DisplayDefaultIndicator(this, false);
+        }
+
+        /// <summary>
+        /// 체크박스들을 세로로 놓은 패널
+        /// </summary>
+        public static StackPanel MakePanel(PrefCheckBox[] _checks)
+        {
+            StackPanel panel = new StackPanel { Margin = new Thickness(10) };
+            foreach (PrefCheckBox c in _checks)
+            {
+                panel.Children.Add(c);
+            }
+            return panel;
         }
     }
 }
