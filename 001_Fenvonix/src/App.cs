@@ -354,6 +354,7 @@ namespace Fenvonix
 
 
             ((DbMySQL)GVar.Db).ExcludeRalnetiaIP = GVar.MJ_CONNECT_EXCLUDE;
+            ((DbMySQL)GVar.Db).RalnetiaIPs.AddRange(new[] { GVar.DAEGU_OFFICE, GVar.SEOUL_OFFICE });
             GVar.ConnectMng = new Modules.ConnectManager(GVar.License, GVar.Db, GVar.MJ_CONNECT_EXCLUDE);
             // The connection is registered before AppInitDb, so the patch step counts this
             // workstation among the connected users.

@@ -42,14 +42,15 @@ namespace Fenvonix.Modules
 			DbMySQL dbmysql = (DbMySQL)m_db;
 			int dbConnUsers = m_db.GetConnectUsersCount(0, true);
 
-			if (dbConnUsers <= m_license.UserLicenseNum)
+			// -1: 접속자 수를 세지 못함. 통과시키지 않고 아래 접속자 확인창에서 다시 센다.
+			if (dbConnUsers >= 0 && dbConnUsers <= m_license.UserLicenseNum)
 				return true;
 
 			// DB Sleep Process Kill (X분 경과된 Sleep 메시지만 끊기)
 			int killedCnt = dbmysql.KillSleepProcess(m_license.DbSleepTimeOut, dbConnUsers - m_license.UserLicenseNum, true);
 			// E.g. 7 users against a licence of 5 with 2 killed leaves 5, which is within the
 			// limit.
-			if (dbConnUsers - killedCnt <= m_license.UserLicenseNum)
+			if (dbConnUsers >= 0 && dbConnUsers - killedCnt <= m_license.UserLicenseNum)
 			{
 				m_db.MsgLogWrite($"#[동접초과해제] {dbConnUsers}/{m_license.UserLicenseNum}(killed:{killedCnt})");
 				return true;
