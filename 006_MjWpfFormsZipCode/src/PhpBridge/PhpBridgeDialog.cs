@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Net.Http;
-using System.Security.Cryptography;
-using System.Text;
 using System.Windows;
 using Newtonsoft.Json.Linq;
 using ZalneVia;
@@ -149,13 +147,10 @@ namespace MjWpfForms.PhpBridge
             return Post(owner, action, isShowMsg, all.ToArray());
         }
 
+        /// <summary>서명 = SHA1(요청시각 + SHA1(비밀번호)) (환경설정 SMS, lorlano와 같은 계정 서명)</summary>
         internal static string GetUserSign(string pw, string ctime)
         {
-            using (SHA256 sha = SHA256.Create())
-            {
-                byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes((pw ?? string.Empty) + ctime));
-                return Convert.ToHexString(hash).ToLowerInvariant();
-            }
+            return Crypto.GetSHA1Hash(ctime + Crypto.GetSHA1Hash(pw ?? string.Empty));
         }
 
         private static JObject Post(Window owner, string action, bool isShowMsg, params string[] fields)
