@@ -742,9 +742,9 @@ namespace Fenvonix
                     m_dtTable.Rows[0]["fix_cate_code"] = this.cmbFix_cate_code.SelectedValue;
                 }
 
-                // Set before AcceptChanges so the blank form starts on 과세 without counting as an
-                // edit.
-                m_dtTable.Rows[0]["tax_type"] = 0;      // DB의 기본값 0    
+                // Set before AcceptChanges so the blank form starts on 과세 (TaxType.NORMAL_TAX) without
+                // counting as an edit.
+                m_dtTable.Rows[0]["tax_type"] = (int)TaxType.NORMAL_TAX;
                 //중복저장을 방지하기 위해 AcceptChanges
                 m_dtTable.Rows[0].AcceptChanges();
 
