@@ -22,6 +22,7 @@ CREATE TABLE `accounts` (
 
 CREATE TABLE `authority_category` (
   `code` INT NOT NULL AUTO_INCREMENT,
+  `data_created` DATETIME NULL DEFAULT NULL,
   `name` VARCHAR(100) NULL DEFAULT '',
   PRIMARY KEY (`code`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -134,8 +135,17 @@ CREATE TABLE `bankbook_begin` (
 
 CREATE TABLE `bizmoashot` (
   `code` INT NOT NULL AUTO_INCREMENT,
+  `biztype` INT NULL DEFAULT 0,
+  `data_created` DATETIME NULL DEFAULT NULL,
+  `data_creator` INT NULL DEFAULT 0,
+  `faxno` VARCHAR(100) NULL DEFAULT '',
+  `gubun` INT NULL DEFAULT 0,
+  `midx` INT NULL DEFAULT 0,
   `refund_yn` TINYINT NULL DEFAULT 0,
   `result` VARCHAR(100) NULL DEFAULT '',
+  `titlename` VARCHAR(100) NULL DEFAULT '',
+  `type` INT NULL DEFAULT 0,
+  `usepoint` DOUBLE NULL DEFAULT 0,
   PRIMARY KEY (`code`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -191,12 +201,13 @@ CREATE TABLE `buy_d` (
   `saleprice` DOUBLE NULL DEFAULT 0,
   `savepoint` DOUBLE NULL DEFAULT 0,
   `scode` INT NULL DEFAULT 0,
+  `seq_line` INT NULL DEFAULT 0,
   `shop_type` INT NULL DEFAULT 0,
   `slip_type` INT NULL DEFAULT 0,
   `subseq` INT NULL DEFAULT 0,
   `sup_amt` DOUBLE NULL DEFAULT 0,
   `tax_type` INT NULL DEFAULT 0,
-  `taxno` INT NULL DEFAULT 0,
+  `taxno` INT NULL DEFAULT NULL,
   `tot_amt` DOUBLE NULL DEFAULT 0,
   `unit_det` VARCHAR(100) NULL DEFAULT '',
   `usepoint` DOUBLE NULL DEFAULT 0,
@@ -278,6 +289,8 @@ CREATE TABLE `buy_h_tax_m` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `buy_log` (
+  `logno` INT NOT NULL AUTO_INCREMENT,
+  `part` TINYINT NOT NULL,
   `app_code` INT NULL DEFAULT 0,
   `app_ver` VARCHAR(100) NULL DEFAULT '',
   `autodelyn` TINYINT NULL DEFAULT 0,
@@ -293,7 +306,6 @@ CREATE TABLE `buy_log` (
   `input_type` INT NULL DEFAULT 0,
   `midx` INT NULL DEFAULT 0,
   `ocode` INT NULL DEFAULT 0,
-  `part` TINYINT NULL DEFAULT 0,
   `pc_ip` VARCHAR(100) NULL DEFAULT '',
   `pc_mac` VARCHAR(100) NULL DEFAULT '',
   `pc_name` VARCHAR(100) NULL DEFAULT '',
@@ -308,7 +320,8 @@ CREATE TABLE `buy_log` (
   `slip_data_creator` INT NULL DEFAULT 0,
   `sup_amt` DOUBLE NULL DEFAULT 0,
   `tot_amt` DOUBLE NULL DEFAULT 0,
-  `vat` DOUBLE NULL DEFAULT 0
+  `vat` DOUBLE NULL DEFAULT 0,
+  PRIMARY KEY (`logno`, `part`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `buy_m` (
@@ -320,6 +333,7 @@ CREATE TABLE `buy_m` (
   `begin_arrear` DOUBLE NULL DEFAULT 0,
   `begin_pt` DOUBLE NULL DEFAULT 0,
   `begin_recvbl` DOUBLE NULL DEFAULT 0,
+  `bizmoa_code` INT NULL DEFAULT NULL,
   `buyprice` DOUBLE NULL DEFAULT 0,
   `car_code` INT NULL DEFAULT 0,
   `car_number` VARCHAR(100) NULL DEFAULT '',
@@ -582,12 +596,6 @@ CREATE TABLE `car_workord_w` (
   PRIMARY KEY (`midx`, `seq`, `wseq`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE `cardtype` (
-  `code` INT NOT NULL AUTO_INCREMENT,
-  `name` VARCHAR(100) NULL DEFAULT '',
-  PRIMARY KEY (`code`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 CREATE TABLE `cashbook` (
   `code` INT NOT NULL AUTO_INCREMENT,
   `acntcode` INT NULL DEFAULT 0,
@@ -655,7 +663,6 @@ CREATE TABLE `connection_list` (
 CREATE TABLE `credit_card` (
   `nidx` INT NOT NULL AUTO_INCREMENT,
   `biztype` INT NULL DEFAULT 0,
-  `cardcode` INT NULL DEFAULT 0,
   `cardnumber` VARCHAR(100) NULL DEFAULT '',
   `co_name` VARCHAR(100) NULL DEFAULT '',
   `comp_sn` VARCHAR(100) NULL DEFAULT '',
@@ -663,8 +670,6 @@ CREATE TABLE `credit_card` (
   `data_creator` INT NULL DEFAULT 0,
   `data_updated` DATETIME NULL DEFAULT NULL,
   `data_updater` INT NULL DEFAULT 0,
-  `drive` VARCHAR(100) NULL DEFAULT '',
-  `edate` DATE NULL DEFAULT NULL,
   `fee` DOUBLE NULL DEFAULT 0,
   `hidden` TINYINT(1) NULL DEFAULT 0,
   `name` VARCHAR(100) NULL DEFAULT '',
@@ -709,35 +714,20 @@ CREATE TABLE `customer_begin_balance` (
 
 CREATE TABLE `customer_car` (
   `code` INT NOT NULL AUTO_INCREMENT,
-  `age_agree` INT NULL DEFAULT 0,
   `car_cate_code` INT NULL DEFAULT 0,
   `car_origin` INT NULL DEFAULT 0,
   `cc` INT NULL DEFAULT 0,
   `ccode` INT NULL DEFAULT 0,
-  `check_lastday` TINYINT(1) NULL DEFAULT 0,
   `color_code` INT NULL DEFAULT 0,
   `color_name` VARCHAR(100) NULL DEFAULT '',
-  `daemul` INT NULL DEFAULT 0,
-  `dain` INT NULL DEFAULT 0,
   `data_created` DATETIME NULL DEFAULT NULL,
   `data_creator` INT NULL DEFAULT 0,
   `data_updated` DATETIME NULL DEFAULT NULL,
   `data_updater` INT NULL DEFAULT 0,
   `dealdate` DATE NULL DEFAULT NULL,
-  `driver_agree` INT NULL DEFAULT 0,
   `gear` INT NULL DEFAULT 0,
   `hidden` TINYINT(1) NULL DEFAULT 0,
-  `inc_code` INT NULL DEFAULT 0,
-  `insu_amount` DOUBLE NULL DEFAULT 0,
-  `insu_payment_amount` DOUBLE NULL DEFAULT 0,
-  `insu_payment_method` VARCHAR(100) NULL DEFAULT '',
-  `insulastday` VARCHAR(100) NULL DEFAULT '',
-  `jacha` INT NULL DEFAULT 0,
-  `jason` INT NULL DEFAULT 0,
-  `liabinsuday` VARCHAR(100) NULL DEFAULT '',
-  `must` TINYINT(1) NULL DEFAULT 0,
   `name` VARCHAR(100) NULL DEFAULT '',
-  `notinsu` TINYINT(1) NULL DEFAULT 0,
   `number` VARCHAR(100) NULL DEFAULT '',
   `number2` VARCHAR(100) NULL DEFAULT '',
   `remarks` TEXT NULL DEFAULT '',
@@ -749,7 +739,7 @@ CREATE TABLE `customer_car_insurance` (
   `age_agree` INT NULL DEFAULT 0,
   `car_code` INT NULL DEFAULT 0,
   `ccode` INT NULL DEFAULT 0,
-  `check_lastday` TINYINT(1) NULL DEFAULT 0,
+  `check_lastday` DATE NULL DEFAULT NULL,
   `daemul` INT NULL DEFAULT 0,
   `dain` INT NULL DEFAULT 0,
   `data_created` DATETIME NULL DEFAULT NULL,
@@ -761,10 +751,10 @@ CREATE TABLE `customer_car_insurance` (
   `insu_amount` DOUBLE NULL DEFAULT 0,
   `insu_payment_amount` DOUBLE NULL DEFAULT 0,
   `insu_payment_method` VARCHAR(100) NULL DEFAULT '',
-  `insulastday` VARCHAR(100) NULL DEFAULT '',
+  `insulastday` DATE NULL DEFAULT NULL,
   `jacha` INT NULL DEFAULT 0,
   `jason` INT NULL DEFAULT 0,
-  `liabinsuday` VARCHAR(100) NULL DEFAULT '',
+  `liabinsuday` DATE NULL DEFAULT NULL,
   `must` TINYINT(1) NULL DEFAULT 0,
   `notinsu` TINYINT(1) NULL DEFAULT 0
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -793,13 +783,23 @@ CREATE TABLE `customer_category` (
 
 CREATE TABLE `customer_category2` (
   `code` INT NOT NULL AUTO_INCREMENT,
+  `data_created` DATETIME NULL DEFAULT NULL,
+  `data_creator` INT NULL DEFAULT 0,
+  `data_updated` DATETIME NULL DEFAULT NULL,
+  `data_updater` INT NULL DEFAULT 0,
   `name` VARCHAR(100) NULL DEFAULT '',
+  `remarks` TEXT NULL DEFAULT '',
   PRIMARY KEY (`code`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `customer_category3` (
   `code` INT NOT NULL AUTO_INCREMENT,
+  `data_created` DATETIME NULL DEFAULT NULL,
+  `data_creator` INT NULL DEFAULT 0,
+  `data_updated` DATETIME NULL DEFAULT NULL,
+  `data_updater` INT NULL DEFAULT 0,
   `name` VARCHAR(100) NULL DEFAULT '',
+  `remarks` TEXT NULL DEFAULT '',
   PRIMARY KEY (`code`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -889,6 +889,7 @@ CREATE TABLE `customers` (
   `ccode` INT NULL DEFAULT 0,
   `ceo_name` VARCHAR(100) NULL DEFAULT '',
   `charge_code` INT NULL DEFAULT 0,
+  `charge_code2` INT NULL DEFAULT 0,
   `cnt` INT NULL DEFAULT 0,
   `code1` VARCHAR(100) NULL DEFAULT '',
   `code2` VARCHAR(100) NULL DEFAULT '',
@@ -942,6 +943,7 @@ CREATE TABLE `customers` (
   `sale_dcrate` DOUBLE NULL DEFAULT 0,
   `sale_price_no` INT NULL DEFAULT 0,
   `savepoint` DOUBLE NULL DEFAULT 0,
+  `smsnonuse` TINYINT(1) NULL DEFAULT 0,
   `sub_comp_sn` VARCHAR(100) NULL DEFAULT '',
   `tax_charge_email` VARCHAR(100) NULL DEFAULT '',
   `tax_charge_email2` VARCHAR(100) NULL DEFAULT '',
@@ -1053,7 +1055,6 @@ CREATE TABLE `employees` (
   `addr_d` VARCHAR(100) NULL DEFAULT '',
   `addr_m` VARCHAR(100) NULL DEFAULT '',
   `auth_group_code` INT NULL DEFAULT 0,
-  `code2` VARCHAR(100) NULL DEFAULT '',
   `data_created` DATETIME NULL DEFAULT NULL,
   `data_creator` INT NULL DEFAULT 0,
   `data_updated` DATETIME NULL DEFAULT NULL,
@@ -1109,7 +1110,7 @@ CREATE TABLE `fix_preset_d` (
   `data_updated` DATETIME NULL DEFAULT NULL,
   `data_updater` INT NULL DEFAULT 0,
   `fcode` INT NULL DEFAULT 0,
-  `fix_time` INT NULL DEFAULT 0,
+  `fix_time` DOUBLE NULL DEFAULT 0,
   `ocode` INT NULL DEFAULT 0,
   `price` DOUBLE NULL DEFAULT 0,
   `tax_type` INT NULL DEFAULT 0
@@ -1318,7 +1319,6 @@ CREATE TABLE `offices` (
   `norm` VARCHAR(100) NULL DEFAULT '',
   `ocode` INT NULL DEFAULT 0,
   `office_cate_code` INT NULL DEFAULT 0,
-  `officestype` INT NULL DEFAULT 0,
   `opendate` DATE NULL DEFAULT NULL,
   `price` DOUBLE NULL DEFAULT 0,
   `prod_cate_code` INT NULL DEFAULT 0,
@@ -1358,6 +1358,7 @@ CREATE TABLE `payment` (
   `begin_recvbl` DOUBLE NULL DEFAULT 0,
   `bf_recvbl_back` VARCHAR(100) NULL DEFAULT '',
   `bf_recvbl_back_office` VARCHAR(100) NULL DEFAULT '',
+  `bizmoa_code` INT NULL DEFAULT NULL,
   `cancel_flag` TINYINT(1) NULL DEFAULT 0,
   `car_code` INT NULL DEFAULT 0,
   `card_code` INT NULL DEFAULT 0,
@@ -1420,6 +1421,7 @@ CREATE TABLE `payment` (
 
 CREATE TABLE `payment_log` (
   `logno` INT NOT NULL AUTO_INCREMENT,
+  `part` TINYINT NOT NULL,
   `amount` DOUBLE NULL DEFAULT 0,
   `app_code` INT NULL DEFAULT 0,
   `app_ver` VARCHAR(100) NULL DEFAULT '',
@@ -1441,7 +1443,6 @@ CREATE TABLE `payment_log` (
   `input_type` INT NULL DEFAULT 0,
   `nidx` INT NULL DEFAULT 0,
   `ocode` INT NULL DEFAULT 0,
-  `part` TINYINT NULL DEFAULT 0,
   `pc_ip` VARCHAR(100) NULL DEFAULT '',
   `pc_mac` VARCHAR(100) NULL DEFAULT '',
   `pc_name` VARCHAR(100) NULL DEFAULT '',
@@ -1453,7 +1454,7 @@ CREATE TABLE `payment_log` (
   `submemo` TEXT NULL DEFAULT '',
   `total` DOUBLE NULL DEFAULT 0,
   `usepoint` DOUBLE NULL DEFAULT 0,
-  PRIMARY KEY (`logno`)
+  PRIMARY KEY (`logno`, `part`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `point_edit` (
@@ -1550,6 +1551,10 @@ CREATE TABLE `product_category2` (
 CREATE TABLE `product_category3` (
   `code` INT NOT NULL AUTO_INCREMENT,
   `comp_name` VARCHAR(100) NULL DEFAULT '',
+  `data_created` DATETIME NULL DEFAULT NULL,
+  `data_creator` INT NULL DEFAULT 0,
+  `data_updated` DATETIME NULL DEFAULT NULL,
+  `data_updater` INT NULL DEFAULT 0,
   `maker_code` INT NULL DEFAULT 0,
   `name` VARCHAR(100) NULL DEFAULT '',
   `remarks` TEXT NULL DEFAULT '',
@@ -1603,12 +1608,14 @@ CREATE TABLE `product_loadplace` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `product_log` (
+  `logno` INT NOT NULL AUTO_INCREMENT,
   `after_data` TEXT NULL DEFAULT '',
   `app_code` INT NULL DEFAULT 0,
   `app_ver` VARCHAR(100) NULL DEFAULT '',
   `before_data` TEXT NULL DEFAULT '',
   `ccode` INT NULL DEFAULT 0,
   `code` INT NULL DEFAULT 0,
+  `columns` VARCHAR(100) NULL DEFAULT '',
   `data_created` DATETIME NULL DEFAULT NULL,
   `data_creator` INT NULL DEFAULT 0,
   `data_updated` DATETIME NULL DEFAULT NULL,
@@ -1619,12 +1626,14 @@ CREATE TABLE `product_log` (
   `pc_mac` VARCHAR(100) NULL DEFAULT '',
   `pc_name` VARCHAR(100) NULL DEFAULT '',
   `pcode` INT NULL DEFAULT 0,
-  `pcode1` INT NULL DEFAULT 0,
-  `pcode2` INT NULL DEFAULT 0,
+  `pcode1` VARCHAR(100) NULL DEFAULT '',
+  `pcode2` VARCHAR(100) NULL DEFAULT '',
   `pname` VARCHAR(100) NULL DEFAULT '',
   `remarks` TEXT NULL DEFAULT '',
   `scode` INT NULL DEFAULT 0,
-  `windowname` VARCHAR(100) NULL DEFAULT ''
+  `table_name` VARCHAR(100) NULL DEFAULT '',
+  `windowname` VARCHAR(100) NULL DEFAULT '',
+  PRIMARY KEY (`logno`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `product_m` (
@@ -1639,42 +1648,29 @@ CREATE TABLE `product_m` (
   `data_creator` INT NULL DEFAULT 0,
   `data_updated` DATETIME NULL DEFAULT NULL,
   `data_updater` INT NULL DEFAULT 0,
-  `dealdate` DATE NULL DEFAULT NULL,
   `hidden` TINYINT(1) NULL DEFAULT 0,
   `hmh_pack_price` DOUBLE NULL DEFAULT 0,
   `maker_code` INT NULL DEFAULT 0,
-  `midx` INT NULL DEFAULT 0,
   `molit_work_id_code` INT NULL DEFAULT 0,
   `name` VARCHAR(100) NULL DEFAULT '',
   `norm` VARCHAR(100) NULL DEFAULT '',
-  `ocode` INT NULL DEFAULT 0,
   `packqty` INT NULL DEFAULT 0,
-  `part` TINYINT NULL DEFAULT 0,
   `pce_bcode1` VARCHAR(100) NULL DEFAULT '',
-  `pcode` INT NULL DEFAULT 0,
   `pic1` LONGBLOB NULL DEFAULT NULL,
   `pic2` LONGBLOB NULL DEFAULT NULL,
   `pic3` LONGBLOB NULL DEFAULT NULL,
   `pic4` LONGBLOB NULL DEFAULT NULL,
   `pic5` LONGBLOB NULL DEFAULT NULL,
   `pic6` LONGBLOB NULL DEFAULT NULL,
-  `price` DOUBLE NULL DEFAULT 0,
   `prod_cate_code` INT NULL DEFAULT 0,
   `prod_cate_code2` INT NULL DEFAULT 0,
   `prod_cate_code3` INT NULL DEFAULT 0,
-  `prod_type` INT NULL DEFAULT 0,
-  `qty` DOUBLE NULL DEFAULT 0,
   `remarks` TEXT NULL DEFAULT '',
-  `scode` INT NULL DEFAULT 0,
-  `seq` INT NULL DEFAULT 0,
   `set_yn` TINYINT NULL DEFAULT 0,
   `stock_mng_yn` TINYINT(1) NULL DEFAULT 0,
   `tax_yn` TINYINT NULL DEFAULT 0,
-  `tot_amt` DOUBLE NULL DEFAULT 0,
-  `udi_di` VARCHAR(100) NULL DEFAULT '',
   `unit` VARCHAR(100) NULL DEFAULT '',
   `user_define1` VARCHAR(100) NULL DEFAULT '',
-  `wseq` INT NULL DEFAULT 0,
   PRIMARY KEY (`code`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -1734,7 +1730,7 @@ CREATE TABLE `receive` (
   `begin_pt` DOUBLE NULL DEFAULT 0,
   `begin_recvbl` DOUBLE NULL DEFAULT 0,
   `bf_recvbl_back` VARCHAR(100) NULL DEFAULT '',
-  `bf_recvbl_back_office` VARCHAR(100) NULL DEFAULT '',
+  `bizmoa_code` INT NULL DEFAULT NULL,
   `cancel_flag` TINYINT(1) NULL DEFAULT 0,
   `car_code` INT NULL DEFAULT 0,
   `card_code` INT NULL DEFAULT 0,
@@ -1799,6 +1795,7 @@ CREATE TABLE `receive` (
 
 CREATE TABLE `receive_log` (
   `logno` INT NOT NULL AUTO_INCREMENT,
+  `part` TINYINT NOT NULL,
   `amount` DOUBLE NULL DEFAULT 0,
   `app_code` INT NULL DEFAULT 0,
   `app_ver` VARCHAR(100) NULL DEFAULT '',
@@ -1820,7 +1817,6 @@ CREATE TABLE `receive_log` (
   `input_type` INT NULL DEFAULT 0,
   `nidx` INT NULL DEFAULT 0,
   `ocode` INT NULL DEFAULT 0,
-  `part` TINYINT NULL DEFAULT 0,
   `pc_ip` VARCHAR(100) NULL DEFAULT '',
   `pc_mac` VARCHAR(100) NULL DEFAULT '',
   `pc_name` VARCHAR(100) NULL DEFAULT '',
@@ -1832,7 +1828,7 @@ CREATE TABLE `receive_log` (
   `submemo` TEXT NULL DEFAULT '',
   `total` DOUBLE NULL DEFAULT 0,
   `usepoint` DOUBLE NULL DEFAULT 0,
-  PRIMARY KEY (`logno`)
+  PRIMARY KEY (`logno`, `part`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `reserve_d` (
@@ -1927,12 +1923,13 @@ CREATE TABLE `sale_d` (
   `saleprice` DOUBLE NULL DEFAULT 0,
   `savepoint` DOUBLE NULL DEFAULT 0,
   `scode` INT NULL DEFAULT 0,
+  `seq_line` INT NULL DEFAULT 0,
   `shop_type` INT NULL DEFAULT 0,
   `slip_type` INT NULL DEFAULT 0,
   `subseq` INT NULL DEFAULT 0,
   `sup_amt` DOUBLE NULL DEFAULT 0,
   `tax_type` INT NULL DEFAULT 0,
-  `taxno` INT NULL DEFAULT 0,
+  `taxno` INT NULL DEFAULT NULL,
   `tot_amt` DOUBLE NULL DEFAULT 0,
   `unit_det` VARCHAR(100) NULL DEFAULT '',
   `usepoint` DOUBLE NULL DEFAULT 0,
@@ -1972,11 +1969,12 @@ CREATE TABLE `sale_d_prod` (
   `pstate` INT NULL DEFAULT 0,
   `punit` VARCHAR(100) NULL DEFAULT '',
   `qty` DOUBLE NULL DEFAULT 0,
+  `remarks` TEXT NULL DEFAULT '',
   `scode` INT NULL DEFAULT 0,
   `sumval` DOUBLE NULL DEFAULT 0,
   `sup_amt` DOUBLE NULL DEFAULT 0,
   `tax_type` INT NULL DEFAULT 0,
-  `taxno` INT NULL DEFAULT 0,
+  `taxno` INT NULL DEFAULT NULL,
   `tot_amt` DOUBLE NULL DEFAULT 0,
   `total` DOUBLE NULL DEFAULT 0,
   `v_type` BIGINT NULL DEFAULT 0,
@@ -1994,6 +1992,8 @@ CREATE TABLE `sale_d_set` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `sale_log` (
+  `logno` INT NOT NULL AUTO_INCREMENT,
+  `part` TINYINT NOT NULL,
   `app_code` INT NULL DEFAULT 0,
   `app_ver` VARCHAR(100) NULL DEFAULT '',
   `autodelyn` TINYINT NULL DEFAULT 0,
@@ -2009,7 +2009,6 @@ CREATE TABLE `sale_log` (
   `input_type` INT NULL DEFAULT 0,
   `midx` INT NULL DEFAULT 0,
   `ocode` INT NULL DEFAULT 0,
-  `part` TINYINT NULL DEFAULT 0,
   `pc_ip` VARCHAR(100) NULL DEFAULT '',
   `pc_mac` VARCHAR(100) NULL DEFAULT '',
   `pc_name` VARCHAR(100) NULL DEFAULT '',
@@ -2024,7 +2023,8 @@ CREATE TABLE `sale_log` (
   `slip_data_creator` INT NULL DEFAULT 0,
   `sup_amt` DOUBLE NULL DEFAULT 0,
   `tot_amt` DOUBLE NULL DEFAULT 0,
-  `vat` DOUBLE NULL DEFAULT 0
+  `vat` DOUBLE NULL DEFAULT 0,
+  PRIMARY KEY (`logno`, `part`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `sale_m` (
@@ -2036,6 +2036,7 @@ CREATE TABLE `sale_m` (
   `begin_arrear` DOUBLE NULL DEFAULT 0,
   `begin_pt` DOUBLE NULL DEFAULT 0,
   `begin_recvbl` DOUBLE NULL DEFAULT 0,
+  `bizmoa_code` INT NULL DEFAULT NULL,
   `buyprice` DOUBLE NULL DEFAULT 0,
   `car_code` INT NULL DEFAULT 0,
   `car_number` VARCHAR(100) NULL DEFAULT '',
@@ -2115,7 +2116,6 @@ CREATE TABLE `sale_ord_m` (
   `remarks` TEXT NULL DEFAULT '',
   `route` INT NULL DEFAULT 0,
   `savepoint` DOUBLE NULL DEFAULT 0,
-  `tools_return_user` INT NULL DEFAULT 0,
   `tracking_number` VARCHAR(100) NULL DEFAULT '',
   `transport_msg` VARCHAR(100) NULL DEFAULT '',
   `usepoint` DOUBLE NULL DEFAULT 0,

@@ -29,11 +29,29 @@ namespace ZalneVia.DB
             DbName = string.Empty;
             DbUser = string.Empty;
             DbConnX = new MySqlConnection();
+            DbConnX.StateChange += SetSessionSqlMode;
         }
 
         protected override DbConnection CreateConnection(string connString)
         {
-            return new MySqlConnection(connString);
+            var conn = new MySqlConnection(connString);
+            conn.StateChange += SetSessionSqlMode;
+            return conn;
+        }
+
+        /// <summary>
+        /// 연결이 열릴 때마다 세션을 엄격하지 않은 SQL 모드로 둠: 프로그램의 SQL 은 날짜를 PC 문화권의 문자열로,
+        /// 빈 날짜를 '' 로 넣으므로 서버(MariaDB 기본값 STRICT_TRANS_TABLES)가 이를 받아들여야 함
+        /// </summary>
+        private static void SetSessionSqlMode(object sender, StateChangeEventArgs e)
+        {
+            if (e.CurrentState == ConnectionState.Open)
+            {
+                using (var cmd = new MySqlCommand("SET SESSION sql_mode = 'NO_ENGINE_SUBSTITUTION'", (MySqlConnection)sender))
+                {
+                    cmd.ExecuteNonQuery();
+                }
+            }
         }
 
         private MySqlConnection Conn
