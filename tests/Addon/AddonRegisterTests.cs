@@ -45,6 +45,7 @@ namespace Fenvonix.Tests.Addon
 
             var options = new Options(m_db);
             Assert.True(options.LoadAllOptions());
+            m_db.ExecuteNonQuery("DELETE FROM options");   // the database is shared by the collection: later tests run with no add-on
             bool[] on = { options.AddonPointManage, options.AddonUserLog, options.AddonHomeTax, options.AddonOfficesDirector,
                 options.AddonSaleTaxBatchYn, options.AddonLedgerReportMultiEmail, options.AddonBundleDisCount, options.AddonCardBuyReport,
                 options.AddonCardSaleReport, options.AddonCopyCustomer, options.AddonChangeReturnDate, options.AddonRowMove,
