@@ -417,6 +417,9 @@ namespace Fenvonix
             this.cmbPtIndex.SelectedIndex = 0;
             // "과세구분" 필드 초기화
             this.cmbTaxptype.SelectedIndex = 0;
+            // "매입단가", "정비단가" 필드 초기화
+            MultpriceTable.GetFillComboBoxMultiPrice(this.cmbBuyPriceNo, BizMode.BUY);
+            MultpriceTable.GetFillComboBoxMultiPrice(this.cmbSalePriceNo, BizMode.SALE);
             // "매출거래구분" 필드 초기화
             FillComboBoxUtil.Fill(this.cmbDealType, RecvPayTable.GetFillComboBoxData(), FillComboBoxUtil.TopItemType.UNKNOWN, null);
         }
