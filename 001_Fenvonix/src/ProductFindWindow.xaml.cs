@@ -254,6 +254,7 @@ namespace Fenvonix
 
             FillComboBoxUtil.Fill(cmbProdCateGroup1, ProductCategoryGroupTable.GetFillComboBoxData("product_category2"), "부품그룹1", m_cfgForm.GetValue("cmbProdCateGroup1", "-1"));
             FillComboBoxUtil.Fill(cmbProdCateGroup2, ProductCategoryGroupTable.GetFillComboBoxData("product_category3"), "부품그룹2", m_cfgForm.GetValue("cmbProdCateGroup2", "-1"));
+            FillComboBoxUtil.Fill(cmbMaker, ProductMakerTable.GetFillComboBoxData(), FillComboBoxUtil.TopItemType.ALL, m_cfgForm.GetValue("cmbMaker", "-1"));
 
             Search_type = false;
             cmbViewTree.SelectedIndex = int.Parse(m_cfgForm.GetValue("cmbViewTree", "0"));
