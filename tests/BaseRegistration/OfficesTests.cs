@@ -46,6 +46,12 @@ namespace Fenvonix.Tests.BaseRegistration
             // the storehouse list of the new office (office_x_storehouse) holds its default storehouse
             DataTable storehouses = FenvonixEnv.ComboItems(m_db, StoreHousesTable.GetFillComboBoxData(code));
             Assert.Single(storehouses.Select("name LIKE '%동부지점 창고'"));
+
+            // 임의정비 (service item 1) is found for the new office as the maintenance entry joins it; a delete takes its row
+            string fixSql = "SELECT f.code FROM fix_preset_m f INNER JOIN fix_preset_d fd ON (f.code = fd.fcode AND fd.ocode = " + code + ") WHERE f.code = 1";
+            Assert.Single(m_db.GetDataTable(fixSql).Rows);
+            Assert.True(table.DeleteRow(code.ToString()));
+            Assert.Empty(m_db.GetDataTable(fixSql).Rows);
         }
     }
 }

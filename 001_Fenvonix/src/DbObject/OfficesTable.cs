@@ -112,6 +112,11 @@ namespace Fenvonix.DbObject
 			sql += "SELECT pcode, " + _newCode.ToString() + ", buyprice, saleprice, baseprice, hidden, data_updater FROM product_d WHERE ocode = 1";
 			if (m_db.ExecuteNonQuery(sql) < 0) return false;
 
+			// 정비항목(임의정비 포함)도 사업장마다 한 행씩: ocode 1의 값을 복제
+			sql = "INSERT INTO fix_preset_d (fcode, ocode, tax_type, fix_time, price, data_updater) ";
+			sql += "SELECT fcode, @ocode, tax_type, fix_time, price, data_updater FROM fix_preset_d WHERE ocode = 1";
+			if (m_db.ExecuteNonQuery(sql, new DbParameter[] { m_db.CreateDbParameter("@ocode", _newCode) }) < 0) return false;
+
 			return true;
 		}
 
@@ -259,6 +264,9 @@ namespace Fenvonix.DbObject
 
 			// 제품가격
 			m_db.ExecuteDeleteN("product_d", "ocode", _code);
+
+			// 정비항목 가격
+			m_db.ExecuteDeleteN("fix_preset_d", "ocode", _code);
 
 			// 사업장 창고
 			m_db.ExecuteDeleteN("office_x_storehouse", "ocode", _code);
