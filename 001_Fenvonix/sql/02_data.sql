@@ -21,7 +21,8 @@ INSERT INTO employees (code, name, login_id, login_passwd, ocode, scode, deptcod
   VALUES (1, '관리자', 'ADMIN', 'e3b0c44298fc1c149afbf4c8996fb92427ae41e4649b934ca495991b7852b855', 1, 1, 0, 1, NOW());
 -- Code 0 rows, '(미지정)' as the add-ons name theirs: the employee of a customer saved with no 담당 (charge_code
 -- "0", CustomersSaveWindow; lists take code > 0), the department every office lists (DepartTable "OR s.code = 0"),
--- the maker on top of the maker list (DbTables.Maker), and the first (default) customer categories. The lists
+-- the maker on top of the maker list (DbTables.Maker), the first (default) customer categories and part groups 1/2
+-- (product_category2/3: ProductSaveWindow's combos, the part list joins them; ProductCategoryGroupTable keeps 0). The lists
 -- join them, and user rows get codes from 1 (TableBase.GetNewCode).
 SET SESSION sql_mode = CONCAT(@@sql_mode, ',NO_AUTO_VALUE_ON_ZERO');
 INSERT INTO employees (code, name, ocode, scode, data_created) VALUES (0, '(미지정)', 1, 1, NOW());
@@ -30,6 +31,8 @@ INSERT INTO product_maker (code, name, data_created) VALUES (0, '(미지정)', N
 INSERT INTO customer_category (code, name, data_created) VALUES (0, '(미지정)', NOW());
 INSERT INTO customer_category2 (code, name) VALUES (0, '(미지정)');
 INSERT INTO customer_category3 (code, name) VALUES (0, '(미지정)');
+INSERT INTO product_category2 (code, name, data_created) VALUES (0, '(미지정)', NOW());
+INSERT INTO product_category3 (code, name, data_created) VALUES (0, '(미지정)', NOW());
 -- Codes the program keeps for itself, so user rows start after them: part 1 임의부품 and service item 1
 -- 임의정비 (left out of every list, not editable; the finders take them for an unregistered name), each in a
 -- category tree of its own under prefix 000 (a part or item sits in a level-2 category), and cash book account 2

@@ -26,6 +26,11 @@ namespace Fenvonix.Tests.BaseRegistration
             row["code1"] = _code1;
             row["name"] = _name;
             row["ocode"] = 1;
+            // the save window's combos on a fresh database: the one level-2 category, the code-0 groups and maker
+            row["prod_cate_code"] = 3;
+            row["prod_cate_code2"] = 0;
+            row["prod_cate_code3"] = 0;
+            row["maker_code"] = 0;
             row["buyprice"] = 10000;
             row["saleprice"] = 15000;
             row["data_creator"] = 1;
@@ -48,6 +53,7 @@ namespace Fenvonix.Tests.BaseRegistration
             DataRow saved = (DataRow)Assert.Single(loaded.Rows);
             Assert.Equal("브레이크패드", saved["name"]);
             Assert.Equal(15000.0, System.Convert.ToDouble(saved["saleprice"]));
+            Assert.Single(m_db.GetDataTable(Fenvonix.BaseClasses.ModProdFind.GetSqlSelect(null, 1) + " WHERE a.code = " + code).Rows);
 
             DataRow twin = NewPart(table, "BP0001", "브레이크패드 후륜");
             Assert.False(table.IsValidInput(SaveMode.ADDNEW, twin));
