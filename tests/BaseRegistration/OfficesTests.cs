@@ -37,6 +37,8 @@ namespace Fenvonix.Tests.BaseRegistration
             Assert.Equal("imprmn_entnum", table.LastInvalidErrField);
 
             row["imprmn_entnum"] = "1234567";
+            row["seal_img1"] = new byte[] { 1, 2, 3 };
+            row["seal_img1_type"] = "png";
             Assert.True(table.InsertRow(row));
 
             DataRow listed = Assert.Single(FenvonixEnv.ComboItems(m_db, OfficesTable.GetFillComboBoxData()).Select("comp_name LIKE '%동부지점'"));
@@ -46,6 +48,9 @@ namespace Fenvonix.Tests.BaseRegistration
             // the storehouse list of the new office (office_x_storehouse) holds its default storehouse
             DataTable storehouses = FenvonixEnv.ComboItems(m_db, StoreHousesTable.GetFillComboBoxData(code));
             Assert.Single(storehouses.Select("name LIKE '%동부지점 창고'"));
+
+            // the seal (seal view button, tax invoice prints) is written out with the time the office was saved
+            Assert.NotNull(OfficesTable.GetSealFilePath(m_db, code));
 
             // 임의정비 (service item 1) is found for the new office as the maintenance entry joins it; a delete takes its row
             string fixSql = "SELECT f.code FROM fix_preset_m f INNER JOIN fix_preset_d fd ON (f.code = fd.fcode AND fd.ocode = " + code + ") WHERE f.code = 1";
