@@ -141,7 +141,6 @@ namespace Fenvonix
             this.m_FindSetupWindow.AddA("a.uname", "사용자");
             this.m_FindSetupWindow.AddA("a.cname", "사용처");
             /* 검색 쿼리 수정으로 인한 추가 */
-            this.m_FindSetupWindow.AddA("bl.gubun", "의뢰인/수취인");
             this.m_FindSetupWindow.AddA("s.depositor_name", "입금자명");
             this.m_FindSetupWindow.LoadRecentSetting();
             this.m_FindSetupWindow.Owner = this.Owner;
