@@ -363,6 +363,27 @@ namespace Fenvonix
                                     }
                                     break;
 
+                                case "addon_총판관리옵션":
+                                    if (!DbUpdate_OfficesDirector())
+                                    {
+                                        return;
+                                    }
+                                    break;
+
+                                case "addon_카드매입내역조회":
+                                    if (!DbUpdate_CardType() || !DbInsert_CardType() || !DBAlter_CreditCard() || !DbUpdate_CardBuyReport())
+                                    {
+                                        return;
+                                    }
+                                    break;
+
+                                case "addon_카드입금내역조회":
+                                    if (!DbUpdate_CardSaleReport() || !DbUpdate_CardReport())
+                                    {
+                                        return;
+                                    }
+                                    break;
+
                                 case "addon_창고그룹관리":
                                     if (!DbUpdate_StoreGroup())
                                     {
