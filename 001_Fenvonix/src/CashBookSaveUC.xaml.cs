@@ -468,10 +468,7 @@ namespace Fenvonix
                     var whereTxtFind = this.m_FindSetupWindow.GetSQL(this.txtFind.Text).Split(new string[] { " OR " }, StringSplitOptions.RemoveEmptyEntries).Where(c => c.Contains("s.depositor_name") == false);
                     var strTxtFind = string.Join(" OR ", whereTxtFind);
                     if (string.IsNullOrEmpty(strTxtFind) == false)
-                        sbQry.Append(" AND (" + strTxtFind);
-                    // The closing parenthesis is appended even when every term was filtered out,
-                    // which leaves the bracket unbalanced in that case.
-                    sbQry.Append(" ) ");
+                        sbQry.Append(" AND (" + strTxtFind + " ) ");
                 }                    
 
                 switch (this.cmbInOutType.SelectedIndex)
