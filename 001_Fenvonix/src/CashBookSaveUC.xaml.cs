@@ -141,7 +141,6 @@ namespace Fenvonix
             this.m_FindSetupWindow.AddA("a.uname", "사용자");
             this.m_FindSetupWindow.AddA("a.cname", "사용처");
             /* 검색 쿼리 수정으로 인한 추가 */
-            this.m_FindSetupWindow.AddA("bl.gubun", "의뢰인/수취인");
             this.m_FindSetupWindow.AddA("s.depositor_name", "입금자명");
             this.m_FindSetupWindow.LoadRecentSetting();
             this.m_FindSetupWindow.Owner = this.Owner;
@@ -469,10 +468,7 @@ namespace Fenvonix
                     var whereTxtFind = this.m_FindSetupWindow.GetSQL(this.txtFind.Text).Split(new string[] { " OR " }, StringSplitOptions.RemoveEmptyEntries).Where(c => c.Contains("s.depositor_name") == false);
                     var strTxtFind = string.Join(" OR ", whereTxtFind);
                     if (string.IsNullOrEmpty(strTxtFind) == false)
-                        sbQry.Append(" AND (" + strTxtFind);
-                    // The closing parenthesis is appended even when every term was filtered out,
-                    // which leaves the bracket unbalanced in that case.
-                    sbQry.Append(" ) ");
+                        sbQry.Append(" AND (" + strTxtFind + " ) ");
                 }                    
 
                 switch (this.cmbInOutType.SelectedIndex)
