@@ -436,6 +436,16 @@ namespace Fenvonix
             string _customerOfficesName = this.fbCustomerOffices.Text;
 
             int _masterIdx = this.MasterIndex;
+
+            // The invoice is printed from the tax invoice screen's issued list (free-form bills).
+            MdiChildCommon panel = ((MainWindow)Application.Current.MainWindow).GetPanelByTagName("SaleTaxManageUC_");
+            bool _isPanelOpen = panel != null;
+            if (!_isPanelOpen)
+            {
+                panel = new SaleTaxManageUC();
+                ((MainWindow)Application.Current.MainWindow).MdiChildShow(panel);
+            }
+            ((SaleTaxManageUC)panel).SetResult(_masterIdx, _masterIdx, true, true, true, _customerOfficesCode, _customerOfficesName, _isPanelOpen);
         }
         #endregion
 

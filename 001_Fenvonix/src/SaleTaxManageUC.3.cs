@@ -377,7 +377,7 @@ namespace Fenvonix
         {
             MdiChildCommon _rtnMdi = null;
 
-            _rtnMdi = ((MainWindow)Application.Current.MainWindow).GetPanelByTagName("SaleImmdTaxManageUC_SALE", false);
+            _rtnMdi = ((MainWindow)Application.Current.MainWindow).GetPanelByTagName("SaleImmdTaxManageUC_", false);
 
             // The sales screen is refreshed only when it is open on the same master number this
             // screen was loaded with.

@@ -878,7 +878,7 @@ namespace Fenvonix
 
             if (dtTableDetailDD != null)
             {
-                int iCount1 = dtTableDetailDD.AsEnumerable().Count(row => row.Field<Int64>("v_type") == 1);
+                int iCount1 = dtTableDetailDD.AsEnumerable().Count(row => Convert.ToInt64(row["v_type"]) == 1);
 
                 DataColumn newCol1 = new DataColumn("total", typeof(string));
                 newCol1.DefaultValue = DBNull.Value;
@@ -1251,7 +1251,7 @@ namespace Fenvonix
             {
                 // v_type == 1 인 row 개수 계산
                 int i_v1Count = dtTableDetailDD.AsEnumerable()
-                    .Count(row => row.Field<Int64>("v_type") == 1);
+                    .Count(row => Convert.ToInt64(row["v_type"]) == 1);
 
                 DataColumn newCol1 = new DataColumn("total", typeof(string));
                 newCol1.DefaultValue = DBNull.Value;
@@ -1280,7 +1280,7 @@ namespace Fenvonix
 
                 // v_type == 1인 row에서 completedate 컬럼을 추출 후 최대값 계산
                 List<DateTime> comdateList = dtTableDetailDD.AsEnumerable()
-                    .Where(row => row.Field<Int64>("v_type") == 1 && !row.IsNull("completedate"))
+                    .Where(row => Convert.ToInt64(row["v_type"]) == 1 && !row.IsNull("completedate"))
                     .Select(row => row.Field<DateTime>("completedate"))
                     .ToList();
 
