@@ -81,7 +81,7 @@ namespace Fenvonix
                 // top.
                 if (m_bchkDamDang && k == 0)
                 {
-                    string chargename2 = "담당자 : " + row["charge_name"].ToString();
+                    string chargename2 = "담당자 : " + row["tax_charge_name"].ToString();
                     _wnd.Document.AddBorder(
                         _wnd.Border(
                         left + 1.0, top + 130, 80, 5, chargename2, clrLine

@@ -56,7 +56,7 @@ namespace Fenvonix
                 // pass of the both-copies loop.
                 if (m_bchkDamDang)
                 {
-                    string tLine7 = "담당자 : " + dr["charge_name"].ToString();
+                    string tLine7 = "담당자 : " + dr["tax_charge_name"].ToString();
 
                     _wnd.Document.AddBorder(_wnd.Border(_LastLineLeft + 1d, _FLineLeft + 130d, 80.0d, 5d, tLine7, tColor, 11.0d, TextAlignment.Left));
                 }
@@ -364,7 +364,7 @@ namespace Fenvonix
 
                     if (m_bchkDamDang && i == 0)
                     {
-                        string tLine7 = "담당자 : " + dr["charge_name"].ToString();
+                        string tLine7 = "담당자 : " + dr["tax_charge_name"].ToString();
                         _wnd.Document.AddBorder(_wnd.Border(_LastLineLeft + 1d, _FLineLeft + 130d, 80.0d, 5d, tLine7, tColor, 11.0d, TextAlignment.Left));
                     }
 

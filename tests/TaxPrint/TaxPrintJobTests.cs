@@ -82,10 +82,12 @@ namespace Fenvonix.Tests.TaxPrint
             d["qty"] = 2; d["price"] = 15000; d["sup_amt"] = 30000; d["vat"] = 3000;
             Assert.True(det.InsertRow(d, m, true, false), det.LastInvalidErrMessage);
 
-            DataTable saved = m_db.GetDataTable("SELECT pname, sup_amt, vat FROM sale_tax_d WHERE midx = " + midx, true, false);
+            // the lines as the screen loads them (RefreshSheet); a changed 규격 compares the line's pcode with the product found
+            DataTable saved = m_db.GetDataTable("select a.*, (a.sup_amt + a.vat) as total from sale_tax_d a where a.midx = " + midx + " order by a.seq", true, false);
             Assert.Single(saved.Rows);
             Assert.Equal("엔진오일 교환", saved.Rows[0]["pname"]);
-            Assert.Equal(30000d, Convert.ToDouble(saved.Rows[0]["sup_amt"]));
+            Assert.Equal(33000d, Convert.ToDouble(saved.Rows[0]["total"]));
+            Assert.Equal(0, (int)saved.Rows[0]["pcode"]);
 
             // an invoice without a customer is refused (InsertMaster checks the master on insert)
             DataRow noCust = mst.GetNewRow(dtM);
@@ -137,6 +139,9 @@ namespace Fenvonix.Tests.TaxPrint
             d["midx"] = midx; d["fname"] = "앞범퍼 도장"; d["sup_amt"] = 200000; d["vat"] = 20000; d["tot_amt"] = 220000;
             Assert.True(det.InsertRow(d, null), det.LastInvalidErrMessage);
             Assert.Equal("앞범퍼 도장", m_db.ExecuteScalar("SELECT fname FROM car_estimate_d WHERE midx = " + midx));
+            // the screen ticks 보험/일반 when the loaded value is not "0"
+            DataRow loaded = m_db.GetDataTable("SELECT * FROM car_estimate_m WHERE midx = " + midx, true, false).Rows[0];
+            Assert.Equal("0", loaded["check_insurance"].ToString());
 
             // an estimate without a date is refused
             DataRow noDate = mst.GetNewRow(dtM);
