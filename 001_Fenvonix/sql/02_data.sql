@@ -46,6 +46,12 @@ INSERT INTO fix_category (code, parent_code, code2, name, lv, cate1_name, cate2_
   (3, 2, '000001001', '(미지정)', 2, '(미지정)', '(미지정)', NOW());
 INSERT INTO fix_preset_m (code, name, fix_cate_code, data_created) VALUES (1, '임의정비', 3, NOW());
 INSERT INTO fix_preset_d (fcode, ocode, tax_type) VALUES (1, 1, 1);
+-- Car categories alike: 1 is the top level CarCategoryTable keeps, and a car sits in a level-2 category (the car
+-- list and finder join it; CustomerCarSaveWindow gives a new car the lowest level-2 code).
+INSERT INTO car_category (code, parent_code, code2, name, lv, cate1_name, cate2_name, data_created) VALUES
+  (1, NULL, '000000000', '(미지정)', 0, '', '', NOW()),
+  (2, 1, '000001000', '(미지정)', 1, '(미지정)', '', NOW()),
+  (3, 2, '000001001', '(미지정)', 2, '(미지정)', '(미지정)', NOW());
 INSERT INTO cashbook_accounts (code, name, `section`, data_created) VALUES (2, '매출 수금', 1, NOW());
 -- code_dictionary: the values the code compares with, named as it names them. 4 과세구분 of parts and 5 of
 -- service items (TaxType), 6 결제방법 (ReceiveType; 5 and up are the user's own), 7 입력구분 (DataInputPath),

@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using Fenvonix.DbObject;
 using Fenvonix.Tests.BaseRegistration;
@@ -44,6 +45,38 @@ namespace Fenvonix.Tests.Customers
             string code = row["code"].ToString();
             Assert.Equal("12가3456", m_db.ExecuteScalar("SELECT number FROM customer_car WHERE code = " + code));
             Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM customer_car_insurance WHERE car_code = " + code));
+        }
+
+        [Fact]
+        public void EditedCarKeepsItsInsuranceUnderAnotherCustomer()
+        {
+            FenvonixEnv.Login(m_db);
+            m_db.ExecuteNonQuery("INSERT INTO customers (code, comp_name, comp_alias, biztype) VALUES (921, '차주일', '차주일', 1), (922, '차주이', '차주이', 1)");
+            var table = new CustomerCarTable(m_db);
+            Assert.True(table.LoadDataTable(out DataTable dt, 0, -1));
+            DataRow row = table.GetNewRow(dt);
+            // as CustomerCarSaveWindow starts a new car: the lowest level-2 car category
+            row["car_cate_code"] = CarCategoryTable.GetCategoryMinValue();
+            row["ccode"] = 921;
+            row["number"] = "34나5678";
+            row["inc_code"] = DBNull.Value;
+            row["data_creator"] = 1;
+            row["data_updater"] = 1;
+            Assert.True(table.InsertRow(row, false));
+            int code = (int)row["code"];
+
+            // the save window reads the insurance flags with bool.Parse and moves the car to another customer
+            Assert.True(table.LoadDataTable(out DataTable loaded, 0, code));
+            DataRow car = loaded.Rows[0];
+            Assert.False(bool.Parse(car["jacha"].ToString()));
+            car["ccode"] = 922;
+            car["jacha"] = true;
+            Assert.True(table.UpdateRow(car, false));
+
+            Assert.True(table.LoadDataTable(out DataTable moved, 1, 922));
+            Assert.True((bool)moved.Rows[0]["jacha"]);
+            // the car list and finder join its category
+            Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM customer_car a INNER JOIN car_category b ON b.code = a.car_cate_code WHERE a.code = " + code));
         }
     }
 }

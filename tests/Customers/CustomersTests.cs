@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using Fenvonix.DbObject;
 using Fenvonix.Tests.BaseRegistration;
@@ -53,6 +54,37 @@ namespace Fenvonix.Tests.Customers
             // and it opens again for editing (the load joins employees on charge_code)
             Assert.True(table.LoadDataTable(out DataTable loaded, code));
             Assert.Single(loaded.Rows);
+        }
+
+        [Fact]
+        public void CopiesCustomerAndKeepsLoginPasswordHash()
+        {
+            FenvonixEnv.Login(m_db);
+            var table = new CustomersTable(m_db, BizMode.SALE);
+            Assert.True(table.LoadDataTable(out DataTable dt, "-1"));
+            DataRow row = table.GetNewRow(dt);
+            row["biztype"] = 1;
+            row["comp_name"] = row["comp_alias"] = "복사원본고객";
+            row["cus_id"] = "copyuser";
+            row["cus_passwd"] = "pass1234!";
+            row["data_creator"] = row["data_updater"] = 1;
+            Assert.True(table.InsertRow(row, true));
+            string code = row["code"].ToString();
+            // the reservation login sync sends the stored SHA-256 hash
+            Assert.Equal(64, CustomersTable.GetCustomerIdPw(code, m_db).Rows[0]["cus_passwd"].ToString().Length);
+
+            // 복사 (CustomersManageUC.btnCopy_Click): the loaded row with its login columns reset, saved as new
+            Assert.True(table.LoadDataTable(out DataTable copy, code));
+            DataRow c = copy.Rows[0];
+            c["code"] = c["code1"] = DBNull.Value;
+            c["usesmartphone"] = 0;
+            c["login_id"] = string.Empty;
+            c["login_passwd"] = DBNull.Value;
+            c["usequickorder"] = 0;
+            c["quickorder_id"] = string.Empty;
+            c["quickorder_passwd"] = DBNull.Value;
+            Assert.True(table.InsertRow(c, true));
+            Assert.Equal("2", m_db.ExecuteScalar("SELECT COUNT(*) FROM customers WHERE comp_name = '복사원본고객'"));
         }
     }
 }

@@ -2102,6 +2102,7 @@ namespace Fenvonix.DbObject
 			sql += ", a.dealtype ";
 			sql += ", a.cus_id, '' as cus_passwd, a.cus_passwd as chk_cus_passwd";
 			sql += ", a.update_version";
+			sql += ", a.usesmartphone, a.login_id, a.login_passwd, a.usequickorder, a.quickorder_id, a.quickorder_passwd";
 			sql += " FROM customers AS a";
 			sql += " INNER JOIN customer_begin_balance AS b ON a.code = b.ccode";
 			sql += " LEFT JOIN customer_offices AS co ON a.cust_ocode = co.code";

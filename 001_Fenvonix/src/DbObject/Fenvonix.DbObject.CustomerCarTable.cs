@@ -301,8 +301,8 @@ namespace Fenvonix.DbObject
         }
 
         /// <summary>
-        /// Updates the insurance row matched by ccode and car code. If no such row exists, zero
-        /// rows are affected and the whole update returns false after the car and options were
+        /// Updates the insurance row of the car code, its ccode following the car's customer. If no
+        /// such row exists, zero rows are affected and the whole update returns false after the car and options were
         /// already saved.
         /// </summary>
         private bool UpdateCustomerCarInsurancse(DataRow _dtRow)
@@ -328,8 +328,8 @@ namespace Fenvonix.DbObject
             m_db.UpdateAppendN(sb, _dtRow, "jason");
             m_db.UpdateAppendN(sb, _dtRow, "daemul");
             m_db.UpdateAppendN(sb, _dtRow, "data_updater");
-            sb.AppendFormat(" WHERE {0}={1}", "ccode", _dtRow["ccode"]); //수정할 레코드(자료)만 지정
-            sb.AppendFormat(" AND {0}={1}", "car_code", _dtRow[CODE_FIELD]); //수정할 레코드(자료)만 지정
+            m_db.UpdateAppendN(sb, _dtRow, "ccode");
+            sb.AppendFormat(" WHERE {0}={1}", "car_code", _dtRow[CODE_FIELD]); //수정할 레코드(자료)만 지정
             sql += sb.ToString();
 
             if (m_db.ExecuteNonQuery(sql) <= 0)
