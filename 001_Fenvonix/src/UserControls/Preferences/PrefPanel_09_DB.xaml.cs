@@ -34,8 +34,6 @@ namespace Fenvonix.UserControls.Preferences
                 return true;
             if ((bool)chkProdCategoryFilterByCust.Tag != chkProdCategoryFilterByCust.IsChecked)
                 return true;
-            // chkProdScode keeps its XAML Tag of False because LoadSettings never loads it, so a
-            // checked box always counts as a change.
             if ((bool)chkProdScode.Tag != chkProdScode.IsChecked)
                 return true;
             if ((bool)chkProductOnlyOfficeHidden.Tag != chkProductOnlyOfficeHidden.IsChecked)
@@ -111,6 +109,9 @@ namespace Fenvonix.UserControls.Preferences
             chkProdCategoryFilterByCust.IsChecked = m_configDB.GetValue("거래처별지정부품소분류만검색", "False") == "True";
             chkProdCategoryFilterByCust.Tag = chkProdCategoryFilterByCust.IsChecked;
             PrefPanelHelper.DisplayDefaultIndicator(chkProdCategoryFilterByCust, false);
+
+            chkProdScode.IsChecked = m_configDB.GetValue("부품별주창고지정", "False") == "True";
+            chkProdScode.Tag = chkProdScode.IsChecked;
 
             chkProductOnlyOfficeHidden.IsChecked = m_configDB.GetValue("로그인한사업장만지정", "False") == "True";
             chkProductOnlyOfficeHidden.Tag = chkProductOnlyOfficeHidden.IsChecked;
