@@ -1874,7 +1874,7 @@ CREATE TABLE `reserve_m` (
 CREATE TABLE `sale_d` (
   `midx` INT NOT NULL,
   `seq` INT NOT NULL,
-  `acdntat` VARCHAR(100) NULL DEFAULT '',
+  `acdntat` TINYINT(1) NULL DEFAULT 0,
   `amount` DOUBLE NULL DEFAULT 0,
   `biztype` INT NULL DEFAULT 0,
   `buyprice` DOUBLE NULL DEFAULT 0,
@@ -2030,7 +2030,7 @@ CREATE TABLE `sale_log` (
 CREATE TABLE `sale_m` (
   `midx` INT NOT NULL AUTO_INCREMENT,
   `acnt_stat` INT NULL DEFAULT 0,
-  `add_repair_yn` TINYINT NULL DEFAULT 0,
+  `add_repair_yn` TINYINT(1) NULL DEFAULT 0,
   `amount` DOUBLE NULL DEFAULT 0,
   `arrear` DOUBLE NULL DEFAULT 0,
   `begin_arrear` DOUBLE NULL DEFAULT 0,

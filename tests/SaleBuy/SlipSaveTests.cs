@@ -45,6 +45,8 @@ namespace Fenvonix.Tests.SaleBuy
             Assert.Equal(DBNull.Value, det["midx"]);
 
             DataRow mst = NewSlip(dbMst, "sale_m", new DateTime(2026, 3, 15));
+            m_db.ExecuteNonQuery("INSERT INTO customers (code, comp_name, cur_recvbl, cur_arrear) VALUES (903, '홍길동', 0, 0)");
+            mst["ccode"] = 903;
             mst["km"] = 12000;
             mst["charge_code"] = 1;
             mst["car_number"] = "12가3456";
@@ -87,6 +89,20 @@ namespace Fenvonix.Tests.SaleBuy
             det["midx"] = midx;
             Assert.True(((TableBase)dbDet).InsertRow(det, mst, true, false));
             Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM sale_d WHERE midx = " + midx + " AND fname = '엔진오일 교환'"));
+
+            // the slip's 추가정비 flag reads as the screen shows it (bool.Parse)
+            Assert.False(bool.Parse(m_db.GetDataRow("SELECT add_repair_yn FROM sale_m WHERE midx = " + midx)["add_repair_yn"].ToString()));
+
+            // an edit of the saved line (its accident flag left as a new row has it) moves the balance by the difference
+            det["price"] = 35000.0;
+            det["tot_amt"] = 35000.0;
+            Assert.True(dbDet.UpdateRow(det, mst, false, DataInputPath.BASIC));
+            Assert.Equal("35000", m_db.ExecuteScalar("SELECT cur_recvbl FROM customers WHERE code = 903"));
+
+            // a line deleted meanwhile is not updated, and the screen is told so
+            m_db.ExecuteNonQuery("DELETE FROM sale_d WHERE midx = " + midx);
+            det["price"] = 40000.0;
+            Assert.False(dbDet.UpdateRow(det, mst, false, DataInputPath.BASIC));
         }
 
         [Fact]

@@ -367,16 +367,14 @@ namespace Fenvonix.DbObject {
         }
 
         /// <summary>
-        /// The result of the mode-specific update is ignored, so this always returns true even when
-        /// validation or the UPDATE failed.
+        /// It returns the result of the sale or buy update.
         /// </summary>
         public override bool UpdateRow(DataRow _dtRow, object _parm, bool _isCheckedValidity = false, DataInputPath _dataInputPath = DataInputPath.NONE) {
             if (this.m_bizMode == BizMode.SALE) {
-                this.UpdateRow_Sale(_dtRow, _parm, _isCheckedValidity, _dataInputPath);
+                return this.UpdateRow_Sale(_dtRow, _parm, _isCheckedValidity, _dataInputPath);
             } else {
-                this.UpdateRow_Buy(_dtRow, _parm, _isCheckedValidity, _dataInputPath);
+                return this.UpdateRow_Buy(_dtRow, _parm, _isCheckedValidity, _dataInputPath);
             }
-            return true;
         }
 
         public bool UpdateRow_Sale(DataRow _dtRow, object _parm, bool _isCheckedValidity = false, DataInputPath _dataInputPath = DataInputPath.NONE) {
