@@ -1865,7 +1865,7 @@ CREATE TABLE `reserve_m` (
   `reserve_hpno` VARCHAR(100) NULL DEFAULT '',
   `reserve_name` VARCHAR(100) NULL DEFAULT '',
   `reserve_number` VARCHAR(100) NULL DEFAULT '',
-  `reserve_state` INT NULL DEFAULT 0,
+  `reserve_state` TINYINT NULL DEFAULT 0,
   `reserve_time` VARCHAR(100) NULL DEFAULT '',
   `route` INT NULL DEFAULT 0,
   PRIMARY KEY (`midx`)

@@ -65,6 +65,9 @@ namespace Fenvonix.Tests.Reservations
             Assert.True(dbDet.FixUpdate(line, 7, 1, 2));
             Assert.Equal("7/1", m_db.ExecuteScalar("SELECT CONCAT(dest_midx, '/', dest_seq) FROM reserve_d WHERE midx = " + midx));
             Assert.Equal("2", m_db.ExecuteScalar("SELECT reserve_state FROM reserve_m WHERE midx = " + midx));
+
+            // the state as SaleSaveUC's 예약완료 reads it (SaleSaveUC.GetReserveMst, compared with boxed sbyte values)
+            Assert.True(m_db.GetDataRow("SELECT m.midx, m.reserve_state FROM reserve_m m INNER JOIN reserve_d d ON m.midx = d.midx WHERE d.dest_midx = 7")["reserve_state"].Equals((sbyte)2));
         }
     }
 }
