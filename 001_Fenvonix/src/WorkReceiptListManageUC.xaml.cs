@@ -430,7 +430,8 @@ namespace Fenvonix
             sbQuery.Append(" INNER JOIN sale_d AS b ON a.midx = b.midx");
             sbQuery.Append(" LEFT JOIN sale_d_prod AS dp ON b.midx = dp.midx AND b.seq = dp.seq");
             sbQuery.AppendFormat(" WHERE a.dealdate BETWEEN '{0}' AND '{1}'", this.termDate.Text1, this.termDate.Text2);
-            sbQuery.AppendFormat(" AND a.ocode = {0}", cmbOfficeCategory.SelectedValue);
+            if (cmbOfficeCategory.SelectedIndex > 0)   // 0: 전체
+                sbQuery.AppendFormat(" AND a.ocode = {0}", cmbOfficeCategory.SelectedValue);
             if (fbCustomers.ResultMutiCode == "" || fbCustomers.ResultMutiCode == null)
             {
                 if (!this.fbCustomers.Code.Equals(string.Empty) && this.fbCustomers.Code != null)
