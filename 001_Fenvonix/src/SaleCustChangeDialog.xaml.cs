@@ -146,9 +146,9 @@ namespace Fenvonix {
 			StringBuilder builder = new StringBuilder();
 			builder.Append("select c.code, c.charge_code, c.vattype");
 			if (m_bizMode == BizMode.BUY) {
-				builder.Append(",  c.buy_dcrate AS dcrate");
+				builder.Append(",  c.buy_dcrate AS dcrate, c.buy_price_no AS price_no");
 			} else {
-				builder.Append(", c.sale_dcrate AS dcrate");
+				builder.Append(", c.sale_dcrate AS dcrate, c.sale_price_no AS price_no");
 			}
 			builder.Append(" from customers c");
 			builder.AppendFormat(" where c.code = {0}", fbCustomer.GetCodeToInt());

@@ -158,5 +158,19 @@ namespace Fenvonix.Tests.FenvonixCore
             Assert.Equal(-1.23, MathUtil.RoundUp(-1.239, 2), 10);
             Assert.Equal(-1.24, MathUtil.RoundDown(-1.231, 2), 10);
         }
+
+        [Fact]
+        public void PurchaseEntryPrice_ForACustomerIsTheFoundProductsBuyPriceOrAPendingPriceOnce()
+        {
+            // BuySaveUC (AddProduct): the slip's customer, table number 0 and the found product's buy/sale/base prices
+            BaseRegistration.FenvonixEnv.Login(m_testDb.Db);
+            m_testDb.Db.ExecuteNonQuery("INSERT INTO customers (code, comp_name, comp_alias) VALUES (941, '대한부품', '대한')");
+            Assert.Equal(12000, FnPrice.GetCustPrice(GVar.Db, 5, 941, BizMode.BUY, 1, System.DateTime.Today, 0, 12000, 15000, 13000, false, false));
+
+            // a price picked in the product finder (ApplyPrice) wins once, then the buy price again
+            ProductTable.DataFind.ApplyPrice = 11000;
+            Assert.Equal(11000, FnPrice.GetCustPrice(GVar.Db, 5, 941, BizMode.BUY, 1, System.DateTime.Today, 0, 12000, 15000, 13000, false, false));
+            Assert.Equal(12000, FnPrice.GetCustPrice(GVar.Db, 5, 941, BizMode.BUY, 1, System.DateTime.Today, 0, 12000, 15000, 13000, false, false));
+        }
     }
 }
