@@ -169,14 +169,14 @@ namespace Fenvonix.BaseClasses
             }
         }
 
-        public void LoadSettingComboBoxIndex(MjWpfControls.MjComboBox _comboBox, string _saveKey, string _defaultValue = "", ZalneVia.IConfigManager _config = null)
+        public void LoadSettingComboBoxIndex(MjWpfControls.MjComboBox _comboBox, string _saveKey, string _defaultValue = "0", ZalneVia.IConfigManager _config = null)
         {
             var cfg = _config == null ? m_cfgForm : _config;
 
             int value;
 
             // An unparsable stored value is replaced by the default and written back.
-            // _defaultValue itself must parse as an int, or int.Parse throws.
+            // _defaultValue itself must parse as an int; a caller that gives none gets index 0.
             if (int.TryParse(cfg.GetValue(_saveKey, _defaultValue), out value) == false)
             {
                 value = int.Parse(_defaultValue);
