@@ -1304,7 +1304,7 @@ namespace Fenvonix
 
         private void mnuBuySave_Click(object sender, RoutedEventArgs e) //매입등록
         {
-            string ucName = "BuySaveUC_" + BizMode.BUY.ToString();
+            string ucName = "SaleSaveUC_" + BizMode.BUY.ToString();
             MdiChildCommon newUC =  new BuySaveUC(BizMode.BUY);
             if (GMod.GetUserConfig(ucName, 1).GetValue("새창열때이전창닫기") == "True")
                 MdiChildClose(newUC);
