@@ -268,7 +268,7 @@ namespace Fenvonix
             // Controls hidden in BUY mode, such as this one, still take part in loading, change
             // detection and saving.
             m_helper.LoadSettingCheckBox(chkKeepSlipValue, "전표등록시구분값유지", true);
-            m_helper.LoadSettingCheckBox(chkCategotyVisible, "전표분류명표기", false);
+            m_helper.LoadSettingCheckBox(chkCategotyVisible, "전표분류명표기", true);
             // This checkbox defaults to checked, but it is only shown when print options are
             // skipped. It is still loaded, compared and saved while hidden.
             m_helper.LoadSettingCheckBox(chkFirstIntenal, "내부발행후선처리", true);
