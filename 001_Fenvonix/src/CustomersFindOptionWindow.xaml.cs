@@ -98,7 +98,7 @@ namespace Fenvonix {
 
             m_helper.LoadSettingCheckBox(chkCheckSpace, "검색시공백무시");
             m_helper.LoadSettingCheckBox(chkSearchExcept, "무거래업체검색제외");
-            m_helper.LoadSettingComboBoxIndex(cmbSearchExcept, "무거래업체검색제외_기간", "1");
+            m_helper.LoadSettingComboBoxIndex(cmbSearchExcept, "무거래업체검색제외_기간", "0");
 
             pnlUseCustCateCode.Visibility = Visibility.Collapsed;   // 업체구분으로 검색
         }
