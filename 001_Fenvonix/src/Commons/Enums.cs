@@ -179,7 +179,7 @@ namespace Fenvonix
         WORKORD = 0,    // 작업지시서
         ESTIMATE,       // 견적서
         SERVICE,        // 정비내역
-        WORK            // 작업
+        WORK = WORKORD  // 작업지시서 화면(CarWorkOrdManageUC)이 부르는 이름
     }
 
     /// <summary>
