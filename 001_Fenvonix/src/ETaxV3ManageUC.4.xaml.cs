@@ -237,38 +237,10 @@ namespace Fenvonix
             m_bDetDateExcept = bool.Parse(GVar.ConfigPC.GetValue("세금계산서인쇄_거래일자표기안함", false.ToString()));
             m_sBankAccount = GVar.ConfigPC.GetValue("세금계산서인쇄_계좌번호_" + GVar.LoginUser.OfficeCode + "_1", "");
 
-            // The default of 1 prints the written date as it is. The checks run in order and the
-            // first true flag wins: blank is 0, as-is is 1, year and month only is 2.
-            m_iPrintDateType = 1;
-            if (GVar.ConfigPC.GetValue("세금계산서인쇄_작성일자공란", false.ToString()) == true.ToString()) 
-            {
-                m_iPrintDateType = 0;
-            }
-            else if (GVar.ConfigPC.GetValue("세금계산서인쇄_작성일자그대로인쇄", false.ToString()) == true.ToString())
-            {
-                m_iPrintDateType = 1;
-            }
-            else if (GVar.ConfigPC.GetValue("세금계산서인쇄_작성일자년월만인쇄", false.ToString()) == true.ToString())
-            {
-                m_iPrintDateType = 2;
-            }
-            
-
-            // This follows the same order as the written date. Blank is 0, as-is is 1 and month
-            // only is 2, and 1 is used when no flag is set.
-            m_iDealDateType = 1;
-            if (GVar.ConfigPC.GetValue("세금계산서인쇄_거래일자공란", false.ToString()) == true.ToString())
-            {
-                m_iDealDateType = 0;
-            }
-            else if (GVar.ConfigPC.GetValue("세금계산서인쇄_거래일자그대로인쇄", false.ToString()) == true.ToString())
-            {
-                m_iDealDateType = 1;
-            }
-            else if (GVar.ConfigPC.GetValue("세금계산서인쇄_거래일자월만인쇄", false.ToString()) == true.ToString())
-            {
-                m_iDealDateType = 2;
-            }
+            // The print settings window (SaleTaxPrintWindow) stores both date forms as its radio Tag:
+            // 0 blank, 1 as it is, 2 year and month (deal date: month) only.
+            m_iPrintDateType = int.Parse(GVar.ConfigPC.GetValue("세금계산서인쇄_작성일자rdo", "1"));
+            m_iDealDateType = int.Parse(GVar.ConfigPC.GetValue("세금계산서인쇄_거래일자rdo", "1"));
         }
 
         private void PaperPrint_Double(DataTable _dtPrint1, DataTable _dtPrint2)
