@@ -19,6 +19,8 @@ namespace Fenvonix
     {
         OptionWindowHelper m_helper;
         IConfigManager m_cfgForm;
+        // The VAT default is read by the customer save windows from the one key CustomersManageUC shares for both modes.
+        IConfigManager m_cfgVat = GMod.GetUserConfig("CustomersManageUC", 1);
         RadioButton[] m_VatRadioArr;
 
         public CustomersSaveOptionWindow(IConfigManager _cfgForm)
@@ -102,7 +104,7 @@ namespace Fenvonix
 
         private void LoadSettings()
         {
-            m_helper.LoadSettingRadioButton(m_VatRadioArr, "거래처관리설정_VAT구분", "1");
+            m_helper.LoadSettingRadioButton(m_VatRadioArr, "거래처관리설정_VAT구분", "1", m_cfgVat);
             m_helper.LoadSettingCheckBox(chkCheckSpace, "거래처관리_검색시공백무시", false);
         }
 
@@ -114,7 +116,7 @@ namespace Fenvonix
         {
             // Compares the stored value, defaulting to "1" as on load, with the Tag of the checked
             // radio button, so the XAML Tags "1" to "4" must match the stored codes.
-            if (m_cfgForm.GetValue("거래처관리설정_VAT구분", "1") != ControlsUtil.GetCheckedRadioButtonTag(m_VatRadioArr))
+            if (m_cfgVat.GetValue("거래처관리설정_VAT구분", "1") != ControlsUtil.GetCheckedRadioButtonTag(m_VatRadioArr))
             {
                 return true;
             }
@@ -140,7 +142,7 @@ namespace Fenvonix
                 return false;
             }
 
-            m_helper.SaveSettingRadioButton(m_VatRadioArr, "거래처관리설정_VAT구분");
+            m_helper.SaveSettingRadioButton(m_VatRadioArr, "거래처관리설정_VAT구분", m_cfgVat);
             m_helper.SaveSettingCheckBox(chkCheckSpace, "거래처관리_검색시공백무시");
 
             return true;
