@@ -206,9 +206,9 @@ namespace Fenvonix
                     m_dtTable.Rows[0]["stock_mng_yn"] = true;
 
                     m_dtTable.Rows[0]["molit_work_id_code"] = System.DBNull.Value;
-                    // The tax type default comes from the parts-management screen's user setting,
-                    // "1" when unset. It is used as the tax combo index.
-                    m_dtTable.Rows[0]["tax_yn"] = int.Parse(GMod.GetUserConfig("ProductManageUC", 1).GetValue("부품관리설정_VAT구분", "1").ToString());
+                    // The tax type default comes from the parts-management screen's option window
+                    // (1 VAT 별도, 2 VAT 포함, 3 VAT 없음; "1" when unset): VAT 없음 is 면세 (0), else 과세 (1).
+                    m_dtTable.Rows[0]["tax_yn"] = GMod.GetUserConfig("ProductManageUC", 1).GetValue("부품관리설정_VAT구분", "1") == "3" ? 0 : 1;
 
                     // Accepting the defaults makes RowState Unchanged, so Window_Closing only
                     // warns about edits made by the user.
@@ -1341,7 +1341,7 @@ namespace Fenvonix
                 m_dtTable.Rows[0]["prod_cate_code3"] = cmbProdCateGroup2.SelectedValue;
                 m_dtTable.Rows[0]["maker_code"] = cmbMaker.SelectedValue;
                 m_dtTable.Rows[0]["stock_mng_yn"] = true;
-                m_dtTable.Rows[0]["tax_yn"] = int.Parse(GMod.GetUserConfig("ProductManageUC", 1).GetValue("부품관리설정_VAT구분", "1").ToString());
+                m_dtTable.Rows[0]["tax_yn"] = GMod.GetUserConfig("ProductManageUC", 1).GetValue("부품관리설정_VAT구분", "1") == "3" ? 0 : 1;
                 m_dtTable.Rows[0]["molit_work_id_code"] = System.DBNull.Value;
 
                 m_dtTable.Rows[0].AcceptChanges();
