@@ -89,6 +89,8 @@ namespace Fenvonix.Tests.SaleBuy
             det["midx"] = midx;
             Assert.True(((TableBase)dbDet).InsertRow(det, mst, true, false));
             Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM sale_d WHERE midx = " + midx + " AND fname = '엔진오일 교환'"));
+            // a new line is not reported to the ministry, so the slip finder's bulk delete (molit_cnt) and the line delete take it
+            Assert.Equal("0", m_db.ExecuteScalar("SELECT COUNT(*) FROM sale_d WHERE midx = " + midx + " AND (molit_upd_code IS NOT NULL OR molit_resultcode IS NOT NULL)"));
 
             // the slip's 추가정비 flag reads as the screen shows it (bool.Parse)
             Assert.False(bool.Parse(m_db.GetDataRow("SELECT add_repair_yn FROM sale_m WHERE midx = " + midx)["add_repair_yn"].ToString()));
