@@ -146,7 +146,7 @@ namespace Fenvonix
                 if (this.fbCustomerCar.Code == string.Empty || bSaveCust == false)
                     win = new SaleFindWindow(m_bizMode, GVar.LoginUser.OfficeCode);
                 else
-                    win = new SaleFindWindow(m_bizMode, fbCustomerCar.GetCodeToInt(), GVar.LoginUser.OfficeCode);
+                    win = new SaleFindWindow(m_bizMode, 0, fbCustomerCar.GetCodeToInt(), GVar.LoginUser.OfficeCode);
 
                 win.Owner = this.Owner;
           
@@ -169,7 +169,7 @@ namespace Fenvonix
                     if (this.fbCustomerCar.Code == string.Empty || bSaveCust == false)
                         exist = new SaleFindWindow(m_bizMode, GVar.LoginUser.OfficeCode);
                     else
-                        exist = new SaleFindWindow(m_bizMode, fbCustomerCar.GetCodeToInt(), GVar.LoginUser.OfficeCode);
+                        exist = new SaleFindWindow(m_bizMode, 0, fbCustomerCar.GetCodeToInt(), GVar.LoginUser.OfficeCode);
 
                     exist.Show();
                 }
