@@ -7,7 +7,7 @@ namespace Fenvonix.Tests.BaseRegistration
 {
     /// <summary>
     /// 정비항목 (FixPresetManageUC): FixPresetSaveWindow saves a fix preset through FixPresetTable (master row plus
-    /// a price row for every office) and loads it back with the office-1 price.
+    /// a price row for every office) and loads it back with the office-1 price; its finder lists it.
     /// </summary>
     [Collection(TestDb.Collection)]
     public class FixPresetTests
@@ -47,6 +47,11 @@ namespace Fenvonix.Tests.BaseRegistration
             Assert.True(table.LoadDataTable(out DataTable loaded, code));
             DataRow saved = (DataRow)Assert.Single(loaded.Rows);
             Assert.Equal(30000.0, System.Convert.ToDouble(saved["price"]));
+
+            // FixPresetFindWindow lists it with the columns its grid (정비분류: prod_cate_name) and its FindBox (fname) read
+            DataRow found = m_db.GetDataRow(Fenvonix.BaseClasses.ModFixPresetFind.GetSqlSelect(null, 1) + " WHERE a.code = " + code);
+            Assert.Equal("엔진오일 교환", found["fname"]);
+            Assert.Equal(m_db.ExecuteScalar("SELECT name FROM fix_category WHERE code = 1"), found["prod_cate_name"]);
         }
     }
 }

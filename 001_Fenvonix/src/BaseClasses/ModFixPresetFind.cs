@@ -267,7 +267,7 @@ namespace Fenvonix.BaseClasses
             sRtnSql += @" b.data_updated, b.data_updater, a.data_created, a.data_creator, ";
             sRtnSql += @" c.lv, h.name AS tax_name, ";
             sRtnSql += @" CASE WHEN a.car_origin = 0 THEN '국산차' ELSE '수입차' END car_origin_nm, ";
-            sRtnSql += @" c.name as fix_cate_name ";
+            sRtnSql += @" c.name as prod_cate_name ";
            
             sRtnSql += @" FROM";
             sRtnSql += @" fix_preset_m as a";
