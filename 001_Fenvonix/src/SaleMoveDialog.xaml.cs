@@ -107,7 +107,7 @@ namespace Fenvonix
         {
             // The search is limited to the first source slip's ccode and ocode, and the customer
             // filter is locked so it cannot be changed.
-            SaleFindWindow saleFindWindow = new SaleFindWindow(m_bizMode, (int)m_mstTable.Rows[0]["ccode"], (int)m_mstTable.Rows[0]["ocode"], -1);
+            SaleFindWindow saleFindWindow = new SaleFindWindow(m_bizMode, (int)m_mstTable.Rows[0]["ccode"], 0, (int)m_mstTable.Rows[0]["ocode"]);
             saleFindWindow.fbCustomer.IsEnabled = false;
             saleFindWindow.Owner = this;
             if (saleFindWindow.ShowDialog() == true && saleFindWindow.ResultMasterIdx > 0)
