@@ -64,7 +64,7 @@ namespace Fenvonix
             // The search setup keeps its own user config, keyed by this form's config ID plus
             // "_FindSetup".
             m_FindSetupWindow = new FindSetupWindow(GVar.Db.DataBaseKind, GMod.GetUserConfig(m_cfgForm.GetID() + "_FindSetup", 1));
-            m_helper = new FindWindowHelper(this, dataGrid1, "상계", m_dbObject, m_FindSetupWindow, m_cfgForm, "a");
+            m_helper = new FindWindowHelper(this, dataGrid1, "상계", m_dbObject, m_FindSetupWindow, m_cfgForm, "m");
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
