@@ -340,13 +340,14 @@ namespace Fenvonix
 		/// </summary>
 		private void RefreshSheetRow(string _code, SaveMode _savemode)
 		{
-			// orderby - 추가 정렬이 필요할때
+			// 통장은 nidx로 찾는다
 			string orderby = "a.nidx";
 
 			m_helper.RefreshSheetRowCommon(
 				_sqlSelect: GetSqlSelect(),
 				_code: _code,
-				_savemode: _savemode
+				_savemode: _savemode,
+				_columnname: orderby
 			);
 		}
 
