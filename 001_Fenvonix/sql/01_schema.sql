@@ -71,7 +71,7 @@ CREATE TABLE `authority_user_group` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `bank` (
-  `code` INT NOT NULL AUTO_INCREMENT,
+  `code` VARCHAR(3) NOT NULL,
   `bankalias` VARCHAR(100) NULL DEFAULT '',
   `hidden` TINYINT(1) NULL DEFAULT 0,
   `name` VARCHAR(100) NULL DEFAULT '',

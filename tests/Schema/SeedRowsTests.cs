@@ -66,5 +66,28 @@ namespace Fenvonix.Tests.Schema
             Assert.Equal(new[] { "0:현금", "1:카드", "2:통장" },
                 Array.ConvertAll(items.Select(), r => r["code"] + ":" + r["name"]));
         }
+
+        [Fact]
+        public void Bankbook_OnASeededBank_IsListedAmongTheOfficesAccounts()
+        {
+            FenvonixEnv.Login(m_db);
+            // bankbooksavewindow: the bank combo, its load query for a new record, GetNewRow, then the fields typed
+            DataTable banks = FenvonixEnv.ComboItems(m_db, BankTable.GetFillComboBoxData());
+            Assert.Equal("004", banks.Select("bankalias = '국민'")[0]["code"]);
+            DataTable table = m_db.GetDataTable("SELECT a.*, b.code, b.bankalias, c.yyyymm, c.begin_amount FROM bankbook as a"
+                + " INNER JOIN bank as b ON a.bankcode=b.code INNER JOIN bankbook_begin as c ON a.nidx = c.bankbook_code WHERE a.nidx=-1");
+            var books = new BankbookTable(m_db);
+            books.GetNewRow(table);
+            DataRow row = table.Rows[0];
+            row["bankcode"] = "004";
+            row["name"] = "운영";
+            row["acntnumber"] = "123-45-678";
+            row["line"] = 1;
+            Assert.True(books.InsertRow(row), books.LastInvalidErrMessage);
+
+            // 입출금의 통장 선택 (GetFillComboBoxData_Detail)
+            DataTable items = FenvonixEnv.ComboItems(m_db, BankbookTable.GetFillComboBoxData_Detail(false));
+            Assert.Equal("국민 운영 123-45-678", items.Rows[0]["name"]);
+        }
     }
 }
