@@ -73,6 +73,10 @@ INSERT INTO code_dictionary (cate_code, code, name) VALUES
   (17, 0, '신청'), (17, 1, '접수'), (17, 2, '정비중'), (17, 3, '정비완료'), (17, 4, '취소'),
   (20, 0, '국산'), (20, 1, '수입'),
   (26, 0, '정비중'), (26, 1, '정비완료');
+-- 30 세무구분 (매출): the tax invoice print window lists code 0 and codes under 20, starts on its default "0"
+-- and saves the selected code when it closes (SelectedValue.ToString(), which fails on an empty list). The code
+-- names no other entry, so only code 0 is seeded, '(미지정)' as the other code-0 rows.
+INSERT INTO code_dictionary (cate_code, code, name) VALUES (30, 0, '(미지정)');
 -- Banks, under the financial institution codes that bank accounts (bankbook.bankcode) and customers'
 -- accounts name; the bankbook window compares them as text ('004', '031', ...). Nothing in the program
 -- enters banks, and the bankbook list and finder join this table.

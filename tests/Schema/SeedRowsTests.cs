@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using Fenvonix.DbObject;
+using Fenvonix.Modules;
 using Fenvonix.Tests.BaseRegistration;
 using global::ZalneVia;
 using global::ZalneVia.DB;
@@ -65,6 +66,19 @@ namespace Fenvonix.Tests.Schema
             DataTable items = FenvonixEnv.ComboItems(m_db, RecvPayTable.GetFillComboBoxData());
             Assert.Equal(new[] { "0:현금", "1:카드", "2:통장" },
                 Array.ConvertAll(items.Select(), r => r["code"] + ":" + r["name"]));
+        }
+
+        [Fact]
+        public void TaxInvoicePrintWindow_TaxClassificationCombo_HoldsItsDefaultCode0()
+        {
+            // SaleTaxPrintWindow.GetFillComboBoxData; LoadSettingComboBox falls back to index 0, and closing the
+            // window saves cmbTaxclassification.SelectedValue.ToString(), which throws on an empty combo
+            DataTable items = FenvonixEnv.ComboItems(m_db, new FillComboBoxUtil.FillComboBoxData
+            {
+                TableName = "code_dictionary", ValueField = "code", DisplayField = "name",
+                SqlWhere = "cate_code = 30 AND (code = 0 OR code < 20)", SqlOrderBy = "code",
+            });
+            Assert.Equal("0", items.Rows[0]["code"].ToString());
         }
 
         [Fact]
