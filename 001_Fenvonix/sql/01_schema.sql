@@ -1748,7 +1748,7 @@ CREATE TABLE `receive` (
   `begin_arrear` DOUBLE NULL DEFAULT 0,
   `begin_pt` DOUBLE NULL DEFAULT 0,
   `begin_recvbl` DOUBLE NULL DEFAULT 0,
-  `bf_recvbl_back` VARCHAR(100) NULL DEFAULT '',
+  `bf_recvbl_back` DOUBLE NULL DEFAULT -1,
   `bizmoa_code` INT NULL DEFAULT NULL,
   `cancel_flag` TINYINT(1) NULL DEFAULT 0,
   `car_code` INT NULL DEFAULT 0,

@@ -913,7 +913,7 @@ namespace Fenvonix
             sqlSelect += " ,m.b_logcode";
             if (m_BizMode == BizMode.SALE)
             {
-                sqlSelect += ", m.cancel_flag";
+                sqlSelect += ", m.cancel_flag, m.bf_recvbl_back, m.pos_close_key";
             }
             sqlSelect += " , m.dealnum_recv";
             if (m_BizMode == BizMode.SALE)

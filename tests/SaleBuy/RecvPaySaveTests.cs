@@ -51,6 +51,12 @@ namespace Fenvonix.Tests.SaleBuy
 
             Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM receive WHERE ccode = 901 AND amount = 50000"));
             Assert.Equal("-50000", m_db.ExecuteScalar("SELECT cur_recvbl FROM customers WHERE code = 901"));
+
+            // an edit that changes 거래구분 saves the slip again and UpdateDeatype writes back the POS columns the window's sale query holds
+            DataRow saved = m_db.GetDataTable("SELECT m.nidx, m.cancel_flag, m.bf_recvbl_back, m.pos_close_key, m.dealnum_recv FROM receive m WHERE m.nidx = " + row["nidx"]).Rows[0];
+            saved["dealnum_recv"] = "2603170001";
+            table.UpdateDeatype(saved, BizMode.SALE);
+            Assert.Equal("2603170001", m_db.ExecuteScalar("SELECT dealnum_recv FROM receive WHERE nidx = " + row["nidx"]));
         }
     }
 }
