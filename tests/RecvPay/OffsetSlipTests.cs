@@ -57,8 +57,8 @@ namespace Fenvonix.Tests.RecvPay
             Assert.True(table.IsValidInput(SaveMode.ADDNEW, row));
             Assert.True(table.InsertRow_OffSet(row, true));
 
-            string nidx = row["nidx"].ToString();
             Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM payment WHERE ccode = 951 AND amount = 10000"));
+            string nidx = m_db.ExecuteScalar("SELECT nidx FROM receive WHERE ccode = 951");
 
             DataRow saved = Assert.Single(Load(nidx).Rows.Cast<DataRow>());
             saved["amount"] = 12000.0;
