@@ -55,6 +55,9 @@ INSERT INTO car_category (code, parent_code, code2, name, lv, cate1_name, cate2_
   (1, NULL, '000000000', '(미지정)', 0, '', '', NOW()),
   (2, 1, '000001000', '(미지정)', 1, '(미지정)', '', NOW()),
   (3, 2, '000001001', '(미지정)', 2, '(미지정)', '(미지정)', NOW());
+-- Car 1 is the system's own car (CustomerCarTable.IsValidDelete refuses it), so a user's first car is deletable;
+-- it has no customer, so the car list and finder (INNER JOIN customers) leave it out.
+INSERT INTO customer_car (code, ccode, name, number, car_cate_code, data_created) VALUES (1, 0, '(미지정)', '', 3, NOW());
 INSERT INTO cashbook_accounts (code, name, `section`, data_created) VALUES (2, '매출 수금', 1, NOW());
 -- code_dictionary: the values the code compares with, named as it names them. 4 과세구분 of parts and 5 of
 -- service items (TaxType), 6 결제방법 (ReceiveType; 5 and up are the user's own), 7 입력구분 (DataInputPath),
