@@ -1219,7 +1219,7 @@ namespace Fenvonix
                 {
                     if (TableBase.ChangedAssign(m_dtRowMst, "ccode", m_ccode))
                     {
-                        TableBase.ChangedAssign(m_dtRowMst, "carcode", m_car_code);
+                        TableBase.ChangedAssign(m_dtRowMst, "car_code", m_car_code);
                     }
 
                     return;
@@ -1481,12 +1481,10 @@ namespace Fenvonix
 
             if (MasterIndex != -1)
             {
-                // The change is written to the orddate field. The booking date loaded and saved
-                // elsewhere in this class is reserve_date.
-                if (!TableBase.ChangedAssign(m_dtRowMst, "orddate", dtpOrdDate.DateTime))
+                if (!TableBase.ChangedAssign(m_dtRowMst, "reserve_date", dtpOrdDate.DateTime))
                     return;
 
-                if (!UpdateMaster("orddate"))
+                if (!UpdateMaster("reserve_date"))
                 {
                     dtpOrdDate.EditValue = e.OldValue;
                     m_dtRowMst.RejectChanges();
