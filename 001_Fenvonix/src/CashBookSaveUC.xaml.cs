@@ -110,7 +110,7 @@ namespace Fenvonix
                         }
                     }
                 }
-                var cashTypeList = tableCashType.AsEnumerable().Select(r => r.Field<Int64>("nidx")).ToList();
+                var cashTypeList = tableCashType.AsEnumerable().Select(r => Convert.ToInt64(r["nidx"])).ToList();
                 this.cmbCashType.EditValue = cashTypeList;                
             }
 
