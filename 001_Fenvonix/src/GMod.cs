@@ -2292,9 +2292,12 @@ namespace Fenvonix
 
                 string sFilter = string.Format("cate_code = {0}", _categoryCode);
                 // The slice is a copy, sorted by code with only the code and name columns, so
-                // callers cannot change the shared full table through it.
+                // callers cannot change the shared full table through it. The grids' combo settings
+                // take its code as Key and its name as Value.
                 DataView view = new DataView(value2, sFilter, "code", DataViewRowState.CurrentRows);
                 value = view.ToTable(false, new string[] { "code", "name" });
+                value.Columns["code"].ColumnName = "Key";
+                value.Columns["name"].ColumnName = "Value";
 
                 var policy1 = new CacheItemPolicy();
                 cache.Add(key, value, policy1);

@@ -103,5 +103,14 @@ namespace Fenvonix.Tests.Schema
             DataTable items = FenvonixEnv.ComboItems(m_db, BankbookTable.GetFillComboBoxData_Detail(false));
             Assert.Equal("국민 운영 123-45-678", items.Rows[0]["name"]);
         }
+
+        [Fact]
+        public void GridCombos_ShowTheDictionaryNameForItsCode()
+        {
+            // e.g. ReserveSaveUC.cmbColTaxType: ItemsSource = GMod.GetCodeDictionary(5), ValueMember="Key", DisplayMember="Value"
+            GVar.Db = m_db;
+            DataTable items = GMod.GetCodeDictionary(5);
+            Assert.Equal(new[] { "0:면세", "1:과세" }, Array.ConvertAll(items.Select(), r => r["Key"] + ":" + r["Value"]));
+        }
     }
 }
