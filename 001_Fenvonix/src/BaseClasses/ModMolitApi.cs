@@ -124,16 +124,16 @@ namespace Fenvonix.BaseClasses
                 data.biztelno = _saleRow["telno1"].ToString().Replace("-", "");
                 data.imprmnrspnbernm = _saleRow["charge_name"].ToString();
                 data.trvldstnc = _saleRow["km"].ToString();
-                // Only the exact string "1" becomes "Y"; anything else, including an empty value,
-                // is sent as "N".
-                data.aditimprmnagreat = _saleRow["add_repair_yn"].ToString() == "1" ? "Y" : "N";
+                // The TINYINT(1) flags arrive as bool (or its "True"/"False" text in the copied
+                // send table), so only a set flag becomes "Y"; anything else, including NULL, is "N".
+                data.aditimprmnagreat = _saleRow["add_repair_yn"].ToString() == bool.TrueString ? "Y" : "N";
                 data.updcode = _saleRow["molit_upd_code"].ToString();
                 data.updreason = _saleRow["molit_upd_reason"].ToString();
                 data.emplyrname = _saleRow["comp_name"].ToString();
                 data.progrmname = PROGRM_NAME;
                 data.ipaddress = MyPC.GetExternalIPAddress();
                 data.macaddress = MyPC.GetMacAddress();
-                data.acdntat = _saleRow["acdntat"].ToString() == "1" ? "Y" : "N";
+                data.acdntat = _saleRow["acdntat"].ToString() == bool.TrueString ? "Y" : "N";
                 // Work rows with no work id are left out, so an empty list is sent when none of
                 // the rows has one.
                 List<DataRow> prodList = _prodTable.AsEnumerable().Where(row => !row.IsNull("molit_work_id")).ToList();
