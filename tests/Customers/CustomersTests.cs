@@ -86,5 +86,37 @@ namespace Fenvonix.Tests.Customers
             Assert.True(table.InsertRow(c, true));
             Assert.Equal("2", m_db.ExecuteScalar("SELECT COUNT(*) FROM customers WHERE comp_name = '복사원본고객'"));
         }
+
+        [Fact]
+        public void MultiEditSavesSettlementDayAndUserField()
+        {
+            FenvonixEnv.Login(m_db);
+            var table = new CustomersTable(m_db, BizMode.SALE);
+            Assert.True(table.LoadDataTable(out DataTable dt, "-1"));
+            DataRow row = table.GetNewRow(dt);
+            row["biztype"] = 1;
+            row["comp_name"] = row["comp_alias"] = "일괄수정고객";
+            row["charge_code"] = 0;
+            row["data_creator"] = row["data_updater"] = 1;
+            Assert.True(table.InsertRow(row, true));
+            string code = row["code"].ToString();
+            m_db.ExecuteNonQuery("UPDATE customers SET limit_amt = 500000 WHERE code = " + code);
+
+            // CustomersMultiSaveWindow.UpdateUnit: reload, AssignData of the ticked 결제일 (a NumericBox decimal)
+            // and 사용자필드1, then DbUpdate
+            Assert.True(table.LoadDataTable(out DataTable multi, code));
+            DataRow m = multi.Rows[0];
+            TableBase.ChangedAssign(m, "settlement_day", 25m);
+            TableBase.ChangedAssign(m, "user_define1", "월말정산");
+            TableBase.ChangedAssign(m, "data_updater", 1);
+            Assert.True(table.UpdateRow(m, true));
+
+            DataRow back = m_db.GetDataRow("SELECT settlement_day, user_define1, limit_amt FROM customers WHERE code = " + code);
+            Assert.Equal(25, Convert.ToInt32(back["settlement_day"]));
+            Assert.Equal("월말정산", back["user_define1"]);
+            // an unticked column keeps its stored value
+            Assert.Equal(500000d, Convert.ToDouble(back["limit_amt"]));
+            Assert.True(table.DeleteRow(code));
+        }
     }
 }

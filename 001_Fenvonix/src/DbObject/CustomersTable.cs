@@ -1837,6 +1837,24 @@ namespace Fenvonix.DbObject
 			m_db.UpdateAppendN(sbSet, _dtRow, "tax_charge_sub_base");
 			m_db.UpdateAppendN(sbSet, _dtRow, "dealtype");
 			m_db.UpdateAppendN(sbSet, _dtRow, "update_version");
+			m_db.UpdateAppendN(sbSet, _dtRow, "charge_code2");
+			m_db.UpdateAppendN(sbSet, _dtRow, "smsnonuse");
+			m_db.UpdateAppendN(sbSet, _dtRow, "sale_price_no");
+			m_db.UpdateAppendN(sbSet, _dtRow, "limit_amt");
+			m_db.UpdateAppendN(sbSet, _dtRow, "min_order_amt");
+			m_db.UpdateAppendN(sbSet, _dtRow, "print_recvbl");
+			m_db.UpdateAppendN(sbSet, _dtRow, "settlement_day");
+			m_db.UpdateAppendN(sbSet, _dtRow, "limit_amt_off_yn");
+			m_db.UpdateAppendN(sbSet, _dtRow, "buy_price_no");
+			m_db.UpdateAppendA(sbSet, _dtRow, "user_define1");
+			m_db.UpdateAppendA(sbSet, _dtRow, "user_define2");
+			m_db.UpdateAppendA(sbSet, _dtRow, "user_define3");
+			m_db.UpdateAppendA(sbSet, _dtRow, "user_define4");
+			m_db.UpdateAppendA(sbSet, _dtRow, "user_define5");
+			m_db.UpdateAppendA(sbSet, _dtRow, "user_define6");
+			m_db.UpdateAppendA(sbSet, _dtRow, "user_define7");
+			m_db.UpdateAppendA(sbSet, _dtRow, "user_define8");
+			m_db.UpdateAppendN(sbSet, _dtRow, "deliverysaleyn");
 			sbSet.AppendFormat(" WHERE code = {0}", _dtRow[BASE_TABLE_PK]);
 
 			sql += sbSet.ToString();
@@ -2103,6 +2121,8 @@ namespace Fenvonix.DbObject
 			sql += ", a.cus_id, '' as cus_passwd, a.cus_passwd as chk_cus_passwd";
 			sql += ", a.update_version";
 			sql += ", a.usesmartphone, a.login_id, a.login_passwd, a.usequickorder, a.quickorder_id, a.quickorder_passwd";
+			sql += ", a.charge_code2, a.smsnonuse, a.sale_price_no, a.limit_amt, a.min_order_amt, a.print_recvbl, a.settlement_day, a.limit_amt_off_yn, a.buy_price_no";
+			sql += ", a.user_define1, a.user_define2, a.user_define3, a.user_define4, a.user_define5, a.user_define6, a.user_define7, a.user_define8, a.deliverysaleyn";
 			sql += " FROM customers AS a";
 			sql += " INNER JOIN customer_begin_balance AS b ON a.code = b.ccode";
 			sql += " LEFT JOIN customer_offices AS co ON a.cust_ocode = co.code";
