@@ -593,10 +593,10 @@ namespace Fenvonix
 
         private bool CreateTelListFile(string _textFileName)
         {
-            if (dataGrid1.SelectedItems.Count == 0) return true;
-
             if (File.Exists(_textFileName))
                 File.Delete(_textFileName);
+
+            if (dataGrid1.SelectedItems.Count == 0) return true;
 
             System.Collections.Generic.List<string> sembuilder = new System.Collections.Generic.List<string>();
             string sListAdd = string.Empty;
