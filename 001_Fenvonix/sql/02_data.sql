@@ -1,5 +1,6 @@
 -- A current database: db_version at AppDbPatch.LAST_DB_VER_NO (4, "26.04.29").
--- The 'auth' version row is left out: AuthorityPatch creates it and fills the authority tables on first start.
+-- The 'auth' version row is left out: AuthorityPatch creates it on first start and grants group 2 its rights;
+-- the authority categories and items are seeded at the end of this file.
 INSERT INTO db_version (code, ver) VALUES ('main', 4);
 INSERT INTO db_version_history (code, ver, ver_name, worker_pc_name, data_created) VALUES ('main', 4, '26.04.29', '', NOW());
 -- The rows the code takes as given: authority groups 1 (administrator) and 2 (office administrator, see
@@ -91,3 +92,58 @@ INSERT INTO bank (code, name, bankalias) VALUES
   ('039', '경남은행', '경남'), ('045', '새마을금고', '새마을금고'), ('048', '신협', '신협'), ('050', '저축은행', '저축은행'),
   ('071', '우체국', '우체국'), ('081', '하나은행', '하나'), ('088', '신한은행', '신한'), ('089', '케이뱅크', '케이뱅크'),
   ('090', '카카오뱅크', '카카오뱅크'), ('092', '토스뱅크', '토스뱅크');
+-- 권한설정 (AuthoritySetManageUC) lists authority_item under authority_category: the menu categories 10-70 are
+-- MainWindow's menu roots in order (50 '업무관리' as AuthorityPatch names it), 0 and 90 the function categories
+-- (90 '기능' as the screen's radio button names them, 0 '(미지정)' as the other code-0 rows). The items are the codes
+-- the program checks (menu Tags, AuthorityPatch's grants, the literal codes of GetValue/CheckAuth with the _SALE/_BUY
+-- of the two-code overload), named by the menu header, the Authority property's comment, the code's own message about
+-- the right, or the title or label of what it opens or unlocks; codes the program names nowhere are left out. View is
+-- always settable, input/edit/delete where the patch grants them or the code checks them.
+INSERT INTO authority_category (code, name) VALUES
+  (0, '(미지정)'), (10, '기초등록'), (20, '정비'), (30, '예약'), (40, '매입'), (50, '업무관리'), (60, '재고'), (70, '도구'), (90, '기능');
+INSERT INTO authority_item (code, name, auth_cate_code, view_auth_able, input_auth_able, edit_auth_able, del_auth_able) VALUES
+  ('OfficesManageUC', '사업장', 10, 1, 1, 0, 1), ('EmployeesManageUC', '직원등록', 10, 1, 1, 0, 1),
+  ('AuthoritySetManageUC', '권한설정', 10, 1, 0, 0, 0), ('StoreHouseManageUC', '창고등록', 10, 1, 1, 0, 1),
+  ('FixPresetManageUC', '정비항목', 10, 1, 1, 0, 1), ('ProductManageUC', '부품관리', 10, 1, 1, 0, 1),
+  ('FixSettingManageUC', '예약관리', 10, 1, 1, 0, 1), ('CustomersManageUC_BUY', '매입처관리', 10, 1, 1, 1, 1),
+  ('CustomersManageUC_SALE', '고객관리', 10, 1, 1, 1, 1), ('CustomerCarManageUC', '고객차량', 10, 1, 1, 0, 1),
+  ('CustomerOfficesManageUC', '고객사업장', 10, 1, 1, 0, 1), ('OptionsWindow', '환경설정', 10, 1, 0, 0, 0),
+  ('OptionsWindow_DB', '공통 설정', 10, 1, 1, 0, 1), ('OptionsWindow_PC', '직원ID별 설정', 10, 1, 0, 0, 1),
+  ('AuthorityUserGroupManageWindow', '권한 사용자 그룹 관리', 10, 1, 1, 0, 1), ('CarCategoryManageWindow', '차량분류관리', 10, 1, 1, 0, 1),
+  ('CarOptionsManageWindow', '차량옵션 관리', 10, 1, 1, 0, 1), ('CustomerCategoryManageWindow', '거래처 분류', 10, 1, 1, 0, 1),
+  ('CustomersBeginPointManageUC', '거래처 기초 포인트 관리', 10, 1, 1, 0, 1), ('CustomersManageUC', '거래처', 10, 1, 1, 1, 1),
+  ('CustomersSaveWindow_Default_Save', '포인트 적립방식', 10, 1, 0, 0, 0), ('DepartManageWindow', '부서', 10, 1, 1, 1, 1),
+  ('FixCategoryManageWindow', '정비분류관리', 10, 1, 1, 0, 1), ('InsuranceManageWindow', '보험 관리', 10, 1, 1, 0, 1),
+  ('OfficeCategoryManageWindow', '사업장분류 관리', 10, 1, 1, 0, 1), ('Office_X_storehouseWindow', '사업장별 창고지정', 10, 1, 1, 0, 0),
+  ('ProductCategoryGroupManageWindow', '부품 분류 그룹', 10, 1, 1, 0, 1), ('ProductCategoryManageWindow', '부품분류관리', 10, 1, 1, 0, 1),
+  ('ProductMakerManageWindow', '부품메이커 관리', 10, 1, 1, 0, 1), ('StorehousesCategoryGroupManageWindow', '창고군 그룹관리', 10, 1, 1, 0, 1),
+  ('BankbookManageUC', '은행계좌', 10, 1, 1, 0, 0), ('CreditCardManageUC', '신용카드', 10, 1, 1, 0, 0),
+  ('EventPriceManageUC', '영업시간 설정', 10, 1, 1, 0, 0),
+  ('SaleSaveUC', '정비등록', 20, 1, 1, 0, 0), ('SaleManageUC', '정비관리', 20, 1, 0, 0, 0),
+  ('RecvPayManageUC_SALE', '입금등록', 20, 1, 1, 1, 1), ('SaleSaveUC_SALE', '정비전표 등록', 20, 1, 1, 1, 1),
+  ('SaleSaveUC_PastDay_SALE', '과거일자 정비전표 수정삭제', 20, 1, 0, 0, 0), ('SaleSaveUC_ShowSum_SALE', '집계숨김설정', 20, 1, 0, 0, 0),
+  ('SaleSaveUC_TAXED_EDIT_SALE', '정비전표 수정삭제(계산서 발행분)', 20, 1, 0, 0, 0),
+  ('SaleSaveUC_CLOSED_EDIT', '정비전표 수정삭제(명세서 발행분)', 20, 1, 0, 0, 0),
+  ('SaleSaveUC_ACNT_EDIT_SALE_EDIT', '정비전표 수정삭제(회계전표 발행분)', 20, 1, 0, 0, 0),
+  ('ReceiptManageUC_PastDay_SALE', '과거일자 정비전표 발행(명세표)', 20, 1, 0, 0, 0),
+  ('RecvPayPastDay_SALE', '과거일자 입금전표 등록/수정', 20, 1, 0, 0, 0), ('Sale_Enable_MOLIT', '국토부 정비이력 신고', 20, 1, 0, 0, 0),
+  ('ReserveSaveUC', '예약등록', 30, 1, 1, 1, 1), ('ReserveListReportUC', '예약현황', 30, 1, 0, 0, 0),
+  ('ReserveSaveUC_SALE', '정비예약작성', 30, 1, 1, 1, 0), ('Reserve_ExpAll_SALE', '일괄정비완료', 30, 1, 0, 0, 0),
+  ('BuySaveUC', '매입등록', 40, 1, 0, 0, 0), ('RecvPayManageUC_BUY', '출금등록', 40, 1, 1, 1, 1),
+  ('SaleSaveUC_BUY', '매입전표 등록', 40, 1, 1, 1, 1), ('SaleSaveUC_PastDay_BUY', '과거일자 매입전표 수정삭제', 40, 1, 0, 0, 0),
+  ('SaleSaveUC_ShowSum_BUY', '집계숨김설정', 40, 1, 0, 0, 0), ('BuySaveUC_BUY', '일자변경', 40, 1, 0, 0, 1),
+  ('RecvPayPastDay_BUY', '과거일자 출금전표 등록/수정', 40, 1, 0, 0, 0),
+  ('SaleTaxManageUC', '세금계산서', 50, 1, 1, 0, 1), ('SaleImmdTaxManageUC', '임의계산서', 50, 1, 1, 0, 1),
+  ('ETaxV3ManageUC', '국세청 발행 내역', 50, 1, 1, 0, 1), ('ReceiptCarManageUC', '명세표', 50, 1, 0, 0, 0),
+  ('WorkReceiptListManageUC', '입고명세서', 50, 1, 0, 0, 0), ('CarWorkOrdManageUC', '작업지시서', 50, 1, 1, 1, 1),
+  ('CarEstimateManageUC', '견적서관리', 50, 1, 1, 1, 1),
+  ('StockCheckManageUC', '재고실사', 60, 1, 1, 0, 1),
+  ('CashBookSaveUC', '경비입력', 70, 1, 1, 1, 1), ('CashBookAccountsManageWindow', '경비 계정 관리', 70, 1, 1, 0, 1),
+  ('SmsSendWindow', '문자보내기', 70, 1, 0, 0, 0), ('ScheduleManageUC', '스케줄', 70, 1, 1, 0, 1),
+  ('DataRepairWindow', '점검복구', 70, 1, 0, 0, 0), ('DataBackUpWindow', '데이터 백업', 70, 1, 0, 0, 0),
+  ('(GV)BuyPriceShow', '매입가 보기', 90, 1, 0, 0, 0), ('(GV)ExcelExp', '엑셀 내보내기', 90, 1, 0, 0, 0),
+  ('(GV)PrintYn', '인쇄', 90, 1, 0, 0, 0), ('(GV)AllOfficeStockView', '전지점재고 조회', 90, 1, 0, 0, 0),
+  ('CustomerEditBaseBalance', '신규거래처기초잔액 수정', 90, 1, 0, 0, 1), ('PointEditLimit', '포인트 수정 제한', 90, 1, 0, 0, 0),
+  ('OtherOfficeBPriceHide', '타사업장 매입가 숨김', 90, 1, 0, 0, 0), ('VisibleCustBuyInfo', '매입처 정보 보이기', 90, 1, 0, 0, 0),
+  ('BuySaleSearchSlip', '전표검색', 90, 1, 0, 0, 0), ('Other_ID_Login', '다른 ID로 로그인', 90, 1, 0, 0, 0),
+  ('RecvPaySlipManageUC', '상계처리', 90, 1, 1, 0, 1);
