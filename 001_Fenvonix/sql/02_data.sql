@@ -97,7 +97,8 @@ INSERT INTO bank (code, name, bankalias) VALUES
 -- (90 '기능' as the screen's radio button names them, 0 '(미지정)' as the other code-0 rows). The items are the codes
 -- the program checks (menu Tags, AuthorityPatch's grants, the literal codes of GetValue/CheckAuth with the _SALE/_BUY
 -- of the two-code overload), named by the menu header, the Authority property's comment, the code's own message about
--- the right, or the title or label of what it opens or unlocks; codes the program names nowhere are left out. View is
+-- the right, or the title or label of what it opens or unlocks; codes the program names nowhere are left out, but for
+-- the two that AuthorityPatch grants, listed under their code. View is
 -- always settable, input/edit/delete where the patch grants them or the code checks them.
 INSERT INTO authority_category (code, name) VALUES
   (0, '(미지정)'), (10, '기초등록'), (20, '정비'), (30, '예약'), (40, '매입'), (50, '업무관리'), (60, '재고'), (70, '도구'), (90, '기능');
@@ -146,4 +147,6 @@ INSERT INTO authority_item (code, name, auth_cate_code, view_auth_able, input_au
   ('CustomerEditBaseBalance', '신규거래처기초잔액 수정', 90, 1, 0, 0, 1), ('PointEditLimit', '포인트 수정 제한', 90, 1, 0, 0, 0),
   ('OtherOfficeBPriceHide', '타사업장 매입가 숨김', 90, 1, 0, 0, 0), ('VisibleCustBuyInfo', '매입처 정보 보이기', 90, 1, 0, 0, 0),
   ('BuySaleSearchSlip', '전표검색', 90, 1, 0, 0, 0), ('Other_ID_Login', '다른 ID로 로그인', 90, 1, 0, 0, 0),
-  ('RecvPaySlipManageUC', '상계처리', 90, 1, 1, 0, 1);
+  ('RecvPaySlipManageUC', '상계처리', 90, 1, 1, 0, 1), ('StockCheckInitDiff', '재고조사-전상품제로세팅', 90, 1, 0, 0, 0),
+  ('(GV)OfficeComboBoxEnabledView', '(GV)OfficeComboBoxEnabledView', 90, 1, 0, 0, 0),
+  ('SaleSaveNotRegisterForNoStock', 'SaleSaveNotRegisterForNoStock', 90, 1, 0, 0, 0);

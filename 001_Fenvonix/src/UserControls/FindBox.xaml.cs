@@ -310,6 +310,12 @@ namespace Fenvonix.UserControls
                 case FindBoxFindType.CashBookSubCode:
                     m_intfFindBox = new CashBookSubCodeTable.DataFind();
                     break;
+                case FindBoxFindType.CreditCard:
+                    m_intfFindBox = new CreditCardTable.DataFind();
+                    break;
+                case FindBoxFindType.Bankbook:
+                    m_intfFindBox = new BankbookTable.DataFind();
+                    break;
                 default:
                     break;
             }
