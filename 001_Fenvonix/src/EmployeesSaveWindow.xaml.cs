@@ -347,11 +347,10 @@ namespace Fenvonix
 
             FloatMsg.Show("자료가 저장되었습니다.", this.Owner, false, 1000);
 
-            if (CallerHandler != null)
-                CallerHandler(Code, m_saveMode);
-
             if (chkContinueSave.IsChecked == true && m_saveMode == SaveMode.ADDNEW)
             {
+                if (CallerHandler != null)
+                    CallerHandler(Code, m_saveMode);
                 ContinueAddNew();
                 return;
             }
