@@ -154,7 +154,7 @@ namespace MjWpfForms
                 case OperatorType.LIKE_AFTER: case OperatorType.LIKE_RRB_N: case OperatorType.NOT_RL:
                     return CompareKind.StartsWith;
                 case OperatorType.EQUAL: case OperatorType.EQUAL_TO: case OperatorType.Equal: case OperatorType.EqualTo:
-                case OperatorType.Equals: case OperatorType.equal: case OperatorType.MATCH: case OperatorType.INT:
+                case OperatorType.Equals: case OperatorType.equal: case OperatorType.INT:
                 case OperatorType.NUMBER: case OperatorType.NUMERIC: case OperatorType.NumberStr: case OperatorType.Statement:
                 case OperatorType._IN:
                     return CompareKind.Equal;
