@@ -264,7 +264,7 @@ namespace Fenvonix.BaseClasses
             sRtnSql += @" a.code, a.code AS fcode, a.fix_cate_code, a.name AS fname, a.comment AS fcomment,";
             sRtnSql += @" a.hidden, a.remarks,";
             sRtnSql += @" b.tax_type, b.ocode, b.price, b.fix_time, ";
-            sRtnSql += @" b.data_updated, b.data_updater, a.data_created, a.data_creator, ";
+            sRtnSql += @" b.data_updated, b.data_updater, b.data_updated AS data_updated_d, a.data_created, a.data_creator, ";
             sRtnSql += @" c.lv, h.name AS tax_name, ";
             sRtnSql += @" CASE WHEN a.car_origin = 0 THEN '국산차' ELSE '수입차' END car_origin_nm, ";
             sRtnSql += @" c.name as prod_cate_name ";
