@@ -1776,11 +1776,11 @@ namespace Fenvonix
             // covers all types. Otherwise the combo itself is handed over to narrow the balance.
             if (itemcount > 0 && this.cmbCashType.SelectedItems.Count == itemcount)
             {
-                d = CashBookTable.GetBeginningBalance(GVar.Db, termDate1.SelectedDate1, -1, subCode, fbCashbookAcnt.GetCodeToInt(), (int)this.cmbOffice.SelectedValue, isCollapsed , null, isSummary, isCard);  // 잔액 다시 계산
+                d = CashBookTable.GetBeginningBalance(GVar.Db, termDate1.SelectedDate1, -1, subCode, fbCashbookAcnt.GetCodeToInt(), (int)this.cmbOffice.SelectedValue, isCollapsed , null, isSummary, isCard, fbCashbookAcnt.ResultMutiCode);  // 잔액 다시 계산
             }
             else
             {
-                d = CashBookTable.GetBeginningBalance(GVar.Db, this.termDate1.SelectedDate1, (sbyte)this.cmbCashType.SelectedIndex, subCode, fbCashbookAcnt.GetCodeToInt(), (int)this.cmbOffice.SelectedValue, isCollapsed, this.cmbCashType, isSummary, isCard);  // 잔액 다시 계산
+                d = CashBookTable.GetBeginningBalance(GVar.Db, this.termDate1.SelectedDate1, (sbyte)this.cmbCashType.SelectedIndex, subCode, fbCashbookAcnt.GetCodeToInt(), (int)this.cmbOffice.SelectedValue, isCollapsed, this.cmbCashType, isSummary, isCard, fbCashbookAcnt.ResultMutiCode);  // 잔액 다시 계산
             }
 
             

@@ -177,7 +177,7 @@ namespace Fenvonix.DbObject
 
         // 시재 관련 적용 억지로 넣었으므로 다른곳에 적용하고자 하시면
         // false를 default로 하여주세요.
-        public static double GetBeginningBalance(Database _db, DateTime _date, sbyte _cashType, int _subcode, int _acntCode, int _ocode, bool _isIncludeSale, ComboBoxEdit _cmb = null, bool _isIncludeFee = false, bool _isCardExclude = false)
+        public static double GetBeginningBalance(Database _db, DateTime _date, sbyte _cashType, int _subcode, int _acntCode, int _ocode, bool _isIncludeSale, ComboBoxEdit _cmb = null, bool _isIncludeFee = false, bool _isCardExclude = false, string _acntCodes = "")
         {
             // 기초 잔액
             double result = 0;
@@ -313,7 +313,10 @@ namespace Fenvonix.DbObject
             sbQuery.AppendFormat(" AND NOT (c.ctype = 2 AND b.hidden = 1) ");
             if (_subcode > 0)
                 sbQuery.AppendFormat(" AND c.subcode = {0}", _subcode);
-            if (_acntCode > 0)
+            // _acntCodes is the account box's multi-pick list (" in (3,7)"), which then replaces the single code.
+            if (!string.IsNullOrEmpty(_acntCodes))
+                sbQuery.AppendFormat(" AND c.acntcode {0}", _acntCodes);
+            else if (_acntCode > 0)
                 sbQuery.AppendFormat(" AND c.acntcode = {0}", _acntCode);
             if (_ocode > 0)
                 sbQuery.AppendFormat(" AND c.ocode = {0}", _ocode);
