@@ -193,6 +193,7 @@ CREATE TABLE `buy_d` (
   `pname` VARCHAR(100) NULL DEFAULT '',
   `pnorm` VARCHAR(100) NULL DEFAULT '',
   `price` DOUBLE NULL DEFAULT 0,
+  `pricetype` VARCHAR(100) NULL DEFAULT '',
   `pstate` INT NULL DEFAULT 0,
   `punit` VARCHAR(100) NULL DEFAULT '',
   `qty` DOUBLE NULL DEFAULT 0,

@@ -23,7 +23,7 @@ namespace Fenvonix
       stringBuilder.Clear();
       stringBuilder.Append("select m.dealdate, m.dealseq, m.dealnum, m.ocode, m.ccode, m.remarks AS m_remarks, m.receipt_yn, m.receipt_date");
       stringBuilder.Append(", d.midx,d.seq,d.slip_type,d.pcode,d.pname,d.pnorm, d.punit,d.qty,d.price,d.sup_amt,d.vat,d.dc,d.tot_amt,d.tax_type,d.scode,d.charge_code");
-      stringBuilder.Append(",d.remarks,d.input_type,d.taxno,d.origin_midx,d.origin_seq,d.data_created");
+      stringBuilder.Append(",d.remarks,d.input_type,d.taxno,d.origin_midx,d.origin_seq,d.data_created, d.pricetype");
       stringBuilder.Append(", d.data_creator,d.data_updated,d.data_updater");
       stringBuilder.Append(", p.code1 AS pcode1, p.code2 AS pcode2, p.tax_yn, k.name AS maker_name, p.stock_mng_yn");
       stringBuilder.Append(", p.remarks AS prod_remarks, pd.buyprice, pd.baseprice");
