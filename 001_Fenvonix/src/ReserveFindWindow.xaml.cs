@@ -93,6 +93,7 @@ namespace Fenvonix
             InitializeComponent();
 
             m_iOcode = GVar.LoginUser.OfficeCode;
+            m_bizMode = BizMode.SALE;
 
             this.ResultMasterIdx = -1;
             this.ResultDataRow = null;

@@ -1309,7 +1309,7 @@ namespace Fenvonix
             txtReserveHpno.Text = m_dtRowCust["hpno"].ToString();
 
             SetIndicateCustMemo(m_dtRowCust["memo"].ToString() != string.Empty);
-            RefreshCustomerMemoWindow(false, _customerCode, m_dtRowCust["comp_alias"].ToString());
+            RefreshCustomerMemoWindow(false, m_ccode, m_dtRowCust["comp_alias"].ToString());
 
             CustomerCheckServer client = new CustomerCheckServer();
             // The sync call runs after the screen is filled. This method is async void, so its

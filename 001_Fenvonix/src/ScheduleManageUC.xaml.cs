@@ -846,7 +846,7 @@ namespace Fenvonix
         #endregion
         private void fbEmployee_AfterFind(object sender, bool succ)
         {
-            RefreshSheet();
+            ControlsUtil.PerformClick(btnQuery);
         }
 
         private void cmbCharge_SelectionChanged(object sender, SelectionChangedEventArgs e)
