@@ -1056,14 +1056,14 @@ namespace Fenvonix
                 {
                     tempCcode = cCode;
 
-                    // 거래처가 변경된 상황일 경우에만 새로고침 처리
-                    if (tempCcode != fbCustomerCar.GetCodeToInt(0))
+                    // 차량이 변경된 상황일 경우에만 새로고침 처리
+                    int carCode = GMod.ConvertToInt(m_dtRowMst["car_code"].ToString());
+                    if (carCode != fbCustomerCar.GetCodeToInt(0))
                     {
-                        int carCode = GMod.ConvertToInt(m_dtRowMst["car_code"].ToString());
                         RefreshCustomerInfo(carCode);
                         if (m_dtRowCust != null)
                         {
-                            fbCustomerCar.SetTextCode(m_dtRowCust["code"], m_dtRowCust[CustomersTable.GetNameField()]);
+                            fbCustomerCar.SetTextCode(m_dtRowCust["car_code"], m_dtRowCust["car_number"]);
                         }
                     }
                 }
