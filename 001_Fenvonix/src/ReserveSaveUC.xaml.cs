@@ -370,7 +370,7 @@ namespace Fenvonix
                 {
                     if (fbCustomerCar.Code != string.Empty && isUndateParam)
                     {
-                        ((ReserveFindWindow)exitWindow).ChangeCustomer(fbCustomerCar.GetCodeToInt(0), fbCustomerCar.Text, -1);
+                        ((ReserveFindWindow)exitWindow).ChangeCustomer(m_ccode, CustomersTable.GetName(m_ccode.ToString(), GVar.Db), -1);
                     }
                     exitWindow.Focus();
                 }
