@@ -52,6 +52,8 @@ namespace Fenvonix.Tests.BaseRegistration
             DataRow found = m_db.GetDataRow(Fenvonix.BaseClasses.ModFixPresetFind.GetSqlSelect(null, 1) + " WHERE a.code = " + code);
             Assert.Equal("엔진오일 교환", found["fname"]);
             Assert.Equal(m_db.ExecuteScalar("SELECT name FROM fix_category WHERE code = 1"), found["prod_cate_name"]);
+            // its 수정일시 column (InitSpread) reads data_updated_d
+            Assert.Equal(found["data_updated"], found["data_updated_d"]);
         }
     }
 }
