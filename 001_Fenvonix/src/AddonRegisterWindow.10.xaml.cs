@@ -90,7 +90,7 @@ namespace Fenvonix
             sQuery += " `seq` INT(11) NOT NULL COMMENT '디테일순번',";
             sQuery += " `pcode` INT(11) NOT NULL COMMENT '부품코드',";
             sQuery += " `expriation_seq` INT(11) NOT NULL DEFAULT '0' COMMENT '소비기한 순번',";
-            sQuery += " `expriation_date` DATE NOT NULL COMMENT '소비기한/제조일자',";
+            sQuery += " `expriation_date` DATE NULL DEFAULT NULL COMMENT '소비기한/제조일자',";
             sQuery += " `qty` DOUBLE NOT NULL DEFAULT '0' COMMENT '수량',";
             sQuery += " `expriation_midx` INT(11) NULL DEFAULT NULL COMMENT '소비기한입고KEY',";
             sQuery += " `data_created` DATETIME NOT NULL COMMENT '자료등록일시',";
