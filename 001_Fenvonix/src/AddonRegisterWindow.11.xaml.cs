@@ -952,7 +952,7 @@ namespace Fenvonix
 				" `auth_key` VARCHAR(100) NOT NULL DEFAULT '' COMMENT '솔루션 인증키'," +
 				" `maptype` TINYINT(4) NOT NULL DEFAULT '0' COMMENT '매핑방식(0:쇼핑몰별, 1:주문자별)'," +
 				" `sync_type` TINYINT(4) NOT NULL DEFAULT '0' COMMENT '주문동기화구분(0:카페24부품단가, 1:천년부품단가)'," +
-				" `token` TEXT NOT NULL DEFAULT '' COMMENT '발행된 토큰'," +
+				" `token` TEXT NOT NULL COMMENT '발행된 토큰'," +
 				" `exp_date` DATETIME NULL DEFAULT NULL COMMENT '토큰 만료일시'," +
 				" `sol_no` VARCHAR(50) NOT NULL DEFAULT '' COMMENT '솔루션 번호'," +
 				" PRIMARY KEY(`code`)" +
