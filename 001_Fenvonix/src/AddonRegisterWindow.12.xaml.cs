@@ -148,7 +148,7 @@ namespace Fenvonix
             sql += " INDEX `idx_om_prod_link__pcode` (`pcode`),";
             sql += " INDEX `idx_om_prod_link__om_pmcode` (`om_pcode`),";
             sql += " INDEX `idx_om_prod_link__om_pdcode` (`om_opcode`),";
-            sql += " CONSTRAINT `fk_om_prod_link__om_key` FOREIGN KEY(`om_key`) REFERENCES `om_category` (`code`) ON UPDATE CASCADE ON DELETE CASCADE, ";
+            sql += " CONSTRAINT `fk_om_prod_link__om_key` FOREIGN KEY(`om_key`) REFERENCES `om_sitekey` (`code`) ON UPDATE CASCADE ON DELETE CASCADE, ";
             sql += " CONSTRAINT `fk_om_prod_link__pcode` FOREIGN KEY(`pcode`) REFERENCES `product_m` (`code`) ON UPDATE CASCADE ON DELETE CASCADE";
             sql += " )";
             sql += " COMMENT = '오픈마켓-천년부품 코드 연계 테이블'";
