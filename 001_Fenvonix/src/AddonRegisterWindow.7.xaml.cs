@@ -455,7 +455,7 @@ namespace Fenvonix {
             // COUNT(*) always returns exactly one row, so reading Rows[0][0] is safe whether or
             // not the table exists. The value is compared as text, and any count other than "0"
             // means present.
-            chk_bomlist = " SELECT COUNT(*) FROM information_schema.`TABLES` WHERE TABLE_NAME ='bomlist' ";
+            chk_bomlist = " SELECT COUNT(*) FROM information_schema.`TABLES` WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME ='bomlist' ";
             // If a table named bomlist already exists, the method returns here. Nothing after this
             // point runs: bomlist_seq, bomlist, makelist_m/d, bomlist_link, the packing tables,
             // the storehouses column and the permission registrations. Anything added below is
