@@ -30,6 +30,11 @@ namespace Fenvonix
         /// 동일DB재실행시 중복체크용 Mutex
         /// </summary>
         private System.Threading.Mutex _mtx2;
+        /// <summary>
+        /// 현재 쓰레드에서 FirstChanceException 로그 작성중 여부
+        /// </summary>
+        [ThreadStatic]
+        private static bool _isWritingFirstChanceLog;
 
         /// <summary>
         /// Runs the startup checks in a fixed order: settings file, single-instance mutex, server
@@ -138,6 +143,8 @@ namespace Fenvonix
             //FirstChanceException
             AppDomain.CurrentDomain.FirstChanceException += (senders, error) =>
             {
+                if (_isWritingFirstChanceLog) return;
+                _isWritingFirstChanceLog = true;
                 // This runs for every thrown exception, including ones caught later. File names
                 // are cut to the second and tagged with the thread id, so throws in the same
                 // second on the same thread append to one file.
@@ -178,6 +185,10 @@ namespace Fenvonix
                 }
                 catch (Exception)
                 {
+                }
+                finally
+                {
+                    _isWritingFirstChanceLog = false;
                 }
             };
 
