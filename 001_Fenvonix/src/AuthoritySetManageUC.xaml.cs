@@ -539,25 +539,27 @@ namespace Fenvonix
             ProgressDialog progressDialog = new ProgressDialog();
             progressDialog.Show(this.Owner, strDisplayTitle, maxCount);
 
-            // Row indexes are used as grid row handles here. That only lines up while the grid
-            // shows m_dtSetTable unsorted and unfiltered in its loaded order.
-            for (int row = 0; row < m_dtSetTable.Rows.Count; row++)
+            // Rows are walked in the grid's visible order, and flags, keys and cells are all read
+            // through the same grid row handle.
+            for (int visibleIndex = 0; visibleIndex < dataGridSet.VisibleRowCount; visibleIndex++)
             {
+                int row = dataGridSet.GetRowHandleByVisibleIndex(visibleIndex);
+                DataRow dataRow = ((DataRowView)dataGridSet.GetRow(row)).Row;
                 progressDialog.Increase();
                 // Rows whose name holds one of these phrases are restriction-type items, where
                 // granting "all" would limit the group. Bulk select clears them instead of setting
                 // them. Bulk clear leaves them untouched, because neither branch below runs when
                 // bAuth is false.
-                bool validSysAuth = m_dtSetTable.Rows[row]["name"].ToString().Contains("제한")
-                                    || m_dtSetTable.Rows[row]["name"].ToString().Contains("타사업장 매입가 숨김")
-                                    || m_dtSetTable.Rows[row]["name"].ToString().Contains("재고이동 출고창고 고정")
-                                    || m_dtSetTable.Rows[row]["name"].ToString().Contains("[천년3S] 본인 자료만 사용")
+                bool validSysAuth = dataRow["name"].ToString().Contains("제한")
+                                    || dataRow["name"].ToString().Contains("타사업장 매입가 숨김")
+                                    || dataRow["name"].ToString().Contains("재고이동 출고창고 고정")
+                                    || dataRow["name"].ToString().Contains("[천년3S] 본인 자료만 사용")
                                     ;
                 // Only columns whose matching *_auth_able flag is true are written. Flags that are
                 // false or zero leave the allow value as loaded.
                 if (validSysAuth == false)
                 {
-                    if (Convert.ToBoolean(m_dtSetTable.Rows[row]["view_auth_able"]).Equals(true))
+                    if (Convert.ToBoolean(dataRow["view_auth_able"]).Equals(true))
                     {
                         // The grid cell and the database are updated one per column, so a large
                         // selection issues one existence check plus one statement per flag. With
@@ -566,19 +568,19 @@ namespace Fenvonix
                         UpdateAuthSetTable(row, "view_auth_allow", bAuth);
                     }
 
-                    if (Convert.ToBoolean(m_dtSetTable.Rows[row]["input_auth_able"]).Equals(true))
+                    if (Convert.ToBoolean(dataRow["input_auth_able"]).Equals(true))
                     {
                         dataGridSet.SetCellValue(row, "input_auth_allow", bAuth);
                         UpdateAuthSetTable(row, "input_auth_allow", bAuth);
                     }
 
-                    if (Convert.ToBoolean(m_dtSetTable.Rows[row]["edit_auth_able"]).Equals(true))
+                    if (Convert.ToBoolean(dataRow["edit_auth_able"]).Equals(true))
                     {
                         dataGridSet.SetCellValue(row, "edit_auth_allow", bAuth);
                         UpdateAuthSetTable(row, "edit_auth_allow", bAuth);
                     }
 
-                    if (Convert.ToBoolean(m_dtSetTable.Rows[row]["del_auth_able"]).Equals(true))
+                    if (Convert.ToBoolean(dataRow["del_auth_able"]).Equals(true))
                     {
                         dataGridSet.SetCellValue(row, "del_auth_allow", bAuth);
                         UpdateAuthSetTable(row, "del_auth_allow", bAuth);
@@ -586,25 +588,25 @@ namespace Fenvonix
                 }
                 else if (bAuth == true)
                 {
-                    if (Convert.ToBoolean(m_dtSetTable.Rows[row]["view_auth_able"]).Equals(true))
+                    if (Convert.ToBoolean(dataRow["view_auth_able"]).Equals(true))
                     {
                         dataGridSet.SetCellValue(row, "view_auth_allow", !bAuth);
                         UpdateAuthSetTable(row, "view_auth_allow", !bAuth);
                     }
 
-                    if (Convert.ToBoolean(m_dtSetTable.Rows[row]["input_auth_able"]).Equals(true))
+                    if (Convert.ToBoolean(dataRow["input_auth_able"]).Equals(true))
                     {
                         dataGridSet.SetCellValue(row, "input_auth_allow", !bAuth);
                         UpdateAuthSetTable(row, "input_auth_allow", !bAuth);
                     }
 
-                    if (Convert.ToBoolean(m_dtSetTable.Rows[row]["edit_auth_able"]).Equals(true))
+                    if (Convert.ToBoolean(dataRow["edit_auth_able"]).Equals(true))
                     {
                         dataGridSet.SetCellValue(row, "edit_auth_allow", !bAuth);
                         UpdateAuthSetTable(row, "edit_auth_allow", !bAuth);
                     }
 
-                    if (Convert.ToBoolean(m_dtSetTable.Rows[row]["del_auth_able"]).Equals(true))
+                    if (Convert.ToBoolean(dataRow["del_auth_able"]).Equals(true))
                     {
                         dataGridSet.SetCellValue(row, "del_auth_allow", !bAuth);
                         UpdateAuthSetTable(row, "del_auth_allow", !bAuth);
