@@ -65,7 +65,7 @@ namespace Fenvonix
 			// DialogResult is nullable, so anything other than true counts as not saved.
 			// AssignData first copies the controls into the row so that RowState reflects any
 			// unsaved edits.
-			if (!(DialogResult == true)) {
+			if (!(DialogResult == true) && m_dtTable != null) {
 				// 새로 추가 모드일 때
 				if (AssignData()) {
 					if (m_dtTable.Rows[0].RowState == DataRowState.Modified) {
@@ -304,8 +304,14 @@ namespace Fenvonix
 				if (txtCode.Text == string.Empty) {
 					dr.ChangedAssign("code", DBNull.Value);
 				} else {
-					// int.Parse throws on non-numeric text, so the code box must hold only digits.
-					dr.ChangedAssign("code", int.Parse(txtCode.Text));
+					// Text that is not a valid integer is rejected with a message and the row is left as is.
+					int newCode;
+					if (!int.TryParse(txtCode.Text, out newCode)) {
+						MessageBox.Show("코드는 숫자로 입력하십시오.");
+						if (txtCode.Focusable) txtCode.Focus();
+						return false;
+					}
+					dr.ChangedAssign("code", newCode);
 				}
 			}
 
