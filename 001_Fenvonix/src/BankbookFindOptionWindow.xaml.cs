@@ -50,7 +50,7 @@ namespace Fenvonix
 		{
 			// DialogResult is nullable, so anything other than true counts as closing without
 			// saving.
-			if (DialogResult != true) {
+			if (DialogResult != true && cmbSortType.Tag != null) {
 				if (IsChanged()) {	// 변경된 내용이 있을 때
 					if (ZalneVia.MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "", false) == MessageBoxResult.No) {
 						e.Cancel = true;	// 윈도우 닫기 취소
