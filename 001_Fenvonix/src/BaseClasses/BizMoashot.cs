@@ -102,6 +102,10 @@ namespace Fenvonix.BaseClasses
             }
             catch (WebException we)
             {   // 통합정보시스템 아이디와 비밀번호가 틀렸을 때 비즈모아쪽에서 500에러 400에러를 발생시킨다.
+                if (we.Response == null)
+                {
+                    return false;
+                }
                 using (WebResponse response = we.Response)
                 {
                     HttpWebResponse httpResponse = (HttpWebResponse)response;
