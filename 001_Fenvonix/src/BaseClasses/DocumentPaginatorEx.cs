@@ -95,7 +95,7 @@ namespace Fenvonix.BaseClasses
                         double fontSize = _Border.InnerText.FontSize;
                         System.Windows.Media.Brush fontColor = _Border.InnerText.Foreground;
 
-                        if (fmtTxt.Width <= borderWidth) //기본인경우
+                        if (fmtTxt.Width * dpi <= borderWidth) //기본인경우
                         {
                             double textX = _Border.InnerText.Position.X;
                             // A single line is centred vertically in the cell.
@@ -130,9 +130,9 @@ namespace Fenvonix.BaseClasses
 
                                 FormattedText _FormattedText = new FormattedText(
                                     con, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, fontSize, fontColor,
-                                    null, (TextFormattingMode)dpi);
+                                    null, TextFormattingMode.Display, dpi);
 
-                                if (_FormattedText.Width <= borderWidth)
+                                if (_FormattedText.Width * dpi <= borderWidth)
                                 {
                                     merge = con;
                                 }
@@ -164,7 +164,7 @@ namespace Fenvonix.BaseClasses
                             {
                                 FormattedText _FormattedText2 = new FormattedText(
                                     str, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, fontSize, fontColor,
-                                    null, (TextFormattingMode)dpi);
+                                    null, TextFormattingMode.Display, dpi);
 
 
                                 // Wrapped lines align from the cell's left edge, not from the
@@ -245,7 +245,7 @@ namespace Fenvonix.BaseClasses
                 double width = sealImage.Width;
                 double height = sealImage.Height;
 
-                if (width <= 0 || height <= 0)
+                if (double.IsNaN(width) || double.IsNaN(height) || width <= 0 || height <= 0)
                 {
                     if (sealImage.Source is BitmapSource bitmapSource)
                     {
