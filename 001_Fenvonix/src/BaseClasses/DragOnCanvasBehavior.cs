@@ -24,6 +24,7 @@ namespace Fenvonix.BaseClasses
 
         private Point _initMousePosition;
         private Point _initItemPosition;
+        private Vector _lastMoveVec;
         private bool _onDrag;
 
         enum HitType
@@ -80,6 +81,7 @@ namespace Fenvonix.BaseClasses
                 // example, a press at (30,40) with the item at (100,200), then a move to (45,35),
                 // puts the item at (115,195).
                 _initMousePosition = e.GetPosition(baseObj);
+                _lastMoveVec = new Vector();
 
                 // _initItemPosition를 항상 최신 화하기 위해 AssociatedObject의 위치를 항상 체크
                 double itemX = Canvas.GetLeft(targetObj);
@@ -105,20 +107,23 @@ namespace Fenvonix.BaseClasses
                 FrameworkElement targetObj = Target ?? AssociatedObject;
 
                 // Target must be a TreeViewItem whose Header is a CanvasTreeDataObject. Otherwise
-                // _dataObjet is null, or the cast fails.
-                CanvasTreeDataObject _dataObjet = ((targetObj as TreeViewItem).Header as CanvasTreeDataObject);
+                // _dataObjet is null and only the element is moved.
+                CanvasTreeDataObject _dataObjet = ((targetObj as TreeViewItem)?.Header as CanvasTreeDataObject);
                 Vector moveVec = e.GetPosition(baseObj) - _initMousePosition;
 
                 Canvas.SetLeft(targetObj, _initItemPosition.X + moveVec.X);
                 Canvas.SetTop(targetObj, _initItemPosition.Y + moveVec.Y);
+
+                if (_dataObjet == null) return;
 
                 _dataObjet.iCLeft = Canvas.GetLeft(targetObj);
                 _dataObjet.iCTop = Canvas.GetTop(targetObj);
 
                 if(_dataObjet.Children.Count > 0)
                 {
-                    SetChildren(_dataObjet, moveVec.X, moveVec.Y);
+                    SetChildren(_dataObjet, moveVec.X - _lastMoveVec.X, moveVec.Y - _lastMoveVec.Y);
                 }
+                _lastMoveVec = moveVec;
             }
         }
 
