@@ -134,6 +134,8 @@ namespace Fenvonix.BaseClasses
             catch (Exception ex)
             {
                 crnResult = ex.Message.ToString();
+                sMsg = crnResult;
+                result = false;
             }
             return result;
         }
