@@ -92,6 +92,8 @@ namespace Fenvonix.BaseClasses
             catch (Exception ex)
             {
                 var errMsg = ex.Message.ToString();
+                sMsg = errMsg;
+                rslt = false;
             }
             return rslt;
         }
