@@ -301,7 +301,10 @@ namespace Fenvonix.BaseClasses
                     {
                         if (_nRow["pic1"].ToString() == _nRow["pic1_back"].ToString())
                         {
-                            FileDelete(_nRow["pic1_back"].ToString(), _nRow["code"].ToString());
+                            if (m_UtilFtp.IsFTPFileExsit(m_sFtpPath + "/" + sDataImageNameCut))
+                            {
+                                m_UtilFtp.DeleteFTP(m_sFtpPath + "\\" + sDataImageNameCut);
+                            }
                         }
 
                         if (CheckUploadYn(sLocalFilePath))
@@ -358,7 +361,10 @@ namespace Fenvonix.BaseClasses
                     {
                         if (_nRow["pic2"].ToString() == _nRow["pic2_back"].ToString())
                         {
-                            FileDelete(_nRow["pic2_back"].ToString(), _nRow["code"].ToString());
+                            if (m_UtilFtp.IsFTPFileExsit(m_sFtpPath + "/" + sDataImageNameCut))
+                            {
+                                m_UtilFtp.DeleteFTP(m_sFtpPath + "\\" + sDataImageNameCut);
+                            }
                         }
 
                         if (CheckUploadYn(sLocalFilePath))
@@ -413,7 +419,10 @@ namespace Fenvonix.BaseClasses
                     {
                         if (_nRow["pic3"].ToString() == _nRow["pic3_back"].ToString())
                         {
-                            FileDelete(_nRow["pic3_back"].ToString(), _nRow["code"].ToString());
+                            if (m_UtilFtp.IsFTPFileExsit(m_sFtpPath + "/" + sDataImageNameCut))
+                            {
+                                m_UtilFtp.DeleteFTP(m_sFtpPath + "\\" + sDataImageNameCut);
+                            }
                         }
 
                         if (CheckUploadYn(sLocalFilePath))
