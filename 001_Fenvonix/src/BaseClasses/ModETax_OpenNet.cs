@@ -1046,13 +1046,13 @@ namespace Fenvonix.BaseClasses
                 // 부호 점검
                 total1 = double.Parse(row["sup_amt"].ToString());
                 total2 = double.Parse(row["vat"].ToString());
-                if (dr["dealdate"].GetType().Name == writedate.GetType().Name)
+                if (row["dealdate"].GetType().Name == writedate.GetType().Name)
                 {
-                    sDealDate = Convert.ToDateTime(dr["dealdate"].ToString()).ToString("yyyyMMdd");
+                    sDealDate = Convert.ToDateTime(row["dealdate"].ToString()).ToString("yyyyMMdd");
                 }
                 else
                 {
-                    sDealDate = dr["dealdate"].ToString();
+                    sDealDate = row["dealdate"].ToString();
                 }
 
                 // 거래일자 점검
@@ -2877,12 +2877,12 @@ namespace Fenvonix.BaseClasses
                 total1 = double.Parse(row["sup_amt"].ToString());
                 total2 = double.Parse(row["vat"].ToString());
 
-                if (dr["dealdate"].GetType().Name == writedate.GetType().Name)
+                if (row["dealdate"].GetType().Name == writedate.GetType().Name)
                 {
                     string tempDate;
 
-                    if (dr["dealdate"].ToString() != "")
-                        tempDate = Convert.ToDateTime(dr["dealdate"].ToString()).ToString("yyyyMMdd");
+                    if (row["dealdate"].ToString() != "")
+                        tempDate = Convert.ToDateTime(row["dealdate"].ToString()).ToString("yyyyMMdd");
                     else
                         tempDate = string.Empty;
 
@@ -2904,7 +2904,7 @@ namespace Fenvonix.BaseClasses
                 }
                 else
                 {
-                    string tempDate = dr["dealdate"].ToString();
+                    string tempDate = row["dealdate"].ToString();
 
                     if (tempDate != "" && tempDate.Length != 8)
                     {
