@@ -351,7 +351,7 @@ namespace Fenvonix.BaseClasses
             {
                 return null;
             }
-            return new BitmapImage(new Uri("http://" + FTP_HOST + "/image" + sDirec + sFilename));
+            return new BitmapImage(new Uri("http://" + FTP_HOST + "/image/" + sDirec + sFilename));
         }
 
         /// <summary>
