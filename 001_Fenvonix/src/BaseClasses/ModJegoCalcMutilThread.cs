@@ -30,11 +30,19 @@ namespace Fenvonix.BaseClasses
         {
             int threadIndex = (int)threadContext;
 
-            this._bSuccYn = this.Calculate();
-
-            // Set is reached only when Calculate returns without throwing; otherwise a waiter
-            // blocks.
-            _doneEvent.Set();
+            try
+            {
+                this._bSuccYn = this.Calculate();
+            }
+            catch (Exception)
+            {
+                this._bSuccYn = false;
+            }
+            finally
+            {
+                // Set is always reached, so a waiter is released even when Calculate throws.
+                _doneEvent.Set();
+            }
         }
 
         public bool Calculate()
@@ -77,9 +85,10 @@ namespace Fenvonix.BaseClasses
                 sFilter = "pcode = " + Convert.ToInt32(oRow["pcode"]).ToString();
                 sFilter = sFilter + " AND ocode = " + Convert.ToInt32(oRow["ocode"]).ToString();
                 sFilter = sFilter + " AND scode = " + Convert.ToInt32(oRow["scode"]).ToString();
+                sFilter = sFilter + " AND yyyymm = 0";
 
                 sSql = "";
-                // The existence check matches any yyyymm, while an insert always writes yyyymm 0.
+                // The existence check matches only yyyymm 0, the same month an insert writes.
                 if (m_db.GetRowCount("stock_begin", sFilter, false) == 0)
                 {
                     sSql += "INSERT INTO stock_begin (yyyymm, pcode, ocode, scode";
@@ -113,6 +122,7 @@ namespace Fenvonix.BaseClasses
                     sSql = sSql + " WHERE pcode = " + Convert.ToInt32(oRow["pcode"]).ToString();
                     sSql = sSql + " AND ocode = " + Convert.ToInt32(oRow["ocode"]).ToString();
                     sSql = sSql + " AND scode = " + Convert.ToInt32(oRow["scode"]).ToString();
+                    sSql = sSql + " AND yyyymm = 0";
                 }
                 // The silent call is used, and the method returns true no matter how the writes
                 // went.
