@@ -759,7 +759,7 @@ namespace Fenvonix.BaseClasses
             sQry += " inner join product_m AS m ON (d.pcode = m.code AND m.set_yn = 0)) ";
             sQry += " inner join product_d as p on (m.code = p.pcode and p.ocode = " + _iOcode.ToString() + "))";
             sQry += " where";
-            sQry += " s.dealdate  >= '" + _sDataFrom + "'";
+            sQry += " s.dealdate between '" + _sDataFrom + "' AND '" + _sDataTo + "'";
             if (m_bSetYn == false)
             {
                 sQry += " and m.code = " + _sPcode;
@@ -797,7 +797,7 @@ namespace Fenvonix.BaseClasses
             sQry += " inner join product_m AS m ON (d.pcode = m.code AND m.set_yn = 2)) ";
             sQry += " inner join product_d as p on (m.code = p.pcode and p.ocode = " + _iOcode.ToString() + "))";
             sQry += " where";
-            sQry += " s.dealdate  >= '" + _sDataFrom + "'";
+            sQry += " s.dealdate between '" + _sDataFrom + "' AND '" + _sDataTo + "'";
             sQry += " and m.code = " + _sPcode;
             sQry += " and t.qty > 0";
             sQry += " and s.ocode = " + _iOcode.ToString();
@@ -809,7 +809,7 @@ namespace Fenvonix.BaseClasses
             sQry += " SELECT 2 AS part, s.pcode, s.scode_i AS scode, s.qty AS qty, s.price as price, s.dealdate, s.nidx as midx, 0 as seq";
             sQry += " FROM stock_move AS s";
             sQry += " INNER JOIN product_m AS p ON (s.pcode = p.code and p.set_yn = 0) ";
-            sQry += " WHERE s.dealdate  >= '" + _sDataFrom + "'";
+            sQry += " WHERE s.dealdate BETWEEN '" + _sDataFrom + "' AND '" + _sDataTo + "'";
             if (m_bSetYn == false)
             {
                 sQry += " and p.code = " + _sPcode;
@@ -833,7 +833,7 @@ namespace Fenvonix.BaseClasses
             sQry += " SELECT 3 AS part, s.pcode, s.scode AS scode, s.qty AS qty, s.price as price, s.dealdate, s.nidx as midx, 0 as seq";
             sQry += " FROM stock_edit AS s";
             sQry += " INNER JOIN product_m AS p ON (s.pcode = p.code and p.set_yn = 0) ";
-            sQry += " WHERE s.dealdate  >= '" + _sDataFrom + "'";
+            sQry += " WHERE s.dealdate BETWEEN '" + _sDataFrom + "' AND '" + _sDataTo + "'";
             if (m_bSetYn == false)
             {
                 sQry += " and p.code = " + _sPcode;
@@ -855,7 +855,7 @@ namespace Fenvonix.BaseClasses
             sQry += " FROM ((sale_m AS s";
             sQry += " INNER JOIN sale_d AS d ON s.midx = d.midx)";
             sQry += " INNER JOIN product_m AS p ON (d.pcode = p.code and p.set_yn = 0)) ";
-            sQry += " WHERE s.dealdate  >= '" + _sDataFrom + "'";
+            sQry += " WHERE s.dealdate BETWEEN '" + _sDataFrom + "' AND '" + _sDataTo + "'";
             sQry += " and p.code = " + _sPcode;
             sQry += " AND d.qty < 0 ";
             sQry += " AND s.ocode = " + _iOcode.ToString();
@@ -873,7 +873,7 @@ namespace Fenvonix.BaseClasses
             sQry += " INNER JOIN sale_d AS d ON s.midx = d.midx) ";
             sQry += " INNER JOIN sale_d_set AS t ON (d.midx = t.midx AND d.seq = t.seq)) ";
             sQry += " INNER JOIN product_m as p on p.code = t.pcode) ";
-            sQry += " WHERE s.dealdate  >= '" + _sDataFrom + "'";
+            sQry += " WHERE s.dealdate BETWEEN '" + _sDataFrom + "' AND '" + _sDataTo + "'";
             sQry += " AND t.pcode = " + _sPcode;
             sQry += " AND t.qty < 0 ";
             sQry += " AND s.ocode = " + _iOcode.ToString();
@@ -1086,7 +1086,7 @@ namespace Fenvonix.BaseClasses
             sQry += " inner join product_m AS m ON (d.pcode = m.code AND m.set_yn = 0)) ";
             sQry += " inner join product_d as p on (m.code = p.pcode and p.ocode = " + _iOcode.ToString() + "))";
             sQry += " where";
-            sQry += " s.dealdate  >= '" + _sDataFrom + "'";
+            sQry += " s.dealdate between '" + _sDataFrom + "' AND '" + _sDataTo + "'";
 
             sQry += " and d.qty > 0";
             sQry += " and s.ocode = " + _iOcode.ToString();
@@ -1096,7 +1096,7 @@ namespace Fenvonix.BaseClasses
             sQry += " SELECT 2 AS part, s.pcode, s.scode_i AS scode, s.qty AS qty, s.price as price, s.dealdate, s.nidx as midx, 0 as seq";
             sQry += " FROM stock_move AS s";
             sQry += " INNER JOIN product_m AS p ON (s.pcode = p.code and p.set_yn = 0) ";
-            sQry += " WHERE s.dealdate  >= '" + _sDataFrom + "'";
+            sQry += " WHERE s.dealdate BETWEEN '" + _sDataFrom + "' AND '" + _sDataTo + "'";
             sQry += " AND s.qty <> 0 ";
             sQry += " AND s.ocode_i = " + _iOcode.ToString();
             sQry += " AND s.pcode <> 1";
@@ -1110,7 +1110,7 @@ namespace Fenvonix.BaseClasses
             sQry += " SELECT 3 AS part, s.pcode, s.scode AS scode, s.qty AS qty, s.price as price, s.dealdate, s.nidx as midx, 0 as seq";
             sQry += " FROM stock_edit AS s";
             sQry += " INNER JOIN product_m AS p ON (s.pcode = p.code and p.set_yn = 0) ";
-            sQry += " WHERE s.dealdate  >= '" + _sDataFrom + "'";
+            sQry += " WHERE s.dealdate BETWEEN '" + _sDataFrom + "' AND '" + _sDataTo + "'";
             sQry += " AND s.qty > 0 ";
             sQry += " AND s.ocode = " + _iOcode.ToString();
             sQry += " AND s.pcode <> 1 ";
@@ -1121,7 +1121,7 @@ namespace Fenvonix.BaseClasses
             sQry += " FROM ((sale_m AS s";
             sQry += " INNER JOIN sale_d AS d ON s.midx = d.midx)";
             sQry += " INNER JOIN product_m AS p ON (d.pcode = p.code and p.set_yn = 0)) ";
-            sQry += " WHERE s.dealdate  >= '" + _sDataFrom + "'";
+            sQry += " WHERE s.dealdate BETWEEN '" + _sDataFrom + "' AND '" + _sDataTo + "'";
             sQry += " AND d.qty < 0 ";
             sQry += " AND s.ocode = " + _iOcode.ToString();
             sQry += " AND d.pcode <> 1 ";
@@ -1136,7 +1136,7 @@ namespace Fenvonix.BaseClasses
             sQry += " INNER JOIN sale_d AS d ON s.midx = d.midx) ";
             sQry += " INNER JOIN sale_d_set AS t ON (d.midx = t.midx AND d.seq = t.seq)) ";
             sQry += " INNER JOIN product_m as p on p.code = t.pcode) ";
-            sQry += " WHERE s.dealdate  >= '" + _sDataFrom + "'";
+            sQry += " WHERE s.dealdate BETWEEN '" + _sDataFrom + "' AND '" + _sDataTo + "'";
             sQry += " AND t.qty < 0 ";
             sQry += " AND s.ocode = " + _iOcode.ToString();
             sQry += " AND d.pcode <> 1 ";
@@ -1409,6 +1409,7 @@ namespace Fenvonix.BaseClasses
         public static bool GetProdCalc_FiFo_Unit(DateTime _dtBasedate, int _iOcode, string _sPcode)
         {
             _sPcode = ToSqlNumber(_sPcode);
+            m_stockMoveNidx = 0;
             // Sale costs are cleared up to the day before the base date. A failure stops the run
             // before any cost is written.
             string sAddDate = GMod.AddDay(_dtBasedate, -1);
@@ -1793,6 +1794,7 @@ namespace Fenvonix.BaseClasses
             // rather than old tables.
             _dtTemp = null;            
             _dtAddTemp = null;
+            m_stockMoveNidx = 0;
 
             ProdCalc_FiFo_Office_New(_dtBasedate, _iOcode, ref _dtTemp, ref _dtAddTemp);
         }
@@ -2098,8 +2100,8 @@ namespace Fenvonix.BaseClasses
             sQry += " AND s.qty <> 0 ";
             sQry += " AND s.ocode_o = " + _iOcode.ToString();
             sQry += " and s.pcode <> 1";
-            // m_stockMoveNidx keeps whatever value the last GetProdCalc_FiFo or
-            // GetProdCalc_FiFo_Office call set, because this path does not reset it.
+            // m_stockMoveNidx is zero on this path, because GetProdCalc_FiFo_Office_New
+            // resets it.
             if (m_stockMoveNidx != 0)
             {
                 sQry += " AND s.nidx <> " + m_stockMoveNidx;
