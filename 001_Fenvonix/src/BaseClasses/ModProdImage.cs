@@ -123,6 +123,7 @@ namespace Fenvonix.BaseClasses
                 dlg = new WaitDialog(Application.Current.MainWindow, "이미지 업로드 중...");
 
             string sTempUpLoadFail = string.Empty;
+            bool bUpLoadOk = true;
             //기존파일이 있었으면 삭제 
 
             if (int.Parse(_nRow["pic1_change"].ToString()) == 1)
@@ -177,9 +178,10 @@ namespace Fenvonix.BaseClasses
                         // reported together after the loop.
                         if (CheckUploadYn(uri.LocalPath))
                         {
-                            // Upload failures are not checked in this method, so only quota
+                            // Upload failures make this method return false, and only quota
                             // refusals reach the message.
-                            m_UtilFtp.Upload(m_sFtpPath, uri.LocalPath.ToString(), "", true);
+                            if (!m_UtilFtp.Upload(m_sFtpPath, uri.LocalPath.ToString(), "", true))
+                                bUpLoadOk = false;
                         }
                         else
                         {
@@ -202,7 +204,8 @@ namespace Fenvonix.BaseClasses
 
                         if (CheckUploadYn(uri.LocalPath))
                         {
-                            m_UtilFtp.Upload(m_sFtpPath, uri.LocalPath.ToString(), "", true);
+                            if (!m_UtilFtp.Upload(m_sFtpPath, uri.LocalPath.ToString(), "", true))
+                                bUpLoadOk = false;
                         }
                         else
                         {
@@ -225,7 +228,8 @@ namespace Fenvonix.BaseClasses
 
                         if (CheckUploadYn(uri.LocalPath))
                         {
-                            m_UtilFtp.Upload(m_sFtpPath,  uri.LocalPath.ToString(),"", true);
+                            if (!m_UtilFtp.Upload(m_sFtpPath,  uri.LocalPath.ToString(),"", true))
+                                bUpLoadOk = false;
                         }
                         else
                         {
@@ -248,7 +252,8 @@ namespace Fenvonix.BaseClasses
 
                         if (CheckUploadYn(uri.LocalPath))
                         {
-                            m_UtilFtp.Upload(m_sFtpPath, uri.LocalPath.ToString(),"", true);
+                            if (!m_UtilFtp.Upload(m_sFtpPath, uri.LocalPath.ToString(),"", true))
+                                bUpLoadOk = false;
                         }
                         else
                         {
@@ -271,7 +276,8 @@ namespace Fenvonix.BaseClasses
 
                         if (CheckUploadYn(uri.LocalPath))
                         {
-                            m_UtilFtp.Upload(m_sFtpPath, uri.LocalPath.ToString(), "", true);
+                            if (!m_UtilFtp.Upload(m_sFtpPath, uri.LocalPath.ToString(), "", true))
+                                bUpLoadOk = false;
                         }
                         else
                         {
@@ -294,7 +300,8 @@ namespace Fenvonix.BaseClasses
 
                         if (CheckUploadYn(uri.LocalPath))
                         {
-                            m_UtilFtp.Upload(m_sFtpPath, uri.LocalPath.ToString(), "", true);
+                            if (!m_UtilFtp.Upload(m_sFtpPath, uri.LocalPath.ToString(), "", true))
+                                bUpLoadOk = false;
                         }
                         else
                         {
@@ -314,7 +321,7 @@ namespace Fenvonix.BaseClasses
 
             //다중 저장일때는 메세지 안띄움 
             if (_bMutilSaveYn==true)
-                return true;
+                return bUpLoadOk;
             if (sTempUpLoadFail != "")
             {
                 string sTempUpLoadComment = string.Empty;
@@ -334,7 +341,7 @@ namespace Fenvonix.BaseClasses
                                 "다음 이미지는 공유가 되지 않습니다.\n" + " -" + sTempUpLoadFail +
                                 "\n" + $"현 시점 허용된 용량은 {sTempUpLoadComment} MB 입니다.", "확인");
             }
-            return true;
+            return bUpLoadOk;
         }
 
         /// <summary>
@@ -446,8 +453,8 @@ namespace Fenvonix.BaseClasses
                         string sLocalFilePath = m_sLocalFilePath + @"\" + _nRow["code"].ToString() + @"\" + sFileName;
                         if (System.IO.File.Exists(sLocalFilePath))
                         {
-                            if (_nRow["pic1"].ToString() == _nRow["pic1_back"].ToString())
-                                FileDelete(_nRow["pic1_back"].ToString(), _nRow["code"].ToString());
+                            if (_nRow["pic1"].ToString() == _nRow["pic1_back"].ToString() && m_UtilFtp.IsFTPFileExsit(m_sFtpPath + @"/" + sFileName))
+                                m_UtilFtp.DeleteFTP(m_sFtpPath + @"\" + sFileName);
 
                             if (CheckUploadYn(sLocalFilePath))
                             {
@@ -497,8 +504,8 @@ namespace Fenvonix.BaseClasses
                         string sLocalFilePath = m_sLocalFilePath + @"\" + _nRow["code"].ToString() + @"\" + sFileName;
                         if (System.IO.File.Exists(sLocalFilePath))
                         {
-                            if (_nRow["pic2"].ToString() == _nRow["pic2_back"].ToString())
-                                FileDelete(_nRow["pic2_back"].ToString(), _nRow["code"].ToString());
+                            if (_nRow["pic2"].ToString() == _nRow["pic2_back"].ToString() && m_UtilFtp.IsFTPFileExsit(m_sFtpPath + @"/" + sFileName))
+                                m_UtilFtp.DeleteFTP(m_sFtpPath + @"\" + sFileName);
 
                             if (CheckUploadYn(sLocalFilePath))
                             {
@@ -546,8 +553,8 @@ namespace Fenvonix.BaseClasses
                         string sLocalFilePath = m_sLocalFilePath + @"\" + _nRow["code"].ToString() + @"\" + sFileName;
                         if (System.IO.File.Exists(sLocalFilePath))
                         {
-                            if (_nRow["pic3"].ToString() == _nRow["pic3_back"].ToString())
-                                FileDelete(_nRow["pic3_back"].ToString(), _nRow["code"].ToString());
+                            if (_nRow["pic3"].ToString() == _nRow["pic3_back"].ToString() && m_UtilFtp.IsFTPFileExsit(m_sFtpPath + @"/" + sFileName))
+                                m_UtilFtp.DeleteFTP(m_sFtpPath + @"\" + sFileName);
 
                             if (CheckUploadYn(sLocalFilePath))
                             {
@@ -595,8 +602,8 @@ namespace Fenvonix.BaseClasses
                         string sLocalFilePath = m_sLocalFilePath + @"\" + _nRow["code"].ToString() + @"\" + sFileName;
                         if (System.IO.File.Exists(sLocalFilePath))
                         {
-                            if (_nRow["pic4"].ToString() == _nRow["pic4_back"].ToString())
-                                FileDelete(_nRow["pic4_back"].ToString(), _nRow["code"].ToString());
+                            if (_nRow["pic4"].ToString() == _nRow["pic4_back"].ToString() && m_UtilFtp.IsFTPFileExsit(m_sFtpPath + @"/" + sFileName))
+                                m_UtilFtp.DeleteFTP(m_sFtpPath + @"\" + sFileName);
 
                             if (CheckUploadYn(sLocalFilePath))
                             {
@@ -644,8 +651,8 @@ namespace Fenvonix.BaseClasses
                         string sLocalFilePath = m_sLocalFilePath + @"\" + _nRow["code"].ToString() + @"\" + sFileName;
                         if (System.IO.File.Exists(sLocalFilePath))
                         {
-                            if (_nRow["pic5"].ToString() == _nRow["pic5_back"].ToString())
-                                FileDelete(_nRow["pic5_back"].ToString(), _nRow["code"].ToString());
+                            if (_nRow["pic5"].ToString() == _nRow["pic5_back"].ToString() && m_UtilFtp.IsFTPFileExsit(m_sFtpPath + @"/" + sFileName))
+                                m_UtilFtp.DeleteFTP(m_sFtpPath + @"\" + sFileName);
 
                             if (CheckUploadYn(sLocalFilePath))
                             {
@@ -693,8 +700,8 @@ namespace Fenvonix.BaseClasses
                         string sLocalFilePath = m_sLocalFilePath + @"\" + _nRow["code"].ToString() + @"\" + sFileName;
                         if (System.IO.File.Exists(sLocalFilePath))
                         {
-                            if (_nRow["pic6"].ToString() == _nRow["pic6_back"].ToString())
-                                FileDelete(_nRow["pic6_back"].ToString(), _nRow["code"].ToString());
+                            if (_nRow["pic6"].ToString() == _nRow["pic6_back"].ToString() && m_UtilFtp.IsFTPFileExsit(m_sFtpPath + @"/" + sFileName))
+                                m_UtilFtp.DeleteFTP(m_sFtpPath + @"\" + sFileName);
 
                             if (CheckUploadYn(sLocalFilePath))
                             {
