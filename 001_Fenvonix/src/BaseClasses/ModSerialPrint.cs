@@ -233,8 +233,10 @@ namespace Fenvonix.BaseClasses
         /// <returns>성공(true)/실패(false)</returns>
         public static bool OpenPortRecipt()
         {
-            // The previous port object is discarded without being closed. If it is still open,
-            // this Open call on the same COM name fails.
+            // The previous port is kept aside and closed before the new one opens, so this Open
+            // call on the same COM name does not fail.
+            if (m_SerialPort != null)
+                m_oldSerialPort = m_SerialPort;
             m_SerialPort = null;
             m_SerialPort = new SerialPort();
 
@@ -243,6 +245,10 @@ namespace Fenvonix.BaseClasses
 
             try
             {
+                if (m_oldSerialPort != null)
+                {
+                    if (m_oldSerialPort.IsOpen == true) m_oldSerialPort.Close();
+                }
                 m_SerialPort.Open();
             }
             catch (Exception ex)
