@@ -254,6 +254,8 @@ namespace Fenvonix
 
       foreach (DataRow dr in m_dtTableDet.Rows)
       {
+        if (dr["prod_cate_code"].ToString() == string.Empty)
+          continue;
         DataRow[] drCategory = dtCategory.Select(" code = " + dr["prod_cate_code"].ToString());
 
         if (drCategory.Length != 0)
@@ -408,7 +410,7 @@ namespace Fenvonix
       // before the default compare runs; handled results bypass the column values.
       if (e.ListSourceRowIndex1 == dataGrid1.VisibleRowCount - 1)
       {
-        e.Result = -1;
+        e.Result = e.SortOrder == DevExpress.Data.ColumnSortOrder.Ascending ? 1 : -1;
         e.Handled = true;
         return;
       }
@@ -416,7 +418,7 @@ namespace Fenvonix
       // ordering.
       if (e.ListSourceRowIndex2 == dataGrid1.VisibleRowCount - 1)
       {
-        e.Result = -1;
+        e.Result = e.SortOrder == DevExpress.Data.ColumnSortOrder.Ascending ? -1 : 1;
         e.Handled = true;
         return;
       }
@@ -458,7 +460,7 @@ namespace Fenvonix
 
     private bool FindRowAndFocus(int rowIndex, string searchText, string columnName)
     {
-      var value = dataGrid1.GetCellValue(rowIndex, columnName);
+      var value = dataGrid1.GetCellValue(dataGrid1.GetRowHandleByVisibleIndex(rowIndex), columnName);
       // Matching is a case-sensitive substring test on the cell's string form; rows with a null
       // value in the column are skipped.
       if (value != null && value.ToString().Contains(searchText))
@@ -467,7 +469,7 @@ namespace Fenvonix
         // selected earlier.
         dataGrid1.SelectedItems.Clear();
         _lastFoundRowIndex = rowIndex;
-        dataGrid1.View.FocusedRowHandle = dataGrid1.GetRowHandleByListIndex(rowIndex);
+        dataGrid1.View.FocusedRowHandle = dataGrid1.GetRowHandleByVisibleIndex(rowIndex);
         dataGrid1.View.ScrollIntoView(dataGrid1.View.FocusedRowHandle);
         dataGrid1.CurrentColumn = dataGrid1.Columns[columnName];
         return true;

@@ -867,12 +867,12 @@ namespace Fenvonix
 
         private bool FindRowAndFocus(int rowIndex, string searchText, string columnName)
         {
-            var value = dataGrid1.GetCellValue(rowIndex, columnName);
+            var value = dataGrid1.GetCellValue(dataGrid1.GetRowHandleByVisibleIndex(rowIndex), columnName);
             if (value != null && value.ToString().Contains(searchText))
             {
                 dataGrid1.SelectedItems.Clear();
                 _lastFoundRowIndex = rowIndex;
-                dataGrid1.View.FocusedRowHandle = dataGrid1.GetRowHandleByListIndex(rowIndex);
+                dataGrid1.View.FocusedRowHandle = dataGrid1.GetRowHandleByVisibleIndex(rowIndex);
                 dataGrid1.View.ScrollIntoView(dataGrid1.View.FocusedRowHandle);
                 dataGrid1.CurrentColumn = dataGrid1.Columns[columnName];
                 return true;
