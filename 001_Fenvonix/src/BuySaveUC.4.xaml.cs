@@ -554,8 +554,8 @@ namespace Fenvonix
       {
         double val1 = GVar.ConfigDB.OptRealBalanceYn ? RepairListTable.LastValue(this.fbCustomer.GetCodeToInt(0), this.m_bizMode, -1) : (double) obj;
         double val2 = Math.Round(val1, GVar.ConfigDB.OptAmtDecNum);
-        // The shown balance depends on m_dtRowCust, which is checked for null only afterwards.
-        if (this.m_dtRowCust["biztype"].ToString() == "2" && this.m_cfgForm.GetValue("현상계잔액보기", "False") == "True")
+        // The shown balance depends on m_dtRowCust; without it the plain balance is shown.
+        if (this.m_dtRowCust != null && this.m_dtRowCust["biztype"].ToString() == "2" && this.m_cfgForm.GetValue("현상계잔액보기", "False") == "True")
           this.txtBalance.Content = (object) string.Format("{0:#,##0.#####}({1:#,##0.#####})", (object) val2, (object) this.m_cur_bal);
         else
           this.txtBalance.Content = (object) string.Format("{0:#,##0.#####}", (object) val2);
