@@ -796,7 +796,7 @@ namespace Fenvonix
 
                 if (dtRowLast != null)
                 {
-                    if (m_bizMode == BizMode.SALE && (double)dtRowLast["qty"] < 0 && GVar.ConfigDB.OptReturnStoreHouseUse && GVar.ConfigDB.OptReturnStoreHouseCode == (int)dtRowLast["scode"])
+                    if (m_bizMode == BizMode.SALE && dtRowLast["qty"] != DBNull.Value && (double)dtRowLast["qty"] < 0 && GVar.ConfigDB.OptReturnStoreHouseUse && GVar.ConfigDB.OptReturnStoreHouseCode == (int)dtRowLast["scode"])
                     {
                         // The last line is a return into the configured return storehouse. The
                         // walk goes upward from two rows above the new one and takes the first
