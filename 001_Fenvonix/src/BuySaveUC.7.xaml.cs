@@ -394,7 +394,7 @@ namespace Fenvonix
                     }
                     else
                     {
-                        if (idxCount < m_prodFindedTable.Rows.Count - 1)
+                        if (m_prodFindedTable != null && idxCount < m_prodFindedTable.Rows.Count - 1)
                         {
                             AddNewRow(rowIdx + 1);
                         }
