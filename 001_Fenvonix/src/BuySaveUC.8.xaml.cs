@@ -229,7 +229,7 @@ namespace Fenvonix
             }
             // The sum grid is refreshed only when an amount or the quantity changed, so edits to
             // text fields do not trigger a re-sum.
-            if ((num6 != 0.0) || (num7 != 0.0) || (num8 != 0.0))
+            if (((num6 != 0.0) || (num7 != 0.0) || (num8 != 0.0)) && (_dtRow["midx"] != DBNull.Value))
             {
                 this.AddSumGridSale((int) _dtRow["midx"]);
             }
