@@ -66,6 +66,9 @@ namespace Fenvonix
             else
             {
                 // F2(연속) 입력 또는 행 전체 선택에서 엔터입력(상세내역 수정) 처리
+                if (e.NewColumn == null)
+                    return;
+
                 if (IsTabStopColumn(e.NewColumn.FieldName) == false)
                 {
                     // mIsEnter marks that the cell was skipped by Enter and not by the user.
@@ -351,7 +354,7 @@ namespace Fenvonix
                     {
                         cost += (double)item["buyprice"] * (double)item["qty"];
                     }
-                    if (item["saleprice"] != DBNull.Value
+                    if (item["price"] != DBNull.Value
                         && item["qty"] != DBNull.Value)
                     {
                         sum_tot += (double)item["price"] * (double)item["qty"];   // 매출이익계산은 세액을 포함하지 않은 매출액
