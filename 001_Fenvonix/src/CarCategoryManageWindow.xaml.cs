@@ -283,8 +283,8 @@ namespace Fenvonix
             strSql += " LEFT JOIN (";
             strSql += "SELECT p.car_cate_code, COUNT(*) as cnt";
             strSql += " FROM customer_car p";
-            // Counts only customers of office 1.
-            strSql += " INNER JOIN customers d ON (p.ccode = d.code AND d.ocode = 1)";
+            // Counts only customers of the logged-in user's office.
+            strSql += " INNER JOIN customers d ON (p.ccode = d.code AND d.ocode = " + GVar.LoginUser.OfficeCode.ToString() + ")";
             strSql += " GROUP BY p.car_cate_code";
             strSql += ") c ON (b.code = c.car_cate_code AND b.lv = 2)";
             // Siblings are ordered by their sort value. A blank or NULL sort is treated as 999, so
