@@ -60,7 +60,8 @@ namespace Fenvonix
             {
                 // The temp row receives only name and remarks in AssignData. So the
                 // unsaved-changes prompt reacts only to edits of those two fields.
-                if ( AssignData() && m_dtTable_temp.Rows[0].RowState == DataRowState.Modified)
+                if (m_dtTable != null && m_dtTable.Rows.Count > 0 && m_dtTable_temp != null && m_dtTable_temp.Rows.Count > 0
+                    && AssignData() && m_dtTable_temp.Rows[0].RowState == DataRowState.Modified)
                 {
                     if (MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "닫기 확인") == MessageBoxResult.No)
                     {
