@@ -313,7 +313,7 @@ namespace Fenvonix
                 case Key.Escape:
                     // While a grid cell is being edited, Esc is left to the grid to cancel the
                     // edit instead of closing the screen.
-                    if (dataGrid1.View.ActiveEditor != null)
+                    if (dataGrid1.View.ActiveEditor != null || dataGrid2.View.ActiveEditor != null)
                     {
                         break;
                     }
@@ -1143,10 +1143,8 @@ namespace Fenvonix
                     return;
                 }
 
-                if (!TableBase.ChangedAssign(m_dtRowMst, "ccode", m_ccode))
-                {
-                    return;
-                }
+                RefreshCustomerInfo(readInt);
+                TableBase.ChangedAssign(m_dtRowMst, "ccode", m_ccode);
                 if (!TableBase.ChangedAssign(m_dtRowMst, "car_code", readInt))
                 {
                     return;
@@ -1234,9 +1232,11 @@ namespace Fenvonix
 
                 if (!UpdateMasterField("estidate"))
                 {
-                    // A failed date save restores the old editor value. m_isRefreshMaster is not
-                    // set here, so this reassignment raises the handler again.
+                    // A failed date save restores the old editor value. m_isRefreshMaster is set
+                    // around the reassignment so the handler does not save again.
+                    m_isRefreshMaster = true;
                     dtpEstidate.EditValue = e.OldValue;
+                    m_isRefreshMaster = false;
                     m_dtRowMst.RejectChanges();
                     return;
                 }
@@ -1817,7 +1817,7 @@ namespace Fenvonix
 
                     int rowHandleToInsert = dataGrid1.GetRowHandleByListIndex(listindex);
 
-                    InputFix(rowHandleToInsert, m_fixFindedTable.Rows[validCount], false);
+                    InputFix(listindex, m_fixFindedTable.Rows[validCount], false);
 
                     if (dialog != null)
                         dialog.Increase();
@@ -2039,7 +2039,7 @@ namespace Fenvonix
 
                     int rowHandle = dataGrid2.GetRowHandleByListIndex(listindex);
 
-                    InputProduct_Raw(rowHandle, m_prodFindedTable.Rows[validCount], false);
+                    InputProduct_Raw(listindex, m_prodFindedTable.Rows[validCount], false);
 
                     if (dialog != null)
                         dialog.Increase();

@@ -237,7 +237,7 @@ namespace Fenvonix {
                     e.Handled = true; //현재 이벤트가 상위 Control로 전파(Propagation)되지 않도록 함
                     break;
                 case Key.Escape:
-                    if (this.dataGrid1.View.ActiveEditor != null) { return; }
+                    if (this.dataGrid1.View.ActiveEditor != null || this.dataGrid2.View.ActiveEditor != null) { return; }
                     if (e.KeyboardDevice.Modifiers == ModifierKeys.None) {
                         ControlsUtil.PerformClick(this.btnClose);
                         e.Handled = true; //현재 이벤트가 상위 Control로 전파(Propagation)되지 않도록 함

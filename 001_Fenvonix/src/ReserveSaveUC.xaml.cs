@@ -1486,7 +1486,9 @@ namespace Fenvonix
 
                 if (!UpdateMaster("reserve_date"))
                 {
+                    dtpOrdDate.EditValueChanged -= dtpOrdDate_EditValueChanged;
                     dtpOrdDate.EditValue = e.OldValue;
+                    dtpOrdDate.EditValueChanged += dtpOrdDate_EditValueChanged;
                     m_dtRowMst.RejectChanges();
                     return;
                 }

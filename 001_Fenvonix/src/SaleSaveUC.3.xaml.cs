@@ -795,7 +795,7 @@ namespace Fenvonix
                 case Key.Escape: // 창 닫기(창닫기 버튼과 동일) (스크롤 중에는 창을 닫지 않음)
                     // While a cell editor is active, Escape is left to the editor and the window
                     // stays open.
-                    if (dataGrid1.View.ActiveEditor != null)
+                    if (dataGrid1.View.ActiveEditor != null || dataGrid2.View.ActiveEditor != null)
                         break;
                     if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
                     {
