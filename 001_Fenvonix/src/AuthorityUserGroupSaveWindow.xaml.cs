@@ -194,8 +194,8 @@ namespace Fenvonix
 			sql += " FROM authority_user_group a ";
 			// Inner joins return the row only when both the creator and the updater exist in
 			// employees.
-			sql += " INNER JOIN employees b ON a.data_updater = b.code ";
-			sql += " INNER JOIN employees c ON a.data_creator = c.code ";
+			sql += " LEFT JOIN employees b ON a.data_updater = b.code ";
+			sql += " LEFT JOIN employees c ON a.data_creator = c.code ";
 			sql += " WHERE a.code = " + code;
 
 			m_dtTable = GVar.Db.GetDataTable(sql, true, false);

@@ -201,8 +201,8 @@ namespace Fenvonix
             // Inner joins: a category whose creator or updater has no matching employee row
             // returns no row.
             sQuery += " from ((car_category a  ";
-            sQuery += " inner join employees b on a.data_updater=b.code) ";
-            sQuery += " inner join employees c on a.data_creator=c.code) ";
+            sQuery += " left join employees b on a.data_updater=b.code) ";
+            sQuery += " left join employees c on a.data_creator=c.code) ";
             sQuery += " where a.code = " + code;
 
             m_dtTable = GVar.Db.GetDataTable(sQuery, true, false);

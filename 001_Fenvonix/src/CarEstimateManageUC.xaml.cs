@@ -735,8 +735,8 @@ namespace Fenvonix
             sb.Append(" , e1.name AS data_updater_name, e2.name AS data_creator_name ");
 
             sb.AppendFormat(" from {0} s", MST_TABLE_NAME);
-            sb.Append(" inner join employees e1 on s.data_updater=e1.code");
-            sb.Append(" inner join employees e2 on s.data_creator=e2.code");
+            sb.Append(" left join employees e1 on s.data_updater=e1.code");
+            sb.Append(" left join employees e2 on s.data_creator=e2.code");
 
             sb.AppendFormat(" where s.midx = {0}", MasterIndex);
 

@@ -98,7 +98,7 @@ namespace Fenvonix
         {
             // A close after a successful save skips the check; any other close writes the fields
             // back first to see if the row changed.
-            if (!(DialogResult == true))
+            if (!(DialogResult == true) && m_dtTable != null && m_dtTable.Rows.Count > 0)
             {
                 if (AssignData())
                 {
@@ -136,10 +136,10 @@ namespace Fenvonix
                 return false;
 
             string sql = "select a.*, b.name AS data_updater_name, c.name AS data_creator_name from car_option_category a";
-            // Inner joins need both creator and updater to exist in employees, or the row is not
-            // returned.
-            sql += " inner join employees b on a.data_updater=b.code";
-            sql += " inner join employees c on a.data_creator=c.code";
+            // Left joins keep the row even when the creator or updater no longer exists in
+            // employees.
+            sql += " left join employees b on a.data_updater=b.code";
+            sql += " left join employees c on a.data_creator=c.code";
             sql += " where a.code=" + code;
 
             m_dtTable = GVar.Db.GetDataTable(sql);
@@ -188,9 +188,15 @@ namespace Fenvonix
                 }
                 else
                 {
-                    // Int32.Parse throws on non-numeric text, and no validation runs before this
-                    // line.
-                    TableBase.ChangedAssign(dr, "code", Int32.Parse(this.txtCode.Text));
+                    // Non-numeric text is rejected here before it reaches the row.
+                    int code;
+                    if (!Int32.TryParse(this.txtCode.Text, out code))
+                    {
+                        MessageBox.Show("코드는 숫자로 입력하십시오.");
+                        this.txtCode.Focus();
+                        return false;
+                    }
+                    TableBase.ChangedAssign(dr, "code", code);
                 }
                 
             }

@@ -446,8 +446,8 @@ namespace Fenvonix {
             sbSql.Append("select s.*");
             sbSql.Append(" , e1.name AS data_updater_name, e2.name AS data_creator_name ");
             sbSql.AppendFormat(" from {0} s", MST_TABLE_NAME);
-            sbSql.Append(" inner join employees e1 on s.data_updater=e1.code");
-            sbSql.Append(" inner join employees e2 on s.data_creator=e2.code");
+            sbSql.Append(" left join employees e1 on s.data_updater=e1.code");
+            sbSql.Append(" left join employees e2 on s.data_creator=e2.code");
             sbSql.AppendFormat(" where s.midx = {0}", MasterIndex);
 
             string sql = sbSql.ToString();

@@ -334,10 +334,10 @@ namespace Fenvonix
             }
 
             string strQuery = "select a.*, b.name AS data_updater_name, c.name AS data_creator_name from customer_offices a";
-            // Inner joins drop a row whose creator or updater is missing from employees, so such a
-            // site loads with no rows.
-            strQuery += " inner join employees b on a.data_updater=b.code";
-            strQuery += " inner join employees c on a.data_creator=c.code";
+            // Left joins keep the row even when the creator or updater no longer exists in
+            // employees.
+            strQuery += " left join employees b on a.data_updater=b.code";
+            strQuery += " left join employees c on a.data_creator=c.code";
             // The code is concatenated only after int.TryParse succeeds, so only an integer ever
             // reaches the SQL text.
             strQuery += " where a.code=" + iCode;

@@ -211,8 +211,14 @@ namespace Fenvonix
 			{
 				if (txtCode.Text == string.Empty)
 					TableBase.ChangedAssign(dr, "code", DBNull.Value);
+				else if (int.TryParse(txtCode.Text, out int code))
+					TableBase.ChangedAssign(dr, "code", code);
 				else
-					TableBase.ChangedAssign(dr, "code", int.Parse(txtCode.Text));
+				{
+					MessageBox.Show("코드는 숫자로 입력하십시오.");
+					txtCode.Focus();
+					return false;
+				}
 			}
 
 			TableBase.ChangedAssign(dr, "name",     this.txtName.Text);

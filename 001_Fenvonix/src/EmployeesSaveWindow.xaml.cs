@@ -218,8 +218,14 @@ namespace Fenvonix
             {
                 if (txtCode.Text == string.Empty)
                     TableBase.ChangedAssign(row, "code", DBNull.Value);
+                else if (int.TryParse(txtCode.Text, out int code))
+                    TableBase.ChangedAssign(row, "code", code);
                 else
-                    TableBase.ChangedAssign(row, "code", Convert.ToInt32(txtCode.Text));
+                {
+                    MessageBox.Show("코드는 숫자로 입력하십시오.");
+                    txtCode.Focus();
+                    return false;
+                }
             }
 
             TableBase.ChangedAssign(row, "name", txtName.Text);

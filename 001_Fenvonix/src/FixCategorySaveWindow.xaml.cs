@@ -154,8 +154,8 @@ namespace Fenvonix
             // Both joins are inner, so a row whose creator or updater code has no employees record
             // comes back with no rows. RefreshData then fails on Rows[0].
             strSql += " from ((fix_category a  ";
-            strSql += " inner join employees b on a.data_updater=b.code) ";
-            strSql += " inner join employees c on a.data_creator=c.code) ";
+            strSql += " left join employees b on a.data_updater=b.code) ";
+            strSql += " left join employees c on a.data_creator=c.code) ";
             strSql += " where a.code = " + code;
 
 

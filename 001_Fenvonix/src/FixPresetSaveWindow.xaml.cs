@@ -559,9 +559,15 @@ namespace Fenvonix
                 {
                     TableBase.ChangedAssign(row, "code", DBNull.Value);
                 }
+                else if (int.TryParse(this.txtCode.Text, out int code))
+                {
+                    TableBase.ChangedAssign(row, "code", code);
+                }
                 else
                 {
-                    TableBase.ChangedAssign(row, "code", int.Parse(this.txtCode.Text));
+                    MessageBox.Show("코드는 숫자로 입력하십시오.");
+                    this.txtCode.Focus();
+                    return false;
                 }
             }
 

@@ -633,14 +633,20 @@ namespace Fenvonix
             if (m_saveMode == SaveMode.ADDNEW)
             {
                 // An empty code is stored as DBNull so the insert lets the database number the
-                // record. Any other text must be numeric, or int.Parse throws.
+                // record. Any other text must be numeric, or a message is shown and false returned.
                 if (txtCode.Text == string.Empty)
                 {
                     TableBase.ChangedAssign(curRow, "code", DBNull.Value);
                 }
+                else if (int.TryParse(txtCode.Text, out int code))
+                {
+                    TableBase.ChangedAssign(curRow, "code", code);
+                }
                 else
                 {
-                    TableBase.ChangedAssign(curRow, "code", int.Parse(txtCode.Text));
+                    MessageBox.Show("코드는 숫자로 입력하십시오.");
+                    txtCode.Focus();
+                    return false;
                 }
             }
 

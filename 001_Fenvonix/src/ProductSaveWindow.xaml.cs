@@ -786,9 +786,15 @@ namespace Fenvonix
                 {
                     DbObject.TableBase.ChangedAssign(row, "code", DBNull.Value);
                 }
+                else if (int.TryParse(txtCode.Text, out int code))
+                {
+                    DbObject.TableBase.ChangedAssign(row, "code", code);
+                }
                 else
                 {
-                    DbObject.TableBase.ChangedAssign(row, "code", int.Parse(txtCode.Text));
+                    MessageBox.Show("코드는 숫자로 입력하십시오.");
+                    txtCode.Focus();
+                    return false;
                 }
             }
 

@@ -739,8 +739,8 @@ namespace Fenvonix
             sbSql.Append("select m.*, ");
             sbSql.Append(" e1.name AS data_updater_name, e2.name AS data_creator_name");
             sbSql.AppendFormat(" from {0} m", MST_TABLE_NAME);
-            sbSql.Append(" inner join employees e1 on m.data_updater=e1.code");
-            sbSql.Append(" inner join employees e2 on m.data_creator=e2.code");
+            sbSql.Append(" left join employees e1 on m.data_updater=e1.code");
+            sbSql.Append(" left join employees e2 on m.data_creator=e2.code");
             sbSql.AppendFormat(" where m.midx={0}", MasterIndex);
             string strSql = sbSql.ToString();
 

@@ -172,10 +172,9 @@ namespace Fenvonix
             sql += "b.name AS data_updater_name, ";
             sql += "c.name AS data_creator_name ";
             sql += "from insurance a ";
-            // These are inner joins: a row whose creator or updater has no employee record is not
-            // returned, which leaves the table empty.
-            sql += "inner join employees b on a.data_updater=b.code ";
-            sql += "inner join employees c on a.data_creator=c.code ";
+            // Left joins keep the row even when the creator or updater has no employee record.
+            sql += "left join employees b on a.data_updater=b.code ";
+            sql += "left join employees c on a.data_creator=c.code ";
             sql += " where a.code=" + codeValue;
 
             m_dtTable = GVar.Db.GetDataTable(sql);
