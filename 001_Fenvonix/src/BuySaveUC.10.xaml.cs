@@ -315,7 +315,7 @@ namespace Fenvonix {
 								dr = m_dtTableDet.Rows[idx_in_view];
 								drNewDetailSale = dr;
 								int hIndex = dataGrid1.GetRowHandleByListIndex(idx_in_view);
-								if (!InputProduct(hIndex, m_prodFindedTable.Rows[j], false)) {	// 다음 상품으로 등록
+								if (!InputProduct(idx_in_view, m_prodFindedTable.Rows[j], false)) {	// 다음 상품으로 등록
 									break;
 								}
 								if (pgDialog != null) {

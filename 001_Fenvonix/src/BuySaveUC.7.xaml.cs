@@ -412,7 +412,7 @@ namespace Fenvonix
                     rowIdx++;
                     dtRow = m_dtTableDet.Rows[rowIdx];
                     int rowHandle = dataGrid1.GetRowHandleByListIndex(rowIdx);
-                    if (InputProduct(rowHandle, m_prodFindedTable.Rows[idxCount], false) == false)
+                    if (InputProduct(rowIdx, m_prodFindedTable.Rows[idxCount], false) == false)
                     {
                         break;
                     }

@@ -794,10 +794,9 @@ namespace Fenvonix {
                     return;
                 }
 
+                this.RefreshCustomerInfo(carCode);
                 //거래처코드 컬럼 체크
-                if (!TableBase.ChangedAssign(m_dtRowMst, "ccode", m_ccode)) {
-                    return;
-                }
+                TableBase.ChangedAssign(m_dtRowMst, "ccode", m_ccode);
                 //차량코드 컬럼 체크
                 if (!TableBase.ChangedAssign(m_dtRowMst, "car_code", carCode)) {
                     return;
@@ -1482,7 +1481,7 @@ namespace Fenvonix {
                     // The next preset goes into the row that was just opened after this one.
                     rowTarget = m_dtTableDet.Rows[listIndex];
                     int nRow = this.dataGrid1.GetRowHandleByListIndex(listIndex);
-                    this.InputFix(nRow, m_fixFindedTable.Rows[storedCount], false);
+                    this.InputFix(listIndex, m_fixFindedTable.Rows[storedCount], false);
 
                     if (progressForm != null) {
                         progressForm.Increase();
@@ -1603,7 +1602,7 @@ namespace Fenvonix {
                     listIndex = m_dtTableRaw.Rows.Count - 1;
                     rowTarget = m_dtTableRaw.Rows[listIndex];
                     int nRow = this.dataGrid2.GetRowHandleByListIndex(listIndex);
-                    this.InputProduct_Raw(nRow, m_prodFindedTable.Rows[storedCount], false);
+                    this.InputProduct_Raw(listIndex, m_prodFindedTable.Rows[storedCount], false);
 
                     if (progressForm != null) {
                         progressForm.Increase();
@@ -1930,7 +1929,7 @@ namespace Fenvonix {
             TaxCalculateType vatType = (TaxCalculateType)this.cmbVattype.SelectedIndex;
 
             //공급가액, 부가가치세, 합계 계산
-            double mod_Qty = 1.0d;
+            double mod_Qty = (double)_dtRow["qty"];
             double mod_Price = (double)_dtRow["price"];
             double mod_Dc = (double)_dtRow["dc"];
             double mod_Sup, mod_Vat, mod_Tot;

@@ -1869,7 +1869,7 @@ namespace Fenvonix
                     listIndex++;
                     insRow = m_dtTableDet.Rows[listIndex];
                     int nextHandle = dataGrid1.GetRowHandleByListIndex(listIndex);
-                    InputProduct(nextHandle, m_fixFindedTable.Rows[findIndex], false);
+                    InputProduct(listIndex, m_fixFindedTable.Rows[findIndex], false);
 
                     if (dlg != null)
                     {

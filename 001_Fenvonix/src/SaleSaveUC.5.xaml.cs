@@ -346,7 +346,7 @@ namespace Fenvonix
                     dtRowMain = m_dtTableDet.Rows[idx];
                     int curRowHandle = dataGrid1.GetRowHandleByListIndex(idx);
                     // 다음 선택 부품을 다음 행에 입력
-                    if (!InputFix(curRowHandle, m_fixFindedTable.Rows[iFixRows], false))
+                    if (!InputFix(idx, m_fixFindedTable.Rows[iFixRows], false))
                     {
                         break;
                     }

@@ -288,7 +288,7 @@ namespace Fenvonix
                     listindex++;
                     rowProd = m_dtTableDetProd.Rows[listindex];
                     int rowHandle2 = dataGrid2.GetRowHandleByListIndex(listindex);
-                    if (!InputProduct(rowHandle2, m_prodFindedTable.Rows[math], false))
+                    if (!InputProduct(listindex, m_prodFindedTable.Rows[math], false))
                         break;
 
                     if (!(progressForm == null))
