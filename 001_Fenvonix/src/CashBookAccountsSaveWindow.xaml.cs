@@ -136,7 +136,7 @@ namespace Fenvonix
         {
             // A successful save sets DialogResult true, which skips the prompt. Cancel and the
             // close button get here with it unset.
-            if (DialogResult != true)
+            if (DialogResult != true && m_dtTable != null && m_dtTable.Rows.Count > 0)
             {
                 if (AssignData())
                 {
@@ -175,11 +175,11 @@ namespace Fenvonix
                 return false;
             }
 
-            // Inner joins mean a record whose creator or updater has no employees row loads as an
-            // empty table; EDIT then fails at Rows[0] in RefreshData.
+            // Left joins keep a record whose creator or updater has no employees row; its name
+            // columns then load as empty.
             string sql = "select a.*, b.name AS data_updater_name, c.name AS data_creator_name from cashbook_accounts a";
-            sql += " inner join employees b on a.data_updater=b.code";
-            sql += " inner join employees c on a.data_creator=c.code";
+            sql += " left join employees b on a.data_updater=b.code";
+            sql += " left join employees c on a.data_creator=c.code";
             sql += " where a.code=" + nCode;
 
             m_dtTable = GVar.Db.GetDataTable(sql);
