@@ -357,7 +357,7 @@ namespace Fenvonix
                 return;
 
             sbyte cashType = (sbyte)(cmbCashType.SelectedIndex - 1);
-            if (cashType > 1)
+            if (cashType > 0)
             {
                 int ocode = (int)cmbOffice.SelectedValue;
                 if (ocode <= 0)
