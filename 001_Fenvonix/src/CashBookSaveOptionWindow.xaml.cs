@@ -74,7 +74,7 @@ namespace Fenvonix
 		{
 			// A successful save sets DialogResult to true, which skips the unsaved-changes prompt
 			// here.
-			if (DialogResult != true)
+			if (DialogResult != true && m_dtTableTabStop != null)
 			{
 				if (IsChanged())
 				{
@@ -158,6 +158,7 @@ namespace Fenvonix
 
             //신용카드자동정산사용
             chkiCRCardRecvUse.IsChecked = GVar.ConfigDB.GetValue("신용카드자동정산사용_" + GVar.LoginUser.OfficeCodeStr) == "True";
+            chkiCRCardRecvUse.Tag = chkiCRCardRecvUse.IsChecked == true;
 
 		    m_helper.LoadSettingCheckBox(chkFeeincluded, "수수료포함");
 
@@ -325,13 +326,14 @@ namespace Fenvonix
                 // The account and bank keys below have no suffix. A bool? concatenated with ""
                 // gives "True", "False" or empty, and LoadSettings treats only "True" as checked.
                 GVar.ConfigDB.SetValue("신용카드자동정산사용_" + GVar.LoginUser.OfficeCodeStr, chkiCRCardRecvUse.IsChecked + "");
-                // SelectedItem must be a DataRowView with a "code" column. With no selection this
-                // cast and index fail.
-                GVar.ConfigDB.SetValue("자동정산_입금계정과목", ((DataRowView)cmbDepositAccountSub.SelectedItem)["code"].ToString());
-                GVar.ConfigDB.SetValue("자동정산_수수료계정과목", ((DataRowView)cmbFeeAccountSub.SelectedItem)["code"].ToString());
-                // The bank list can be empty, and then no bank value is written. The two account
-                // lists above have no such guard.
-                if (cmbDepositAccount.Items.Count > 0)
+                // SelectedItem must be a DataRowView with a "code" column. With no selection the
+                // value is not written.
+                if (cmbDepositAccountSub.SelectedItem != null)
+                    GVar.ConfigDB.SetValue("자동정산_입금계정과목", ((DataRowView)cmbDepositAccountSub.SelectedItem)["code"].ToString());
+                if (cmbFeeAccountSub.SelectedItem != null)
+                    GVar.ConfigDB.SetValue("자동정산_수수료계정과목", ((DataRowView)cmbFeeAccountSub.SelectedItem)["code"].ToString());
+                // With no bank selected, no bank value is written.
+                if (cmbDepositAccount.SelectedItem != null)
                 {
                     GVar.ConfigDB.SetValue("자동정산_은행", ((DataRowView)cmbDepositAccount.SelectedItem)["nidx"].ToString());
                 }
