@@ -147,7 +147,7 @@ namespace Fenvonix
 
 		private void Window_Closing(object sender, CancelEventArgs e)
 		{
-			if (DialogResult != true)       // 저장 또는 삭제의 경우가 아닐때만 확인한다.
+			if (DialogResult != true && m_dtTable != null && m_dtTable.Rows.Count > 0)       // 저장 또는 삭제의 경우가 아닐때만 확인한다.
 			{
 				// 변경된 내용이 있는지 확인
 				if (this.AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
@@ -261,8 +261,8 @@ namespace Fenvonix
 			{
 				this.cmbAType.SelectedIndex = int.Parse(oRow["aType"].ToString());
 				this.cmbLoginType.SelectedIndex = int.Parse(oRow["loginType"].ToString());
-				this.txtID.Text = oRow["abID"].ToString();
-				this.txtPwd.Password = oRow["abPwd"].ToString();
+				this.txtID.Text = oRow[this.cmbLoginType.SelectedIndex == 0 ? "abID" : "abCert"].ToString();
+				this.txtPwd.Password = oRow[this.cmbLoginType.SelectedIndex == 0 ? "abPwd" : "abCertPass"].ToString();
 				this.txtIDNum.Password = oRow["uIDNum"].ToString();
 				this.txtCvcNum.Text = oRow["uIDNum"].ToString();
 				this.txtCardPwd.Password = oRow["uIDNum"].ToString();
