@@ -170,6 +170,11 @@ namespace Fenvonix {
 				sqlWhere += " AND a.ccode = " + (long.TryParse(this.fbCustomers.Code, out ccode) ? ccode.ToString() : "NULL");
 			}
 
+			// 차종구분 (첫 항목은 전체)
+			if (this.cmbCarCate.SelectedIndex > 0 && this.cmbCarCate.SelectedValue != null) {
+				sqlWhere += " AND b.code2 LIKE '" + GVar.Db.AddSlashes(this.cmbCarCate.SelectedValue.ToString()) + "%'";
+			}
+
 			// 상단우측 조회항목 (m_FindSetupWindow 참조)
 			if (this.txtFind.Text != string.Empty && this.m_FindSetupWindow.SelCount() > 0) {
 				sqlWhere += " AND (" + this.m_FindSetupWindow.GetSQL(this.txtFind.Text, false) + ")";
