@@ -221,10 +221,8 @@ namespace Fenvonix
         private void cmbCate_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Setting SelectedIndex in the constructor raises this with no removed items;
-            // returning here leaves the table name as constructed, and the first query and count
+            // the table name is still switched, but the first query and count
             // are left to ContentRendered.
-            if (e.RemovedItems.Count == 0) return;
-
             switch  (cmbCate.SelectedIndex)
             {
                 case 0:
@@ -237,6 +235,8 @@ namespace Fenvonix
                     m_dbObject.TableName = "customer_category3";
                     break;
             }
+
+            if (e.RemovedItems.Count == 0) return;
 
             // Recounted per group because each group is a separate table with its own base record
             // subtracted.
@@ -530,8 +530,8 @@ namespace Fenvonix
 
             // 사용여부
             var rv = MsgBox.ShowYesNo("선택된 자료를 정말로 삭제하시겠습니까?", "거래처 분류 삭제");
-            // Any answer other than No, including closing the box, goes on to the delete.
-            if (rv == MessageBoxResult.No) { return; }
+            // Only a Yes answer goes on to the delete.
+            if (rv != MessageBoxResult.Yes) { return; }
 
             // 선택된 데이타 삭제 					
             if (!m_dbObject.DeleteRows(dbKey, cmbCate.SelectedIndex))
