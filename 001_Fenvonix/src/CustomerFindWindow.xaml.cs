@@ -669,6 +669,8 @@ namespace Fenvonix
             {
                 string _rowKey = _gridRow.Row[m_dbObject.KeyField].ToString();
 
+                if (this.m_sCCodeList.Contains(_gridRow.Row["code"].ToString())) continue;
+
                 // Rows.Find needs a primary key on the grid table; the key value read from the
                 // selected row is looked up there.
                 this.m_helper.SelectedDataTable.ImportRow(this.m_helper.m_dtTable.Rows.Find(_rowKey));
@@ -676,7 +678,7 @@ namespace Fenvonix
 
             // Partners remembered from earlier queries are loaded again with their own query
             // because they may no longer be in the grid's current table. A partner that is both
-            // remembered and still selected in the grid is imported twice.
+            // remembered and still selected in the grid is imported only once, here.
             if (this.m_sCCodeList != null && this.m_sCCodeList.Count > 0)
             {
                 string _Sql = GetSelectSql();
