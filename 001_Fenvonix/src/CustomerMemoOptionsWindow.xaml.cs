@@ -125,7 +125,7 @@ namespace Fenvonix
                 this.cmbBPS.Items.Add("14400");
                 this.cmbBPS.Items.Add("19200");
                 this.cmbBPS.Items.Add("38400");
-                this.cmbBPS.Items.Add("59600");
+                this.cmbBPS.Items.Add("57600");
                 this.cmbBPS.Items.Add("115200");
                 this.cmbBPS.Items.Add("128000");
             }
