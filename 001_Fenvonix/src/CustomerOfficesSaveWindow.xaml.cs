@@ -293,7 +293,7 @@ namespace Fenvonix
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             //	닫기 방지 ▶ 추가,수정 후 닫기 시에
-            if (this.DialogResult != true && AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
+            if (this.DialogResult != true && m_dtTable != null && m_dtTable.Rows.Count > 0 && AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
             {
                 if (MsgBox.ShowYesNo(this
                         , "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?"
@@ -344,7 +344,7 @@ namespace Fenvonix
 
             //	_readonly는 상황에 따라 false로 할 수도 있으므로 true로 고정하지 않음
             m_dtTable = GVar.Db.GetDataTable(strQuery, true, false);
-            if (m_dtTable == null)
+            if (m_dtTable == null || (m_saveMode == SaveMode.EDIT && m_dtTable.Rows.Count == 0))
             {
                 return false;
             }
@@ -434,9 +434,16 @@ namespace Fenvonix
                 }
                 else
                 {
-                    // Manual codes are limited to CODE_MAX_LENGTH (4) characters. int.Parse throws
-                    // on non-digit text such as "12a".
-                    TableBase.ChangedAssign(dtr, Field.CustomerOffices.code, int.Parse(txtCode.Text));
+                    // Manual codes are limited to CODE_MAX_LENGTH (4) characters. Non-digit text
+                    // such as "12a" shows a message and makes this method return false.
+                    int iCode;
+                    if (!int.TryParse(txtCode.Text, out iCode))
+                    {
+                        MessageBox.Show("코드는 숫자로 입력하십시오.");
+                        txtCode.Focus();
+                        return false;
+                    }
+                    TableBase.ChangedAssign(dtr, Field.CustomerOffices.code, iCode);
                 }
             }
             //	사업장명
