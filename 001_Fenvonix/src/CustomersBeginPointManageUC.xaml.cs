@@ -508,11 +508,12 @@ namespace Fenvonix
                 string _sql = string.Format("{0} WHERE a.code = {1}", GetSqlSelect(), item);
 
                 DataRow _row = GVar.Db.GetDataRow(_sql);
-                // Returning here stops the remaining codes and leaves the progress dialog open
-                // without calling Close.
+                // A code that no longer yields a row is skipped and the remaining codes are still
+                // refreshed.
                 if(_row == null)
                 {
-                    return;
+                    pd.Increase();
+                    continue;
                 }
                 
                 GVar.Db.DataRowOverwrite(_row, m_dtTable);

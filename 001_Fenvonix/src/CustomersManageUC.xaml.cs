@@ -207,7 +207,7 @@ namespace Fenvonix
 
                 string _sql = string.Format("{0} WHERE a.code = {1}", this.GetSelectSql(), _code);
                 DataRow _dr = GVar.Db.GetDataRow(_sql);
-                if (_dr == null) return;
+                if (_dr == null) continue;
                 GVar.Db.DataRowOverwrite(_dr, this.m_dtTable);
 
                 _progressWindow.Increase();

@@ -1241,8 +1241,8 @@ namespace Fenvonix
 			{
 				string strQuery = string.Format("{0} WHERE a.code = {1} and b.ocode = {2}", GetSqlSelect(), Array[i].ToString(), GVar.LoginUser.OfficeCode);
 				DataRow drRow = GVar.Db.GetDataRow(strQuery);
-				// A missing row ends the batch there, and the progress dialog stays open.
-				if (drRow == null) return;
+				// A missing row is skipped, and the remaining parts are still refreshed.
+				if (drRow == null) continue;
 
 				PricePct_Basic(drRow);
 				Add_StockCurrentCategory(Array[i].ToString(), drRow);
