@@ -234,11 +234,11 @@ namespace Fenvonix
             CustomersBeginPointSaveWindow frm = new CustomersBeginPointSaveWindow(SaveMode.ADDNEW);
             frm.Owner = this.Owner;
 
-            // One customer: there is no calling grid, or exactly one row is selected here. Note
-            // that a single selected row still passes Code rather than that row's code.
+            // One customer: there is no calling grid, or exactly one row is selected here. With a
+            // calling grid, a single selected row passes that row's code.
             if (m_Grid == null || (this.dataGrid1.SelectedItems.Count == 1))
             {
-                frm.Code = Code;
+                frm.Code = m_Grid == null ? Code : ((DataRowView)this.dataGrid1.SelectedItems[0])["code"].ToString();
             }
             else if (this.dataGrid1.SelectedItems.Count == 0)
             {
@@ -328,7 +328,7 @@ namespace Fenvonix
             // A null date is put back to the old value first.
             if (e.Column.Name.ToString() == "col_dealdate")         // col_dealdate일 때(거래일자는 포인트조정일자가 되므로...)
             {
-                if (newValue == DBNull.Value)
+                if (e.Value == DBNull.Value)
                     TableBase.ChangedAssign(dtRow, "dealdate", e.OldValue);
                 dtRow.AcceptChanges();
             }
