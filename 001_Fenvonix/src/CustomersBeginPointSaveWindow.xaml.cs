@@ -134,7 +134,7 @@ namespace Fenvonix
                 {
                     // AssignData writes the control values into the row, so RowState becomes
                     // Modified only when a value actually differs from the loaded one.
-                    if (AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
+                    if (AssignData() && m_dtTable != null && m_dtTable.Rows.Count > 0 && m_dtTable.Rows[0].RowState == DataRowState.Modified)
                     {
                         if (ZalneVia.MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "닫기 확인") == MessageBoxResult.No)
                         {
@@ -301,11 +301,10 @@ namespace Fenvonix
         }
 
         /// <summary>
-        /// A nonzero _point replaces the typed value. Because 0 is the sentinel, a computed
-        /// difference of exactly 0 falls back to txtEditPoint.Value, which in remaining-balance
-        /// mode is the target balance and not the difference.
+        /// A given _point, the computed difference in remaining-balance mode, is stored even when
+        /// it is 0. Without one the typed value is stored.
         /// </summary>
-        private bool AssignData(double _point=0)
+        private bool AssignData(double? _point=null)
         {
             if (m_dtTable == null || m_dtTable.Rows.Count == 0) return true;
 
@@ -320,7 +319,7 @@ namespace Fenvonix
             
             drRow.ChangedAssign("dealdate", this.dtpDealdate.EditValue);
             
-            if (_point == 0)
+            if (_point == null)
                 drRow.ChangedAssign("point", this.txtEditPoint.Value);
             else
                 drRow.ChangedAssign("point", _point);
@@ -348,17 +347,17 @@ namespace Fenvonix
                 // target of 500 with a current balance of 320 saves 180.
                 if (chkEditRemainPoint.IsChecked == true)
                 {
-                    double dCFlag = GMod.ConvertToDouble(this.txtEditPoint.Text) - CustomersTable.GetCurnPoint(GMod.ConvertToInt(Code));
+                    double dCFlag = GMod.ConvertToDouble(this.txtEditPoint.Text) - CustomersTable.GetCurnPoint(m_saveMode == SaveMode.EDIT ? GMod.ConvertToInt(m_dtTable.Rows[0]["code"]) : GMod.ConvertToInt(Code));
                     if (!AssignData(dCFlag)) return;
                 }
                 else
                 {
-                    if (!AssignData(0)) return;
+                    if (!AssignData()) return;
                 }
             }
             else
             {
-                if (!AssignData(0)) return;
+                if (!AssignData()) return;
             }
 
             // 유효성 검사
@@ -455,6 +454,7 @@ namespace Fenvonix
         {
             double dCFlag = 0;
             string sNidx = string.Empty;
+            bool bRetVal = true;
 
             // Without a grid there are no customers to adjust, so the save reports failure.
             if (this.m_Grid == null)
@@ -487,9 +487,13 @@ namespace Fenvonix
                 prg.Increase();
 
                 // Each code reloads m_dtTable with that customer's row before AssignData and
-                // DbInsert work on Rows[0]. In this loop the return values of the load, the
-                // validation and the insert are not checked.
-                LoadDataTable(code);
+                // DbInsert work on Rows[0]. The loop stops at the first load, validation or
+                // insert that fails.
+                if (LoadDataTable(code) == false || m_dtTable.Rows.Count == 0)
+                {
+                    bRetVal = false;
+                    break;
+                }
 
                 // The target balance is converted to a delta for each customer, against that
                 // customer's own current points.
@@ -503,10 +507,18 @@ namespace Fenvonix
                 {
                     AssignData();
                 }
-                IsValid();
+                if (IsValid() == false)
+                {
+                    bRetVal = false;
+                    break;
+                }
 
                 // 저장
-                DbInsert();
+                if (DbInsert() == false)
+                {
+                    bRetVal = false;
+                    break;
+                }
 
                 sNidx = sNidx + Nidx + ", ";
 
@@ -517,7 +529,7 @@ namespace Fenvonix
             prg.Close();
 
 
-            return true;
+            return bRetVal;
         }
 
 
