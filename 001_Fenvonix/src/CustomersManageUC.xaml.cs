@@ -1031,8 +1031,8 @@ namespace Fenvonix
                     " LEFT JOIN (SELECT c2.ccode, MAX(c2.hpno) AS hpno, MAX(c2.telno) AS telno " +
                     "FROM customer_contact AS c2 INNER JOIN customers AS c1 ON (c1.code = c2.ccode) " +
                     "WHERE (c2.hpno LIKE '%{0}%' OR c2.telno LIKE '%{1}%') GROUP BY c2.ccode) AS cc ON (a.code = cc.ccode))",
-                          GVar.Db.AddSlashes(this.m_FindSetupWindow.GetSQL(this.txtFind.Text, m_isIgnoreSpace, GVar.ConfigDB.OptSearchSpaceCut)),
-                          GVar.Db.AddSlashes(this.m_FindSetupWindow.GetSQL(this.txtFind.Text, m_isIgnoreSpace, GVar.ConfigDB.OptSearchSpaceCut)));
+                          GVar.Db.AddSlashes(GVar.ConfigDB.OptSearchSpaceCut ? this.txtFind.Text.Replace(" ", "") : this.txtFind.Text),
+                          GVar.Db.AddSlashes(GVar.ConfigDB.OptSearchSpaceCut ? this.txtFind.Text.Replace(" ", "") : this.txtFind.Text));
             }
             // 사무실명을 가져오기 위해서
             _sql += " INNER JOIN offices as o ON a.ocode = o.code)";
