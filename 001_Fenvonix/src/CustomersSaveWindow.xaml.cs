@@ -1737,8 +1737,8 @@ namespace Fenvonix
                     ChangedAssign(row, "tax_charge_name", txtTaxbillChargeName.Text);
                     ChangedAssign(row, "tax_charge_hpno", txtTaxbillChargeHpno.Text);
                     ChangedAssign(row, "tax_charge_email", taxBillChargeEmail.address);
-                    ChangedAssign(row, "tax_charge_name2", txtTaxbillChargeName2.Text);
                 }
+                ChangedAssign(row, "tax_charge_name2", txtTaxbillChargeName2.Text);
                 ChangedAssign(row, "tax_charge_hpno2", txtTaxbillChargeHpno2.Text);
                 ChangedAssign(row, "tax_charge_email2", taxBillChargeEmail2.address);
                 ChangedAssign(row, "cus_id", txtCusLoginId.Text);
@@ -1809,9 +1809,9 @@ namespace Fenvonix
                     {
                         ocode = GMod.ConvertToInt(m_officeXCustomerOldBalanceTable.Rows[i]["ocode"]);
 
-                        beginArrear = 0;
-                        beginRecvbl = 0;
-                        beginPt = 0;
+                        beginArrear = GMod.ConvertToDouble(m_officeXCustomerOldBalanceTable.Rows[i]["begin_arrear"]);
+                        beginRecvbl = GMod.ConvertToDouble(m_officeXCustomerOldBalanceTable.Rows[i]["begin_recvbl"]);
+                        beginPt = GMod.ConvertToDouble(m_officeXCustomerOldBalanceTable.Rows[i]["begin_pt"]);
                         beginArrearOld = 0;
                         beginRecvblOld = 0;
                         beginPtOld = 0;
