@@ -422,9 +422,9 @@ namespace Fenvonix
                         try
                         {
                             // The row is changed only in memory to test the rounding, and the
-                            // database is not written here. Rounding to 5 places before Ceiling
-                            // turns a value such as 0.000004 into 0, so Ceiling gives 0 and not 1.
-                            row[fieldname_[loop]] = Math.Ceiling(Math.Round(GMod.ConvertToDouble(row[fieldname_[loop]].ToString()), 5));
+                            // database is not written here. Rounding to 5 places and then
+                            // truncating turns any value in the selected range into 0.
+                            row[fieldname_[loop]] = Math.Truncate(Math.Round(GMod.ConvertToDouble(row[fieldname_[loop]].ToString()), 5));
                             dVal = GMod.ConvertToDouble(row[fieldname_[loop]].ToString());
                             dTemp = Convert.ToDecimal(row[fieldname_[loop]].ToString());
                         }
