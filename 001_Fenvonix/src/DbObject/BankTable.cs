@@ -42,8 +42,8 @@ namespace Fenvonix.DbObject
             m_db.InsertAppendA(colNames, _dtRow[CODE_FIELD]);
             m_db.InsertAppendA(colNames, _dtRow["name"]);
             m_db.InsertAppendA(colNames, _dtRow["bankalias"]);
-            m_db.InsertAppendN(colNames, 0);
-            m_db.InsertAppendA(colNames, "");
+            m_db.InsertAppendN(colNames, _dtRow["hidden"]);
+            m_db.InsertAppendA(colNames, _dtRow["remarks"]);
 
             colNames.Append(")");
 
