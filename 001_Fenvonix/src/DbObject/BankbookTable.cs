@@ -424,8 +424,8 @@ namespace Fenvonix.DbObject {
             scode = scode + dt.Rows[i]["book_data"].ToString() + ",";
           }
 
-          // Removes the trailing comma; if no row matches, scode is empty and Substring throws.
-          return scode.Substring(0, scode.Length-1);
+          // Removes the trailing comma; if no row matches, scode is empty and is returned as is.
+          return scode.Length == 0 ? scode : scode.Substring(0, scode.Length-1);
       }
       else
       {
