@@ -52,14 +52,14 @@ namespace Fenvonix.DbObject {
             // Computes Code2 and the name fields first, since the update below writes those
             // fields.
             Insert_text(Int32.Parse(_dtRow["lv_before"].ToString()), Int32.Parse(_dtRow["code_after"].ToString()));
+            if (string.IsNullOrEmpty(this.Code2)) return false;
 
             string sql = string.Empty;
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
 
             sql = "UPDATE car_category SET ";
             sb.AppendFormat(" parent_code = {0}, ", _dtRow["code_after"]);
-            // If no code was found, Code2 stays empty or keeps the value from an earlier call on
-            // this object.
+            // Code2 is never empty here; the move stops above when no code was found.
             sb.AppendFormat(" code2 = '{0}', ", this.Code2);
             sb.AppendFormat(" cate1_name = '{0}', ", EscapeSqlText(this.Cate1_name));
             sb.AppendFormat(" cate2_name = '{0}' ", EscapeSqlText(this.Cate2_name));
@@ -87,6 +87,10 @@ namespace Fenvonix.DbObject {
         private bool Insert_text(int _lv, int _code) {
           DbDataReader dr = null;
           string sql;
+
+            Code2 = string.Empty;
+            Cate1_name = String.Empty;
+            Cate2_name = String.Empty;
 
             if (_lv == 0) {
                 // Next top-level segment: highest first segment plus one, padded, with six zeros
