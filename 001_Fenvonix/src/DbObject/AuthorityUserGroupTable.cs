@@ -134,7 +134,7 @@ namespace Fenvonix.DbObject
             }
             else if (_saveMode == SaveMode.EDIT)
             { // 수정 모드일때만
-                if (_dtRow[KeyField].Equals("0"))
+                if (Convert.ToString(_dtRow[KeyField]) == "0")
                 {
                     LastInvalidErrCode = InvalidErrorType.SYSTEM_DATA;
                     LastInvalidErrMessage = "시스템의 기본 자료이므로 수정할 수 없습니다.";

@@ -172,9 +172,9 @@ namespace Fenvonix.DbObject
             }
             else if (_saveMode == SaveMode.EDIT)
             {
-                // The key is compared with the string "0" using Equals, so this only catches a
-                // value stored as a string; a numeric 0 would not be equal to "0".
-                if (_dtRow[KeyField].Equals("0"))
+                // The key is compared as text with "0", so the system row is caught whether its
+                // value is stored as a number or as a string.
+                if (Convert.ToString(_dtRow[KeyField]) == "0")
                 {
                     LastInvalidErrCode = InvalidErrorType.SYSTEM_DATA;
                     LastInvalidErrMessage = "시스템의 기본 자료이므로 수정할 수 없습니다.";

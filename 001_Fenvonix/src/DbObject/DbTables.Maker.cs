@@ -174,7 +174,7 @@ namespace Fenvonix.DbObject
 			{
 				#region Edit Validity
 				// 0은 시스템자료이기에 수정 불가함.
-				if (_dtRow[KeyField].Equals("0"))
+				if (Convert.ToString(_dtRow[KeyField]) == "0")
 				{
 					LastInvalidErrCode = InvalidErrorType.SYSTEM_DATA;
 					LastInvalidErrMessage = "시스템의 기본 자료이므로 수정할 수 없습니다.";

@@ -205,9 +205,9 @@ namespace Fenvonix.DbObject
             }
             else if (_saveMode == SaveMode.EDIT)
             {
-                // This compares the boxed key with the string "0". A key column that holds an int
-                // never equals "0", so the check only blocks edits when the key is stored as text.
-                if (_dtRow[KeyField].Equals("0") == true)
+                // The key is compared as text with "0", so the system row is caught whether its
+                // value is stored as a number or as a string.
+                if (Convert.ToString(_dtRow[KeyField]) == "0")
                 {
                     LastInvalidErrCode = InvalidErrorType.SYSTEM_DATA;
                     LastInvalidErrMessage = "시스템의 기본 자료이므로 수정할 수 없습니다.";

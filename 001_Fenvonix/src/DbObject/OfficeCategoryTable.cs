@@ -208,8 +208,8 @@ namespace Fenvonix.DbObject
             }
             else if (_saveMode == SaveMode.EDIT)
             {
-                // Compares with the string "0", so it only matches when the key is held as text.
-                if (_dtRow[KeyField].Equals("0") == true)
+                // Compares the key's text form with "0", so it matches whatever the key's stored type.
+                if (Convert.ToString(_dtRow[KeyField]) == "0")
                 {
                     LastInvalidErrCode = InvalidErrorType.SYSTEM_DATA;
                     LastInvalidErrMessage = "시스템의 기본 자료이므로 수정할 수 없습니다.";

@@ -154,7 +154,7 @@ namespace Fenvonix.DbObject
             {
 
                 // 수정화면에서 모두 품목으로 옮기는 작업을 수행한 경우 시스템자료인 모두를 삭제하는 기능을 제한하기 위함
-                if (_dtRow[KeyField].Equals("0"))
+                if (Convert.ToString(_dtRow[KeyField]) == "0")
                 {
                     LastInvalidErrCode = InvalidErrorType.SYSTEM_DATA;
                     LastInvalidErrMessage = "시스템의 기본 자료이므로 수정할 수 없습니다.";
