@@ -87,9 +87,9 @@ namespace Fenvonix.DbObject
             sqlPrefix = "UPDATE car_workord_m SET ";
 
 #region strsql
-            m_db.UpdateAppendA(strsql, _dtRow, "dealdate");          //dealdate
-            m_db.UpdateAppendA(strsql, _dtRow, "arrivaldate");       //arrivaldate
-            m_db.UpdateAppendA(strsql, _dtRow, "outdate");           //outdate
+            m_db.UpdateAppendD(strsql, _dtRow, "dealdate");          //dealdate
+            m_db.UpdateAppendD(strsql, _dtRow, "arrivaldate");       //arrivaldate
+            m_db.UpdateAppendD(strsql, _dtRow, "outdate");           //outdate
             m_db.UpdateAppendN(strsql, _dtRow, "ocode");             //ocode
             m_db.UpdateAppendN(strsql, _dtRow, "ccode");             //ccode
             m_db.UpdateAppendN(strsql, _dtRow, "car_code");          //car_code
