@@ -266,9 +266,9 @@ namespace Fenvonix.DbObject
                         if (row[0] != DBNull.Value)
                             result += (double)row[0];
 
-                // This line runs even when GetDataTable returned null, so a null result throws
-                // here.
-                dtTable.Dispose();
+                // The table is disposed only when GetDataTable returned one.
+                if (dtTable != null)
+                    dtTable.Dispose();
             }
 
             if ((_cashType == -1) || (_cashType == (int)CashType.BANK_DEPOSIT) || (addon.Contains(((sbyte)CashType.BANK_DEPOSIT).ToString())))
