@@ -151,9 +151,9 @@ namespace Fenvonix.DbObject
       }
       else if (_saveMode == SaveMode.EDIT)
       {
-        // Code "0" is the system default category and can't be edited. The key is compared as the
-        // string "0", so a numeric 0 in the row would not match here.
-        if (_dtRow[KeyField].Equals("0"))
+        // Code "0" is the system default category and can't be edited. The key is compared by its
+        // string form, so a numeric 0 in the row also matches here.
+        if (Convert.ToString(_dtRow[KeyField]) == "0")
         {
           LastInvalidErrCode = InvalidErrorType.SYSTEM_DATA;
           LastInvalidErrMessage = "시스템의 기본 자료이므로 수정할 수 없습니다.";
