@@ -182,7 +182,7 @@ namespace Fenvonix.DbObject
 			}
 
 			//전잔
-			sql = "SELECT " + _beginField + " FROM customer_begin WHERE ccode = " + _ccode.ToString() + " AND yyyymm = " + Convert.ToInt32(begin_month.Replace("-", "")).ToString();
+			sql = "SELECT " + _beginField + " FROM customer_begin_balance WHERE ccode = " + _ccode.ToString() + " AND yyyymm = " + Convert.ToInt32(begin_month.Replace("-", "")).ToString();
 			dr = GVar.Db.GetDataRow(sql);
 			if (dr != null)
 			{
@@ -193,13 +193,13 @@ namespace Fenvonix.DbObject
 				dBalance = 0;    //초기잔액 없음
 			}
 
-			if (string.Compare(begin_month_Key, dealDate) > 0)
+			if (string.Compare(begin_month_Key, dealDate) <= 0)
 			{
 				sbWhere.Clear();
 				sbWhere.Append("SELECT sum(b.tot_amt) as total");
 				sbWhere.AppendFormat(" FROM {0} AS a", _mode1);
 				sbWhere.AppendFormat(" INNER JOIN {0} b ON a.midx = b.midx", _mode2);
-				sbWhere.AppendFormat(" WHERE a.deladate BETWEEN '{0}' AND '{1}'",
+				sbWhere.AppendFormat(" WHERE a.dealdate BETWEEN '{0}' AND '{1}'",
 					begin_month_Key, dealDate);
 				sbWhere.AppendFormat(" AND a.ccode = {0}", _ccode);
 
@@ -217,7 +217,7 @@ namespace Fenvonix.DbObject
 					sbWhere.AppendFormat(" FROM {0} AS a", _mode1);
 					sbWhere.AppendFormat(" INNER JOIN {0} b ON a.midx = b.midx", _mode2);
 					sbWhere.Append(" INNER JOIN sale_d_prod dp ON (b.midx = dp.midx AND b.seq = dp.seq)");
-					sbWhere.AppendFormat(" WHERE a.deladate BETWEEN '{0}' AND '{1}'",
+					sbWhere.AppendFormat(" WHERE a.dealdate BETWEEN '{0}' AND '{1}'",
 						begin_month_Key, dealDate);
 					sbWhere.AppendFormat(" AND a.ccode = {0}", _ccode);
 
@@ -1073,6 +1073,7 @@ namespace Fenvonix.DbObject
 			}
 			sql += " group by a.ccode, a.ocode ";
 			sql += " ) as a ";
+			sql += " group by a.ccode, a.ocode ";
 			sql += " UNION ALL";
 			sql += " SELECT a.ccode, a.ocode, SUM(a.arrear) AS arrear, SUM(a.recvbl) AS recvbl, SUM(a.pt) AS pt";
 			sql += " FROM (";
@@ -1336,7 +1337,6 @@ namespace Fenvonix.DbObject
 						}
 					}
 				}
-			}
 
 			sqlBuy = "";
 			if (_bAllSum)
@@ -1396,6 +1396,7 @@ namespace Fenvonix.DbObject
 						}
 					}
 				}
+			}
 			}
 
 			dt = null;
