@@ -54,7 +54,12 @@ namespace Fenvonix.DbObject
         }
         private bool UpdateProductCategoryItemTable(DataRow _dtRow)
         {
+            Code2 = string.Empty;
+            Cate1_name = string.Empty;
+            Cate2_name = string.Empty;
             Insert_text(int.Parse(_dtRow["lv_before"].ToString()),int.Parse(_dtRow["code_after"].ToString()));
+            if (string.IsNullOrEmpty(Code2))
+                return false;
 
             string query = string.Empty;
             StringBuilder valStr = new StringBuilder();
