@@ -20,6 +20,37 @@ namespace Fenvonix.Tests.BaseRegistration
         }
 
         [Fact]
+        public void RenamedFixPresetReachesReservationLines()
+        {
+            FenvonixEnv.Login(m_db);
+            var table = new FixPresetTable(m_db);
+
+            Assert.True(table.LoadDataTable(out DataTable dt));
+            DataRow row = table.GetNewRow(dt);
+            row["fix_cate_code"] = 1;
+            row["tax_type"] = "1";
+            row["fix_time"] = 1;
+            row["price"] = 20000;
+            row["name"] = "타이어 교환";
+            row["data_creator"] = 1;
+            row["data_updater"] = 1;
+            Assert.True(table.InsertRow(row, true));
+            string code = row["code"].ToString();
+
+            // a reservation line (ReserveDetTable) holds the preset's name in fix_name
+            int midx = System.Convert.ToInt32(m_db.ExecuteScalar("SELECT IFNULL(MAX(midx), 0) + 1 FROM reserve_d"));
+            m_db.ExecuteNonQuery(string.Format("INSERT INTO reserve_d (midx, seq, fcode, fix_name) VALUES ({0}, 1, {1}, '타이어 교환')", midx, code));
+
+            // as FixPresetSaveWindow.LoadDataTable and DbUpdate: the preset with its office-1 detail row, renamed
+            DataTable loaded = m_db.GetDataTable("SELECT a.*, b.fcode, b.ocode, b.price, b.tax_type, b.fix_time FROM fix_preset_m AS a INNER JOIN fix_preset_d AS b ON a.code = b.fcode WHERE a.code = " + code + " AND b.ocode = 1");
+            loaded.Rows[0]["name"] = "타이어 교환(4본)";
+            loaded.Rows[0]["data_updater"] = 1;
+            Assert.True(table.UpdateRow(loaded.Rows[0], true));
+
+            Assert.Equal("타이어 교환(4본)", m_db.ExecuteScalar("SELECT fix_name FROM reserve_d WHERE midx = " + midx));
+        }
+
+        [Fact]
         public void SavesFixPresetWithOfficePrice()
         {
             FenvonixEnv.Login(m_db);

@@ -315,13 +315,17 @@ namespace Fenvonix.DbObject
             // 정비항목명 변경 시
             if (_dtRow["name"] != _dtRow["name", DataRowVersion.Original])
             {
-                // The loop runs twice, but only the first pass sets the table to sale_d, so the
-                // second pass repeats the same sale_d update.
+                // The loop runs twice: the first pass updates sale_d.fname and the second pass
+                // updates reserve_d.fix_name.
                 for (int i = 0; i < 2; i++)
                 {
                     if (i == 0)
                     {
                         query2 = "sale_d";
+                    }
+                    else
+                    {
+                        query2 = "reserve_d";
                     }
 
                     // 정비항목명 변경
@@ -331,7 +335,7 @@ namespace Fenvonix.DbObject
                         // string literal early.
                         string name = _dtRow["name"].ToString().Replace("'", "''");
                         query = "UPDATE " + query2 + " SET ";
-                        query += " fname = '" + name + "'";
+                        query += (i == 0 ? " fname" : " fix_name") + " = '" + name + "'";
                         // Setting data_updated to itself keeps service records from getting a new
                         // timestamp from the rename.
                         query += " , data_updated = data_updated ";
