@@ -186,7 +186,7 @@ namespace Fenvonix.DbObject
         private string GetSelectQuery(string _code)
         {
             var strQ    = string.Empty;
-            strQ    += "SELECT s.name, s.start_time, s.end_time";
+            strQ    += "SELECT s.code, s.name, s.start_time, s.end_time";
             strQ    += ", s.interval, s.interval_cnt";
             strQ    += ", s.remarks, s.hidden";
             strQ    += ", s.data_created, s.data_creator, s.data_updated, s.data_updater";
