@@ -27,13 +27,14 @@ namespace Fenvonix.DbObject
             if (_isCheckedValidity == true || IsValidInput(SaveMode.ADDNEW, _dtRow))
             {
                 // The adjustment row is written first; if updating the customer total then fails,
-                // the point_edit row is not rolled back.
+                // the point_edit row is deleted again.
                 if (!InsertPoint(_dtRow))
                 {
                     return false;
                 }
                 if (!IUpdateCustomersPoint(_dtRow))
                 {
+                    m_db.ExecuteDeleteN(TABLE_NAME, KeyField, _dtRow[KeyField].ToString());
                     return false;
                 }
             }
@@ -106,11 +107,23 @@ namespace Fenvonix.DbObject
         {
             if (_isCheckedValidity == true || IsValidInput(SaveMode.EDIT, _dtRow))
             {
+                object oldCcode = m_db.ExecuteScalar("select ccode from point_edit where " + KeyField + " = " + GMod.ConvertToInt(_dtRow[KeyField]), false);
                 if (!UpdatePoint(_dtRow))
                 {
                     return false;
                 }
-                if (!UUpdateCustomersPoint(_dtRow))
+                if (oldCcode != null && oldCcode != DBNull.Value && oldCcode.ToString() != _dtRow["code"].ToString())
+                {
+                    if (!DUpdateCustomersPoint(oldCcode.ToString(), double.Parse(_dtRow["oldpoint"].ToString())))
+                    {
+                        return false;
+                    }
+                    if (!IUpdateCustomersPoint(_dtRow))
+                    {
+                        return false;
+                    }
+                }
+                else if (!UUpdateCustomersPoint(_dtRow))
                 {
                     return false;
                 }
