@@ -213,15 +213,15 @@ namespace Fenvonix.DbObject {
 
                     // A → 임시 (9xx...)
                     sql = $"UPDATE {MAST_TABLE_NAME} SET code2 = CONCAT('{tempPrefix}', SUBSTRING(code2, {startIndex})) WHERE code2 LIKE '{prefixA}%'";
-                    GVar.Db.ExecuteNonQuery(sql, transaction);
+                    if (GVar.Db.ExecuteNonQuery(sql, transaction) <= 0) { transaction.Rollback(); return false; }
 
                     // B → A
                     sql = $"UPDATE {MAST_TABLE_NAME}  SET code2 = CONCAT('{prefixA}', SUBSTRING(code2, {startIndex})) WHERE code2 LIKE '{prefixB}%'";
-                    GVar.Db.ExecuteNonQuery(sql, transaction);
+                    if (GVar.Db.ExecuteNonQuery(sql, transaction) <= 0) { transaction.Rollback(); return false; }
 
                     // 임시(9xx) → B
                     sql = $"UPDATE {MAST_TABLE_NAME} SET code2 = CONCAT('{prefixB}', SUBSTRING(code2, {startIndex})) WHERE code2 LIKE '{tempPrefix}%'";
-                    GVar.Db.ExecuteNonQuery(sql, transaction);
+                    if (GVar.Db.ExecuteNonQuery(sql, transaction) <= 0) { transaction.Rollback(); return false; }
 
                     transaction.Commit();
                     return true;

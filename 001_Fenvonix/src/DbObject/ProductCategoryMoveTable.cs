@@ -98,6 +98,8 @@ namespace Fenvonix.DbObject
         {
             DbDataReader reader = null;
             string strQuery;
+            Cate1_name = string.Empty;
+            Cate2_name = string.Empty;
 
             // 1depth
             if (_lv == 0)
@@ -234,19 +236,19 @@ namespace Fenvonix.DbObject
                         temp = string.Format(
                             "UPDATE {0} SET code2 = CONCAT('{1}', SUBSTRING(code2, {2})) WHERE code2 LIKE '{3}%'",
                             MAST_TABLE_NAME, tempKey, subCode2StartIndex, keyA);
-                        GVar.Db.ExecuteNonQuery(temp, t);
+                        if (GVar.Db.ExecuteNonQuery(temp, t) <= 0) { t.Rollback(); return false; }
 
                         // 4-2. B -> A 키로 이동
                         temp = string.Format(
                             "UPDATE {0}  SET code2 = CONCAT('{1}', SUBSTRING(code2, {2})) WHERE code2 LIKE '{3}%'",
                             MAST_TABLE_NAME, keyA, subCode2StartIndex, keyB);
-                        GVar.Db.ExecuteNonQuery(temp, t);
+                        if (GVar.Db.ExecuteNonQuery(temp, t) <= 0) { t.Rollback(); return false; }
 
                         // 4-3.  tempKey(A) -> B 키로 이동
                         temp = string.Format(
                             "UPDATE {0} SET code2 = CONCAT('{1}', SUBSTRING(code2, {2})) WHERE code2 LIKE '{3}%'",
                             MAST_TABLE_NAME, keyB, subCode2StartIndex, tempKey);
-                        GVar.Db.ExecuteNonQuery(temp, t);
+                        if (GVar.Db.ExecuteNonQuery(temp, t) <= 0) { t.Rollback(); return false; }
 
                         // 5. 커밋
                         t.Commit();
