@@ -923,7 +923,7 @@ namespace Fenvonix.DbObject
                     if (_dtRow["name"] != _dtRow["name", DataRowVersion.Original])
                     {
                         //'(따옴표)처리
-                        string sNtemp = _dtRow["name"].ToString().Replace("'", "''");
+                        string sNtemp = GVar.Db.AddSlashes(_dtRow["name"]);
 
                         query = "UPDATE " + sWhat + " SET ";
                         query += " pname = '" + sNtemp + "'";
@@ -2058,7 +2058,7 @@ namespace Fenvonix.DbObject
 
                                             if (string.IsNullOrEmpty(sBeforeData) && string.IsNullOrEmpty(sAfterData))
                                             {
-                                                return true;
+                                                continue;
                                             }
                                             sBeforeData = ConverNumValue(_table, cName, sBeforeData);
                                             sAfterData = ConverNumValue(_table, cName, sAfterData);
