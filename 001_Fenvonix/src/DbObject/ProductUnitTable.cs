@@ -136,9 +136,9 @@ namespace Fenvonix.DbObject
             else if (_saveMode == SaveMode.EDIT)
             {
                 // Code 0 is a system row: it can be edited nowhere and deleted nowhere (see
-                // IsValidDelete). The check compares against the string "0", so it depends on the
-                // key's stored type.
-                if (_dtRow[KeyField].Equals("0"))
+                // IsValidDelete). The check compares the key's text form with "0", whatever its
+                // stored type.
+                if (Convert.ToString(_dtRow[KeyField]) == "0")
                 {
                     LastInvalidErrCode = TableBase.InvalidErrorType.SYSTEM_DATA;
                     LastInvalidErrMessage = "시스템의 기본 자료이므로 수정할 수 없습니다.";
