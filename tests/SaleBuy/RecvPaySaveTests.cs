@@ -58,5 +58,21 @@ namespace Fenvonix.Tests.SaleBuy
             table.UpdateDeatype(saved, BizMode.SALE);
             Assert.Equal("2603170001", m_db.ExecuteScalar("SELECT dealnum_recv FROM receive WHERE nidx = " + row["nidx"]));
         }
+
+        [Fact]
+        public void PaymentDealTypeEditWritesBackToPayment()
+        {
+            FenvonixEnv.Login(m_db);
+            m_db.ExecuteNonQuery("INSERT INTO customers (code, comp_name, comp_alias, cur_recvbl, cur_arrear) VALUES (913, '동진상사', '동진', 0, 0)");
+            m_db.ExecuteNonQuery("INSERT INTO payment (dealdate, ocode, ccode, amount, total) VALUES ('2026-03-18', 1, 913, 30000, 30000)");
+            string nidx = m_db.GetLastInsertID().ToString();
+            var table = new RecvPayTable(m_db);
+
+            // the buy side (출금) of the same edit: UpdateDeatype writes the slip number back to the payment row
+            DataRow saved = m_db.GetDataTable("SELECT m.nidx, m.dealnum_recv FROM payment m WHERE m.nidx = " + nidx).Rows[0];
+            saved["dealnum_recv"] = "2603180001";
+            table.UpdateDeatype(saved, BizMode.BUY);
+            Assert.Equal("2603180001", m_db.ExecuteScalar("SELECT dealnum_recv FROM payment WHERE nidx = " + nidx));
+        }
     }
 }

@@ -1312,6 +1312,11 @@ namespace Fenvonix.DbObject
 
             newlogno = GVar.Db.GetLastInsertID();
 
+            if (dr == null)
+            {
+                dr = _dTable.Rows[0];
+            }
+
             sql = "INSERT INTO " + sLogTable;
             sql += " (logno, part, nidx, ";
             sql += " ocode, dealdate, ccode, dealtype, amount, dc, total, fee,  ";
@@ -2046,7 +2051,7 @@ namespace Fenvonix.DbObject
             string sql = string.Empty;
             bool bCheck = false;
 
-            sql = "UPDATE receive recice SET ";
+            sql = "UPDATE " + (_bizmode == BizMode.SALE ? RECEIVE_TABLE_NAME : PAYMENT_TABLE_NAME) + " recice SET ";
 
             // 판매전표 번호
             if (_dtrow["dealnum_recv"] != DBNull.Value)
