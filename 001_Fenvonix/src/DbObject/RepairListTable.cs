@@ -161,7 +161,7 @@ namespace Fenvonix.DbObject
 
             DataTable dtCust = GVar.Db.GetDataTable(s, true, false);
 
-            if (dtCust.Rows.Count == 0)
+            if (dtCust == null || dtCust.Rows.Count == 0)
             {
                 return 0;
             }
