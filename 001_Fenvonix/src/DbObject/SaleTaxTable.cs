@@ -101,7 +101,7 @@ namespace Fenvonix.DbObject
         /// </summary>
         public bool InsertRow_Det(DataRow _dtRow, bool _isCheckedValidity = false)
         {
-            if (!_isCheckedValidity && !IsValidInput(SaveMode.ADDNEW, _dtRow)) return false;
+            if (!_isCheckedValidity && !IsValidFieldMaxLength(_dtRow)) return false;
 
             string sqlCmd = string.Empty;
             StringBuilder appendCmd = new StringBuilder();
