@@ -577,7 +577,7 @@ namespace Fenvonix.DbObject
             {
                 sSql = sSql + " AND p.code =" + sPcode;
             }
-            sSql += sWHERE;
+            sSql += " GROUP BY ds.pcode, s.scode ";
             sSql += " UNION ALL";
             sSql += " SELECT s.pcode, s.scode_i AS scode, SUM(s.qty) AS pre_qty FROM stock_move AS s INNER JOIN product_m AS p ON (s.pcode = p.code AND p.set_yn = 0) ";
             sSql = sSql + " WHERE s.dealdate < '" + sDate + "'";
@@ -950,10 +950,6 @@ namespace Fenvonix.DbObject
             {
                 str = str + ", product_category as pc";
             }
-            if (_ProdSearchTable != string.Empty)
-            {
-                str = str + _ProdSearchTable;
-            }
             str = str + str4.Replace("d.pcode", "dp.pcode").Replace("d.scode", "dp.scode");
             str = str + " UNION ALL";
             str = str + " SELECT e.pcode, SUM(e.qty) AS cur_qty";
@@ -1007,10 +1003,6 @@ namespace Fenvonix.DbObject
                 if (!GVar.ConfigDB.OptUseStockShare)
                 {
                     str = str + " AND pd.ocode = " + _OCode.ToString();
-                }
-                if (_ProdSearchTable != string.Empty)
-                {
-                    str = str + _ProdSearchTable;
                 }
             }
             str = str + " GROUP BY e.pcode";
