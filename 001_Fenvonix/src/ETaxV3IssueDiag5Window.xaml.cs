@@ -831,7 +831,7 @@ namespace Fenvonix
                     // For returned goods, qty, sup_amt and vat must be zero or negative, while
                     // price must be zero or positive. The negative quantity carries the sign, for
                     // example -2 × 5000 = -10000.
-                    if (m_sETaxType == "03" && double.Parse(_sValue) > 0)
+                    if (m_sETaxType == "03" && (_sValue == "" || double.Parse(_sValue) > 0))
                     {
                         MessageBox.Show("수량은 (-) 수량만 가능합니다.", "확인");
                         _bResult = false;
@@ -839,7 +839,7 @@ namespace Fenvonix
                     break;
 
                 case "price":
-                    if (m_sETaxType == "03" && double.Parse(_sValue) < 0)
+                    if (m_sETaxType == "03" && (_sValue == "" || double.Parse(_sValue) < 0))
                     {
                         MessageBox.Show("단가는 (+) 금액만 가능합니다.", "확인");
                         _bResult = false;
@@ -847,7 +847,7 @@ namespace Fenvonix
                     break;
 
                 case "sup_amt":
-                    if (m_sETaxType == "03" && double.Parse(_sValue) > 0)
+                    if (m_sETaxType == "03" && (_sValue == "" || double.Parse(_sValue) > 0))
                     {
                         MessageBox.Show("공급가액은 (-) 금액만 가능합니다.", "확인");
                         _bResult = false;
@@ -855,7 +855,7 @@ namespace Fenvonix
                     break;
 
                 case "vat":
-                    if (m_sETaxType == "03" && double.Parse(_sValue) > 0)
+                    if (m_sETaxType == "03" && (_sValue == "" || double.Parse(_sValue) > 0))
                     {
                         MessageBox.Show("부가세는 (-) 금액만 가능합니다.", "확인");
                         _bResult = false;
