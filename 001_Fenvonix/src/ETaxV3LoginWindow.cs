@@ -134,6 +134,7 @@ namespace Fenvonix
                 if (webDb.OpenDB(WEB_DB_HOST, Crypto.DecryptAES128("723EDE230B7534011758A5E4873A908D", GVar.CRYPT_KEY), Crypto.DecryptAES128("F91D33B6F3B2AF8BF5D7D114FE73118B", GVar.CRYPT_KEY), Crypto.DecryptAES128("936B2B849CFC9AB57B4794CD928B1D0A", GVar.CRYPT_KEY), ";allow user variables=true;") == false)
                 {
                     webDb.CloseDB();
+                    return;
                 }
                 string sql = "SELECT Mpassword FROM member";
                 sql = sql + " WHERE Mid = '" + strUserId.Replace("\\", "\\\\").Replace("'", "''") + "'";
