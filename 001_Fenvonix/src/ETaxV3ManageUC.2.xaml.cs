@@ -58,7 +58,7 @@ namespace Fenvonix
                     || rowv.Row["nts_tx"].ToString() == "전송실패(ERR006)"
                     || rowv.Row["nts_tx"].ToString() == "전송실패(ERR007)"
                     || rowv.Row["nts_tx"].ToString() == "전송실패(ERR009)" 
-                    || rowv.Row["nts_tx"].ToString() == "전송실패(SYN002)"
+                    || rowv.Row["nts_tx"].ToString() == "전송실패(ERR999)"
                     )
                 {
                     // A revised invoice with reason "01" is issued as a pair. Both halves must be
