@@ -413,6 +413,7 @@ namespace Fenvonix
             }
             catch (Exception eq)
             {
+                m_dtTable = null;
                 if (eq.Message.Contains("Timeout expired."))
                 {
                     MessageBox.Show("응답시간이 초과였습니다. \r\n조회범위를 줄이거나 잠시 후 다시 시도해주시기 바랍니다.");
