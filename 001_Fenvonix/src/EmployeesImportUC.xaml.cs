@@ -1458,6 +1458,10 @@ namespace Fenvonix
                         }
                         else
                         {
+                            // The value is written into the import row only after it passes the
+                            // type check, so rows that fail keep their default column values.
+                            DbObject.TableBase.ChangedAssign(row, ((ComboBoxTag)cmb.Tag).field, val);
+
                             // 지정한 창고가 지정한 사업장 소속이 맞는지 체크
                             if (((ComboBoxTag)cmb.Tag).field == "scode")
                             {
@@ -1468,10 +1472,6 @@ namespace Fenvonix
                                     this.AddLog(ImportErrorType.BELONGOFFICES, i, cmb);
                                 }
                             }
-
-                            // The value is written into the import row only after it passes the
-                            // type check, so rows that fail keep their default column values.
-                            DbObject.TableBase.ChangedAssign(row, ((ComboBoxTag)cmb.Tag).field, val);
                         }
                     }
                 }
@@ -1520,7 +1520,7 @@ namespace Fenvonix
             bool isInt = false;
 
             // 가져오기 행들
-            foreach (DataRow row in m_dtImport.Rows)
+            foreach (DataRow row in m_dtImport.Rows.Cast<DataRow>().ToList())
             {
                 // 가져오기 행의 필드값이 이미 DB에 존재
                 string strField = string.Empty;
@@ -1546,8 +1546,10 @@ namespace Fenvonix
                 }
 
                 string strSql = string.Empty;
+                string strValue = row[strField].ToString();
+                if (cmbCompare.SelectedIndex == 2 && strValue != "") strValue = ZalneVia.Crypto.EncryptAES128(strValue, GVar.CRYPT_KEY);
                 if (isInt) strSql = string.Format("SELECT * FROM employees WHERE {0} = {1}", strField, row[strField]);
-                else strSql = string.Format("SELECT * FROM employees WHERE {0} = '{1}'", strField, row[strField].ToString().Replace("'", "''"));
+                else strSql = string.Format("SELECT * FROM employees WHERE {0} = '{1}'", strField, strValue.Replace("'", "''"));
                 DataRow dbSample = GVar.Db.GetDataRow(strSql);
 
                 // i advances only at the bottom of the loop, so a row skipped by continue is not
@@ -1565,6 +1567,7 @@ namespace Fenvonix
                         // adds 1 to it for display; cnt counts only the rows handled so far, so
                         // the row shown may not match this row when earlier rows were skipped.
                         this.AddLog(ImportErrorType.ETC, m_fromIndex + cnt - 1, null, "[가져오기 제외] ADMIN 계정은 추가 및 수정하실 수 없습니다.");
+                        m_dtImport.Rows.Remove(row);
                         continue;
                     }
                     #endregion
