@@ -73,7 +73,7 @@ namespace Fenvonix
             }
 
             nRet = GVar.Db.ExecuteNonQuery(GetInsertUserConfigSql());
-            if (nRet <= 0)
+            if (nRet < 0)
             {
                 MsgBox.ShowInformation("수정된 내용이 없거나, 자료저장을 실패하였습니다.");
                 return;
