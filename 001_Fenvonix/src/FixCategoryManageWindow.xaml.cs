@@ -778,6 +778,8 @@ namespace Fenvonix
 
             if (iType >= 0)
                 ExpandSubContainers_Sub(trvProt, iType);
+            else
+                ExpandSubContainers(this.trvProt);
         }
 
         /// <summary>
