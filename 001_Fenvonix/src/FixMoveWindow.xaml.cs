@@ -400,7 +400,7 @@ namespace Fenvonix
 
             DataRowView drv = this.dataGrid_Before.GetRow(this.dataGrid_Before.View.FocusedRowHandle) as DataRowView;
 
-            if (drv != null)
+            if (drv != null && drv.Row.Table.Columns.Contains("type"))
                 drv.Row["type"] = true;
         }
 
@@ -414,7 +414,7 @@ namespace Fenvonix
 
             DataRowView drv = this.dataGrid_Before.GetRow(this.dataGrid_Before.View.FocusedRowHandle) as DataRowView;
 
-            if (drv != null)
+            if (drv != null && drv.Row.Table.Columns.Contains("type"))
                 drv.Row["type"] = false;
         }
 
