@@ -885,11 +885,10 @@ namespace Fenvonix
                         {
                             continue;
                         }
-                        // The row's position in the DataTable is passed to GetRow and SelectItem
-                        // as a grid row handle. This only lines up while the grid shows rows in
-                        // table order, with no sort or grouping applied.
+                        // The row's position in the DataTable is turned into a grid row handle,
+                        // so sorting or grouping does not pick another row.
                         var dtIndex = m_helper.m_dtTable.Rows.IndexOf(rowfindrow[0]);
-                        var dtViewRow = (this.dataGrid1.GetRow(dtIndex) as DataRowView);
+                        var dtViewRow = (this.dataGrid1.GetRow(this.dataGrid1.GetRowHandleByListIndex(dtIndex)) as DataRowView);
 
                         if (!m_SelectedItems.ContainsKey(_code))
                         {
@@ -913,7 +912,7 @@ namespace Fenvonix
                         if (_rowCodefind.Length != 0)
                         {
                             var idx = m_helper.m_dtTable.Rows.IndexOf(_rowCodefind[0]);
-                            dataGrid1.SelectItem(idx);
+                            dataGrid1.SelectItem(dataGrid1.GetRowHandleByListIndex(idx));
                         }
                     }
                 }
