@@ -509,7 +509,7 @@ namespace Fenvonix
                     {
                         currentContainer.IsExpanded = true;
                     }
-                    else if (viewlv < cmbindex)
+                    if (cmbindex == 0 || viewlv < cmbindex)
                     {
                         currentContainer.IsExpanded = true;
 
