@@ -656,13 +656,13 @@ namespace Fenvonix
                 {
                     for (int i = 0; i < m_sCheck.Length; i++)
                     {
-                        if (m_sCheck[i] != this.dataGrid.GetCellValue(i, "pcode").ToString())
+                        if (m_saveMode == SaveMode.EDIT && m_sCheck[i] != this.dataGrid.GetCellValue(i, "pcode").ToString())
                         {
                             return true;
                         }
                     }
                 }
-                else
+                else if (m_saveMode == SaveMode.EDIT)
                 {
                     return true;
                 }
@@ -727,6 +727,7 @@ namespace Fenvonix
             {
                 //중복되는 코드가 사용되는 것을 방지하기 위하여 코드컬럼 비움
                 m_dtTable.Rows[0]["code"] = DBNull.Value;
+                this.txtCode.Text = string.Empty;
                 m_dtTable.Rows[0]["name"] = string.Empty;
                 //중복저장을 방지하기 위해 AccepetChanges() 후 값입력
                 m_dtTable.Rows[0].AcceptChanges();
@@ -806,7 +807,7 @@ namespace Fenvonix
 
                 TableBase.ChangedAssign(_row, "seq", i + 1);
 
-                if (int.Parse(_row["fcode"].ToString()) == -1)
+                if (int.Parse(_row["fcode"].ToString()) == -1 || m_saveMode == SaveMode.ADDNEW)
                 {
                     TableBase.ChangedAssign(_row, "fcode", Code);
                 }
