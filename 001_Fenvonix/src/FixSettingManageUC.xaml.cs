@@ -289,6 +289,8 @@ namespace Fenvonix
             {
                 string sql = GetSqlSelect_Except();
                 sql += " WHERE a.setting_code = " + m_iCode;
+                if (txtFind_Except.Text != string.Empty && m_FindSetupWindow_Except.SelCount() > 0)
+                    sql += string.Format(" AND ({0})", m_FindSetupWindow_Except.GetSQL(txtFind_Except.Text));
                 sql += " ORDER BY a.setting_code, except_date, seq ";
 
                 if (m_dtTable_Except != null) m_dtTable_Except.Dispose();
@@ -823,11 +825,13 @@ namespace Fenvonix
                         MessageBox.Show("알 수 없는 오류 발생!");
                     }
 
+                    if (progDlg != null) progDlg.Close();
                     return deleteCount;
                 }
 
                 if (!m_dbObject_Except.DeleteRow(codes[i], seqs[i]))
                 {
+                    if (progDlg != null) progDlg.Close();
                     return deleteCount;
                 }
 
