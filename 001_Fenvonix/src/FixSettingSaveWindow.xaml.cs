@@ -142,7 +142,7 @@ namespace Fenvonix
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             // Modify관련 메시지 처리 
-            if (this.DialogResult != true)
+            if (this.DialogResult != true && m_dtTable != null && m_dtTable.Rows.Count > 0)
             {
                 AssignData();   // DB의 DataTable에 입력된 데이터를 실어보낸다.
 
@@ -286,7 +286,7 @@ namespace Fenvonix
             TableBase.ChangedAssign(row, "name", txtName.Text);
             TableBase.ChangedAssign(row, "start_time", GetDealTime(1));
             TableBase.ChangedAssign(row, "end_time", GetDealTime(2));
-            TableBase.ChangedAssign(row, "interval", cmbInterval.EditValue.ToString());
+            TableBase.ChangedAssign(row, "interval", Convert.ToString(cmbInterval.EditValue));
             TableBase.ChangedAssign(row, "interval_cnt", txtInterval_cnt.Text);
             TableBase.ChangedAssign(row, "remarks", txtRemarks.Text);
             TableBase.ChangedAssign(row, "hidden", chkHideData.IsChecked);
@@ -394,7 +394,7 @@ namespace Fenvonix
             }
 
             // 예약 시간 필수로 피커에서 하나라도 선택해지하면 예약시간이 없어지기때문에 방어 코드 
-            if (string.IsNullOrEmpty(cmbInterval.EditValue.ToString()) || cmbInterval.EditValue.ToString() == "0")
+            if (string.IsNullOrEmpty(Convert.ToString(cmbInterval.EditValue)) || Convert.ToString(cmbInterval.EditValue) == "0")
             {
                 MessageBox.Show("예약 시간 간격을 확인해주세요");
                 return false;
