@@ -657,6 +657,8 @@ namespace Fenvonix
             else if (returnType == 1)
             {
                 double mod = 0;
+                if (packqty == 0)
+                    return Math.Truncate(qty);
                 try
                 {
                     // In double arithmetic, modulo by zero yields NaN rather than throwing, so the
@@ -1370,7 +1372,7 @@ namespace Fenvonix
                 serverDate = (DateTime)dt.Rows[0]["today"];
             }
 
-            ts = _dt - serverDate;
+            ts = _dt.Date - serverDate.Date;
 
             if (ts.Days < 0)
                 return true;
@@ -1855,12 +1857,8 @@ namespace Fenvonix
                 int iMod = 0;
                 int iDivi = 0;
 
-                do
-                {
-                    iMod = _colCnt % 26;
-                    _colCnt = _colCnt - 26;
-                    iDivi++;
-                } while (iMod > 26);
+                iDivi = (_colCnt - 1) / 26;
+                iMod = (_colCnt - 1) % 26 + 1;
 
                 sb.Append((char)(64 + Math.Min(iDivi, 26)));
                 sb.Append((char)(64 + Math.Min(iMod, 26)));

@@ -147,5 +147,15 @@ namespace Fenvonix.Tests.SaleBuy
             Assert.True(((TableBase)dbDet).InsertRow(det, mst, true, false));
             Assert.Equal("2", m_db.ExecuteScalar("SELECT qty FROM buy_d WHERE midx = " + midx + " AND pname = '엔진오일'"));
         }
+
+        [Fact]
+        public void PastDayCheckCountsYesterdayWithTime()
+        {
+            // BuySaveUC asks for the past-day right when GMod.GetPastDayYN says the date is before the server's day.
+            FenvonixEnv.Login(m_db);
+            DateTime today = (DateTime)m_db.GetDataTable("SELECT CURDATE() AS today").Rows[0]["today"];
+            Assert.True(GMod.GetPastDayYN(today.AddDays(-1).AddHours(15)));
+            Assert.False(GMod.GetPastDayYN(today.AddHours(15)));
+        }
     }
 }
