@@ -130,9 +130,8 @@ namespace Fenvonix
                     System.Diagnostics.Process process = new System.Diagnostics.Process();
                     System.Diagnostics.ProcessStartInfo si = new System.Diagnostics.ProcessStartInfo();
 
-                    // Only the bare file name is given, so the process is resolved from the
-                    // working directory rather than the base folder that was checked above.
-                    si.FileName = filename;
+                    // The full path in the base folder that was checked above is given to the process.
+                    si.FileName = System.AppDomain.CurrentDomain.BaseDirectory + filename;
                     si.Arguments = arguments;
                     si.UseShellExecute = true;
 
