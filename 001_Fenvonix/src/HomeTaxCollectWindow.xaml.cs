@@ -954,6 +954,9 @@ namespace Fenvonix
             DataTable dtView;
             DataTable dtStore;
 
+            // 화면에서 선택된 매출/매입 구분으로 저장
+            m_BizMode = rdoSale.IsChecked == true ? BizMode.SALE : BizMode.BUY;
+
             // 데이터파싱하기
             if(!GetCrnRequest_Aldis.EtaxCollectParsing(xmlDoc, aNumber, m_BizMode, out dtView, out dtStore, out result))
             {
