@@ -84,6 +84,7 @@ namespace Fenvonix
             // Must run after List1 is built, since it hides items in listItemCollection by
             // authority.
             SetAuthorityAtList1(listItems);
+            listViewSource.View.Refresh();
         }
         /// <summary>
         /// Recurses into submenus; only leaf items become candidates. Hidden items and
@@ -592,8 +593,8 @@ namespace Fenvonix
 
         /// <summary>
         /// Every item is first made visible, then items whose title does not contain the text are
-        /// collapsed; the view filter then drops collapsed items. An empty search shows all items,
-        /// including ones hidden by authority, since they are also collapsed.
+        /// collapsed; the view filter then drops collapsed items. An empty search shows all items
+        /// except ones hidden by authority, which are collapsed again.
         /// </summary>
         private void btnSearch_Click(object sender, RoutedEventArgs e)
         {
@@ -604,6 +605,7 @@ namespace Fenvonix
                 if(listItem.Visibility == Visibility.Collapsed)
                     listItem.Visibility = Visibility.Visible;
             }
+            SetAuthorityAtList1(null);
 
             if (_text != string.Empty)
             {
