@@ -152,6 +152,7 @@ namespace Fenvonix
                 Interval = 60000, //1분(60000ms)마다 체크
             };
             timer.Elapsed += timerLogout_Elapsed;
+            this.Closed += (s, e) => { timer.Stop(); timer.Dispose(); };
 
             timer.Start();
         }
@@ -658,7 +659,7 @@ namespace Fenvonix
                 if (img_exist)
                 {
                     bmp.BeginInit();
-                    bmp.UriSource = new Uri(img_path, UriKind.Relative);
+                    bmp.UriSource = new Uri(img_path, UriKind.RelativeOrAbsolute);
                     bmp.CacheOption = BitmapCacheOption.OnLoad;
                     bmp.EndInit();
                 }
