@@ -139,7 +139,7 @@ namespace Fenvonix
 			// Subscriptions are decided here, so handlers for Closing, MdiTabActivated or
 			// MdiTabDeActivated must be attached before SetPanel is called; later ones are never
 			// wired to the dock manager.
-			if (Closing != null)
+			if (Closing != null || MdiTabActivated != null || MdiTabDeActivated != null)
             {
 				if(m_panel != null)
 				{
@@ -189,12 +189,18 @@ namespace Fenvonix
 		{
 			// The dock manager raises this for every panel it hosts, so only this screen's own
 			// panel is handled.
-			if (m_panel == e.Item && Closing != null) // 화면
+			if (m_panel == e.Item && (Closing != null || MdiTabActivated != null || MdiTabDeActivated != null)) // 화면
 			{
-				Closing(sender, e);
-				// Closing is checked again because a handler may have removed itself while
-				// running.
 				if (Closing != null)
+				{
+					Closing(sender, e);
+					if (e.Cancel)
+					{
+						return;
+					}
+				}
+				// The closing subscription is released whether or not a Closing handler remains.
+				if (dockItemCancelEventHandler != null)
 				{
 					if (m_panel != null)
 					{
