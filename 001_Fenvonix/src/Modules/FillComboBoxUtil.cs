@@ -173,7 +173,7 @@ namespace Fenvonix.Modules
 
             if (_cmb.SelectedItems.Count == 1)
             {
-                DataRow dr = ((DataRowView)_cmb.SelectedItemValue).Row;
+                DataRow dr = ((DataRowView)_cmb.SelectedItems[0]).Row;
 
                 if (bStrType == true)
                     sResult = " = '" + dr[_cmb.ValueMember].ToString().Replace("'", "''") + "'";
