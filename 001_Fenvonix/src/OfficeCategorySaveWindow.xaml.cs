@@ -96,7 +96,7 @@ namespace Fenvonix
         void Window_Closing(object sender, CancelEventArgs e)
         {
             // DialogResult를 true로 설정하는 경우 변경내용 체크 skip.
-            if (DialogResult != true && AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
+            if (DialogResult != true && m_dtTable != null && m_dtTable.Rows.Count > 0 && AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
             {
                 if (MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "닫기 확인") == MessageBoxResult.No)
                 {
@@ -127,11 +127,11 @@ namespace Fenvonix
             {
                 return false;
             }
-            // The inner joins to employees mean a row whose creator or updater has no employee
-            // record returns no rows. In that case Rows[0] in RefreshData would throw.
+            // The left joins to employees keep a row whose creator or updater has no employee
+            // record. In that case the name columns are empty.
             string qry = @"select a.*, b.name AS data_updater_name, c.name AS data_creator_name from office_category a";
-            qry += " inner join employees b on a.data_updater=b.code";
-            qry += " inner join employees c on a.data_creator=c.code";
+            qry += " left join employees b on a.data_updater=b.code";
+            qry += " left join employees c on a.data_creator=c.code";
             qry += " where a.code=" + code.ToString(CultureInfo.InvariantCulture);
             m_dtTable = GVar.Db.GetDataTable(qry, true, false);
 
@@ -172,12 +172,21 @@ namespace Fenvonix
             if (m_saveMode == SaveMode.ADDNEW)
             {
                 // An empty code is saved as DBNull, which presumably lets the code be assigned
-                // automatically. Any other text goes to Int32.Parse, which throws on non-digit
-                // input, even though the length is capped at four characters.
+                // automatically. Any other text must be a number; otherwise a message is shown
+                // and false is returned.
                 if (this.txtCode.Text == string.Empty)
                     TableBase.ChangedAssign(row, "code", DBNull.Value);
                 else
-                    TableBase.ChangedAssign(row, "code", Int32.Parse(this.txtCode.Text));
+                {
+                    int code;
+                    if (!int.TryParse(this.txtCode.Text, out code))
+                    {
+                        System.Windows.MessageBox.Show("코드는 숫자로 입력하십시오.");
+                        this.txtCode.Focus();
+                        return false;
+                    }
+                    TableBase.ChangedAssign(row, "code", code);
+                }
             }
             TableBase.ChangedAssign(row, "name", this.txtName.Text);
             TableBase.ChangedAssign(row, "remarks", this.txtRemarks.Text);
