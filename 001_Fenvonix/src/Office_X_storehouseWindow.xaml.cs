@@ -442,15 +442,16 @@ namespace Fenvonix {
         }
 
         /// <summary>
-        /// StoreHousesListPrevIndex is read only when a warehouse change is refused. It is never
-        /// assigned here, so it stays -1 and the refusal clears the selection.
+        /// StoreHousesListPrevIndex holds the last accepted warehouse index. It is read when a
+        /// warehouse change is refused, to restore that selection.
         /// </summary>
         private int StoreHousesListPrevIndex = -1;
 
         private void StoreHouseList_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             // The first selection made by FillStoreHouses has no removed item. It is skipped here,
             // so nothing needs comparing yet, and the caller fills the office list itself.
-            if(e.RemovedItems.Count == 0) return;
+            if(StoreHouseList.SelectedIndex == StoreHousesListPrevIndex) return;
+            if(e.RemovedItems.Count == 0) { StoreHousesListPrevIndex = StoreHouseList.SelectedIndex; return; }
 
             //변경된 내용이 있는지 체크한후 안내 메시지
             for (int i = 0; i < OfficeList.Items.Count; i++) {
@@ -459,13 +460,10 @@ namespace Fenvonix {
                 bool isSelected_old = Convert.ToBoolean(m_sSelectedOld.IndexOf(";" + nRefId.ToString() + ";") > -1);
                 if(GetItemChecked(i) != isSelected_old) {
                     if(ZalneVia.MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다.\n정말 창고를 변경하시겠습니까?", "확인") == MessageBoxResult.No) {
-                        // The click that caused the mismatch is flipped back before restoring the
-                        // warehouse selection. Only this first differing office is reverted, since
-                        // the loop returns right after.
-                        sli.IsChecked = !sli.IsChecked;
+                        // The unsaved ticks are kept and the previous warehouse selection is
+                        // restored. The office list still belongs to that warehouse.
                         // Setting SelectedIndex raises SelectionChanged again. That nested call
-                        // runs FillOffices for the previous warehouse, which rebuilds
-                        // m_sSelectedOld from the database.
+                        // returns at once because the index equals the stored previous index.
                         StoreHouseList.SelectedIndex = StoreHousesListPrevIndex;
                         return;
                     }
@@ -473,6 +471,7 @@ namespace Fenvonix {
                 }
             }
 
+            StoreHousesListPrevIndex = StoreHouseList.SelectedIndex;
             if(StoreHouseList.SelectedItem != null) {
                 StoreHouseListItem sli = StoreHouseList.SelectedItem as StoreHouseListItem;
                 FillOffices(sli.code);
