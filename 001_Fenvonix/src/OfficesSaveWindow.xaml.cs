@@ -277,7 +277,7 @@ namespace Fenvonix
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (DialogResult != true)
+            if (DialogResult != true && m_dtTable != null && m_dtTable.Rows.Count > 0)
             {
                 // AssignData runs before the RowState check so that unsaved edits in the controls
                 // are copied into the row. The row had AcceptChanges called after it was prepared,
@@ -431,7 +431,7 @@ namespace Fenvonix
             Code = "-1";
 
             // Clearing the rows before GetNewRow keeps the new record at Rows[0], which every
-            // other method reads. The fix_code and fix_name defaults set in Window_Loaded are not
+            // other method reads. The fix_code and fix_name defaults set in Window_Loaded are
             // re-applied here.
             m_dtTable.Rows.Clear();
 
@@ -442,6 +442,7 @@ namespace Fenvonix
                 cmbOfficesType.SelectedIndex = 2;
                 m_dtTable.Rows[0]["officestype"] = 2;
             }
+            m_dtTable.Rows[0]["fix_code"] = 1; m_dtTable.Rows[0]["fix_name"] = "기본 지정";
             // As in Window_Loaded, the fresh row is accepted so the close-time check does not flag
             // the defaults as unsaved edits.
             m_dtTable.Rows[0].AcceptChanges();
