@@ -265,10 +265,17 @@ namespace Fenvonix
 					DataTable dtUserConfig = dsAll.Tables[0];
 					DataTable dtUserGridConfig = dsAll.Tables[1];
 
-					Recover(dtUserConfig, "user_config");
-					Recover(dtUserGridConfig, "user_grid_config");
+					bool bUserOk = Recover(dtUserConfig, "user_config");
+					bool bGridOk = Recover(dtUserGridConfig, "user_grid_config");
 
-					MsgBox.ShowInformation("정상적으로 복원되었습니다.");
+					if (bUserOk && bGridOk)
+					{
+						MsgBox.ShowInformation("정상적으로 복원되었습니다.");
+					}
+					else
+					{
+						MsgBox.ShowError("복원 중 오류가 발생하였습니다.");
+					}
 					// Once set, the Close button shuts down the whole application instead of only
 					// this window.
 					bRecover = true;
