@@ -997,6 +997,8 @@ namespace Fenvonix
                         else
                             pngfilename += "_" + _comp_name[z];
                     }
+                    else if (document.PageCount > 1)
+                        pngfilename += "_" + _iPage.ToString();
                     
                     pngfilename += ".png";
 
@@ -1113,9 +1115,11 @@ namespace Fenvonix
         {
             if (txtSPage.Text.ToString().Equals(string.Empty))
                 return;
+            int iSPageChk, iEPageChk;
+            if (!int.TryParse(txtSPage.Text.ToString(), out iSPageChk))
+                return;
             // The start page is clamped to 1 to the page count, and the end page is raised to
-            // match the start page when it is empty or smaller. Non-numeric text throws from
-            // int.Parse.
+            // match the start page when it is empty or smaller. Non-numeric text is ignored.
             if (int.Parse(txtSPage.Text.ToString()) > document.PageCount)
             {
                 MessageBox.Show("총 페이지 수 보다 큰 수 입니다.\n\n마지막 페이지 번호: " + document.PageCount.ToString());
@@ -1130,6 +1134,9 @@ namespace Fenvonix
                 return;
             }
 
+            if (!int.TryParse(txtEPage.Text.ToString(), out iEPageChk))
+                return;
+
             if (int.Parse(txtSPage.Text.ToString()) > int.Parse(txtEPage.Text.ToString()))
             {
                 txtEPage.Text = txtSPage.Text;
@@ -1141,12 +1148,17 @@ namespace Fenvonix
         {
             if (txtEPage.Text.ToString().Equals(string.Empty))
                 return;
+            int iSPageChk, iEPageChk;
+            if (!int.TryParse(txtEPage.Text.ToString(), out iEPageChk))
+                return;
             // The end page is clamped below at 1, and the start page is lowered to match it when
             // it is larger.
             if (txtEPage.Text.Equals("0"))
                 txtEPage.Text = "1";
 
             if (txtSPage.Text.ToString().Equals(string.Empty))
+                return;
+            if (!int.TryParse(txtSPage.Text.ToString(), out iSPageChk))
                 return;
 
             if (int.Parse(txtSPage.Text.ToString()) > int.Parse(txtEPage.Text.ToString()))
