@@ -65,7 +65,7 @@ namespace Fenvonix
         {
             // A successful save sets DialogResult to true, so the unsaved-changes prompt is
             // skipped on that path.
-            if (this.DialogResult != true)
+            if (this.DialogResult != true && this.m_dtTable != null)
             {
                 // AssignData copies the textbox values into the row first; only then does RowState
                 // reflect edits made since the last load or save.
@@ -244,9 +244,11 @@ namespace Fenvonix
             if (this.m_saveMode == SaveMode.ADDNEW) 
             {
                 // An empty code box stores DBNull, which is the case when the auto-code checkbox
-                // is ticked; otherwise int.Parse runs on the entered text.
+                // is ticked; otherwise the entered text must parse as a number.
+                int codeValue;
                 if(this.txtCode.Text == string.Empty) { TableBase.ChangedAssign(row, "code", DBNull.Value); }
-                else { TableBase.ChangedAssign(row, "code", int.Parse(this.txtCode.Text)); }
+                else if (int.TryParse(this.txtCode.Text, out codeValue)) { TableBase.ChangedAssign(row, "code", codeValue); }
+                else { MessageBox.Show("코드는 숫자로 입력하십시오."); this.txtCode.Focus(); return false; }
                 
             }
             TableBase.ChangedAssign(row, "name", this.txtName.Text);
