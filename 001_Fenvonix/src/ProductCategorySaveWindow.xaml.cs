@@ -127,7 +127,7 @@ namespace Fenvonix
            // AssignData runs only when the dialog is closing without a successful save. It copies
            // the current text into the temp row, so an edit that hasn't been saved shows as
            // Modified and asks for confirmation. Answering No cancels the close.
-           if (DialogResult != true && AssignData() && m_dtTable_temp.Rows[0].RowState == DataRowState.Modified && MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "닫기 확인") == MessageBoxResult.No)
+           if (DialogResult != true && m_dtTable != null && m_dtTable_temp != null && AssignData() && m_dtTable_temp.Rows[0].RowState == DataRowState.Modified && MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "닫기 확인") == MessageBoxResult.No)
             {
                 e.Cancel = true;
                 return;
