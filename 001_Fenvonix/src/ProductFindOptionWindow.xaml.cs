@@ -65,7 +65,7 @@ namespace Fenvonix
             // DialogResult is true only after a successful save, so closing after saving never
             // prompts. Answering No cancels the close and also skips saving the window position
             // below.
-            if (DialogResult != true && IsChanged() == true && MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?") == MessageBoxResult.No)
+            if (DialogResult != true && searchLimitBox.Tag != null && IsChanged() == true && MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?") == MessageBoxResult.No)
             {
                 e.Cancel = true;
                 return;
