@@ -1169,7 +1169,7 @@ namespace Fenvonix
                         if (foundRows.Length != 0)
                         {
                             int iIndex = m_helper.m_dtTable.Rows.IndexOf(foundRows[0]);
-                            DataRowView drv = dataGrid1.GetRow(iIndex) as DataRowView;
+                            DataRowView drv = dataGrid1.GetRow(dataGrid1.GetRowHandleByListIndex(iIndex)) as DataRowView;
                             if (!m_SelectedItems.ContainsKey(itemCode) && drv != null)
                             {
                                 m_SelectedItems.Add(itemCode, drv);
@@ -1192,7 +1192,7 @@ namespace Fenvonix
                         if (foundRows.Length != 0)
                         {
                             int iIndex = m_helper.m_dtTable.Rows.IndexOf(foundRows[0]);
-                            dataGrid1.SelectItem(iIndex);
+                            dataGrid1.SelectItem(dataGrid1.GetRowHandleByListIndex(iIndex));
                         }
                     }
                 }
@@ -1681,7 +1681,7 @@ namespace Fenvonix
             }
             else
             {
-                ImportRow(listTable, key);
+                ImportRow(listTable, key, listTable.Rows.Find(key) == null ? qty : -1.0);
             }
 
 
@@ -2097,9 +2097,9 @@ namespace Fenvonix
                         //짜른 Row가 하나도 없을 때만
                         for (int i = 0; i < cnt; i++)
                         {
-                            // Rows are read by table index, which matches the row handle only
-                            // while the view order is the table order.
-                            DataRowView drv = dataGrid1.GetRow(i) as DataRowView;
+                            // Each table index is mapped to its row handle, so the view order
+                            // does not matter.
+                            DataRowView drv = dataGrid1.GetRow(dataGrid1.GetRowHandleByListIndex(i)) as DataRowView;
 
                             DataRow dr = dt.Rows[i];
                             // Selecting a row with quantity 0 sets it to 1 unless the caller wants
