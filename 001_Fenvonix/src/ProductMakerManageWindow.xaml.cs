@@ -107,9 +107,9 @@ namespace Fenvonix
             // outlive this window.
             m_FindSetupWindow.Close();
 
-            // If any add, edit or delete happened, DialogResult is set so the caller knows to
-            // reload its own data.
-            if (m_isModified == true)
+            // Outside pick mode, if any add, edit or delete happened, DialogResult is set so the
+            // caller knows to reload its own data. In pick mode only a selection sets it.
+            if (m_isModified == true && !m_bSearchSpecialYn)
             {
                 DialogResult = true;
             }
@@ -551,9 +551,6 @@ namespace Fenvonix
 
             DataRowView drView = dataGrid1.GetRow(dataGrid1.View.FocusedRowHandle) as DataRowView;
             if (drView == null) return false;
-            // The code is read before the hidden check, so Code_Result can be set even when the
-            // selection is then refused.
-            Code_Result = int.Parse(drView.Row["code"].ToString());
 
             // Only units carry the hide check; a hidden maker can still be picked.
             if (m_manageMode == ProductMakerOrUnit.UNIT_MANAGE && int.Parse(drView.Row["use_stop_yn"].ToString()) == 1)
@@ -561,6 +558,9 @@ namespace Fenvonix
                 MsgBox.ShowInformation(this, "숨긴 단위는 선택할 수 없습니다.", "재선택");
                 return false;
             }
+
+            // Code_Result is set only for an accepted selection, so a refused entry is never returned.
+            Code_Result = int.Parse(drView.Row["code"].ToString());
 
             // Setting DialogResult is what tells the calling screen that Code_Result holds a
             // chosen entry.
