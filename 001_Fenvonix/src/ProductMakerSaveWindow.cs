@@ -101,7 +101,7 @@ namespace Fenvonix
         {
             // A successful save sets DialogResult to true, so a close after saving skips the
             // unsaved-changes check.
-            if (this.DialogResult != true)
+            if (this.DialogResult != true && this.m_dtTable != null && this.m_dtTable.Rows.Count > 0)
             {
                 // Copies the controls into the row first, so RowState reflects what is on screen.
                 // On this path the row stays Unchanged while nothing was edited, and no prompt is
@@ -305,6 +305,11 @@ namespace Fenvonix
         /// <returns></returns>
         private bool RefreshData()
         {
+            if (this.m_dtTable.Rows.Count == 0)
+            {
+                return false;
+            }
+
             DataRow dr = this.m_dtTable.Rows[0];
 
             this.txtCode.Text = dr["code"].ToString();
@@ -493,7 +498,14 @@ namespace Fenvonix
                 }
                 else
                 {
-                    TableBase.ChangedAssign(dr, "code", int.Parse(this.txtCode.Text));
+                    int nCode;
+                    if (!int.TryParse(this.txtCode.Text, out nCode))
+                    {
+                        MessageBox.Show("코드는 숫자로 입력하세요.");
+                        this.txtCode.Focus();
+                        return false;
+                    }
+                    TableBase.ChangedAssign(dr, "code", nCode);
                 }
             }
 
