@@ -930,7 +930,7 @@ namespace Fenvonix
 					}
 					else
 					{
-						_dStr += " a.scode = " + _StockCondition;
+						_dStr += " a.scode = '" + GVar.Db.AddSlashes(_StockCondition) + "'";
 					}
 					
 					if (_code != string.Empty)
@@ -943,7 +943,7 @@ namespace Fenvonix
 				{//재고공유사용 아닐 경우						
 					if(m_cfgForm.GetValue("기본창고기준", "0") != "2")
 					{//전체조회가 아님
-						_dStr = "SELECT pcode, qty FROM stock_current WHERE ocode = " + GVar.LoginUser.OfficeCode.ToString() + " AND scode = " + _StockCondition;
+						_dStr = "SELECT pcode, qty FROM stock_current WHERE ocode = " + GVar.LoginUser.OfficeCode.ToString() + " AND scode = '" + GVar.Db.AddSlashes(_StockCondition) + "'";
 
 						if (_code != string.Empty)
 						{
@@ -1984,7 +1984,7 @@ namespace Fenvonix
 							// A node is selected only if its name is not already in
 							// m_ProductCategory. The entry for the current match is written only
 							// after this search.
-							if ((item.Header as TreeDataObject).name == product.ToString()) Findbolt = false;
+							if ((item.Header as TreeDataObject).name == product) Findbolt = false;
 						}
 						if (Findbolt)
 						{
