@@ -12,6 +12,7 @@ namespace Fenvonix {
 		OptionWindowHelper m_helper;
 		IConfigManager m_cfgForm;
 		RadioButton[] m_VatRadioArr;
+		bool m_loaded = false;
 		public ProductSaveOptionWindow(IConfigManager _cfgForm) {
 			InitializeComponent();
 			m_helper = new OptionWindowHelper(_cfgForm);
@@ -28,12 +29,13 @@ namespace Fenvonix {
 				return;
 			}
 			InitControls();
+			m_loaded = true;
 		}
 		private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e) {
 			// Saving sets DialogResult to true, which closes the window and skips this prompt. The
 			// Close button (IsCancel) or the title bar leaves it unset, so the prompt asks first
 			// when anything changed.
-			if (this.DialogResult != true && IsChanged()) {
+			if (this.DialogResult != true && m_loaded && IsChanged()) {
 				if (MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "", false) == MessageBoxResult.No) {
 					e.Cancel = true;
 					return;
