@@ -344,6 +344,10 @@ namespace Fenvonix
             if (DialogResult == true)
                 return;
 
+            // 자료가 로드되지 않았으면 확인할 내용이 없음
+            if (m_dtTable == null)
+                return;
+
             // AssignData writes the current control values into the row, so RowState shows whether
             // anything differs from what was loaded.
             if (AssignData())
