@@ -268,7 +268,7 @@ namespace Fenvonix
 
         /// <summary>
         /// The earned points are the amount times the chosen rate in percent, e.g. 30000 at 1%
-        /// gives 300. Unlike CalPoint, any non-empty text is parsed directly.
+        /// gives 300. Rate text that does not parse as a number counts as 0.
         /// </summary>
         private void CalSavePoint()
         {
@@ -282,13 +282,13 @@ namespace Fenvonix
 
             if (((TextBox)this.txtPtPct_Cash).Text != "")
             {
-                dPtPct_Cash = Double.Parse(((TextBox)this.txtPtPct_Cash).Text.ToString());
+                Double.TryParse(((TextBox)this.txtPtPct_Cash).Text.ToString(), out dPtPct_Cash);
                 
             }
 
             if (((TextBox)this.txtPtPct_Credit).Text != "")
             {
-                dPtPct_Credit = Double.Parse(((TextBox)this.txtPtPct_Credit).Text.ToString());    
+                Double.TryParse(((TextBox)this.txtPtPct_Credit).Text.ToString(), out dPtPct_Credit);
             }
 
             if (m_bCashSaveYn == false)
