@@ -81,6 +81,7 @@ namespace Fenvonix
         private int tempcode = -1;
         private double dBfUsePoint;
         private double dBFSavePoint;
+        private bool m_bDeleteRowSucceed;
         #endregion
 
         #region 속성 ==========================================
@@ -1296,6 +1297,11 @@ namespace Fenvonix
                 {
                     m_bDealTypeChangeYn = true;
                     DeleteRow();
+                    if (!m_bDeleteRowSucceed)
+                    {
+                        this.m_dtTable = this.m_dtTable_Copy.Copy();
+                        return;
+                    }
                 }
             }
 
@@ -2762,7 +2768,7 @@ namespace Fenvonix
                 DataRow tmpRow = GVar.Db.GetDataRow(sqlSelect_str);
                 if (tmpRow != null)
                 {
-                    dtMast.Rows[0]["Total_amt"] = (double)dtMast.Rows[0]["Total_amt"] + (double)tmpRow["sum_tot_amt"];
+                    dtMast.Rows[0]["Total_amt"] = GMod.ConvertToDouble(dtMast.Rows[0]["Total_amt"].ToString()) + GMod.ConvertToDouble(tmpRow["sum_tot_amt"].ToString());
                 }
             }
 
@@ -3295,6 +3301,10 @@ namespace Fenvonix
                 {
                     m_bDealTypeChangeYn = true;
                     DeleteRow();
+                    if (!m_bDeleteRowSucceed)
+                    {
+                        return;
+                    }
                 }
             }
 
@@ -3542,6 +3552,8 @@ namespace Fenvonix
             this.GetRecvPayPrice(this.fbCustomers.Code);
             this.chkDealTypeFix.IsChecked = true;
             this.Setting_DealTypeFix();
+            this.m_fOldAmount = GMod.ConvertToDouble(this.m_dtTable.Rows[0]["amount"].ToString());
+            this.m_fOldFee = GMod.ConvertToDouble(this.m_dtTable.Rows[0]["fee"].ToString());
         }
 
         private void RefreshSheetRow()
@@ -3738,6 +3750,8 @@ namespace Fenvonix
             this.GetRecvPayPrice(this.fbCustomers.Code);
             this.chkDealTypeFix.IsChecked = true;
             this.Setting_DealTypeFix();
+            this.m_fOldAmount = GMod.ConvertToDouble(this.m_dtTable.Rows[0]["amount"].ToString());
+            this.m_fOldFee = GMod.ConvertToDouble(this.m_dtTable.Rows[0]["fee"].ToString());
         }
 
         private void ChangeNewMode()
@@ -4112,6 +4126,7 @@ namespace Fenvonix
         private void DeleteRow()
         {
             bool sSucceed = false;
+            m_bDeleteRowSucceed = false;
             string stmp = string.Empty;
 
             string sNidx = string.Empty;
@@ -4149,15 +4164,15 @@ namespace Fenvonix
             }
 
             sNidx += string.Format("{0}", m_dtTable.Rows[0]["nidx"].ToString());
-            sCcode += string.Format("{0}", m_dtTable.Rows[0]["ccode"].ToString());
-            sTotal += string.Format("{0}", m_dtTable.Rows[0]["total"].ToString());
+            sCcode += string.Format("{0}", m_dtTable.Rows[0]["ccode", DataRowVersion.Original].ToString());
+            sTotal += string.Format("{0}", m_dtTable.Rows[0]["total", DataRowVersion.Original].ToString());
             sDealType += string.Format("{0}", m_dtTable.Rows[0]["dealtype", DataRowVersion.Original].ToString());
-            sSavepoint += string.Format("{0}", m_dtTable.Rows[0]["savepoint"].ToString());
-            sUsepoint += string.Format("{0}", m_dtTable.Rows[0]["usepoint"].ToString());
+            sSavepoint += string.Format("{0}", m_dtTable.Rows[0]["savepoint", DataRowVersion.Original].ToString());
+            sUsepoint += string.Format("{0}", m_dtTable.Rows[0]["usepoint", DataRowVersion.Original].ToString());
             sb_logcode += string.Format("{0}", m_dtTable.Rows[0]["b_logcode"].ToString());
             if (GVar.ConfigDB.AddonOfficeCustomerBalanceManage)
             {
-                sOcode = string.Format("{0}", m_dtTable.Rows[0]["ocode"].ToString());
+                sOcode = string.Format("{0}", m_dtTable.Rows[0]["ocode", DataRowVersion.Original].ToString());
             }
 
             if (!DataDeleteTotal(sNidx, int.Parse(sCcode), double.Parse(sTotal), int.Parse(sDealType), double.Parse(sSavepoint), double.Parse(sUsepoint), int.Parse(sb_logcode), int.Parse(sOcode)))
@@ -4169,6 +4184,7 @@ namespace Fenvonix
                 sSucceed = true;
             }
 
+            m_bDeleteRowSucceed = sSucceed;
             if (sSucceed)
             {
                 if (GVar.ConfigDB.AddonCardBuyReport)
