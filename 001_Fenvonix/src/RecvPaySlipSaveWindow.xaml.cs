@@ -385,9 +385,10 @@ namespace Fenvonix
                 MessageBox.Show("수정된 내용이 없거나, 자료저장을 실패하였습니다.");
                 return;
             }
-            // After saving, the key is reset to the receive row that pairs with the saved key
+            // After saving a new entry, the key is reset to the receive row that pairs with the saved key
             // through FindKey, which joins receive to payment.
-            this.Nidx = FindKey(this.Nidx);
+            if (m_saveMode == SaveMode.ADDNEW)
+                this.Nidx = FindKey(this.Nidx);
             m_dtTable.Rows[0]["nidx"] = this.Nidx;
             m_dtTable.Rows[0].AcceptChanges();
 
@@ -865,6 +866,12 @@ namespace Fenvonix
                     this.Title = m_sTitle + "- 『수정』";
                     m_CurNidx[0] = this.Nidx;
                     m_CurNidx[1] = FindKey_Buy(this.Nidx);
+                    if (GVar.ConfigDB.AddonOfficeCustomerBalanceManage)
+                    {
+                        // 기존 값 백업
+                        m_oldOfficeXCustomerCurrentBalanceRow = GVar.Db.GetDataRow(string.Format("SELECT * FROM office_x_customer_current_balance WHERE ccode = {0} AND ocode = {1}",
+                            GMod.ConvertToInt(m_dtTable.Rows[0]["ccode"]), GMod.ConvertToInt(m_dtTable.Rows[0]["ocode"])));
+                    }
                     break;
             }
 
