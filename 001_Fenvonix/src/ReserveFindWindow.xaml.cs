@@ -443,7 +443,7 @@ namespace Fenvonix
             sbSql.Append(" LEFT JOIN customer_car cc ON m.car_code = cc.code)");
             sbSql.Append(whereStr);
             sbSql.Append(" GROUP BY m.midx, m.reserve_date, m.reserve_time, m.reserve_end_time, m.ccode, m.remarks, m.ocode, m.reserve_hpno, ");
-            sbSql.Append(" m.reserve_number, m.reserve_name, m.data_created, m.data_creator, m.data_updated, m.data_updater, m.route ");
+            sbSql.Append(" m.reserve_number, m.reserve_name, m.data_created, m.data_creator, m.data_updated, m.data_updater, m.route, m.reserve_state ");
 
             // 정렬
             sbSql.Append(" ORDER BY m.reserve_date DESC, m.midx DESC");
