@@ -293,9 +293,9 @@ namespace Fenvonix
             {
                 m_dbSaleDet.DeleteRow(drDelete["dest_midx"].ToString(), drDelete["dest_seq"].ToString(), false);   // 상세 삭제
 
-                // The master is removed only once no sale_d row with this midx and seq remains, so
+                // The master is removed only once no sale_d row with this midx remains, so
                 // a failed detail delete keeps the master.
-                if (GVar.Db.GetRowCount("sale_d", "midx = " + drDelete["dest_midx"].ToString() + " and seq = " + drDelete["dest_seq"].ToString(), false) == 0)
+                if (GVar.Db.GetRowCount("sale_d", "midx = " + drDelete["dest_midx"].ToString(), false) == 0)
                 {
                     m_dbSaleMst.DeleteRow(drDelete["dest_midx"].ToString(), false);     // 마스터 삭제
                 }
