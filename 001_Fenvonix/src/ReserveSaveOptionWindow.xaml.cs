@@ -45,7 +45,7 @@ namespace Fenvonix
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (this.DialogResult != true && IsChanged() && MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "", false) == MessageBoxResult.No)
+            if (this.DialogResult != true && m_dtTableTabStop != null && IsChanged() && MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "", false) == MessageBoxResult.No)
             {
                 e.Cancel = true;
                 return;
