@@ -103,6 +103,11 @@ namespace Fenvonix
 			foreach (DataRow UserRow in m_MstTable.Rows)
 			{
 				if (!isValid(UserRow)) return false;
+			}
+
+			foreach (DataRow UserRow in m_MstTable.Rows)
+			{
+				if (!isValid(UserRow)) return false;
 
 				if (!DataMoveMain(UserRow)) return false;
 
