@@ -980,7 +980,7 @@ namespace Fenvonix
 				{
 					// 계산서 발행된 건 중 국세청 발행 건이 있을 경우, 전개일자 변경 불가
 					string sSql = string.Empty;
-					sSql = " SELECT t.etax_appv_no FROM sale_d AS d ";
+					sSql = $" SELECT t.etax_appv_no FROM {this.DET_TABLE_NAME} AS d ";
 					sSql += " INNER JOIN sale_tax_m AS t ON d.taxno=t.midx ";
 					sSql += $" WHERE d.midx={item.Row["midx"]} AND ifnull(t.etax_appv_no, '') <> '' ";
 					// This compares the scalar result with an empty string, so a row with an
