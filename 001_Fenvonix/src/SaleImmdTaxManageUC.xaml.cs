@@ -292,7 +292,7 @@ namespace Fenvonix
         {
             // Closing with only the blank entry row left means every line was deleted, so the
             // stored master is removed to leave no empty invoice.
-            if (this.MasterIndex != -1 && m_dtTableDet.Rows.Count <= 1)
+            if (this.MasterIndex != -1 && m_dtTableDet != null && m_dtTableDet.Rows.Count <= 1)
             {
                 m_dbMst.DeleteEmptyMaster(this.MasterIndex);
             }
@@ -687,7 +687,7 @@ namespace Fenvonix
             }
 
 
-            AddNewRow();
+            AddNewRow(-1);
             dataGrid1.View.MoveLastRow();
             dataGrid1.CurrentColumn = dataGrid1.Columns["pname"];
 
@@ -1071,7 +1071,7 @@ namespace Fenvonix
                 // on the product name.
                 if (m_dtTableDet.Rows.Count == 0)
                 {
-                    AddNewRow();
+                    AddNewRow(-1);
                     dataGrid1.View.MoveLastRow();
                     dataGrid1.CurrentColumn = dataGrid1.Columns["pname"];
 
@@ -1696,7 +1696,7 @@ namespace Fenvonix
                     //마지막 행
                     if (_listIndex == m_dtTableDet.Rows.Count - 1)
                     {
-                        AddNewRow();
+                        AddNewRow(-1);
                     }
                     //db에 등록한 행보다 제품코드의 행이 클 경우
                     else if (_tempSerial < m_prodFindedTable.Rows.Count - 1)
@@ -1712,11 +1712,11 @@ namespace Fenvonix
                     }
 
                     //다음 행를 찾아 데이타셋을 형성함
-                    _listIndex = m_dtTableDet.Rows.Count - 1;
+                    _listIndex = _listIndex + 1;
                     _dtRow = m_dtTableDet.Rows[_listIndex];
 
                     int _rowHandle = dataGrid1.GetRowHandleByListIndex(_listIndex);
-                    InputProduct(_rowHandle, m_prodFindedTable.Rows[_tempSerial]);
+                    InputProduct(_listIndex, m_prodFindedTable.Rows[_tempSerial]);
 
                 } while (m_prodFindedTable.Rows.Count > _tempVariable);
 
@@ -2266,9 +2266,9 @@ namespace Fenvonix
             _dQty = (double)_nRow["qty"];
             _dPrice = (double)_nRow["price"];
 
-            if (_dQty == 0)
+            if (_dQty == 0 && _dPrice == 0)
             {
-                _dQty = 0;
+                _dQty = 1;
             }
 
             // With a zero unit price, the row's existing supply amount stands in as the price, so
