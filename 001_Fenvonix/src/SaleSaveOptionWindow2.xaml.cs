@@ -92,7 +92,7 @@ namespace Fenvonix
             // The unsaved-changes prompt is skipped once DialogResult is true, which only happens
             // after a successful save, so saving does not ask the user whether to discard what was
             // just written.
-            if (DialogResult != true && this.IsChanged())
+            if (DialogResult != true && m_dtTableTabStop != null && this.IsChanged())
             {
                 if (MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?") == MessageBoxResult.No)
                 {
@@ -103,8 +103,8 @@ namespace Fenvonix
                 }
             }
             // Runs for every close that goes ahead, including the one started from Window_Loaded
-            // when WindowLoadedCommon fails, before InitControls has run; IsChanged is not reached
-            // there only while DialogResult is not true, so changes to this order need care.
+            // when WindowLoadedCommon fails, before InitControls has run; IsChanged is skipped
+            // there because the tab-stop table is still null, so changes to this order need care.
             GMod.WindowClosingCommon(this, m_cfgForm);
         }
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
