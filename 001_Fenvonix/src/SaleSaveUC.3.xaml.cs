@@ -101,7 +101,7 @@ namespace Fenvonix
             {
                 // When the neighbour belongs to the slip last refreshed (m_iLastRefreshMidx), its
                 // date is reused as it is, whatever month the date picker shows.
-                if (m_iLastRefreshMidx > 0 && copyDataRow != null && (int)copyDataRow["midx"] == m_iLastRefreshMidx)
+                if (m_iLastRefreshMidx > 0 && copyDataRow != null && copyDataRow["midx"] != DBNull.Value && (int)copyDataRow["midx"] == m_iLastRefreshMidx)
                 // 명시적으로 새로 만든 거래명세서 바깥에 있는 경우, 이전 거래의 날짜를 복사
                 {
                     newDate = (DateTime)copyDataRow["dealdate"];
