@@ -331,7 +331,7 @@ namespace Fenvonix
                     {
                         AddNewRow(-1);
                     }
-                    else if (iFixRows < m_fixFindedTable.Rows.Count - 1)
+                    else if (m_fixFindedTable != null && iFixRows < m_fixFindedTable.Rows.Count - 1)
                     {
                         AddNewRow(idx + 1);
                     }
