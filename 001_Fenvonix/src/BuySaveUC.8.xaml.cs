@@ -118,7 +118,10 @@ namespace Fenvonix
                     }
                     else if (_fieldName == "dc")
                     {
-                        this.CellValueChanged_DC(_dtRow);
+                        if (!this.CellValueChanged_DC(_dtRow))
+                        {
+                            return false;
+                        }
                     }
                     else if (_fieldName == "tot_amt")
                     {

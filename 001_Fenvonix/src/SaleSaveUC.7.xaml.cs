@@ -340,7 +340,8 @@ namespace Fenvonix
                     break;
 
                 case "dc":
-                    this.CellValueChanged_DC(_dtRow);
+                    if (this.CellValueChanged_DC(_dtRow) == false)
+                        return false;
                     break;
                 case "tot_amt":
                     if (CellValueChanged_Total(_dtRow) == false)
