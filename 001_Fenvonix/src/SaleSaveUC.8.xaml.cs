@@ -376,7 +376,7 @@ namespace Fenvonix
 
             // An empty value is first set to 1 so that clearing it below is seen as a real change.
             // Example: "" → 1 → "".
-            if (dataGrid2.View.ActiveEditor.EditValue.ToString() == string.Empty)
+            if (Convert.ToString(dataGrid2.View.ActiveEditor.EditValue) == string.Empty)
                 dataGrid2.View.ActiveEditor.EditValue = 1;
 
             dataGrid2.View.ActiveEditor.EditValue = string.Empty;
