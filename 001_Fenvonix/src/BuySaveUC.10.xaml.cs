@@ -268,6 +268,7 @@ namespace Fenvonix {
 				}
 				int nResult = 0;
 				int j = 0;
+				int lastInsertedIndex = idx_in_view;
 
 				DataRow drNewDetailSale = dr;
 
@@ -290,6 +291,7 @@ namespace Fenvonix {
 						}
 						RefreshRowStock(dr);
 						nResult++;
+						lastInsertedIndex = idx_in_view;
 						// 2012-07-06 테이블 신규출력문제 해결을 위해 포커싱 이동 작성
 						if (idx_in_view == m_dtTableDet.Rows.Count - 1) {
 							// 2019-08-09 multiple 1개일 경우 새줄 모드로 풀리는 문제가 생겨 수정
@@ -342,11 +344,11 @@ namespace Fenvonix {
 					// 7 give rows 5 through 7. Later edits inside this range skip the confirmation
 					// prompt.
 					if (nResult == 1) {
-						m_InsertedSeq1 = (int)m_dtTableDet.Rows[idx_in_view][m_dbDet.KeyField2];
+						m_InsertedSeq1 = (int)m_dtTableDet.Rows[lastInsertedIndex][m_dbDet.KeyField2];
 						m_InsertedSeq2 = m_InsertedSeq1;
 					} else if (nResult > 1) {
-						m_InsertedSeq1 = (int)m_dtTableDet.Rows[idx_in_view - nResult + 1][m_dbDet.KeyField2];
-						m_InsertedSeq2 = (int)m_dtTableDet.Rows[idx_in_view][m_dbDet.KeyField2];
+						m_InsertedSeq1 = (int)m_dtTableDet.Rows[lastInsertedIndex - nResult + 1][m_dbDet.KeyField2];
+						m_InsertedSeq2 = (int)m_dtTableDet.Rows[lastInsertedIndex][m_dbDet.KeyField2];
 					}
 					if (nResult > 1 && m_cfgForm.GetValue("다중등록후새줄포커스", "False") == "True") {
 						// 2019-08-12 탭제어로 인하여 로직 변경

@@ -356,6 +356,7 @@ namespace Fenvonix
 
                 int addCount = 0;
                 int idxCount = 0;
+                int lastInsertedIndex = rowIdx;
                 DataRow dtRow = curRow;
                 // The first pass saves the edited row. Each later pass fills the next grid row
                 // from the next picked part. The loop stops on the first invalid input, failed
@@ -386,6 +387,7 @@ namespace Fenvonix
                     RefreshRowStock(dtRow);
 
                     addCount++;
+                    lastInsertedIndex = rowIdx;
                     // On the last grid row the new blank row goes at the end. Otherwise a row is
                     // inserted below, but only while more picked parts remain.
                     if (rowIdx == m_dtTableDet.Rows.Count - 1)
@@ -425,13 +427,13 @@ namespace Fenvonix
                 // range from rows 5 to 7.
                 if (addCount == 1)
                 {
-                    m_InsertedSeq1 = (int)m_dtTableDet.Rows[rowIdx][m_dbDet.KeyField2];
+                    m_InsertedSeq1 = (int)m_dtTableDet.Rows[lastInsertedIndex][m_dbDet.KeyField2];
                     m_InsertedSeq2 = m_InsertedSeq1;
                 }
                 else if (addCount > 1)
                 {
-                    m_InsertedSeq1 = (int)m_dtTableDet.Rows[rowIdx - addCount + 1][m_dbDet.KeyField2];
-                    m_InsertedSeq2 = (int)m_dtTableDet.Rows[rowIdx][m_dbDet.KeyField2];
+                    m_InsertedSeq1 = (int)m_dtTableDet.Rows[lastInsertedIndex - addCount + 1][m_dbDet.KeyField2];
+                    m_InsertedSeq2 = (int)m_dtTableDet.Rows[lastInsertedIndex][m_dbDet.KeyField2];
                 }
                 // 재고 재조회                                    
                 if (addCount > 1 && m_cfgForm.GetValue("다중등록후새줄포커스", false.ToString()) == true.ToString())

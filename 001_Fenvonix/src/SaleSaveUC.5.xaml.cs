@@ -296,6 +296,7 @@ namespace Fenvonix
                 #region 부품행추가
 
                 int iInsertCount = 0; int iFixRows = 0;
+                int lastInsertedIndex = idx;
                 DataRow dtRowMain = dtRow; // 반복될 때마다 저장할 행
                 // Saves the edited row, then one row for each further part picked in the search,
                 // moving down one list index each time. The loop stops on the first invalid input,
@@ -325,6 +326,7 @@ namespace Fenvonix
                     }
 
                     iInsertCount++;
+                    lastInsertedIndex = idx;
                     // A new empty row is added only at the end of the list, or while more picked
                     // parts still need a row below the current one.
                     if (idx == m_dtTableDet.Rows.Count - 1)
@@ -359,20 +361,20 @@ namespace Fenvonix
                 // 행 삽입 단일행
                 if (iInsertCount == 1)
                 {
-                    m_InsertedSeq1 = (int)m_dtTableDet.Rows[idx][m_dbDet.KeyField2];
+                    m_InsertedSeq1 = (int)m_dtTableDet.Rows[lastInsertedIndex][m_dbDet.KeyField2];
                     m_InsertedSeq2 = m_InsertedSeq1;
                 }
                 else if (iInsertCount > 1) // 여러개 개별행삽입
                 {
-                    m_InsertedSeq1 = (int)m_dtTableDet.Rows[idx - iInsertCount + 1][m_dbDet.KeyField2];
-                    m_InsertedSeq2 = (int)m_dtTableDet.Rows[idx][m_dbDet.KeyField2];
+                    m_InsertedSeq1 = (int)m_dtTableDet.Rows[lastInsertedIndex - iInsertCount + 1][m_dbDet.KeyField2];
+                    m_InsertedSeq2 = (int)m_dtTableDet.Rows[lastInsertedIndex][m_dbDet.KeyField2];
                 }
                 #endregion
 
                 // 마지막 행이 아니면 부품 목록을 다시 불러온다.
-                if (idx != m_dtTableDet.Rows.Count - 1)
+                if (lastInsertedIndex != m_dtTableDet.Rows.Count - 1)
                 {
-                    DataRow oneRow = m_dtTableDet.Rows[idx];
+                    DataRow oneRow = m_dtTableDet.Rows[lastInsertedIndex];
                     
                     int midx = (int)oneRow["midx"];
                     int seq = (int)oneRow["seq"];

@@ -249,6 +249,7 @@ namespace Fenvonix
                 }
 
                 int insertedCount = 0;
+                int lastInsertedIndex = listindex;
                 int math = 0;
                 // Inserts the current row, then fills the next row with the next selected part,
                 // until every part picked in the lookup is stored or an insert fails.
@@ -271,6 +272,7 @@ namespace Fenvonix
                         break;
 
                     insertedCount++;
+                    lastInsertedIndex = listindex;
 
                     // On the last row a new blank row is appended. Otherwise a row is inserted
                     // after the current one only while selected parts remain, so existing rows
@@ -305,15 +307,15 @@ namespace Fenvonix
                 // InsertedSeq 지정 ~ 다른 키를 눌러 포커스가 벗어날 때 그리드 합계를 Refresh되지 않도록.
                 if (insertedCount == 1)
                 {
-                    m_InsertedSeq1 = (int)m_dtTableDetProd.Rows[listindex][m_dbDetProd.KeyField3];
+                    m_InsertedSeq1 = (int)m_dtTableDetProd.Rows[lastInsertedIndex][m_dbDetProd.KeyField3];
                     m_InsertedSeq2 = m_InsertedSeq1;
                 }
                 else if (insertedCount > 1)
                 {
-                    // The first inserted row is insertedCount-1 positions above the final
-                    // listindex, because listindex only advances after a successful insert.
-                    m_InsertedSeq1 = (int)m_dtTableDetProd.Rows[listindex - insertedCount + 1][m_dbDetProd.KeyField3];
-                    m_InsertedSeq2 = (int)m_dtTableDetProd.Rows[listindex][m_dbDetProd.KeyField3];       // InsertedCount > 0
+                    // The first inserted row is insertedCount-1 positions above the last
+                    // inserted row, because the inserted rows are contiguous.
+                    m_InsertedSeq1 = (int)m_dtTableDetProd.Rows[lastInsertedIndex - insertedCount + 1][m_dbDetProd.KeyField3];
+                    m_InsertedSeq2 = (int)m_dtTableDetProd.Rows[lastInsertedIndex][m_dbDetProd.KeyField3];       // InsertedCount > 0
                 }
 
                 if (insertedCount > 1 && m_cfgForm.GetValue("다중등록후새줄포커스", "False") == "True" )
