@@ -217,6 +217,8 @@ namespace Fenvonix {
                 }
             }
 
+            if (string.IsNullOrEmpty(m_sPrnno)) return;
+
             // Unlike the first issue, a stopped reprint deletes nothing, because no internal
             // number was forced for it.
             if (!ETax_Validate()) {
