@@ -286,6 +286,7 @@ namespace Fenvonix
                 m_dtTable_Select.Rows.Add(newRow);
             }
 
+            m_dtTable_Select.AcceptChanges();
             // 기본키 설정
             GVar.Db.CreateTablePrimaryKey(m_dtTable_Select, new string[] { "mkey" });
             dataGrid1_Select.ItemsSource = m_dtTable_Select;
