@@ -426,8 +426,8 @@ namespace Fenvonix
                 else
                     WordColor = Colors.LightBlue;
 
-                // The page number and the bank account are both placed at (height, width - 5), so
-                // when an account is set the two texts share that spot above the frame.
+                // The page number is placed at (height, width - 5), and the bank account sits to
+                // its right on the same line above the frame, in line with the title.
                 _wnd.Document.AddText(_wnd.Text(height, width - 5, "페이지넘버 : " + (_wnd.Document.CurrentPageIndex + 1).ToString(), WordColor, 10, false));
 
                
@@ -435,7 +435,7 @@ namespace Fenvonix
                 // The bank account appears only on the buyer's copy, and only when m_sBankAccount
                 // is not empty.
                 if (m_sBankAccount != "")
-                    _wnd.Document.AddText(_wnd.Text(height, width -5 , "계좌번호 : " + m_sBankAccount, WordColor, 14, false));
+                    _wnd.Document.AddText(_wnd.Text(height + 36, width -5 , "계좌번호 : " + m_sBankAccount, WordColor, 14, false));
 
                 _wnd.Document.AddLine(_wnd.Line(height, width, height + 172.5, width, WordColor, 2)); //상
                 _wnd.Document.AddLine(_wnd.Line(height, width + 122, height + 172.5, width + 122, WordColor, 2));//하
