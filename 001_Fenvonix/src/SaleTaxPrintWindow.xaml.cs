@@ -495,8 +495,7 @@ namespace Fenvonix
         private void Window_Closing(object sender, CancelEventArgs e)
         {
             // Settings are saved on every close, whether or not an action was chosen. Last_Setting
-            // expects cmbOffice and cmbTaxclassification to have a selection, because
-            // SelectedValue.ToString() is called on them.
+            // saves cmbOffice and cmbTaxclassification only when they have a selection.
             Last_Setting();
             GMod.WindowClosingCommon(this, m_cfgForm);
         }
@@ -579,7 +578,8 @@ namespace Fenvonix
             }
 
             //사업장
-            GVar.ConfigPC.SetValue("세금계산서인쇄_사업장설정", this.cmbOffice.SelectedValue.ToString());
+            if (this.cmbOffice.SelectedValue != null)
+                GVar.ConfigPC.SetValue("세금계산서인쇄_사업장설정", this.cmbOffice.SelectedValue.ToString());
 
             //상품명 폰드
             GVar.ConfigPC.SetValue("세금계산서인쇄_상품명폰트", this.cmbFontSize.Text.ToString());
@@ -604,7 +604,8 @@ namespace Fenvonix
             }
 
             //세무구분
-            GVar.ConfigPC.SetValue("세금계산서회계_세무구분(매출)", this.cmbTaxclassification.SelectedValue.ToString());
+            if (this.cmbTaxclassification.SelectedValue != null)
+                GVar.ConfigPC.SetValue("세금계산서회계_세무구분(매출)", this.cmbTaxclassification.SelectedValue.ToString());
 
             // 종사업장
             if (m_bSingleCust)
@@ -903,7 +904,19 @@ namespace Fenvonix
         // 계좌번호 불러오기
         private void cmbBBookNo_LostFocus(object sender, RoutedEventArgs e)
         {
+            if (string.IsNullOrEmpty(this.cmbBBookNo.Text)) return;
             InsertRecentBookno(this.cmbBBookNo.Text);
+        }
+        private int FindBooknoSlot(string _sValue)
+        {
+            int i = 0;
+            while (i <= 10)
+            {
+                string sValue = GVar.ConfigPC.GetValue("세금계산서인쇄_계좌번호_" + GVar.LoginUser.OfficeCode.ToString() + "_" + (i + 1).ToString(), "");
+                if (sValue == "" || sValue == _sValue) break;
+                i++;
+            }
+            return i;
         }
         private void InsertRecentBookno(string _sValue)
         {
@@ -1019,7 +1032,7 @@ namespace Fenvonix
         }
         private void btnDelBankBook_Click(object sender, RoutedEventArgs e)
         {
-            // Saved entries are loaded first, so their combo index i maps to config slot i+1.
+            // Saved entries are loaded first; their config slot is found by the entry text.
             // Bank-loaded items come after them and are rejected below.
             int selectedIndex = this.cmbBBookNo.SelectedIndex;
             if (selectedIndex == -1) { return; }
@@ -1034,7 +1047,7 @@ namespace Fenvonix
             this.cmbBBookNo.Items.RemoveAt(selectedIndex);
 
             // 삭제한 ROW 이후의 번호를 하나씩 위로 끌어올림
-            for (int i = selectedIndex; ; i++)
+            for (int i = FindBooknoSlot(bank.name); ; i++)
             {
                 var sValue = GVar.ConfigPC.GetValue("세금계산서인쇄_계좌번호_" + GVar.LoginUser.OfficeCode.ToString() + "_" + (i + 1 + 1).ToString(), "");
                 if (sValue == "")
@@ -1122,10 +1135,10 @@ namespace Fenvonix
             }
             else
             {
-                // Deleting clears the image but leaves the saved "세금계산서인쇄_도장" path unchanged, so
-                // the seal can appear again on the next open.
+                // Deleting clears the image and the saved "세금계산서인쇄_도장" path.
                 if (newWin.m_DelYn)
                 {
+                    GVar.ConfigPC.SetValue("세금계산서인쇄_도장", String.Empty);
                     TableBase.BlobToImage(null, imgSeal);
                     imgSeal.Source = null;
                     btnSeal.Tag = String.Empty;
