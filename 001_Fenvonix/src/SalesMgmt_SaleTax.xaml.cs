@@ -562,13 +562,13 @@ namespace Fenvonix
                     return null;
                 }
 
-                // Header totals, quantity, price and line amounts are all negated here, unlike the
-                // SQL copy, which keeps price positive.
+                // Header totals, quantity and line amounts are negated here. Price stays positive,
+                // as in the SQL copy.
                 dtRow["sup_amt_sum"] = (-double.Parse(dtRow["sup_amt_sum"].ToString())).ToString();
                 dtRow["vat_sum"] = (-double.Parse(dtRow["vat_sum"].ToString())).ToString();
 
                 dtRow["qty"] = (-double.Parse(dtRow["qty"].ToString())).ToString();
-                dtRow["price"] = (-double.Parse(dtRow["price"].ToString())).ToString();
+                dtRow["price"] = (double.Parse(dtRow["price"].ToString())).ToString();
                 dtRow["sup_amt"] = (-double.Parse(dtRow["sup_amt"].ToString())).ToString();
                 dtRow["vat"] = (-double.Parse(dtRow["vat"].ToString())).ToString();
             }
