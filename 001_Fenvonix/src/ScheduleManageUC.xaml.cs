@@ -272,11 +272,11 @@ namespace Fenvonix
             sql += " FROM schedules";
             sql += string.Format(" WHERE(start_date BETWEEN '{0:yyyy-MM-dd}' AND '{1:yyyy-MM-dd}'", limit.Start.ToString("yyyy-MM-dd"),
                                                                                                 limit.End.ToString("yyyy-MM-dd"));
-            // One-off rows are bounded by the month, while every repeating row is fetched
-            // regardless of date. Cycles 1, 4 and 5 are then removed here because each is expanded
+            // One-off rows are bounded by the month, while repeating rows are fetched when they
+            // start before the month ends. Cycles 1, 4 and 5 are then removed here because each is expanded
             // by its own query below. Any other cycle value is shifted onto this month in the
             // final loop.
-            sql += " OR cycle > 0  ) ";
+            sql += string.Format(" OR cycle > 0) AND (cycle = 0 OR start_date < '{0}') ", limit.End.ToString("yyyy-MM-dd"));
             sql += " AND cycle <> 1 ";
             sql += " AND cycle <> 4 ";
             sql += " AND cycle <> 5";
@@ -369,7 +369,7 @@ namespace Fenvonix
                             {
                                 dt = dt.AddDays(7);
 
-                                if (dt.CompareTo(limit.Start) >= 0 && dt.CompareTo(limit.End) <= 0)
+                                if (dt.CompareTo(limit.Start) >= 0 && dt.CompareTo(limit.End) < 0)
                                 {
                                     // The same source DataRow is overwritten and its ItemArray is
                                     // copied on every hit, so each added row is a snapshot of that
@@ -436,7 +436,7 @@ namespace Fenvonix
                         DateTime start_date = DateTime.Parse(dr["start_date"].ToString());
 
                         // 시작일이 포함될 경우
-                        if (start_date >= limit.Start && start_date <= limit.End)
+                        if (start_date >= limit.Start && start_date < limit.End)
                         {
                             dr["start_date"] = start_date;
                             m_dtTable.Rows.Add(dr.ItemArray);
