@@ -94,6 +94,9 @@ namespace Fenvonix {
         private bool IsChanged() {
             // The cast requires the checkbox Tag to hold a bool; the loaded checked state is the
             // baseline for detecting changes.
+            if (this.chkEnableDefaultCharge.Tag == null) {
+                return false;
+            }
             if ((bool)this.chkEnableDefaultCharge.Tag != this.chkEnableDefaultCharge.IsChecked) {
                 return true;
             }
