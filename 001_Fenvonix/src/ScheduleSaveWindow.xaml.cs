@@ -220,9 +220,14 @@ namespace Fenvonix
                 return;
             }
 
-            // int.Parse throws on an empty or non-numeric period. Only negative numbers get a
-            // message.
-            if (int.Parse(this.txtPeriod.Text.ToString()) < 0)
+            // An empty or non-numeric period and a negative number each get a message.
+            int nPeriod;
+            if (false == int.TryParse(this.txtPeriod.Text.ToString(), out nPeriod))
+            {
+                MsgBox.ShowExclamation("개월주기값이 입력되지 않았거나 숫자가 아닙니다.", "스케줄 저장");
+                return;
+            }
+            if (nPeriod < 0)
             {
                 MsgBox.ShowExclamation("(-) 개월주기값은 입력이 불가합니다.", "스케줄 저장");
                 return;
