@@ -140,6 +140,11 @@ namespace Fenvonix
             // PointToScreen needs the caller to be connected to a presentation source, or it
             // throws.
             Point absolutePosition = mdiChild.PointToScreen(new Point(0, 0));
+            PresentationSource source = PresentationSource.FromVisual(mdiChild);
+            if (source != null && source.CompositionTarget != null)
+            {
+                absolutePosition = source.CompositionTarget.TransformFromDevice.Transform(absolutePosition);
+            }
             _ownerBounds = new Rect(absolutePosition.X, absolutePosition.Y, mdiChild.ActualWidth, mdiChild.ActualHeight);
         }
 
