@@ -160,8 +160,8 @@ namespace Fenvonix
 
         private void chkStockAlert_Click(object sender, RoutedEventArgs e)
         {
-            // Tag holds the state loaded from the setting, so the value is written only when a box
-            // differs from it.
+            // Tag holds the state last loaded or saved to the setting, so the value is written only
+            // when a box differs from it.
             if ((bool)chkStockAlert1.Tag != chkStockAlert1.IsChecked || (bool)chkStockAlert2.Tag != chkStockAlert2.IsChecked)
             {
                 // Bit 1 is the low-optimum-stock box and bit 2 the stock-shortage box, e.g. both
@@ -181,6 +181,8 @@ namespace Fenvonix
                 if (GVar.ConfigDB.SetValue("적정재고부족알림", optValue.ToString()))
                 {
                     GVar.ConfigDB.OptStockAlert = optValue;
+                    chkStockAlert1.Tag = chkStockAlert1.IsChecked;
+                    chkStockAlert2.Tag = chkStockAlert2.IsChecked;
                 }
             }
         }
