@@ -865,7 +865,7 @@ namespace Fenvonix
                         }
                         else
                         {
-                            sqlSearch = "SELECT bm.midx, bd.price, bm.dealdate ";
+                            sqlSearch = $"SELECT bm.midx, {(cmbPriceType.SelectedIndex == 1 ? "bd.price" : "bd.tot_amt / bd.qty AS price")}, bm.dealdate ";
                             sqlSearch += "FROM buy_d AS bd ";
                             sqlSearch += "INNER JOIN buy_m AS bm ON bd.midx = bm.midx ";
                             sqlSearch += "WHERE ";
@@ -886,7 +886,7 @@ namespace Fenvonix
                             {
                                 
                                 _buyPrice = GMod.ConvertToDouble(table.Rows[0]["price"].ToString());
-                                remarks = "재고실사(최종매입가)";
+                                remarks = cmbPriceType.SelectedIndex == 1 ? "재고실사(최종매입가 단가)" : "재고실사(최종매입가 합계)";
                             }
                         }
 
@@ -1191,18 +1191,18 @@ namespace Fenvonix
             string strNumOffice = cmbOffice.SelectedValue.ToString();
             string strNumSH = cmbStoreHouses.SelectedValue.ToString();
 
-            if (int.Parse(strNumOffice) <= 0 || int.Parse(strNumSH) <= 0)
-            {
-                return;
-            }
-
             if (GVar.ConfigDB.OptUseStockShare)
             {
                 strNumOffice = GVar.LoginUser.OfficeCode.ToString();
             }
 
+            if (int.Parse(strNumOffice) <= 0 || int.Parse(strNumSH) <= 0)
+            {
+                return;
+            }
+
             _sqlstring1 = string.Format($"DELETE FROM stock_check WHERE ocode = {strNumOffice} AND scode = {strNumSH} AND dealdate = '{dtpDate.DateTime.ToString("yyyy-MM-dd")}'");
-            _sqlstring2 = string.Format($"DELETE FROM stock_edit WHERE ocode = {strNumOffice} AND scode = {strNumSH} AND dealdate = '{dtpDate.DateTime.ToString("yyyy-MM-dd")}'");
+            _sqlstring2 = string.Format($"DELETE FROM stock_edit WHERE ocode = {strNumOffice} AND scode = {strNumSH} AND dealdate = '{dtpDate.DateTime.ToString("yyyy-MM-dd")}' AND remarks LIKE '재고실사%'");
 
             _sqlstring3 += " SELECT * FROM stock_edit WHERE dealdate = '" + dtpDate.Text + "'";
             if (cmbOffice.SelectedIndex >= 0)
