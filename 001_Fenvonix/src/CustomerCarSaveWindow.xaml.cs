@@ -261,7 +261,7 @@ namespace Fenvonix {
             // AssignData copies the screen into the row first, so the row's state shows whether
             // the user changed anything. Closing after a successful save sets DialogResult, and
             // then no confirmation is asked.
-            if(this.DialogResult != true && AssignData()) {
+            if(this.DialogResult != true && m_dtTable != null && m_dtTable.Rows.Count > 0 && AssignData()) {
                 DataRow r;
                 // In external mode the row being edited is the one at ExternalSelectedListIndex in
                 // the caller's table. Otherwise the table holds a single row, at index 0.

@@ -310,7 +310,7 @@ namespace Fenvonix
                 }
             }
             // 신규등록화면에서 저장되지 않은 자료가 남아 있는지 체크
-            if (isSuccess == false && m_saveMode == SaveMode.ADDNEW && m_dtTable2.Rows.Count > 0)
+            if (isSuccess == false && m_saveMode == SaveMode.ADDNEW && m_dtTable2 != null && m_dtTable2.Rows.Count > 0)
             {
                 if (MsgBox.ShowYesNo(this,
                     "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "닫기 확인", false) == MessageBoxResult.No)

@@ -55,7 +55,7 @@ namespace Fenvonix
 
 		private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			if (this.DialogResult != true && this.AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
+			if (this.DialogResult != true && m_dtTable != null && m_dtTable.Rows.Count > 0 && this.AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
 			{
 				if (MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "닫기 확인") == MessageBoxResult.No)
 				{

@@ -136,7 +136,7 @@ namespace Fenvonix
         private void Window_Closing(object sender, CancelEventArgs e)
         {
             // 저장(DialogResult true)이 아니면 변경된 내용이 있는지 확인한다.
-            if (DialogResult != true && AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
+            if (DialogResult != true && m_dtTable != null && m_dtTable.Rows.Count > 0 && AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
             {
                 if (MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "닫기 확인") == MessageBoxResult.No)
                 {

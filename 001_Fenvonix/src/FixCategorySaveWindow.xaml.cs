@@ -100,7 +100,7 @@ namespace Fenvonix
         {
             // Unsaved edits are only reported when the dialog is not closing after a save. The
             // check looks at name and remarks only, through the temp row.
-            if (this.DialogResult != true)
+            if (this.DialogResult != true && m_dtTable_temp != null && m_dtTable_temp.Rows.Count > 0)
                 if (AssignData() == true)
                     if (m_dtTable_temp.Rows[0].RowState == DataRowState.Modified)
                         if (MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "닫기 확인", false) == MessageBoxResult.No) {

@@ -203,7 +203,7 @@ namespace Fenvonix
             }
 
             //SaveClose에 의해 닫히는 것이 아닐때만 
-            if (this.DialogResult != true)
+            if (this.DialogResult != true && m_dtTable != null && m_dtTable.Rows.Count > 0)
             {
                 // AssignData runs here so the row state reflects the current controls before
                 // checking for unsaved edits.

@@ -202,7 +202,7 @@ namespace Fenvonix
             if (this.DialogResult != true)
             {
                 // 변경된 내용이 있으면 경고
-                if (AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
+                if (m_dtTable != null && m_dtTable.Rows.Count > 0 && AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
                 {
                     if (MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "닫기 확인", false) == MessageBoxResult.No)
                     {

@@ -161,7 +161,7 @@ namespace Fenvonix
             // AssignData runs here only to copy the controls into the row, so RowState tells
             // whether anything differs from what was loaded; a saved dialog (DialogResult true)
             // skips the prompt.
-            if (DialogResult != true && AssignData() == true && m_dtTable.Rows[0].RowState == DataRowState.Modified)
+            if (DialogResult != true && m_dtTable != null && m_dtTable.Rows.Count > 0 && AssignData() == true && m_dtTable.Rows[0].RowState == DataRowState.Modified)
             {
                 if (MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "닫기 확인") == MessageBoxResult.No)
                 {
@@ -264,12 +264,13 @@ namespace Fenvonix
             
             if (m_saveMode == SaveMode.ADDNEW)
             {
-                // An empty code is stored as DBNull so the insert can assign one; Convert.ToInt32
-                // throws if the text is not numeric or exceeds Int32, e.g. "12a".
+                // An empty code is stored as DBNull so the insert can assign one; a text that is
+                // not numeric or exceeds Int32, e.g. "12a", is left unassigned for IsValid to report.
+                Int32 nCode;
                 if (txtCode.Text == String.Empty)
                     TableBase.ChangedAssign(row, "code", DBNull.Value);
-                else
-                    TableBase.ChangedAssign(row, "code", Convert.ToInt32(txtCode.Text));
+                else if (Int32.TryParse(txtCode.Text, out nCode))
+                    TableBase.ChangedAssign(row, "code", nCode);
             }
 
             TableBase.ChangedAssign(row, "name", txtName.Text);
@@ -380,6 +381,14 @@ namespace Fenvonix
                 if (txtCode.IsReadOnly == false)
                 {
                     if (ControlsUtil.IsEmptyControl(txtCode, "코드", true)) return false;
+
+                    Int32 nCode;
+                    if (!Int32.TryParse(txtCode.Text, out nCode))
+                    {
+                        MessageBox.Show("코드는 숫자로 입력하십시오.");
+                        txtCode.Focus();
+                        return false;
+                    }
                 }
             }
 
