@@ -39,7 +39,7 @@ namespace Fenvonix
             if (!GMod.WindowLoadedCommon(this, m_cfgForm))
             {
                 // The common load step failed, so the window closes before any control is filled;
-                // Window_Closing still runs and reads the Tags.
+                // Window_Closing still runs but skips the change check while the Tags are unset.
                 this.Close();
                 return;
             }
@@ -55,7 +55,7 @@ namespace Fenvonix
         {
             // Closing after a successful save sets DialogResult to true, so the unsaved-changes
             // prompt is skipped on that path.
-            if (this.DialogResult != true && IsChanged())
+            if (this.DialogResult != true && searchLimitBox.Tag != null && IsChanged())
             {
                 if (MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?") == MessageBoxResult.No)
                 {
