@@ -84,9 +84,9 @@ namespace Fenvonix.UserControls
                         else
                         {
                             // A domain not in the list selects the last item and puts the text
-                            // after '@' into the combo.
+                            // from '@' on into the combo.
                             this.cmbURL.SelectedIndex = cmbURL.Items.Count - 1;
-                            this.cmbURL.Text = ems[1];
+                            this.cmbURL.Text = "@" + ems[1];
                         }
                     }
                     catch (Exception ex)
