@@ -403,8 +403,8 @@ namespace Fenvonix.UserControls
         private void btnSearch_Click(object sender, RoutedEventArgs e)
         {
             this.DoFind(true);
-            // Parms is read without a null check here.
-            if(Parms.IsMultiButtonOnly)
+            // Parms may still be null here.
+            if(Parms != null && Parms.IsMultiButtonOnly)
             {
                 btnSearch_Mutil.Focus();
             }
