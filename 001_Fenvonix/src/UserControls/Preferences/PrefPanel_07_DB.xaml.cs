@@ -59,9 +59,9 @@ namespace Fenvonix.UserControls.Preferences
                 return true;
             if (Convert.ToDouble(txtVatRate.Value) != m_configDB.OptVatPercent)
                 return true;
-            if (ControlsUtil.GetRadioButtonCheckedIndex(m_radioAmtOneButtons1) != m_configDB.OptAmtOneRoundType)
+            if (m_radioAmtOneButtons1 != null && ControlsUtil.GetRadioButtonCheckedIndex(m_radioAmtOneButtons1) != m_configDB.OptAmtOneRoundType)
                 return true;
-            if (ControlsUtil.GetRadioButtonCheckedIndex(m_radioTaxOneButtons1) != m_configDB.OptTaxOneRoundType)
+            if (m_radioTaxOneButtons1 != null && ControlsUtil.GetRadioButtonCheckedIndex(m_radioTaxOneButtons1) != m_configDB.OptTaxOneRoundType)
                 return true;
             // OptVatTypeFix is stored as an int where 1 means checked; any other value reads as
             // unchecked.
@@ -97,14 +97,14 @@ namespace Fenvonix.UserControls.Preferences
                     MsgBox.ShowInformation("부가세율 수정 시 접속된 모든 기기(PC, 스마트폰 등)를 재시작해야 합니다.", "");
                 }
             }
-            if ((_selectedRadio = ControlsUtil.GetRadioButtonCheckedIndex(m_radioAmtOneButtons1)) != m_configDB.OptAmtOneRoundType)
+            if (m_radioAmtOneButtons1 != null && (_selectedRadio = ControlsUtil.GetRadioButtonCheckedIndex(m_radioAmtOneButtons1)) != m_configDB.OptAmtOneRoundType)
             {
                 if (m_configDB.SetValue("공급가액원단위반올림처리", _selectedRadio.ToString()))
                 {
                     m_configDB.OptAmtOneRoundType = _selectedRadio;
                 }
             }
-            if ((_selectedRadio = ControlsUtil.GetRadioButtonCheckedIndex(m_radioTaxOneButtons1)) != m_configDB.OptTaxOneRoundType)
+            if (m_radioTaxOneButtons1 != null && (_selectedRadio = ControlsUtil.GetRadioButtonCheckedIndex(m_radioTaxOneButtons1)) != m_configDB.OptTaxOneRoundType)
             {
                 if (m_configDB.SetValue("부가세원단위반올림처리", _selectedRadio.ToString()))
                 {
