@@ -29,7 +29,7 @@ namespace Fenvonix.UserControls.Preferences
 		#region IPreferences
 		/// <summary>
 		/// Each Tag holds the value LoadSettings put there, so a difference means the user edited
-		/// it; a Tag or SelectedValue that is still null throws here.
+		/// it; a text box Tag that is still null throws here.
 		/// </summary>
 		public bool IsChanged()
 		{
@@ -39,8 +39,8 @@ namespace Fenvonix.UserControls.Preferences
 			if (!txtSMSID.Text.ToString().Equals(txtSMSID.Tag.ToString())) return true;
 			if (!txtSMSPwd.Password.ToString().Equals(txtSMSPwd.Tag.ToString())) return true;
 			// cboSender.Tag is set only when a saved sender matched an item, and SelectedValue is
-			// null when the list stayed empty; either case throws.
-			if (!cboSender.Tag.ToString().Equals(cboSender.SelectedValue.ToString())) return true;
+			// null when the list stayed empty; either null compares as an empty string.
+			if (!Convert.ToString(cboSender.Tag).Equals(Convert.ToString(cboSender.SelectedValue))) return true;
 
 			return false;
 		}
@@ -80,9 +80,10 @@ namespace Fenvonix.UserControls.Preferences
 			m_configDB.SetValue("SMS_예약접수_문구", txtSMSReserve.Text);
 			m_configDB.SetValue("SMSID", txtSMSID.Text.ToString());
 			m_configDB.SetValue("SMSPWD", Crypto.EncryptAES128(txtSMSPwd.Password.ToString(), GVar.CRYPT_KEY));
-			// Throws when no sender is selected, for example when the account check returned no
-			// numbers.
-			m_configDB.SetValue("SMS보내는휴대폰", cboSender.SelectedValue.ToString());
+			// Keeps the stored number when no sender is selected, for example when the account check
+			// returned no numbers.
+			if (cboSender.SelectedValue != null)
+				m_configDB.SetValue("SMS보내는휴대폰", cboSender.SelectedValue.ToString());
 		}
 
 		#endregion
