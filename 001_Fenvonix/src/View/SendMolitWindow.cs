@@ -47,6 +47,8 @@ namespace Fenvonix.View
         bool _isFirstSend;
         //Km입력쪽 에러
         bool _isKmInputError;
+        //처음 신고 전 저장된 km
+        string _savedKm;
 
         public SendMolitWindow(int _midx, int _seq)
         {
@@ -248,6 +250,8 @@ namespace Fenvonix.View
             }
 
             // Set on the row before the call because the row is what is passed to the API.
+            if (_savedKm == null) { _savedKm = m_saleRow["km"].ToString(); }
+            m_saleRow["km"] = string.IsNullOrEmpty(txtKm.Text) ? (object)DBNull.Value : GMod.ConvertToDouble(txtKm.Text);
             m_saleRow["molit_upd_code"] = _updcode;
             m_saleRow["molit_upd_reason"] = txtMolitUpdReason.Text;
 
@@ -309,7 +313,7 @@ namespace Fenvonix.View
             }
 
             //km변경시
-            if (m_saleRow["km"].ToString() != txtKm.Text)
+            if (_savedKm != txtKm.Text)
             {
                 // Runs only after the report was accepted and stored. The test compares text, so
                 // 1200 in the row and 1200.0 in the box count as a change.
