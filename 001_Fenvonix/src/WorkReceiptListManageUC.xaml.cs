@@ -737,8 +737,8 @@ namespace Fenvonix
 
                     masterReport.Pages.AddRange(subReports[i_PrintCount].Pages);
 
-                    dtTableM[i_PrintCount].Dispose();
-                    dtTableD[i_PrintCount].Dispose();
+                    dtTableM[i_PrintCount]?.Dispose();
+                    dtTableD[i_PrintCount]?.Dispose();
 
                     pdg2.Increase();
                 }
@@ -802,7 +802,7 @@ namespace Fenvonix
 
             _dtTableM = GVar.Db.GetDataTable(strQuery, true, true);
 
-            if (_dtTableM != null)
+            if (_dtTableM != null && _dtTableM.Rows.Count > 0)
             {
                 // 그리드 출력을 위하여 필드 생성
                 DataColumn newCol1 = new DataColumn("sum_ptotal", typeof(string));
@@ -833,7 +833,7 @@ namespace Fenvonix
                 newCol7.DefaultValue = 0;
                 _dtTableM.Columns.Add(newCol7);
             }
-            else if (_dtTableM.Rows.Count == 0)
+            else
             {
                 return;
             }
@@ -1118,8 +1118,8 @@ namespace Fenvonix
 
                     masterReport.Pages.AddRange(subReports[i_PrintCount].Pages);
 
-                    dtTableM[i_PrintCount].Dispose();
-                    dtTableD[i_PrintCount].Dispose();
+                    dtTableM[i_PrintCount]?.Dispose();
+                    dtTableD[i_PrintCount]?.Dispose();
 
                     pdg2.Increase();
                 }
@@ -1182,7 +1182,7 @@ namespace Fenvonix
 
             _dtTableM = GVar.Db.GetDataTable(strQuery, true, true);
 
-            if (_dtTableM != null)
+            if (_dtTableM != null && _dtTableM.Rows.Count > 0)
             {
                 // 그리드 출력을 위하여 필드 생성
                 DataColumn newCol1 = new DataColumn("sum_ptotal", typeof(string));
@@ -1213,7 +1213,7 @@ namespace Fenvonix
                 newCol7.DefaultValue = string.Empty;
                 _dtTableM.Columns.Add(newCol7);
             }
-            else if (_dtTableM.Rows.Count == 0)
+            else
             {
                 return;
             }
