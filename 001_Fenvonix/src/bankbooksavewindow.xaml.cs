@@ -122,7 +122,7 @@ namespace Fenvonix
 
 		private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			if (DialogResult != true && AssignData() == true)
+			if (DialogResult != true && m_dtTable != null && m_dtTable.Rows.Count > 0 && AssignData() == true)
 			{
 				if (m_dtTable.Rows[0].RowState == DataRowState.Modified)
 				{
@@ -304,7 +304,6 @@ namespace Fenvonix
                 TableBase.ChangedAssign(row, "bid", txtInternetBankID.Text);
                 TableBase.ChangedAssign(row, "bpwd", txtInternetBankPasswd.Password);
                 TableBase.ChangedAssign(row, "idnum", txtIdnum.Password);
-            }
 
             if (chkBankLinkUse.IsChecked == true)
             {
@@ -324,6 +323,7 @@ namespace Fenvonix
             else
             {
                 TableBase.ChangedAssign(row, "part", 1);
+            }
             }
            
 			TableBase.ChangedAssign(row, "acnt_code", fbAcntCode.Code);
