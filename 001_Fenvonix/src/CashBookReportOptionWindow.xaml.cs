@@ -46,7 +46,7 @@ namespace Fenvonix
 		{
 			// Asks for confirmation only when closing without saving and the checkboxes differ
 			// from their loaded values.
-			if (this.DialogResult != true && IsChanged() && MsgBox.ShowYesNo(this, Properties.Resources.MSG_NOT_SAVED_CLOSE) == MessageBoxResult.No)
+			if (this.DialogResult != true && chkMonthSumHidden.Tag != null && IsChanged() && MsgBox.ShowYesNo(this, Properties.Resources.MSG_NOT_SAVED_CLOSE) == MessageBoxResult.No)
 			{
 				e.Cancel = true;
 				return;

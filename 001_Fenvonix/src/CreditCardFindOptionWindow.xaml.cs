@@ -48,7 +48,7 @@ namespace Fenvonix
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            if(this.DialogResult != true)
+            if(this.DialogResult != true && chkCheckSpace.Tag != null)
             {
                 if(IsChanged())
                 {

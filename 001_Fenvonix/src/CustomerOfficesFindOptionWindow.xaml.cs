@@ -34,7 +34,7 @@ namespace Fenvonix
         {
             // Ask only when the window is not closing from a successful save (DialogResult true)
             // and something differs from what was loaded. Answering No cancels the close.
-            if ( DialogResult != true && IsChanged() )
+            if ( DialogResult != true && chkCheckSpace.Tag != null && IsChanged() )
             {
                 if ( ZalneVia.MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?") == MessageBoxResult.No )
                 {

@@ -33,7 +33,7 @@ namespace Fenvonix {
         private void Window_Closing(object sender, CancelEventArgs e) {
             // Skips the unsaved-changes prompt after a successful save, which sets DialogResult to
             // true.
-            if (DialogResult != true) {
+            if (DialogResult != true && cmbSearchExcept.Tag != null) {
                 if (IsChanged()) {
                     if (MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?") == MessageBoxResult.No) {
                         e.Cancel = true;

@@ -52,6 +52,7 @@ namespace Fenvonix
             // Confirmation is skipped after a successful save, since DialogResult is then true;
             // answering No cancels the close and leaves the common closing step unrun.
             if (DialogResult != true
+                && chkCheckSpace.Tag != null
                 && IsChanged()
                 && MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?") == MessageBoxResult.No)
             {

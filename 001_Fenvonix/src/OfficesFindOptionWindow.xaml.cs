@@ -35,7 +35,7 @@ namespace Fenvonix
 
 		private void Window_Closing(object sender, CancelEventArgs e)
 		{
-			if (this.DialogResult != true)
+			if (this.DialogResult != true && this.chkCheckSpace.Tag != null)
 			{
 				// Unsaved changes prompt only when the dialog was not closed through Save, which
 				// sets DialogResult to true.

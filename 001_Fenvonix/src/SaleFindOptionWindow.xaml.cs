@@ -55,7 +55,7 @@ namespace Fenvonix
         {
             // Only a successful save sets DialogResult to true, so a close after saving skips the
             // unsaved-changes prompt.
-            if (this.DialogResult != true && IsChanged())
+            if (this.DialogResult != true && chkAddSearch.Tag != null && IsChanged())
             {
                 if (MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?") == MessageBoxResult.No)
                 {

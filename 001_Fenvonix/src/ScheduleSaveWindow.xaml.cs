@@ -125,7 +125,7 @@ namespace Fenvonix
         {
             // A prompt appears only when the window closes without a successful save, delete or
             // copy, and only for changes IsChanged detects.
-            if (DialogResult != true)
+            if (DialogResult != true && cmbCharge.Tag != null)
             {
                 if (this.IsChanged() == true &&
                 MsgBox.ShowYesNo(this, Properties.Resources.MSG_NOT_SAVED_CLOSE, "닫기 확인") == MessageBoxResult.No)

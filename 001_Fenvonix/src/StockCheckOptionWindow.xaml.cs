@@ -44,7 +44,7 @@ namespace Fenvonix
             // Saving sets DialogResult to true, which closes the window and skips the prompt.
             // Every other close, including Esc through the IsCancel close button, asks first if
             // anything changed.
-            if (DialogResult != true)
+            if (DialogResult != true && chkSaveDiffAll.Tag != null)
             {
                 if (IsChanged())
                     if (MsgBox.ShowYesNo(this, Properties.Resources.MSG_NOT_SAVED_CLOSE) == MessageBoxResult.No)

@@ -42,7 +42,7 @@ namespace Fenvonix
         {
             // Checking DialogResult first means a successful save skips the unsaved-changes
             // prompt, because btnSave sets DialogResult to true before the window closes.
-            if (DialogResult != true) //IsChanged()를 먼저 체크하면 취소버튼 클릭해도 체크한다.
+            if (DialogResult != true && chkCheckSpace.Tag != null) //IsChanged()를 먼저 체크하면 취소버튼 클릭해도 체크한다.
             {
                 //수정된 내용이 있으면
                 if (IsChanged())
