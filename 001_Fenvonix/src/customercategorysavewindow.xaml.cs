@@ -153,6 +153,12 @@ namespace Fenvonix
 
 		private bool RefreshData()
 		{
+			if (m_dtTable.Rows.Count == 0)
+			{
+				MessageBox.Show("해당 자료가 존재하지 않습니다.");
+				return false;
+			}
+
 			DataRow dr = m_dtTable.Rows[0];
 
 			this.txtCode.Text		= dr["code"].ToString();
@@ -210,6 +216,8 @@ namespace Fenvonix
 
 		private bool AssignData()
 		{
+			if (m_dtTable == null || m_dtTable.Rows.Count == 0) return false;
+
 			DataRow dr = m_dtTable.Rows[0];
 
 			if (m_saveMode == SaveMode.ADDNEW)
@@ -217,7 +225,12 @@ namespace Fenvonix
 				if (txtCode.Text == string.Empty)
 					TableBase.ChangedAssign(dr, "code", DBNull.Value);
 				else
-                    TableBase.ChangedAssign(dr, "code", int.Parse(txtCode.Text));
+				{
+					// A code that is not a number is left unassigned for IsValid to report.
+					int code;
+					if (int.TryParse(txtCode.Text, out code))
+						TableBase.ChangedAssign(dr, "code", code);
+				}
 			}
 
 			TableBase.ChangedAssign(dr, "name",     this.txtName.Text);
@@ -232,6 +245,14 @@ namespace Fenvonix
 			// check box here.
 			if (m_saveMode == SaveMode.ADDNEW && !this.txtCode.IsReadOnly && this.txtCode.IsEmptyControl("코드"))
 				return false;
+
+			int code;
+			if (m_saveMode == SaveMode.ADDNEW && !this.txtCode.IsReadOnly && !int.TryParse(this.txtCode.Text, out code))
+			{
+				MessageBox.Show("코드는 숫자로 입력하십시오.");
+				this.txtCode.Focus();
+				return false;
+			}
 
 			if (!m_dbObject.IsValidInput(m_saveMode, m_dtTable.Rows[0]))
 			{
