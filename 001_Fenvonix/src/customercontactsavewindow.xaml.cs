@@ -263,9 +263,9 @@ namespace Fenvonix
 
 		private bool IsValid()
 		{
-			// Validation always checks Rows[0], even in NEW_UPDATEMODE where the edited row is Seq
-			// - 1.
-			if (!m_dbObject.IsValidInput(m_saveMode, m_dtTable.Rows[0]))
+			// Validation checks the edited row: Rows[0], or Seq - 1 in NEW_UPDATEMODE.
+			DataRow dr = (contactSaveMode != SaveType.NEW_UPDATEMODE) ? m_dtTable.Rows[0] : m_dtTable.Rows[int.Parse(this.Seq) - 1];
+			if (!m_dbObject.IsValidInput(m_saveMode, dr))
 			{
 				if (m_dbObject.LastInvalidErrMessage != string.Empty)
 					MsgBox.ShowInformation(m_dbObject.LastInvalidErrMessage);
