@@ -126,7 +126,7 @@ namespace Fenvonix
             {
                 // AssignData copies the current input into the row first, so RowState reflects
                 // unsaved edits when the window is closed any way other than a successful save.
-                if (AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
+                if (m_dtTable != null && m_dtTable.Rows.Count > 0 && AssignData() && m_dtTable.Rows[0].RowState == DataRowState.Modified)
                 {
                     if (MsgBox.ShowYesNo(this, "변경된 내용이 저장되지 않았습니다. 정말 닫으시겠습니까?", "닫기 확인") == MessageBoxResult.No)
                     {
@@ -237,9 +237,13 @@ namespace Fenvonix
                 }
                 else
                 {
-                    // int.Parse throws on input that is not numeric. The four-character limit
-                    // keeps the value within int range.
-                    TableBase.ChangedAssign(dr, "code", int.Parse(this.txtCode.Text));
+                    // Input that is not numeric is left unassigned for IsValid to report. The
+                    // four-character limit keeps the value within int range.
+                    int codeValue;
+                    if (int.TryParse(this.txtCode.Text, out codeValue) == true)
+                    {
+                        TableBase.ChangedAssign(dr, "code", codeValue);
+                    }
                 }
             }
 
@@ -310,6 +314,14 @@ namespace Fenvonix
                 // "auto" on it is read-only and may stay empty.
                 if (this.txtCode.IsReadOnly == false && ControlsUtil.IsEmptyControl(txtCode as Control, "코드", true) == true)
                 {
+                    return false;
+                }
+
+                int codeValue;
+                if (this.txtCode.IsReadOnly == false && int.TryParse(this.txtCode.Text, out codeValue) == false)
+                {
+                    MessageBox.Show("코드는 숫자로 입력하십시오.");
+                    this.txtCode.Focus();
                     return false;
                 }
             }
