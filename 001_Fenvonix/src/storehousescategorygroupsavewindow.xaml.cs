@@ -71,7 +71,7 @@ namespace Fenvonix
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             // 작업 남아 있는 데이터 저장 확인
-            if (DialogResult != true)
+            if (DialogResult != true && m_dtTable != null && m_dtTable.Rows.Count > 0)
             {
                 // AssignData copies the controls into the row, and ChangedAssign changes only
                 // differing values, so RowState becomes Modified only when the user really changed
@@ -321,9 +321,11 @@ namespace Fenvonix
                 }
                 else
                 {
-                    // int.Parse throws on non-numeric text; the code box has no digit filter shown
-                    // here.
-                    TableBase.ChangedAssign(dr, "code", int.Parse(txtCode.Text));
+                    // Non-numeric text is left unassigned for IsValid to report; the code box has
+                    // no digit filter shown here.
+                    int code;
+                    if (int.TryParse(txtCode.Text, out code))
+                        TableBase.ChangedAssign(dr, "code", code);
                 }
             }
             TableBase.ChangedAssign(dr, "name", txtName.Text);
@@ -341,6 +343,14 @@ namespace Fenvonix
             {
                 if (!txtCode.IsReadOnly)
                     if (ControlsUtil.IsEmptyControl(txtCode, "코드")) { return false; }
+
+                int code;
+                if (!txtCode.IsReadOnly && !int.TryParse(txtCode.Text, out code))
+                {
+                    MessageBox.Show("코드는 숫자로 입력하십시오.");
+                    txtCode.Focus();
+                    return false;
+                }
             }
 
             // IsValidInput reports its failure through LastInvalidErrMessage and
