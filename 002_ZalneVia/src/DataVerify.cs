@@ -69,7 +69,7 @@ namespace ZalneVia
                 return false;
             }
 
-            if (!IsNumeric(temp1))
+            if (!IsNumeric(temp1) || !System.Text.RegularExpressions.Regex.IsMatch(temp1, @"^[0-9]+\z"))
             {
                 if (_bMsg)
                 {
@@ -299,7 +299,7 @@ namespace ZalneVia
                 return false;
             }
 
-            if (!IsNumeric(temp1))
+            if (!IsNumeric(temp1) || !System.Text.RegularExpressions.Regex.IsMatch(temp1, @"^[0-9]+\z"))
             {
                 if (!_isSilent)
                 {

@@ -57,6 +57,13 @@ namespace Fenvonix.Tests.ZalneVia
         }
 
         [Fact]
+        public void IdentityNumbersWithADotAreRefused()
+        {
+            Assert.False(DataVerify.IsValidJuMinNumb("800101.234560", false));
+            Assert.False(DataVerify.IsValidSaUpNumb("123.567891", true));
+        }
+
+        [Fact]
         public void CodesAndAddresses()
         {
             Assert.True(DataVerify.IsValidBarCode("8801234567893"));
