@@ -785,7 +785,7 @@ namespace ZalneVia.DB
 
                 if (this.ConnStrategy == ConnectionStrategy.ShortLived)
                 {
-                    if (this.OpenDB(this.ConnectionString) == false)
+                    if (_tx == null && this.OpenDB(this.ConnectionString) == false)
                     {
                         m_logWriter.Write(sSQL, "[ERR]disconnected", TimeSpan.Zero, true);
                         return nReturn;
@@ -860,7 +860,7 @@ namespace ZalneVia.DB
             {
                 if (cmd != null) cmd.Dispose();
 
-                if (this.ConnStrategy == ConnectionStrategy.ShortLived)
+                if (this.ConnStrategy == ConnectionStrategy.ShortLived && _tx == null)
                 {
                     this.CloseAfterQuery();
                 }
@@ -874,12 +874,12 @@ namespace ZalneVia.DB
 
         public int ExecuteDeleteA(string _tableName, string _fieldName, object _fieldValue)
         {
-            return this.ExecuteNonQuery(string.Format("DELETE FROM {0} WHERE {1} = '{2}'", _tableName, _fieldName, _fieldValue));
+            return this.ExecuteNonQuery(string.Format("DELETE FROM {0} WHERE {1} = '{2}'", _tableName, _fieldName, AddSlashes(_fieldValue)));
         }
 
         public int ExecuteDeleteA(string _tableName, string _fieldName, object _fieldValue, string _sqlWhere)
         {
-            return this.ExecuteNonQuery(string.Format("DELETE FROM {0} WHERE {1} = '{2}' AND {3}", _tableName, _fieldName, _fieldValue, _sqlWhere));
+            return this.ExecuteNonQuery(string.Format("DELETE FROM {0} WHERE {1} = '{2}' AND {3}", _tableName, _fieldName, AddSlashes(_fieldValue), _sqlWhere));
         }
 
         public int ExecuteDeleteN(string _tableName, string _fieldName, object _fieldValue)
@@ -1630,7 +1630,7 @@ namespace ZalneVia.DB
                 else
                 {
                     sSQL = "SELECT MAX(" + sField + ") FROM " + sTBL + " WHERE LEN(" + sField + ")="
-                        + iCodeLen.ToString() + " AND ISNUMERIC(" + sField + ")";
+                        + iCodeLen.ToString() + " AND ISNUMERIC(" + sField + ") <> 0";
                 }
                 
 

@@ -46,6 +46,23 @@ namespace Fenvonix.Tests.ZalneViaDB
         }
 
         [Fact]
+        public void ShortLivedRunsAStatementInTheCallersTransaction()
+        {
+            m_db.ExecuteNonQuery("CREATE TABLE t_tx (id INT PRIMARY KEY)");
+            DbMySQL db = m_testDb.Open();
+            db.SetConnectionStrategy(Database.ConnectionStrategy.ShortLived);
+
+            using (var tx = db.BeginTransaction())
+            {
+                Assert.Equal(1, db.ExecuteNonQuery("INSERT INTO t_tx (id) VALUES (1)", tx));
+                tx.Commit();
+            }
+            db.CloseDB();
+
+            Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM t_tx"));
+        }
+
+        [Fact]
         public void SqlHelpers()
         {
             Assert.Equal("a\\'b\\\"c\\\\d\\0", m_db.AddSlashes("a'b\"c\\d\0"));
