@@ -7,7 +7,7 @@ namespace Fenvonix.Tests.BaseRegistration
 {
     /// <summary>
     /// 정비항목 (FixPresetManageUC): FixPresetSaveWindow saves a fix preset through FixPresetTable (master row plus
-    /// a price row for every office) and loads it back with the office-1 price; its finder lists it.
+    /// a price row for every office) and loads it back with the office-1 price; its finder lists it, and a rename reaches its reservation lines.
     /// </summary>
     [Collection(TestDb.Collection)]
     public class FixPresetTests
@@ -17,37 +17,6 @@ namespace Fenvonix.Tests.BaseRegistration
         public FixPresetTests(TestDb _testDb)
         {
             m_db = _testDb.Db;
-        }
-
-        [Fact]
-        public void RenamedFixPresetReachesReservationLines()
-        {
-            FenvonixEnv.Login(m_db);
-            var table = new FixPresetTable(m_db);
-
-            Assert.True(table.LoadDataTable(out DataTable dt));
-            DataRow row = table.GetNewRow(dt);
-            row["fix_cate_code"] = 1;
-            row["tax_type"] = "1";
-            row["fix_time"] = 1;
-            row["price"] = 20000;
-            row["name"] = "타이어 교환";
-            row["data_creator"] = 1;
-            row["data_updater"] = 1;
-            Assert.True(table.InsertRow(row, true));
-            string code = row["code"].ToString();
-
-            // a reservation line (ReserveDetTable) holds the preset's name in fix_name
-            int midx = System.Convert.ToInt32(m_db.ExecuteScalar("SELECT IFNULL(MAX(midx), 0) + 1 FROM reserve_d"));
-            m_db.ExecuteNonQuery(string.Format("INSERT INTO reserve_d (midx, seq, fcode, fix_name) VALUES ({0}, 1, {1}, '타이어 교환')", midx, code));
-
-            // as FixPresetSaveWindow.LoadDataTable and DbUpdate: the preset with its office-1 detail row, renamed
-            DataTable loaded = m_db.GetDataTable("SELECT a.*, b.fcode, b.ocode, b.price, b.tax_type, b.fix_time FROM fix_preset_m AS a INNER JOIN fix_preset_d AS b ON a.code = b.fcode WHERE a.code = " + code + " AND b.ocode = 1");
-            loaded.Rows[0]["name"] = "타이어 교환(4본)";
-            loaded.Rows[0]["data_updater"] = 1;
-            Assert.True(table.UpdateRow(loaded.Rows[0], true));
-
-            Assert.Equal("타이어 교환(4본)", m_db.ExecuteScalar("SELECT fix_name FROM reserve_d WHERE midx = " + midx));
         }
 
         [Fact]
@@ -85,6 +54,16 @@ namespace Fenvonix.Tests.BaseRegistration
             Assert.Equal(m_db.ExecuteScalar("SELECT name FROM fix_category WHERE code = 1"), found["prod_cate_name"]);
             // its 수정일시 column (InitSpread) reads data_updated_d
             Assert.Equal(found["data_updated"], found["data_updated_d"]);
+
+            // a rename reaches the reservation lines (ReserveDetTable), which hold the preset's name in fix_name
+            int midx = System.Convert.ToInt32(m_db.ExecuteScalar("SELECT IFNULL(MAX(midx), 0) + 1 FROM reserve_d"));
+            m_db.ExecuteNonQuery(string.Format("INSERT INTO reserve_d (midx, seq, fcode, fix_name) VALUES ({0}, 1, {1}, '엔진오일 교환')", midx, code));
+            // as FixPresetSaveWindow.LoadDataTable and DbUpdate: the preset with its office-1 detail row, renamed
+            DataTable edited = m_db.GetDataTable("SELECT a.*, b.fcode, b.ocode, b.price, b.tax_type, b.fix_time FROM fix_preset_m AS a INNER JOIN fix_preset_d AS b ON a.code = b.fcode WHERE a.code = " + code + " AND b.ocode = 1");
+            edited.Rows[0]["name"] = "엔진오일 교환(합성유)";
+            edited.Rows[0]["data_updater"] = 1;
+            Assert.True(table.UpdateRow(edited.Rows[0], true));
+            Assert.Equal("엔진오일 교환(합성유)", m_db.ExecuteScalar("SELECT fix_name FROM reserve_d WHERE midx = " + midx));
         }
     }
 }

@@ -35,9 +35,9 @@ namespace Fenvonix.Tests.FenvonixCore
             db.ExecuteNonQuery($"INSERT INTO product_m (code, name, set_yn) VALUES ({pcode}, '오일필터', 0)");
             db.ExecuteNonQuery($"INSERT INTO product_d (pcode, ocode, buyprice) VALUES ({pcode}, 31, 900), ({pcode}, 32, 900)");
 
-            // purchases: 5 at 1000 and 5 at 1200 (VAT is left out of the cost)
-            db.ExecuteNonQuery("INSERT INTO buy_m (midx, dealdate, ocode) VALUES (3101, '2024-01-05', 31), (3102, '2024-01-10', 31), (3103, '2024-01-03', 32)");
-            db.ExecuteNonQuery($"INSERT INTO buy_d (midx, seq, pcode, scode, qty, tot_amt, vat) VALUES (3101, 1, {pcode}, 31, 5, 5500, 500), (3102, 1, {pcode}, 31, 5, 6600, 600), (3103, 1, {pcode}, 31, 50, 5500, 500)");
+            // purchases: 5 at 1000 and 5 at 1200 (VAT is left out of the cost); 5 at 1500 after the base date are no layer
+            db.ExecuteNonQuery("INSERT INTO buy_m (midx, dealdate, ocode) VALUES (3101, '2024-01-05', 31), (3102, '2024-01-10', 31), (3103, '2024-01-03', 32), (3104, '2024-01-25', 31)");
+            db.ExecuteNonQuery($"INSERT INTO buy_d (midx, seq, pcode, scode, qty, tot_amt, vat) VALUES (3101, 1, {pcode}, 31, 5, 5500, 500), (3102, 1, {pcode}, 31, 5, 6600, 600), (3103, 1, {pcode}, 31, 50, 5500, 500), (3104, 1, {pcode}, 31, 5, 8250, 750)");
             // a stock correction of +1 without a price takes the office's purchase price
             db.ExecuteNonQuery($"INSERT INTO stock_edit (nidx, dealdate, ocode, scode, pcode, qty, price) VALUES (3101, '2024-01-12', 31, 31, {pcode}, 1, 0)");
             // a sale of 7, and a discarded line (slip type 11) that does not leave stock
@@ -55,32 +55,6 @@ namespace Fenvonix.Tests.FenvonixCore
             db.ExecuteNonQuery($"INSERT INTO sale_d (midx, seq, pcode, scode, qty, slip_type) VALUES (3103, 1, {pcode}, 31, 6, 0)");
             result = ModProdCalc.GetProdCalc_FiFo(new DateTime(2024, 1, 20), 31, pcode.ToString());
             Assert.Equal(-2.0, result.Select("qty <> 0").Sum(r => (double)r["qty"]));
-        }
-
-        [Fact]
-        public void FiFo_ReceiptsAfterTheBaseDateAreNoLayers()
-        {
-            var db = m_testDb.Db;
-            db.ExecuteNonQuery("DELETE FROM options");
-            GVar.ConfigDB = new Options(db);
-            Assert.True(GVar.ConfigDB.LoadAllOptions());
-
-            const int pcode = 360;
-            db.ExecuteNonQuery("INSERT INTO offices (code, comp_name) VALUES (36, '본사')");
-            db.ExecuteNonQuery("INSERT INTO storehouses (code, name) VALUES (36, '본창고')");
-            db.ExecuteNonQuery($"INSERT INTO product_m (code, name, set_yn) VALUES ({pcode}, '에어필터', 0)");
-            db.ExecuteNonQuery($"INSERT INTO product_d (pcode, ocode, buyprice) VALUES ({pcode}, 36, 900)");
-
-            // 5 bought at 1000 before the base date, 5 at 1500 after it, and 2 sold in between
-            db.ExecuteNonQuery("INSERT INTO buy_m (midx, dealdate, ocode) VALUES (3601, '2024-02-05', 36), (3602, '2024-02-25', 36)");
-            db.ExecuteNonQuery($"INSERT INTO buy_d (midx, seq, pcode, scode, qty, tot_amt, vat) VALUES (3601, 1, {pcode}, 36, 5, 5500, 500), (3602, 1, {pcode}, 36, 5, 8250, 750)");
-            db.ExecuteNonQuery("INSERT INTO sale_m (midx, dealdate, ocode) VALUES (3601, '2024-02-10', 36)");
-            db.ExecuteNonQuery($"INSERT INTO sale_d (midx, seq, pcode, scode, qty, slip_type) VALUES (3601, 1, {pcode}, 36, 2, 0)");
-
-            DataTable result = ModProdCalc.GetProdCalc_FiFo(new DateTime(2024, 2, 20), 36, pcode.ToString());
-
-            var layers = result.Select("qty <> 0").Select(r => Tuple.Create((double)r["price"], (double)r["qty"])).ToList();
-            Assert.Equal(new[] { Tuple.Create(1000.0, 3.0) }, layers);
         }
     }
 }
