@@ -245,6 +245,7 @@ namespace lorlano
                                        "문자전송 서비스의 정기점검 시간입니다.\n" +
                                        "잠시후 이용 바랍니다.", "MJ SMS");
                 this.Close();
+                return false;
             }
 
             return true;
