@@ -106,6 +106,12 @@ namespace lorlano
                 return;
             }//end of if grid                
 
+            if (m_Idx < 0 || m_Idx >= grid.Children.Count)
+            {
+                ZalneVia.MsgBox.ShowInformation("삭제할 메시지를 선택하세요.", "MJ SMS");
+                return;
+            }//end of if m_Idx
+
 
             if (grid.Children.Count != 0)
             {
@@ -169,6 +175,7 @@ namespace lorlano
             grid.RowDefinitions.Clear();
             grid.ColumnDefinitions.Clear();
             grid.Children.Clear();
+            m_Idx = -1;
 
             string[] settingMsg = null;
 
