@@ -150,6 +150,11 @@ namespace MjWpfForms.ZipCode
 
             sSQL = @"SELECT 우편번호, 시도, 시군구, 행정동명, 법정동명, 읍면, 리명, 산여부, 지번본번, 지번부번, 도로명";
             sSQL += ", 지하여부, 건물번호본번, 건물번호부번, 다량배달처명, 시군구용건물명 FROM Post WHERE 1=1";
+            if (cmbSigungu.SelectedIndex > 0)
+            {
+                sSQL += " AND 시군구 = ?";
+                sqlArgs.Add(cmbSigungu.Text);
+            }
 
             if (tabControl1.SelectedIndex == 0)
             {
@@ -514,8 +519,7 @@ namespace MjWpfForms.ZipCode
         {
             if (chkBox.IsChecked == true)
             {
-                FileDownload(sHTTPPath, sDBPath, ArrDB[idx]);
-                if (!File.Exists(sDBPath + "/dbPost" + ArrDB[idx] + ".mdb"))
+                if (FileDownload(sHTTPPath, sDBPath, ArrDB[idx]) == null || !File.Exists(sDBPath + "/dbPost" + ArrDB[idx] + ".mdb"))
                     iFailCnt++;
             }
             return iFailCnt;
@@ -523,10 +527,17 @@ namespace MjWpfForms.ZipCode
 
         string FileDownload(string sHTTPPath, string sDBPath, string sSidoDB)
         {
-            WebClient client = new WebClient();
-            client.DownloadFile(sHTTPPath, sDBPath + "/dbPost" + sSidoDB + ".zip");
+            try
+            {
+                WebClient client = new WebClient();
+                client.DownloadFile(sHTTPPath, sDBPath + "/dbPost" + sSidoDB + ".zip");
 
-            unZipFiles(sDBPath + "/dbPost" + sSidoDB + ".zip", sDBPath + "/");
+                unZipFiles(sDBPath + "/dbPost" + sSidoDB + ".zip", sDBPath + "/");
+            }
+            catch (Exception)
+            {
+                return null;
+            }
 
             sDBPath = AppDomain.CurrentDomain.BaseDirectory + "\\DBS\\dbPost" + sSidoDB + ".mdb";
             return sDBPath;
@@ -583,6 +594,7 @@ namespace MjWpfForms.ZipCode
                 }
                 catch
                 {
+                    throw;
                 }
                 finally
                 {
@@ -703,8 +715,7 @@ namespace MjWpfForms.ZipCode
                     for (int j = 0; j < ArrDB.Length; j++)
                     {
                         sMsg = sHttpURL + ArrDB[j] + ".zip";
-                        FileDownload(sMsg, sDBPath, ArrDB[j]);
-                        if (!File.Exists(sDBPath + "/dbPost" + ArrDB[j] + ".mdb"))
+                        if (FileDownload(sMsg, sDBPath, ArrDB[j]) == null || !File.Exists(sDBPath + "/dbPost" + ArrDB[j] + ".mdb"))
                         {
                             iFailCnt++;
                         }
