@@ -75,7 +75,7 @@ namespace Fenvonix.Tests.SaleBuy
             det["fname"] = "삭제정비";
             det["tax_type"] = det["input_type"] = det["charge_code"] = det["data_creator"] = det["data_updater"] = 1;
             det["price"] = det["tot_amt"] = 30000.0;
-            Assert.True(((TableBase)dbDet).InsertRow(det, mst, true, false));
+            Assert.True(dbDet.InsertRow(det, mst, true, false));
 
             Assert.False(cust.DeleteRow(ccode));
             Assert.False(car.DeleteRow(carcode));

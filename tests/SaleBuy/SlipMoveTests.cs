@@ -59,7 +59,7 @@ namespace Fenvonix.Tests.SaleBuy
             mst["data_updater"] = 1;
             Assert.True(dbMst.InsertRow(mst, true));
             int target = (int)mst["midx"];
-            Assert.True(((TableBase)dbDet).InsertRow(NewLine(dbDet, target, "에어필터"), mst, true, false));
+            Assert.True(dbDet.InsertRow(NewLine(dbDet, target, "에어필터"), mst, true, false));
 
             // the target slip as the dialog loads it
             DataRow slip = dbMst.GetDataTable(target.ToString()).Rows[0];
@@ -76,7 +76,7 @@ namespace Fenvonix.Tests.SaleBuy
 
             moved["pcode"] = 1;
             Assert.True(dbDet.IsValidInput(SaveMode.ADDNEW, moved));
-            Assert.True(((TableBase)dbDet).InsertRow(moved, slip, true, false));
+            Assert.True(dbDet.InsertRow(moved, slip, true, false));
             Assert.Equal("2", m_db.ExecuteScalar("SELECT seq FROM buy_d WHERE midx = " + target + " AND pname = '브레이크패드'"));
             Assert.Equal("1", m_db.ExecuteScalar("SELECT seq FROM buy_d WHERE midx = " + target + " AND pname = '에어필터'"));
         }

@@ -83,11 +83,11 @@ namespace Fenvonix.Tests.SaleBuy
 
             // a line whose slip is not saved (or deleted meanwhile) is not saved, and the screen is told so
             det["midx"] = 0;
-            Assert.False(((TableBase)dbDet).InsertRow(det, mst, true, false));
+            Assert.False(dbDet.InsertRow(det, mst, true, false));
             Assert.Equal("0", m_db.ExecuteScalar("SELECT COUNT(*) FROM sale_d WHERE midx = 0"));
 
             det["midx"] = midx;
-            Assert.True(((TableBase)dbDet).InsertRow(det, mst, true, false));
+            Assert.True(dbDet.InsertRow(det, mst, true, false));
             Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM sale_d WHERE midx = " + midx + " AND fname = '엔진오일 교환'"));
             // a new line is not reported to the ministry, so the slip finder's bulk delete (molit_cnt) and the line delete take it
             Assert.Equal("0", m_db.ExecuteScalar("SELECT COUNT(*) FROM sale_d WHERE midx = " + midx + " AND (molit_upd_code IS NOT NULL OR molit_resultcode IS NOT NULL)"));
@@ -144,7 +144,7 @@ namespace Fenvonix.Tests.SaleBuy
 
             det["slip_type"] = (int)SaleType.Normal;
             Assert.True(dbDet.IsValidInput(SaveMode.ADDNEW, det));
-            Assert.True(((TableBase)dbDet).InsertRow(det, mst, true, false));
+            Assert.True(dbDet.InsertRow(det, mst, true, false));
             Assert.Equal("2", m_db.ExecuteScalar("SELECT qty FROM buy_d WHERE midx = " + midx + " AND pname = '엔진오일'"));
         }
 
