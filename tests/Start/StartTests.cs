@@ -88,34 +88,34 @@ namespace Fenvonix.Tests.Start
         {
             var db = m_testDb.Db;
             GVar.ConfigDB = LoadOptions(false);
-            int b = new Random().Next(100000, 900000) * 10;   // codes of this test's own rows in the shared database
-            db.ExecuteNonQuery(string.Format("INSERT INTO offices (code, comp_name, hidden) VALUES ({0}, '본점', 0), ({1}, '창고없는지점', 0)", b + 1, b + 2));
-            db.ExecuteNonQuery(string.Format("INSERT INTO storehouses (code, name, hidden) VALUES ({0}, '숨긴창고', 1), ({1}, '본창고', 0), ({2}, '둘째창고', 0)", b + 1, b + 2, b + 3));
-            db.ExecuteNonQuery(string.Format("INSERT INTO office_x_storehouse (ocode, scode) VALUES ({0}, {1}), ({0}, {3}), ({0}, {2})", b + 1, b + 1, b + 2, b + 3));
+            int baseCode = new Random().Next(100000, 900000) * 10;   // codes of this test's own rows in the shared database
+            db.ExecuteNonQuery(string.Format("INSERT INTO offices (code, comp_name, hidden) VALUES ({0}, '본점', 0), ({1}, '창고없는지점', 0)", baseCode + 1, baseCode + 2));
+            db.ExecuteNonQuery(string.Format("INSERT INTO storehouses (code, name, hidden) VALUES ({0}, '숨긴창고', 1), ({1}, '본창고', 0), ({2}, '둘째창고', 0)", baseCode + 1, baseCode + 2, baseCode + 3));
+            db.ExecuteNonQuery(string.Format("INSERT INTO office_x_storehouse (ocode, scode) VALUES ({0}, {1}), ({0}, {3}), ({0}, {2})", baseCode + 1, baseCode + 1, baseCode + 2, baseCode + 3));
             db.ExecuteNonQuery(string.Format("INSERT INTO employees (code, login_id, name, ocode, scode, auth_group_code, hidden) VALUES " +
                 "({0}, 'KIM', '김정비', {3}, {5}, 2, 0), ({1}, 'LEE', '이정비', {3}, NULL, 2, 0), ({2}, 'PARK', '박정비', {4}, NULL, 1, 0)",
-                b + 1, b + 2, b + 3, b + 1, b + 2, b + 3));
+                baseCode + 1, baseCode + 2, baseCode + 3, baseCode + 1, baseCode + 2, baseCode + 3));
 
-            Assert.True(GMod.LoadLoginUserInfo(b + 1));
+            Assert.True(GMod.LoadLoginUserInfo(baseCode + 1));
             Assert.Equal("KIM", GVar.LoginUser.UserID);
             Assert.Equal("김정비", GVar.LoginUser.UserName);
-            Assert.Equal(b + 1, GVar.LoginUser.OfficeCode);
+            Assert.Equal(baseCode + 1, GVar.LoginUser.OfficeCode);
             Assert.Equal("본점", GVar.LoginUser.OfficeName);
-            Assert.Equal(b + 3, GVar.LoginUser.StoreHouseCode);
+            Assert.Equal(baseCode + 3, GVar.LoginUser.StoreHouseCode);
             Assert.False(GVar.LoginUser.IsAdmin);
 
             // no storehouse of his own: the office's first storehouse that is not hidden
-            Assert.True(GMod.LoadLoginUserInfo(b + 2));
-            Assert.Equal(b + 2, GVar.LoginUser.StoreHouseCode);
+            Assert.True(GMod.LoadLoginUserInfo(baseCode + 2));
+            Assert.Equal(baseCode + 2, GVar.LoginUser.StoreHouseCode);
             Assert.Equal("본창고", GVar.LoginUser.StoreHouseName);
 
             // an office without any storehouse refuses the login
             int shown = System.Windows.MessageBox.Shown.Count;
-            Assert.False(GMod.LoadLoginUserInfo(b + 3));
+            Assert.False(GMod.LoadLoginUserInfo(baseCode + 3));
             Assert.Contains(System.Windows.MessageBox.Shown.Skip(shown), m => m.Contains("창고 등록 후 로그인이 가능합니다"));
 
             // an unknown employee code
-            Assert.False(GMod.LoadLoginUserInfo(b + 9));
+            Assert.False(GMod.LoadLoginUserInfo(baseCode + 9));
         }
 
         [Fact]
