@@ -79,7 +79,7 @@ namespace ZalneVia
                 return false;
             }
        
-            if (System.Convert.ToDouble(temp1.ToString().Substring(0,4)) >= 2010)
+            if (System.Convert.ToDouble(temp1.Substring(0,4)) >= 2010)
             {
                 if (temp1.Substring(6, 1).Equals("3") || temp1.Substring(6, 1).Equals("4") || temp1.Substring(6, 1).Equals("7") || temp1.Substring(6, 1).Equals("8"))
                 {
@@ -94,7 +94,7 @@ namespace ZalneVia
 
             nSum = 11 - (nSum % 11);
             if (nSum == 10) nSum = 0; else if (nSum == 11) nSum = 1;
-            if (System.Convert.ToBoolean((System.Convert.ToInt32(temp1.Substring(12, 1)) == nSum)))
+            if (System.Convert.ToInt32(temp1.Substring(12, 1)) == nSum)
             {
                 return true;
             }
@@ -329,7 +329,7 @@ namespace ZalneVia
             lValue = lValue + System.Convert.ToInt32(temp1.Substring(6, 1));					// G(1) 검증번호			
             lValue = lValue + (System.Convert.ToInt32(temp1.Substring(7, 1)) * 3);				// H(3)			
             temp01 = System.Convert.ToInt32(temp1.Substring(8, 1)) * 5;							// I(5)
-            lValue = lValue + (System.Convert.ToInt32(temp01) / 10) + (System.Convert.ToInt32(temp01) % 10);
+            lValue = lValue + (temp01 / 10) + (temp01 % 10);
             lValue = lValue + System.Convert.ToInt32(temp1.Substring(9, 1));					// J(1) 체크문자			
 
             if (lValue % 10 == 0)

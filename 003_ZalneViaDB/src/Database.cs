@@ -1676,7 +1676,7 @@ namespace ZalneVia.DB
                         int nMaxSeqNum = Convert.ToInt32(SeqObject);
 
                         // 그렇지 않고 최대값보다 MAX가 작은 경우...
-                        if (nMaxSeqNum < (Math.Pow(10, Convert.ToDouble(iCodeLen)) - 1))
+                        if (nMaxSeqNum < (Math.Pow(10, iCodeLen) - 1))
                         {
                             return string.Format("{0:D" + iCodeLen.ToString() + "}", (nMaxSeqNum + 1));
                         }
