@@ -17,10 +17,8 @@ namespace ZalneVia
         /// <returns>숫자가 맞다면 True, 그 외 False</returns>
         public static bool IsNumeric(object Expression)
         {
-            bool isNum;
             double retNum;
-            isNum = System.Double.TryParse(System.Convert.ToString(Expression), NumberStyles.Any, NumberFormatInfo.InvariantInfo, out retNum);
-            return isNum;
+            return System.Double.TryParse(System.Convert.ToString(Expression), NumberStyles.Any, NumberFormatInfo.InvariantInfo, out retNum);
         }
 
         #endregion

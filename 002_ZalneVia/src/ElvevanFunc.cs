@@ -49,8 +49,7 @@ namespace ZalneVia
         /// <returns></returns>
         public static string GetCompNameAlias(string CompName)
         {
-            string result = string.Empty;
-            result = CompName.Replace("(주)", "").Replace("(유)", "").Replace("㈜", "");
+            string result = CompName.Replace("(주)", "").Replace("(유)", "").Replace("㈜", "");
             if (result.Equals("")) return CompName;
             return result;
         }
