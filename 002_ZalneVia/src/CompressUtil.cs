@@ -18,9 +18,9 @@ namespace ZalneVia
         {
             using (var output = new System.IO.MemoryStream())
             {
-                using (var gzip = new System.IO.Compression.DeflateStream(output, CompressionMode.Compress))
+                using (var deflate = new System.IO.Compression.DeflateStream(output, CompressionMode.Compress))
                 {
-                    using (var writer = new System.IO.StreamWriter(gzip, System.Text.Encoding.UTF8))
+                    using (var writer = new System.IO.StreamWriter(deflate, System.Text.Encoding.UTF8))
                     {
                         writer.Write(str);
                     }
