@@ -28,8 +28,7 @@ namespace lorlano
         }
         public ServerInfo GetServerByName(string _name)
         {
-            var jsonServerInfo = this.servers.FirstOrDefault(s => s.name == _name);
-            return jsonServerInfo;
+            return this.servers.FirstOrDefault(s => s.name == _name);
         }
     }
 
@@ -136,8 +135,7 @@ namespace lorlano
                 string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, jsonFileName);
                 if (!File.Exists(path))
                     return new ServerDataInfo();
-                var serverData = JsonConvert.DeserializeObject<ServerDataInfo>(File.ReadAllText(path, Encoding.UTF8));
-                return serverData;
+                return JsonConvert.DeserializeObject<ServerDataInfo>(File.ReadAllText(path, Encoding.UTF8));
             }
             catch
             {
