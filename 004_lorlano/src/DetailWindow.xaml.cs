@@ -59,17 +59,15 @@ namespace lorlano
         private void searchDetailList()
         {
             dtgList.ItemsSource = null;
-            string _params = "";            
             
             string url_target = "rpt_sent3.php";       //접속하는 url
 
-            string sign = ""; 
             string ctime = DateTime.Now.ToString("yyyyMMddHHmmss");   //현재시간     
 
-            sign = webRequestProc.getUserSign(pw, ctime);   //사용자 sign코드 추출하기            
+            string sign = webRequestProc.getUserSign(pw, ctime);   //사용자 sign코드 추출하기            
 
             //_params 에 변수에 쏴줄parameter값을 입력한다.
-            _params = string.Format("&uid={0}&usign={1}&ctime={2}&date_to={3}&ty_code={4}&msg_type={5}", id, sign, ctime, sDate, typeCode, msgType);
+            string _params = string.Format("&uid={0}&usign={1}&ctime={2}&date_to={3}&ty_code={4}&msg_type={5}", id, sign, ctime, sDate, typeCode, msgType);
 
             m_resultDt = webRequestProc.GetWebPostResultDt(url_target, _params, System.Text.Encoding.UTF8, System.Text.Encoding.UTF8);
 

@@ -282,10 +282,8 @@ namespace lorlano
 
         public static void UpdateServerURL()
         {
-            ServerInfo server = null;
-
             // SMS_URL keeps its default when no server entry exists or its host is empty.
-            server = ServerData.GetServerByName("psms.ralnetia.co");
+            ServerInfo server = ServerData.GetServerByName("psms.ralnetia.co");
             if (server != null && !string.IsNullOrEmpty(server.host))
             {
                 SMS_URL = server.host;
