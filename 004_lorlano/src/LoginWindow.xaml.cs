@@ -39,7 +39,7 @@ namespace lorlano
 
         private void Window_ContentRendered(object sender, EventArgs e)
         {
-            web1.Navigate(new Uri(string.Format("http://ralnetia.co/sms/sms_notice.php")));
+            web1.Navigate(new Uri("http://ralnetia.co/sms/sms_notice.php"));
 
             // Server data must be loaded before UpdateServerURL, which reads ServerData without a
             // null check.
