@@ -142,8 +142,8 @@ namespace lorlano
             b_loginYn = true;
 
             // The main window is shown before this one closes.
-            var _mainWiindow = new MainWindow();
-            _mainWiindow.Show();
+            var mainWindow = new MainWindow();
+            mainWindow.Show();
             this.Close();
         }
 
