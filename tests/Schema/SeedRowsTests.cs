@@ -85,7 +85,7 @@ namespace Fenvonix.Tests.Schema
         public void Bankbook_OnASeededBank_IsListedAmongTheOfficesAccounts()
         {
             FenvonixEnv.Login(m_db);
-            // bankbooksavewindow: the bank combo, its load query for a new record, GetNewRow, then the fields typed
+            // BankbookSaveWindow: the bank combo, its load query for a new record, GetNewRow, then the fields typed
             DataTable banks = FenvonixEnv.ComboItems(m_db, BankTable.GetFillComboBoxData());
             Assert.Equal("004", banks.Select("bankalias = '국민'")[0]["code"]);
             DataTable table = m_db.GetDataTable("SELECT a.*, b.code, b.bankalias, c.yyyymm, c.begin_amount FROM bankbook as a"
