@@ -8,7 +8,7 @@ using ZalneVia.DB;
 namespace Fenvonix.Tests.SaleBuy
 {
     /// <summary>
-    /// Deletes of masters in use (CustomersManageUC, CustomCarManageUC, FixPresetManageUC: DeleteRow after IsValidDelete):
+    /// Deletes of masters in use (CustomersManageUC, CustomerCarManageUC, FixPresetManageUC: DeleteRow after IsValidDelete):
     /// refused while a maintenance slip names them, then, once the slip line (SaleDetTable.DeleteRow and the screen's
     /// WriteDeletedLog) and slip are gone, deleted with their own rows (insurance, opening balance) and the delete log.
     /// </summary>
