@@ -1080,46 +1080,46 @@ namespace Fenvonix
                 _where = " AND ocode = " + int.Parse(this.cmbOffice.SelectedValue.ToString()).ToString();
             }
 
-            int _test1, _test2, _test3, _test4;
+            int _allCount, _buyCount, _saleCount, _bothCount;
 
-            _test1 = 0; _test2 = 0; _test3 = 0; _test4 = 0;
+            _allCount = 0; _buyCount = 0; _saleCount = 0; _bothCount = 0;
 
             // 전체
             if (this.cmbHideData.SelectedIndex == 0)
             {
                 if (this.cmbOffice.SelectedIndex > 0)
                 {
-                    _test1 = GVar.Db.GetRowCount(this.m_dbObject.TableName, " ocode = " + int.Parse(this.cmbOffice.SelectedValue.ToString()).ToString() + " OR custshare = true");
+                    _allCount = GVar.Db.GetRowCount(this.m_dbObject.TableName, " ocode = " + int.Parse(this.cmbOffice.SelectedValue.ToString()).ToString() + " OR custshare = true");
                 }
                 else
                 {
-                    _test1 = GVar.Db.GetRowCount(this.m_dbObject.TableName, "");
+                    _allCount = GVar.Db.GetRowCount(this.m_dbObject.TableName, "");
                 }
 
-                _test2 = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 0" + _where);
-                _test3 = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 1" + _where);
-                _test4 = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 2" + _where);
+                _buyCount = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 0" + _where);
+                _saleCount = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 1" + _where);
+                _bothCount = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 2" + _where);
             }
             // 사용
             else if (this.cmbHideData.SelectedIndex == 1)
             {
-                _test1 = GVar.Db.GetRowCount(this.m_dbObject.TableName, " hidden = 0" + _where);
-                _test2 = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 0 AND hidden = 0" + _where);
-                _test3 = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 1 AND hidden = 0" + _where);
-                _test4 = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 2 AND hidden = 0" + _where);
+                _allCount = GVar.Db.GetRowCount(this.m_dbObject.TableName, " hidden = 0" + _where);
+                _buyCount = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 0 AND hidden = 0" + _where);
+                _saleCount = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 1 AND hidden = 0" + _where);
+                _bothCount = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 2 AND hidden = 0" + _where);
             }
             // 숨김
             else if (this.cmbHideData.SelectedIndex == 2)
             {
-                _test1 = GVar.Db.GetRowCount(this.m_dbObject.TableName, " hidden = 1" + _where);
-                _test2 = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 0 AND hidden = 1" + _where);
-                _test3 = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 1 AND hidden = 1" + _where);
-                _test4 = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 2 AND hidden = 1" + _where);
+                _allCount = GVar.Db.GetRowCount(this.m_dbObject.TableName, " hidden = 1" + _where);
+                _buyCount = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 0 AND hidden = 1" + _where);
+                _saleCount = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 1 AND hidden = 1" + _where);
+                _bothCount = GVar.Db.GetRowCount(this.m_dbObject.TableName, " biztype = 2 AND hidden = 1" + _where);
             }
 
-            this.txtDataCntAll.Text = _test1.ToString("#,##0");
-            this.txtBuyDataCntAll.Text = _test2.ToString("#,##0");
-            this.txtSaleDataCntAll.Text = _test3.ToString("#,##0");
+            this.txtDataCntAll.Text = _allCount.ToString("#,##0");
+            this.txtBuyDataCntAll.Text = _buyCount.ToString("#,##0");
+            this.txtSaleDataCntAll.Text = _saleCount.ToString("#,##0");
 
             // 활성
             this.txtDataCntActive.Text = this.m_dtTable.Rows.Count.ToString("#,##0");

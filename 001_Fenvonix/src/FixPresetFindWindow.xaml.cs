@@ -836,11 +836,11 @@ namespace Fenvonix
                         // and ")" and splitting on commas yields the codes 12 and 34. Codes that
                         // fail conversion come out of GMod.ConvertToInt as whatever it returns and
                         // simply find no row.
-                        var str2 = m_parms.ResultMutiCode.Replace("in (", "").Replace(")", "").Split(new char[] { ',' });
+                        var codeTexts = m_parms.ResultMutiCode.Replace("in (", "").Replace(")", "").Split(new char[] { ',' });
 
-                        foreach (var str3 in str2)
+                        foreach (var codeText in codeTexts)
                         {
-                            int _code = GMod.ConvertToInt(str3);
+                            int _code = GMod.ConvertToInt(codeText);
 
                             // Items chosen earlier may fall outside the current filter. They are
                             // fetched one by one and appended, so they can be shown as selected.
@@ -875,11 +875,11 @@ namespace Fenvonix
 
                 if (m_parms.ResultMutiCode != null && m_parms.ResultMutiCode != string.Empty)
                 {
-                    var str2 = m_parms.ResultMutiCode.Replace("in (", "").Replace(")", "").Split(new char[] { ',' });
+                    var codeTexts = m_parms.ResultMutiCode.Replace("in (", "").Replace(")", "").Split(new char[] { ',' });
 
-                    foreach (var str3 in str2)
+                    foreach (var codeText in codeTexts)
                     {
-                        int _code = GMod.ConvertToInt(str3);
+                        int _code = GMod.ConvertToInt(codeText);
                         var rowfindrow = m_helper.m_dtTable.Select("code = " + _code.ToString());
                         if (rowfindrow.Length == 0)
                         {
@@ -1836,9 +1836,9 @@ namespace Fenvonix
                             // Level-2 nodes show how many visible presets this office has in the
                             // category. For example, "엔진오일[3]" means three non-hidden presets,
                             // excluding code 1. When _dt2 is empty, no count is appended.
-                            string testst = _dt2.Compute("COUNT(code)", " fix_cate_code = " + tempRow["code"].ToString()).ToString();
+                            string presetCount = _dt2.Compute("COUNT(code)", " fix_cate_code = " + tempRow["code"].ToString()).ToString();
 
-                            tempRow["name"] = tempRow["name"].ToString() + "[" + testst + "]";
+                            tempRow["name"] = tempRow["name"].ToString() + "[" + presetCount + "]";
                         }
                     }
 
@@ -2395,26 +2395,26 @@ namespace Fenvonix
                     FindAll(childControl, textToFind);
                 }
 
-                TreeViewItem item2 = childControl as TreeViewItem;
-                if (item2 != null)
+                TreeViewItem treeItem = childControl as TreeViewItem;
+                if (treeItem != null)
                 {
-                    dynamic Name = item2.Header;
+                    dynamic header = treeItem.Header;
 
 
-                    if (Name.name == textToFind.ToString())
+                    if (header.name == textToFind.ToString())
                     {
                         // A node whose text is already in m_FixCategory is not selected again.
                         foreach (string temp in m_FixCategory)
                         {
-                            if (Name.name == temp)
+                            if (header.name == temp)
                             {
                                 bSelect = false;
                             }
                         }
                         if (bSelect == true)
                         {
-                            item2.IsSelected = true;
-                            item2.Focus();
+                            treeItem.IsSelected = true;
+                            treeItem.Focus();
                         }
 
                     }

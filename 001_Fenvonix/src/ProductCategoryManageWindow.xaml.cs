@@ -154,9 +154,9 @@ namespace Fenvonix
       // btnAdd_Click.
       _dataRoot = new TreeDataObject(0, "부품분류", -1, 0, "", Visibility.Collapsed);
       _dataList = new ObservableCollection<TreeDataObject>();
-      TreeDataObject aaa = new TreeDataObject(_currentId, "부품분류", -1, 0, "", Visibility.Collapsed);
-      _dataRoot.Children.Add(aaa);
-      _dataList.Add(aaa);
+      TreeDataObject labelNode = new TreeDataObject(_currentId, "부품분류", -1, 0, "", Visibility.Collapsed);
+      _dataRoot.Children.Add(labelNode);
+      _dataList.Add(labelNode);
       _currentId++;
 
       trvProt.ItemsSource = _dataRoot.Children;
@@ -316,16 +316,16 @@ namespace Fenvonix
 
     private void btnEdit_Click(object sender, RoutedEventArgs e)
     {
-      TreeDataObject aaa = trvProt.SelectedItem as TreeDataObject;
-      if(trvProt.SelectedItem == null || aaa.lv == -1)
+      TreeDataObject selected = trvProt.SelectedItem as TreeDataObject;
+      if(trvProt.SelectedItem == null || selected.lv == -1)
       {
         System.Windows.MessageBox.Show("수정할 부품분류를 선택하여 주십시오!");
         return;
       }
 
-      _self_code = aaa.Id;
+      _self_code = selected.Id;
 
-      string sCode = aaa.self_code.ToString();
+      string sCode = selected.self_code.ToString();
 
       if (sCode == null)
       {
@@ -354,24 +354,24 @@ namespace Fenvonix
       string sCode;
       string sParent_code;
 
-      TreeDataObject aaa = trvProt.SelectedItem as TreeDataObject;
+      TreeDataObject selected = trvProt.SelectedItem as TreeDataObject;
 
       if (trvProt.SelectedItem == null)
       {
         System.Windows.MessageBox.Show("추가할 상위레벨을 선택하여 주십시오!");
         return;
       }
-      if (aaa.lv == -1)
+      if (selected.lv == -1)
       {
         sCode = "0";
         sParent_code = string.Empty;
-        _self_code = aaa.Id;
+        _self_code = selected.Id;
       }
-      else if (aaa.lv == 0 || aaa.lv == 1)
+      else if (selected.lv == 0 || selected.lv == 1)
       {
-        sCode = (aaa.lv + 1).ToString();
-        sParent_code = aaa.self_code.ToString();
-        _self_code = aaa.Id;
+        sCode = (selected.lv + 1).ToString();
+        sParent_code = selected.self_code.ToString();
+        _self_code = selected.Id;
       }
       else
       {
@@ -384,13 +384,13 @@ namespace Fenvonix
       srcWindow.txtLv.Text = sCode;
       srcWindow.txtParent_code.Text = sParent_code;
 
-      if (aaa.lv == -1)
+      if (selected.lv == -1)
       {
         srcWindow.txtNamePath_Save.Text = "";
       }
       else
       {
-        srcWindow.txtNamePath_Save.Text = GetCate_Path(int.Parse(aaa.self_code), aaa.name.ToString());
+        srcWindow.txtNamePath_Save.Text = GetCate_Path(int.Parse(selected.self_code), selected.name.ToString());
       }
 
       srcWindow.Owner = this.Owner;
@@ -462,12 +462,12 @@ namespace Fenvonix
         {
           TreeDelCheck(contextItem);
         }
-        TreeViewItem nf = contextItem as TreeViewItem;
-        if (nf != null)
+        TreeViewItem treeItem = contextItem as TreeViewItem;
+        if (treeItem != null)
         {
-          TreeDataObject tt = nf.Header as TreeDataObject;
+          TreeDataObject category = treeItem.Header as TreeDataObject;
 
-          if (tt.checkyn)
+          if (category.checkyn)
             m_iDelCnt++;
         }
       }
@@ -515,16 +515,16 @@ namespace Fenvonix
           DelTree(contextItem);
         }
 
-        TreeViewItem nf = contextItem as TreeViewItem;
-        if (nf != null)
+        TreeViewItem treeItem = contextItem as TreeViewItem;
+        if (treeItem != null)
         {
-          TreeDataObject tt = nf.Header as TreeDataObject;
+          TreeDataObject category = treeItem.Header as TreeDataObject;
 
-          if (tt.checkyn)
+          if (category.checkyn)
           {
             m_progWin.Increase();
-            if (Delete(tt.self_code) == true)
-              m_iDelCnt = tt.Id;
+            if (Delete(category.self_code) == true)
+              m_iDelCnt = category.Id;
           }
         }
       }
@@ -541,10 +541,10 @@ namespace Fenvonix
 
     private bool DataDelete()
     {
-      TreeDataObject aaa = trvProt.SelectedItem as TreeDataObject;
+      TreeDataObject selected = trvProt.SelectedItem as TreeDataObject;
 
-      _self_code = aaa.Id;
-      string sCode = aaa.self_code.ToString();
+      _self_code = selected.Id;
+      string sCode = selected.self_code.ToString();
 
       if (sCode == null)
       {
@@ -593,15 +593,15 @@ namespace Fenvonix
           FindFocus_D(contextItem, CodeToFind);
         }
 
-        TreeViewItem nf = contextItem as TreeViewItem;
-        if (nf != null)
+        TreeViewItem treeItem = contextItem as TreeViewItem;
+        if (treeItem != null)
         {
-          TreeDataObject tt = nf.Header as TreeDataObject;
-          if (tt.Id == CodeToFind)
+          TreeDataObject category = treeItem.Header as TreeDataObject;
+          if (category.Id == CodeToFind)
           {
-            nf.IsExpanded = true;
-            nf.IsSelected = true;
-            nf.Focus();
+            treeItem.IsExpanded = true;
+            treeItem.IsSelected = true;
+            treeItem.Focus();
           }
         }
       }
@@ -684,18 +684,18 @@ namespace Fenvonix
           FindAll(contextItem, textToFind);
         }
 
-        TreeViewItem nf = contextItem as TreeViewItem;
-        if (nf != null)
+        TreeViewItem treeItem = contextItem as TreeViewItem;
+        if (treeItem != null)
         {
-          dynamic obj = nf.Header;
-          if (obj.name == textToFind)
+          dynamic header = treeItem.Header;
+          if (header.name == textToFind)
           {
 
             // m_ProductCategory was filled before this loop only for earlier rows, so a name found
             // there suppresses selection here.
-            foreach (string aa in m_ProductCategory)
+            foreach (string categoryName in m_ProductCategory)
             {
-              if (obj.name == aa)
+              if (header.name == categoryName)
               {
                 bCheckYN = false;
               }
@@ -704,8 +704,8 @@ namespace Fenvonix
             if (bCheckYN)
             {
               ExpandSubContainers(trvProt);
-              nf.IsSelected = true;
-              nf.Focus();
+              treeItem.IsSelected = true;
+              treeItem.Focus();
             }
 
           }
@@ -715,14 +715,14 @@ namespace Fenvonix
 
     private void trvProt_KeyDown(object sender, KeyEventArgs e)
     {
-      TreeDataObject aaa = trvProt.SelectedItem as TreeDataObject;
+      TreeDataObject selected = trvProt.SelectedItem as TreeDataObject;
 
       if (e.Key == Key.Return)
       {
         // Return is always consumed in the tree; the edit dialog opens only for a node that has a
         // category code.
         e.Handled = true;
-        if (aaa != null && aaa.self_code != string.Empty)
+        if (selected != null && selected.self_code != string.Empty)
         {
           e.Handled = true;
           ControlsUtil.PerformClick(btnEdit);
@@ -738,15 +738,15 @@ namespace Fenvonix
         return;
       }
 
-      TreeDataObject aaa = trvProt.SelectedItem as TreeDataObject;
+      TreeDataObject selected = trvProt.SelectedItem as TreeDataObject;
 
-      if (aaa.lv == -1)
+      if (selected.lv == -1)
       {
         System.Windows.MessageBox.Show("최상위 레벨은 이동할 수 없습니다!");
         return;
       }
 
-      if (aaa.lv == 0)
+      if (selected.lv == 0)
       {
         System.Windows.MessageBox.Show("대분류는 이동할 수 없습니다!");
         return;
@@ -755,8 +755,8 @@ namespace Fenvonix
       ProductCategoryMoveWindow srcWindow = new ProductCategoryMoveWindow
       {
         Owner = this.Owner,
-        Lv_before = aaa.lv,
-        Code_before = int.Parse(aaa.self_code)
+        Lv_before = selected.lv,
+        Code_before = int.Parse(selected.self_code)
       };
       if (srcWindow.ShowDialog() != true)
         return;
@@ -887,9 +887,9 @@ namespace Fenvonix
         return;
       }
 
-      TreeDataObject aaa = trvProt.SelectedItem as TreeDataObject;
+      TreeDataObject selected = trvProt.SelectedItem as TreeDataObject;
 
-      if (aaa.lv == -1)
+      if (selected.lv == -1)
       {
         System.Windows.MessageBox.Show("수정할 부품분류를 선택하여 주십시오!");
         return;
@@ -898,13 +898,13 @@ namespace Fenvonix
       // parent_code on a node is its parent's position in _dataList, so this looks up the parent
       // node itself, and the index of the selected node among its siblings picks the neighbour to
       // swap with.
-      TreeDataObject bbb = _dataList[aaa.parent_code];
-      int iii = bbb.Children.IndexOf(aaa);
+      TreeDataObject parent = _dataList[selected.parent_code];
+      int index = parent.Children.IndexOf(selected);
 
-      if (iii > 0)
+      if (index > 0)
       {
-        TreeDataObject ccc = bbb.Children[iii - 1];
-        SwapItems(aaa, ccc);
+        TreeDataObject neighbour = parent.Children[index - 1];
+        SwapItems(selected, neighbour);
       }
     }
 
@@ -916,23 +916,23 @@ namespace Fenvonix
         return;
       }
 
-      TreeDataObject aaa = trvProt.SelectedItem as TreeDataObject;
+      TreeDataObject selected = trvProt.SelectedItem as TreeDataObject;
 
-      if (aaa.lv == -1)
+      if (selected.lv == -1)
       {
         System.Windows.MessageBox.Show("수정할 부품분류를 선택하여 주십시오!");
         return;
       }
 
-      TreeDataObject bbb = _dataList[aaa.parent_code];
-      int iii = bbb.Children.IndexOf(aaa);
+      TreeDataObject parent = _dataList[selected.parent_code];
+      int index = parent.Children.IndexOf(selected);
 
       // A swap needs a neighbour, so nothing happens on the last child here or on the first child
       // in btnSorUp_Click.
-      if (iii < bbb.Children.Count-1)
+      if (index < parent.Children.Count-1)
       {
-        TreeDataObject ccc = bbb.Children[iii + 1];
-        SwapItems(aaa, ccc);
+        TreeDataObject neighbour = parent.Children[index + 1];
+        SwapItems(selected, neighbour);
       }
 
     }

@@ -2570,16 +2570,16 @@ namespace Fenvonix
                     FindFocus_D(currentContainer, CodeToFind);
                 }
 
-                TreeViewItem xxxx = currentContainer as TreeViewItem;
+                TreeViewItem treeItem = currentContainer as TreeViewItem;
 
-                if (xxxx != null)
+                if (treeItem != null)
                 {
                     //트리뷰 텍스트가 찾으려는 코드와 일치 하면..
-                    if ((xxxx.Header as TreeDataObject).self_code == CodeToFind)
+                    if ((treeItem.Header as TreeDataObject).self_code == CodeToFind)
                     {
-                        xxxx.IsExpanded = true;
-                        xxxx.IsSelected = true;
-                        xxxx.Focus();
+                        treeItem.IsExpanded = true;
+                        treeItem.IsSelected = true;
+                        treeItem.Focus();
                     }
                 }
             }
@@ -2638,10 +2638,10 @@ namespace Fenvonix
             }
 
 
-            TreeDataObject s0 = trvProt.SelectedItem as TreeDataObject;
+            TreeDataObject selectedNode = trvProt.SelectedItem as TreeDataObject;
 
-            string sCodeToFind = s0.self_code.ToString();
-            int iLv = s0.lv;
+            string sCodeToFind = selectedNode.self_code.ToString();
+            int iLv = selectedNode.lv;
             // This keeps cmbProduct_SelectionChanged from querying again when the combo value is
             // set below.
             m_NoSelTreeYn = true;
@@ -3077,7 +3077,7 @@ namespace Fenvonix
 
         private void FindAll(ItemsControl items, string textToFind)
         {
-            bool flag = true;
+            bool canSelect = true;
 
             foreach (object item in items.Items)
             {
@@ -3089,11 +3089,11 @@ namespace Fenvonix
                 }
 
 
-                TreeViewItem xxxx = currentContainer as TreeViewItem;
+                TreeViewItem treeItem = currentContainer as TreeViewItem;
 
-                if (xxxx != null)
+                if (treeItem != null)
                 {
-                    dynamic header = xxxx.Header;
+                    dynamic header = treeItem.Header;
 
                     //트리뷰 텍스트가 찾으려는 이름과 일치 하면..
                     if (header.name == textToFind.ToString())
@@ -3102,14 +3102,14 @@ namespace Fenvonix
                         {
                             if(header.name == strSearch_ProductCategory)
                             {
-                                flag = false;
+                                canSelect = false;
                             }
                         }
 
-                        if (flag)
+                        if (canSelect)
                         {
-                            xxxx.IsSelected = true;
-                            xxxx.Focus();
+                            treeItem.IsSelected = true;
+                            treeItem.Focus();
                         }
                     }
                 }

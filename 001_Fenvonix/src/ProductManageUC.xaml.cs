@@ -496,9 +496,9 @@ namespace Fenvonix
 						// Appends the product count for a level-2 category, such as "Filters[12]".
 						// btnCategory_Click cuts the name back at "[", and FindItem builds the
 						// same "[n]" form to match node names.
-						string abcdef = dtTable_tree.Compute("COUNT(code)", " prod_cate_code = " + dr["code"].ToString()).ToString();
+						string productCount = dtTable_tree.Compute("COUNT(code)", " prod_cate_code = " + dr["code"].ToString()).ToString();
 
-						dr["name"] = dr["name"].ToString() + "[" + abcdef + "]";
+						dr["name"] = dr["name"].ToString() + "[" + productCount + "]";
 					}
 
 

@@ -961,8 +961,8 @@ namespace Fenvonix
         private void LoadRecentBookno()
         {
             int i;
-            string value = string.Empty;
-            string value2 = string.Empty;
+            string savedList = string.Empty;
+            string sql = string.Empty;
             this.cmbBBookNo.Items.Clear();
             
             // Slots are read from 1 until the first empty one. At most 11 saved entries are loaded
@@ -982,7 +982,7 @@ namespace Fenvonix
                 // Builds a quoted SQL list of the saved entries so the bank query can leave them
                 // out. Backslashes and single quotes are doubled inside the literal. Each item
                 // ends with " ,", so the last comma is removed before use.
-                value = value + "'" + sValue.Replace("\\", "\\\\").Replace("'", "''") + "' ,";
+                savedList = savedList + "'" + sValue.Replace("\\", "\\\\").Replace("'", "''") + "' ,";
                 if (i >= 10)
                 {
                     break;
@@ -993,26 +993,26 @@ namespace Fenvonix
             // are marked bankbookYn = true so that btnDelBankBook_Click refuses to delete them.
             if (GVar.ConfigPC.GetValue("은행계좌번호불러오기", false.ToString()) == true.ToString())
             {
-                if (value.Length > 0)
+                if (savedList.Length > 0)
                 {
                     // Removes only the trailing comma; the space before it stays and is harmless
                     // in SQL.
-                    value = value.Substring(0, value.Length - 1);
+                    savedList = savedList.Substring(0, savedList.Length - 1);
                 }
-                value2 = " SELECT concat(b.bankalias,' ',a.name, ' ', a.acntnumber) AS name FROM bankbook as a  ";
-                value2 += " INNER JOIN bank as b on a.bankcode = b.code  ";
-                value2 = value2 + " WHERE a.ocode = " + GVar.LoginUser.OfficeCode.ToString();
-                value2 += " AND a.hidden = 0";
+                sql = " SELECT concat(b.bankalias,' ',a.name, ' ', a.acntnumber) AS name FROM bankbook as a  ";
+                sql += " INNER JOIN bank as b on a.bankcode = b.code  ";
+                sql = sql + " WHERE a.ocode = " + GVar.LoginUser.OfficeCode.ToString();
+                sql += " AND a.hidden = 0";
                 
-                if (value.Length > 0)
+                if (savedList.Length > 0)
                 {
                     // Matches on the same concat expression that is selected, so a saved entry
                     // equal to a bank account text is not listed twice.
-                    value2 = value2 + " AND concat(b.bankalias,' ',a.name, ' ', a.acntnumber) NOT IN ( " + value + ")";
+                    sql = sql + " AND concat(b.bankalias,' ',a.name, ' ', a.acntnumber) NOT IN ( " + savedList + ")";
                 }
                 
-                value2 += " ORDER BY a.nidx ";
-                DataTable dataTable = GVar.Db.GetDataTable(value2, true, false);
+                sql += " ORDER BY a.nidx ";
+                DataTable dataTable = GVar.Db.GetDataTable(sql, true, false);
                 if (dataTable != null && dataTable.Rows.Count > 0)
                 {
                     for (int j = 0; j < dataTable.Rows.Count; j++)

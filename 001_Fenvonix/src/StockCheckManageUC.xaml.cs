@@ -1311,7 +1311,7 @@ namespace Fenvonix
 
                     // 현재 선택 셀
                     IList<DevExpress.Xpf.Grid.GridCell> sCell = this.dataview.GetSelectedCells();
-                    int xx = 0;
+                    int rowOffset = 0;
 
                     while (!reader.EndOfStream)
                     {
@@ -1325,9 +1325,9 @@ namespace Fenvonix
                         // 시작 셀이 act_qty가 아니면 무시함.
                         if (cell.Column.FieldName != "act_qty") break;
 
-                        dataGrid1.SetCellValue(cell.RowHandle + xx, cell.Column, values[0]);
+                        dataGrid1.SetCellValue(cell.RowHandle + rowOffset, cell.Column, values[0]);
 
-                        xx += 1;
+                        rowOffset += 1;
                     }
                     reader.Close();
                     e.Handled = true;
