@@ -82,7 +82,7 @@ namespace Fenvonix
                 this.txtMemo.Text = dr["memo"].ToString();
                 this.txtRemarks.Text = dr["remarks"].ToString();
 
-                if (GMod.ConvertToInt(dr["biztype"]) == 1)
+                if (GMod.ConvertToInt(dr["biztype"]) == (int)BizMode.SALE)
                 {
                     this.tbCustomer.Text = "고객:";
                 }

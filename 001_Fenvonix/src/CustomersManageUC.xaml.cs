@@ -1525,12 +1525,12 @@ namespace Fenvonix
                                 m_dbObject.bAmtUpdate_Pt = false;
                             }
 
-                            if (int.Parse(_rowNow["biztype"].ToString()) == 2)
+                            if (int.Parse(_rowNow["biztype"].ToString()) == (int)BizMode.BOTH)
                             {
                                 TableBase.ChangedAssign(_rowNow, "cur_recvbl", decimal.Parse(_rowNow["begin_recvbl"].ToString()));
                                 TableBase.ChangedAssign(_rowNow, "cur_arrear", decimal.Parse(_rowNow["begin_arrear"].ToString()));
                             }
-                            else if (int.Parse(_rowNow["biztype"].ToString()) == 0)
+                            else if (int.Parse(_rowNow["biztype"].ToString()) == (int)BizMode.BUY)
                             {
                                 TableBase.ChangedAssign(_rowNow, "cur_arrear", decimal.Parse(_rowNow["begin_arrear"].ToString()));
                             }
@@ -1575,12 +1575,12 @@ namespace Fenvonix
                             _rowNow["comp_alias"] = ElvevanFunc.GetCompNameAlias(_rowNow["comp_name"].ToString());
                         }
 
-                        if (int.Parse(_rowNow["biztype"].ToString()) == 2)
+                        if (int.Parse(_rowNow["biztype"].ToString()) == (int)BizMode.BOTH)
                         {
                             TableBase.ChangedAssign(_rowNow, "cur_recvbl", decimal.Parse(_rowNow["begin_recvbl"].ToString()));
                             TableBase.ChangedAssign(_rowNow, "cur_arrear", decimal.Parse(_rowNow["begin_arrear"].ToString()));
                         }
-                        else if (int.Parse(_rowNow["biztype"].ToString()) == 0)
+                        else if (int.Parse(_rowNow["biztype"].ToString()) == (int)BizMode.BUY)
                         {
                             TableBase.ChangedAssign(_rowNow, "cur_arrear", decimal.Parse(_rowNow["begin_arrear"].ToString()));
                         }
