@@ -450,13 +450,13 @@ namespace Fenvonix
                 {
                     if (!this.fbCashbookAcnt.Code.Equals(string.Empty) && this.fbCashbookAcnt.Code != null)
                     {
-                        sbQry.AppendFormat(" AND a.acntcode = {0}", (object)fbCashbookAcnt.Code);
+                        sbQry.AppendFormat(" AND a.acntcode = {0}", fbCashbookAcnt.Code);
                         BBank = true;
                     }
                 }
                 else
                 {
-                    sbQry.AppendFormat(" AND a.acntcode  {0}", (object)fbCashbookAcnt.ResultMutiCode);
+                    sbQry.AppendFormat(" AND a.acntcode  {0}", fbCashbookAcnt.ResultMutiCode);
                     BBank = true;
                 }
 
@@ -1300,7 +1300,7 @@ namespace Fenvonix
                 dtRow[e.Column.FieldName] = newVal;
             }
             // 원래 변경전 값과 비교하여 변경된 값이 없으면 아래의 코드 진행 안 함
-            if (e.OldValue == newVal || ((object)e.OldValue).Equals(newVal))
+            if (e.OldValue == newVal || e.OldValue.Equals(newVal))
                 return;
 
             // 읽기전용이거나 마감일 이전 자료라면 원래값으로 되돌림

@@ -329,8 +329,8 @@ namespace Fenvonix
             // VAT-inclusive when amounts are recalculated. For example, qty 2 × price 5500 = 11000
             // against a sup_amt of 10000 gives true; 2 × 5000 = 10000 gives false.
             m_bVatType = true;
-            if (double.Parse(_dr1["qty"].ToString().ToString()) * double.Parse(_dr1["price"].ToString().ToString())
-                 != double.Parse(_dr1["sup_amt"].ToString().ToString()))
+            if (double.Parse(_dr1["qty"].ToString()) * double.Parse(_dr1["price"].ToString())
+                 != double.Parse(_dr1["sup_amt"].ToString()))
             {
                 m_bVatType = true;
             }

@@ -2401,7 +2401,7 @@ namespace Fenvonix
                     dynamic header = treeItem.Header;
 
 
-                    if (header.name == textToFind.ToString())
+                    if (header.name == textToFind)
                     {
                         // A node whose text is already in m_FixCategory is not selected again.
                         foreach (string temp in m_FixCategory)

@@ -3096,7 +3096,7 @@ namespace Fenvonix
                     dynamic header = treeItem.Header;
 
                     //트리뷰 텍스트가 찾으려는 이름과 일치 하면..
-                    if (header.name == textToFind.ToString())
+                    if (header.name == textToFind)
                     {
                         foreach (string strSearch_ProductCategory in m_ProductCategory)
                         {
