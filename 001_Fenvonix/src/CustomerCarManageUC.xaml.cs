@@ -443,8 +443,7 @@ namespace Fenvonix {
 			if (_rowHandle < 0) return null;
 
 			DataRowView drV = dataGrid1.GetRow(_rowHandle) as DataRowView;
-			string key = drV.Row[m_dbObject.KeyField].ToString();
-			return key;
+			return drV.Row[m_dbObject.KeyField].ToString();
 		}
 
 		private void RefreshDataCount() {

@@ -1805,7 +1805,7 @@ namespace Fenvonix
 				w.txtNameSearch.Text = ProductName;
 			}
 
-			var aa = w.ShowDialog();
+			w.ShowDialog();
 
 			Search_type = false;
 
@@ -2367,8 +2367,7 @@ namespace Fenvonix
 		{
 			ProductMakerManageWindow w = new ProductMakerManageWindow(ProductMakerOrUnit.MAKER_MANGE, true);
 			w.Owner = this.Owner;
-			var aa = w.ShowDialog();
-			if (aa == true)
+			if (w.ShowDialog() == true)
 			{
 				m_SearchMakerYn = false;
 				// m_SearchMakerYn stays false while the combo is refilled and reselected, so

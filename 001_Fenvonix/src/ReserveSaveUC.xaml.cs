@@ -908,8 +908,7 @@ namespace Fenvonix
             // that list do not load.
             sbSql.AppendFormat(" INNER JOIN " + GMod.GetTransTable("code_dictionary") + " as h on c.tax_type = h.code and h.cate_code = 5" + GMod.GetTransWhr("h"));
             sbSql.AppendFormat(" INNER JOIN {0} AS m ON a.midx = m.midx ", MST_TABLE_NAME);
-            string strSql = sbSql.ToString();
-            return strSql;
+            return sbSql.ToString();
         }
         /// <summary>
         /// 정비내역 중 하나의 행만 갱신 (커밋시)

@@ -1178,8 +1178,7 @@ namespace Fenvonix
         /// </summary>
         private string Image_Save_Check(Image _img)
         {
-            string img_Url = _img.Source == null ? String.Empty : _img.Source.ToString();
-            return img_Url;
+            return _img.Source == null ? String.Empty : _img.Source.ToString();
         }
 
         // 이미지 불러오기
