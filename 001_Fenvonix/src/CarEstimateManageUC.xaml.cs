@@ -1870,7 +1870,7 @@ namespace Fenvonix
                 // 커밋이 어려우니깐 삭제했더라도 다시 행 추가
                 AddNewRow(listIndex);
 
-                tableView1.MoveNextRow(); // #25917 빈행이 1줄많이 생성됨
+                tableView1.MoveNextRow(); // 빈행이 1줄많이 생성됨
             }
             else
             {
