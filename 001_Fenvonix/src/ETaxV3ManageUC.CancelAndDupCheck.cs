@@ -161,8 +161,7 @@ namespace Fenvonix
                 if (bool.Parse(GMod.GetUserConfig("SaleTaxManageUC", 1).GetValue("chkTaxCancelMail", false.ToString()))) 
                 {
                     
-                    string sTitle = string.Empty;
-                    sTitle = "차포스Pro";
+                    string sTitle = "차포스Pro";
                     if (MsgBox.ShowYesNo("거래처 e메일로 국세청 전송취소 안내 메일을 전송 하시겠습니까?", sTitle, true) == MessageBoxResult.Yes)
                         SendMail(false, true);
                 }
@@ -195,7 +194,6 @@ namespace Fenvonix
                 // their local records updated.
                 DataTable _dtError = new DataTable();
                 string _strSql = "";
-                _strSql = "";
                 _strSql += "select srvc_busn_mgmt_no";
                 _strSql += " from tn_eaaa as a";
                 _strSql += " where snd_status_cd = 'D'";

@@ -385,8 +385,7 @@ namespace Fenvonix
 
             // The row count decides the layout. With 4 or fewer rows each prints on its own line,
             // and with more the rest are folded into line 4.
-            int iCnt = 0;
-            iCnt = m_dtTable.Rows.Count;
+            int iCnt = m_dtTable.Rows.Count;
             double dAmount = 0;
             double dPrice = 0;
             double dSup_amt = 0;
