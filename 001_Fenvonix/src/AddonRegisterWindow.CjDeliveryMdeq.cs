@@ -45,11 +45,11 @@ namespace Fenvonix
 
             GVar.Db.ExecuteNonQuerySilent(sql);
 
-            var tmp = "";
+            var columnCheckSql = "";
             // This looks up the column first so the ALTER is sent only when the column is missing.
             // An empty result means the column does not exist yet.
-            tmp = "SHOW COLUMNS FROM sale_ord_d LIKE 'invoiceno_det_moto'";
-            if (GVar.Db.GetDataTable(tmp, true, false).Rows.Count == 0)
+            columnCheckSql = "SHOW COLUMNS FROM sale_ord_d LIKE 'invoiceno_det_moto'";
+            if (GVar.Db.GetDataTable(columnCheckSql, true, false).Rows.Count == 0)
             {
                 sql = "ALTER TABLE `sale_ord_d`";
                 sql += " ADD COLUMN `invoiceno_det_moto` VARCHAR(100) NOT NULL DEFAULT '' COMMENT '송장번호'";
@@ -57,8 +57,8 @@ namespace Fenvonix
             }
             // This is the same guard for purchase order details. Each table is checked on its own,
             // so one table can already have the column while the other still gets it.
-            tmp = "SHOW COLUMNS FROM buy_ord_d LIKE 'invoiceno_det_moto'";
-            if (GVar.Db.GetDataTable(tmp, true, false).Rows.Count == 0)
+            columnCheckSql = "SHOW COLUMNS FROM buy_ord_d LIKE 'invoiceno_det_moto'";
+            if (GVar.Db.GetDataTable(columnCheckSql, true, false).Rows.Count == 0)
             {
                 sql = "ALTER TABLE `buy_ord_d`";
                 sql += " ADD COLUMN `invoiceno_det_moto` VARCHAR(100) NOT NULL DEFAULT '' COMMENT '송장번호'";
