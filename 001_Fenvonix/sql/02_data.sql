@@ -22,7 +22,7 @@ INSERT INTO employees (code, name, login_id, login_passwd, ocode, scode, deptcod
   VALUES (1, '관리자', 'ADMIN', 'e3b0c44298fc1c149afbf4c8996fb92427ae41e4649b934ca495991b7852b855', 1, 1, 0, 1, NOW());
 -- Code 0 rows, '(미지정)' as the add-ons name theirs: the employee of a customer saved with no 담당 (charge_code
 -- "0", CustomersSaveWindow; lists take code > 0), the department every office lists (DepartTable "OR s.code = 0"),
--- the maker on top of the maker list (DbTables.Maker), the first (default) customer categories and part groups 1/2
+-- the maker on top of the maker list (ProductMakerTable), the first (default) customer categories and part groups 1/2
 -- (product_category2/3: ProductSaveWindow's combos, the part list joins them; ProductCategoryGroupTable keeps 0). The lists
 -- join them, and user rows get codes from 1 (TableBase.GetNewCode).
 SET SESSION sql_mode = CONCAT(@@sql_mode, ',NO_AUTO_VALUE_ON_ZERO');
