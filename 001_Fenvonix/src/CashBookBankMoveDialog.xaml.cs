@@ -382,7 +382,7 @@ namespace Fenvonix
 			dtRow["sdate"] = dtpDate.DateTime;
 			// The cash type is stored as the code looked up by the combo text in category 6, not
 			// as the combo index.
-			dtRow["ctype"] = CodeDciotionaryTable.GetNameOrCode(GVar.Db, 6, cmbCashTypes[idx].Text, true, true);
+			dtRow["ctype"] = CodeDictionaryTable.GetNameOrCode(GVar.Db, 6, cmbCashTypes[idx].Text, true, true);
 
 			if (cmbSubcodes[idx].SelectedValue != null)
 			{

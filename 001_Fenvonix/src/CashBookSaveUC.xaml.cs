@@ -1639,7 +1639,7 @@ namespace Fenvonix
             }
             else
             {
-                strSubName = CodeDciotionaryTable.GetNameOrCode(GVar.Db, 6, typeCode.ToString(), false);
+                strSubName = CodeDictionaryTable.GetNameOrCode(GVar.Db, 6, typeCode.ToString(), false);
             }
 
             return strSubName;

@@ -1051,7 +1051,7 @@ namespace Fenvonix
                 txtSaleDcrate.Text = row["sale_dcrate"].ToString();
                 fbBankbook.SetTextCode(row["bankbook_code_sale"].ToString(), row["bankbook_name_sale"].ToString());
 
-                if (DbObject.CodeDciotionaryTable.GetNameOrCode(GVar.Db
+                if (DbObject.CodeDictionaryTable.GetNameOrCode(GVar.Db
                     , 6, row["dealtype"].ToString()) == "")
                 {
                     cmbDealType.SelectedIndex = 0;

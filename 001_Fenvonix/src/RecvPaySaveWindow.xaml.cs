@@ -330,7 +330,7 @@ namespace Fenvonix
                         {
                             cmbDealType.SelectedValue = m_cfgForm.GetValue("cmbDealType", "0");
                         }
-                        else if (CodeDciotionaryTable.GetNameOrCode(GVar.Db, 6, m_cfgForm.GetValue("마지막결제방법", ""), false, true) == "")
+                        else if (CodeDictionaryTable.GetNameOrCode(GVar.Db, 6, m_cfgForm.GetValue("마지막결제방법", ""), false, true) == "")
                         {
                             cmbDealType.SelectedValue = m_cfgForm.GetValue("cmbDealType", "0");
                         }
@@ -2046,7 +2046,7 @@ namespace Fenvonix
                 {
                     if (m_cfgForm.GetValue("chkDealTypeFix", false.ToString()) == false.ToString())
                     {
-                        if (CodeDciotionaryTable.GetNameOrCode(GVar.Db, 6, drMast["dealtype"].ToString(), false, true) == "")
+                        if (CodeDictionaryTable.GetNameOrCode(GVar.Db, 6, drMast["dealtype"].ToString(), false, true) == "")
                         {
                             cmbDealType.SelectedValue = m_cfgForm.GetValue("cmbDealType", "0");
                         }

@@ -8,9 +8,9 @@ using ZalneVia;
 namespace Fenvonix.DbObject
 {
     /// <summary>
-    /// CodeDciotionaryTable : 코드맵
+    /// CodeDictionaryTable : 코드맵
     /// </summary>
-    class CodeDciotionaryTable : TableBase
+    class CodeDictionaryTable : TableBase
     {
         public const int CODE_MIN = 1;
         public const int CODE_MAX = 9999;
@@ -18,7 +18,7 @@ namespace Fenvonix.DbObject
         public const string CATE_CODE_FIELD = "cate_code";
         public const string CODE_FIELD = "code";           
 
-        public CodeDciotionaryTable(Database _db) : base(_db, TABLE_NAME, CATE_CODE_FIELD, true, CODE_FIELD, true)
+        public CodeDictionaryTable(Database _db) : base(_db, TABLE_NAME, CATE_CODE_FIELD, true, CODE_FIELD, true)
         {
         }
 
