@@ -18,9 +18,9 @@ namespace Fenvonix.DbObject
         private static void UpdateQty_Base(Database _db, int _pcode, double _addQty, int _scode, int _ocode, bool _isStockAlertOff = false, bool _bAfterYn = false, int _parentPcode = -1)
         {
             DataTable table;
-            bool flag = false;
-            bool flag2 = true;
-            string table_name = string.Empty;
+            bool isSaved = false;
+            bool rowExists = true;
+            string sql = string.Empty;
             StringBuilder query = new StringBuilder();
             if (_addQty == 0.0)
             {
@@ -72,57 +72,57 @@ namespace Fenvonix.DbObject
                 {
                     if (_db.GetRowCount("stock_current", string.Format("pcode = {0} AND ocode = {1} AND scode = {2}", _pcode, _ocode, _scode)) == 0)
                     {
-                        flag2 = false;
+                        rowExists = false;
                     }
                     else
                     {
-                        flag2 = true;
+                        rowExists = true;
                     }
                 }
                 else if ((table.Rows.Count > 0) && (table.Rows[0]["cur_qty"] != DBNull.Value))
                 {
-                    flag2 = true;
+                    rowExists = true;
                 }
                 else
                 {
-                    flag2 = false;
+                    rowExists = false;
                 }
-                if (flag2)
+                if (rowExists)
                 {
                     query.Clear();
-                    table_name = string.Format("UPDATE {0} SET ", "stock_current");
+                    sql = string.Format("UPDATE {0} SET ", "stock_current");
                     _db.UpdateAppendN(query, "qty", "ROUND((qty + " + _addQty.ToString() + "), 5)");
                     query.AppendFormat(" WHERE pcode = {0} AND ocode = {1} AND scode = {2}", _pcode, _ocode, _scode);
-                    table_name = table_name + query.ToString();
-                    if (_db.ExecuteNonQuery(table_name) > 0)
+                    sql = sql + query.ToString();
+                    if (_db.ExecuteNonQuery(sql) > 0)
                     {
-                        flag = true;
+                        isSaved = true;
                     }
                     else
                     {
-                        flag = false;
+                        isSaved = false;
                     }
                 }
                 else
                 {
                     query.Clear();
-                    table_name = string.Format("INSERT INTO {0}(pcode, ocode, scode, qty) VALUES (", "stock_current");
+                    sql = string.Format("INSERT INTO {0}(pcode, ocode, scode, qty) VALUES (", "stock_current");
                     _db.InsertAppendN(query, _pcode);
                     _db.InsertAppendN(query, _ocode);
                     _db.InsertAppendN(query, _scode);
                     _db.InsertAppendN(query, _addQty);
                     query.Append(")");
-                    table_name = table_name + query.ToString();
-                    if (_db.ExecuteNonQuery(table_name) > 0)
+                    sql = sql + query.ToString();
+                    if (_db.ExecuteNonQuery(sql) > 0)
                     {
-                        flag = true;
+                        isSaved = true;
                     }
                     else
                     {
-                        flag = false;
+                        isSaved = false;
                     }
                 }
-                if (flag)
+                if (isSaved)
                 {
                     double _curQty;
                     if (table.Rows.Count > 0)
@@ -153,10 +153,10 @@ namespace Fenvonix.DbObject
             if (tbl.Rows.Count != 0)
             {
                 DataRow row = tbl.Rows[0];
-                string str = row["name"].ToString();
-                string n1 = row["code1"].ToString();
-                string str3 = row["code2"].ToString();
-                bool flag = (bool)row["stock_mng_yn"];
+                string prodName = row["name"].ToString();
+                string prodCode1 = row["code1"].ToString();
+                string prodCode2 = row["code2"].ToString();
+                bool isStockManaged = (bool)row["stock_mng_yn"];
                 double fMinQty = 0.0;
                 double fMaxQty = 0.0;
                 double _stockSubQty = 0.0;
@@ -164,13 +164,13 @@ namespace Fenvonix.DbObject
                 double _stockLackQty = 0.0;
                 string msg = string.Empty;
                 int type = 0;
-                if (flag)
+                if (isStockManaged)
                 {
                     if (cur_qty < 0.0)
                     {
                         if ((GVar.ConfigDB.OptStockAlert == 2) || (GVar.ConfigDB.OptStockAlert == 3))
                         {
-                            msg = string.Format("[{0}]부품의 재고가 없습니다.\n\n부품코드: {1}\n관리코드: {2}\n현재고량: {3}\n\n※ 설정 확인은 [환경설정]-[일반]-[재고]에 있습니다.", new object[] { str, n1, str3, cur_qty });
+                            msg = string.Format("[{0}]부품의 재고가 없습니다.\n\n부품코드: {1}\n관리코드: {2}\n현재고량: {3}\n\n※ 설정 확인은 [환경설정]-[일반]-[재고]에 있습니다.", new object[] { prodName, prodCode1, prodCode2, cur_qty });
                             type = 2;
                         }
                         else if (GVar.ConfigDB.OptStockAlert == 1)
@@ -213,7 +213,7 @@ namespace Fenvonix.DbObject
                         _stockAddQty = cur_qty - fMaxQty;
                         if (_stockLackQty != 0.0)
                         {
-                            msg = string.Format("[{0}] 부품의 재고가 적정수량 범위를 벗어 납니다.\n\n현재고량: {1}\n적정 보유량: {2} ~ {3}\n차이 재고량: {4} ~ {5}\n※ 이 메세지를 숨기고 싶을 경우 아래의\n[<적정보유량>벗어날 경우 알림]을 해제 하세요.\n\n설정 확인은 [환경설정]-[일반]-[재고]에 있습니다.", new object[] { str, cur_qty, fMinQty, fMaxQty, _stockSubQty, _stockAddQty });
+                            msg = string.Format("[{0}] 부품의 재고가 적정수량 범위를 벗어 납니다.\n\n현재고량: {1}\n적정 보유량: {2} ~ {3}\n차이 재고량: {4} ~ {5}\n※ 이 메세지를 숨기고 싶을 경우 아래의\n[<적정보유량>벗어날 경우 알림]을 해제 하세요.\n\n설정 확인은 [환경설정]-[일반]-[재고]에 있습니다.", new object[] { prodName, cur_qty, fMinQty, fMaxQty, _stockSubQty, _stockAddQty });
                         }
                     }
                     if (msg != string.Empty)
@@ -252,23 +252,23 @@ namespace Fenvonix.DbObject
             double qty;
             string key = string.Format("StockCurrentTable.GetQtyInCache.{0}.{1}.{2}", _pcode, _ocode, _scode);
             ObjectCache cache = MemoryCache.Default;
-            object obj2 = cache[key];
-            if (obj2 == null)
+            object cachedQty = cache[key];
+            if (cachedQty == null)
             {
                 qty = GetQty(_db, _pcode, _ocode, _scode);
                 cache.Add(key, qty, new CacheItemPolicy { AbsoluteExpiration = DateTimeOffset.UtcNow.AddSeconds(3.0) }, null);
             }
             else
             {
-                qty = (double)obj2;
+                qty = (double)cachedQty;
             }
             return qty;
         }
 
         public static double NewGetCost(int _pcode, int _scode, int _ocode, double _fTotQnt, double _fBuyPrice, ref string _sPriceDesc, string sDate, DataRow[] rows, bool chkNoBuyVat)
         {
-            double num = 0.0;
-            num = _fTotQnt;
+            double remainQty = 0.0;
+            remainQty = _fTotQnt;
             double fQty = 0.0;
             double fDealprice = 0.0;
             double resultQty = 0.0;
@@ -280,9 +280,9 @@ namespace Fenvonix.DbObject
                 foreach (DataRow row in rows)
                 {
                     row["pcode"].Equals(_pcode);
-                    if (num <= double.Parse(row["qty"].ToString()))
+                    if (remainQty <= double.Parse(row["qty"].ToString()))
                     {
-                        fQty = num;
+                        fQty = remainQty;
                     }
                     else
                     {
@@ -298,7 +298,7 @@ namespace Fenvonix.DbObject
                         fDealprice = double.Parse(row["price"].ToString());
                         resultQty += fQty * fDealprice;
                     }
-                    num -= fQty;
+                    remainQty -= fQty;
                     switch (int.Parse(row[0].ToString()))
                     {
                         case 0:
@@ -345,7 +345,7 @@ namespace Fenvonix.DbObject
                     {
                         _sPriceDesc = _sPriceDesc + DateTime.Parse(row["dealdate"].ToString()).ToString("yyyy-MM-dd") + " " + sRck + " " + string.Format("{0:#,##0.#####}", double.Parse(row["price"].ToString())) + " * " + fQty.ToString() + " ";
                     }
-                    if (num <= 0.0)
+                    if (remainQty <= 0.0)
                     {
                         break;
                     }
@@ -366,9 +366,9 @@ namespace Fenvonix.DbObject
             {
                 foreach (DataRow row2 in table.Rows)
                 {
-                    if (num <= double.Parse(row2["qty"].ToString()))
+                    if (remainQty <= double.Parse(row2["qty"].ToString()))
                     {
-                        fQty = num;
+                        fQty = remainQty;
                     }
                     else
                     {
@@ -376,9 +376,9 @@ namespace Fenvonix.DbObject
                     }
                     fDealprice = double.Parse(row2["price"].ToString());
                     resultQty += fQty * fDealprice;
-                    num -= fQty;
+                    remainQty -= fQty;
                     _sPriceDesc = _sPriceDesc + "기초재고" + string.Format(" {0:#,##0.#####}", double.Parse(row2["price"].ToString())) + " * " + fQty.ToString() + Environment.NewLine;
-                    if (num <= 0.0)
+                    if (remainQty <= 0.0)
                     {
                         break;
                     }
@@ -423,10 +423,10 @@ namespace Fenvonix.DbObject
         private static double ReturnPrice(int iPcode, int iScode, int iOcode, int iCcode, string sDate)
         {
             string sSql = string.Empty;
-            string str2 = string.Empty;
-            bool flag = false;
-            double num = 0.0;
-            double num2 = 0.0;
+            string lastMidx = string.Empty;
+            bool found = false;
+            double qty = 0.0;
+            double price = 0.0;
             sSql = " SELECT MAX(b.midx) AS code FROM sale_m AS a";
             sSql += " INNER JOIN sale_d AS b";
             sSql += " ON a.midx = b.midx";
@@ -436,29 +436,29 @@ namespace Fenvonix.DbObject
             sSql = sSql + " AND a.ccode = " + iCcode.ToString();
             sSql += string.Format(" AND a.dealdate < '{0:yyyy-MM-dd}' ", sDate.Replace("'", "''"));
             sSql += " AND b.qty > 0 ";
-            str2 = GVar.Db.ExecuteScalar(sSql);
-            if (str2 != "")
+            lastMidx = GVar.Db.ExecuteScalar(sSql);
+            if (lastMidx != "")
             {
                 sSql = " SELECT " + sCostAmtColumnName + ", qty FROM sale_d ";
-                sSql = sSql + " WHERE midx = " + str2;
+                sSql = sSql + " WHERE midx = " + lastMidx;
                 sSql = sSql + " AND pcode = " + iPcode.ToString();
                 sSql = sSql + " AND scode = " + iScode.ToString();
                 DataTable table = GVar.Db.GetDataTable(sSql, true, false);
                 if (table.Rows.Count > 0)
                 {
-                    flag = true;
-                    num = GMod.ConvertToDouble(table.Rows[0]["qty"].ToString());
-                    num2 = Math.Round((double)(GMod.ConvertToDouble(table.Rows[0][sCostAmtColumnName].ToString()) / num), GVar.ConfigDB.OptQtyDecNum);
+                    found = true;
+                    qty = GMod.ConvertToDouble(table.Rows[0]["qty"].ToString());
+                    price = Math.Round((double)(GMod.ConvertToDouble(table.Rows[0][sCostAmtColumnName].ToString()) / qty), GVar.ConfigDB.OptQtyDecNum);
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 sSql = " SELECT a.buyprice FROM product_d AS a WHERE";
                 sSql = sSql + " a.ocode = " + iOcode.ToString();
                 sSql = sSql + " AND a.pcode = " + iPcode.ToString();
-                num2 = Math.Round(GMod.ConvertToDouble(GVar.Db.ExecuteScalar(sSql)), GVar.ConfigDB.OptQtyDecNum);
+                price = Math.Round(GMod.ConvertToDouble(GVar.Db.ExecuteScalar(sSql)), GVar.ConfigDB.OptQtyDecNum);
             }
-            return num2;
+            return price;
         }
 
         private static DataTable GetNewStockAmount_DataTable(Database _db, string _date, int _OCode)
@@ -479,35 +479,35 @@ namespace Fenvonix.DbObject
             str += " INNER JOIN storehouses sh ON (os.scode = sh.code AND p.hidden = 0 AND p.stock_mng_yn = TRUE)";
             DataTable tbl = _db.GetDataTable(str, true, false);
             str = GetNewPreQtySQL(sWHERE, _date, _OCode, sPcode);
-            DataTable table3 = _db.GetDataTable(str, true, false);
-            GVar.Db.CreateTablePrimaryKey(table3, new string[] { "pcode", "scode" });
+            DataTable preQtyTable = _db.GetDataTable(str, true, false);
+            GVar.Db.CreateTablePrimaryKey(preQtyTable, new string[] { "pcode", "scode" });
             str = GetNewInOutQtySQL(sWHERE, _date, _OCode, sPcode);
-            DataTable table4 = _db.GetDataTable(str, true, false);
-            GVar.Db.CreateTablePrimaryKey(table4, new string[] { "pcode", "scode" });
+            DataTable inOutQtyTable = _db.GetDataTable(str, true, false);
+            GVar.Db.CreateTablePrimaryKey(inOutQtyTable, new string[] { "pcode", "scode" });
             if (tbl.Rows.Count <= 0)
             {
                 return null;
             }
             foreach (DataRow row in tbl.Rows)
             {
-                DataRow row2 = table3.Rows.Find(new object[] { row["pcode"], row["scode"] });
-                DataRow row3 = table4.Rows.Find(new object[] { row["pcode"], row["scode"] });
-                if ((row2 != null) || (row3 != null))
+                DataRow preRow = preQtyTable.Rows.Find(new object[] { row["pcode"], row["scode"] });
+                DataRow inOutRow = inOutQtyTable.Rows.Find(new object[] { row["pcode"], row["scode"] });
+                if ((preRow != null) || (inOutRow != null))
                 {
-                    double num = 0.0;
-                    double num2 = 0.0;
-                    double num3 = 0.0;
-                    if (row2 != null)
+                    double preQty = 0.0;
+                    double inQty = 0.0;
+                    double outQty = 0.0;
+                    if (preRow != null)
                     {
-                        num = (double)row2["pre_qty"];
+                        preQty = (double)preRow["pre_qty"];
                     }
-                    if (row3 != null)
+                    if (inOutRow != null)
                     {
-                        num2 = (double)row3["in_qty"];
-                        num3 = (double)row3["out_qty"];
+                        inQty = (double)inOutRow["in_qty"];
+                        outQty = (double)inOutRow["out_qty"];
                     }
-                    row["cur_qty"] = Math.Round((double)((num + num2) - num3), GVar.ConfigDB.OptQtyDecNum);
-                    row["stockprice"] = Math.Round((double)(((num + num2) - num3) * ((double)row["buyprice"])), GVar.ConfigDB.OptQtyDecNum);
+                    row["cur_qty"] = Math.Round((double)((preQty + inQty) - outQty), GVar.ConfigDB.OptQtyDecNum);
+                    row["stockprice"] = Math.Round((double)(((preQty + inQty) - outQty) * ((double)row["buyprice"])), GVar.ConfigDB.OptQtyDecNum);
                 }
             }
             string sRck = string.Empty;
@@ -520,13 +520,13 @@ namespace Fenvonix.DbObject
             {
                 return null;
             }
-            DataTable table5 = rowArray.CopyToDataTable<DataRow>();
-            if ((table5.Rows.Count == 0) || (table5 == null))
+            DataTable result = rowArray.CopyToDataTable<DataRow>();
+            if ((result.Rows.Count == 0) || (result == null))
             {
                 return null;
             }
-            table5 = table5.Select("", "category_name, pname, norm, pcode, storehouse, scode").CopyToDataTable<DataRow>();
-            return table5;
+            result = result.Select("", "category_name, pname, norm, pcode, storehouse, scode").CopyToDataTable<DataRow>();
+            return result;
         }
 
         private static string GetNewPreQtySQL(string sWHERE, string sDate, int _OCode, string sPcode)
@@ -728,10 +728,10 @@ namespace Fenvonix.DbObject
         public static bool StockPeferenceYn(int _iPcode, int _iOcode, int _iScode)
         {
             string sSql = string.Empty;
-            int num = 0;
+            int similarCount = 0;
             DataTable table = null;
             sSql = "SELECT COUNT(*) AS cnt FROM marsa_prod_similar AS a WHERE a.pcode_a = " + _iPcode.ToString();
-            num = int.Parse(GVar.Db.ExecuteScalar(sSql).ToString());
+            similarCount = int.Parse(GVar.Db.ExecuteScalar(sSql).ToString());
             sSql = "SELECT b.comp_name AS oname, c.name AS sname, a.qty, a.ocode, a.scode FROM stock_current AS a";
             sSql += " INNER JOIN offices AS b ON a.ocode = b.code";
             sSql += " INNER JOIN storehouses AS c ON a.scode = c.code";
@@ -742,7 +742,7 @@ namespace Fenvonix.DbObject
             table = GVar.Db.GetDataTable(sSql);
             if (table == null)
             {
-                if (num > 0)
+                if (similarCount > 0)
                 {
                     return true;
                 }
@@ -750,7 +750,7 @@ namespace Fenvonix.DbObject
             }
             if (table.Rows.Count == 0)
             {
-                if (num > 0)
+                if (similarCount > 0)
                 {
                     return true;
                 }
@@ -763,7 +763,7 @@ namespace Fenvonix.DbObject
             }
             if (table.Rows.Count == 0)
             {
-                if (num > 0)
+                if (similarCount > 0)
                 {
                     return true;
                 }
@@ -830,13 +830,13 @@ namespace Fenvonix.DbObject
         {
             DataTable table = new DataTable();
             string str = string.Empty;
-            string str2 = string.Empty;
+            string sWhere = string.Empty;
             string begin_date = string.Empty;
             string end_date = string.Empty;
-            bool flag = false;
+            bool hasProdSearch = false;
             if (_ProdSearchQuery != string.Empty)
             {
-                flag = true;
+                hasProdSearch = true;
             }
             begin_date = Options.GetLastBeginMonth(_db, _BaseDate) + "-01";
             if (begin_date == "0000-00-01")
@@ -844,44 +844,44 @@ namespace Fenvonix.DbObject
                 begin_date = "1900-01-01";
             }
             end_date = _BaseDate.ToString("yyyy-MM-dd");
-            str2 = str2 + " WHERE d.pcode = p.code";
-            str2 = str2 + string.Format(" AND m.dealdate BETWEEN '{0:yyyy-MM-dd}' AND '{1:yyyy-MM-dd}'", begin_date, end_date);
-            str2 = str2 + " AND p.hidden = 0";
+            sWhere = sWhere + " WHERE d.pcode = p.code";
+            sWhere = sWhere + string.Format(" AND m.dealdate BETWEEN '{0:yyyy-MM-dd}' AND '{1:yyyy-MM-dd}'", begin_date, end_date);
+            sWhere = sWhere + " AND p.hidden = 0";
             if (!GVar.ConfigDB.OptUseStockShare)
             {
-                str2 = str2 + " AND m.ocode = " + _OCode.ToString();
+                sWhere = sWhere + " AND m.ocode = " + _OCode.ToString();
             }
-            str2 = str2 + " AND d.scode = " + _SCode.ToString();
+            sWhere = sWhere + " AND d.scode = " + _SCode.ToString();
             if (_PCode <= 0)
             {
                 if (_multiPCode != string.Empty)
                 {
-                    str2 = str2 + string.Format(" AND d.pcode  {0}", _multiPCode);
+                    sWhere = sWhere + string.Format(" AND d.pcode  {0}", _multiPCode);
                 }
                 else
                 {
-                    str2 = str2 + " AND d.pcode > 0";
+                    sWhere = sWhere + " AND d.pcode > 0";
                 }
             }
             else
             {
-                str2 = str2 + " AND d.pcode = " + _PCode.ToString();
+                sWhere = sWhere + " AND d.pcode = " + _PCode.ToString();
             }
             if (_ProdCateCode2 != string.Empty)
             {
-                str2 = str2 + " AND pc.code = p.prod_cate_code";
-                str2 = str2 + " AND pc.code2 LIKE '" + _ProdCateCode2.Replace("'", "''") + "%'";
+                sWhere = sWhere + " AND pc.code = p.prod_cate_code";
+                sWhere = sWhere + " AND pc.code2 LIKE '" + _ProdCateCode2.Replace("'", "''") + "%'";
             }
-            if (flag && _ProdSearchQuery.Contains("pd."))
+            if (hasProdSearch && _ProdSearchQuery.Contains("pd."))
             {
-                str2 = str2 + _ProdSearchQuery;
-                str2 = str2 + " AND p.code = pd.pcode AND pd.ocode = " + _OCode.ToString();
+                sWhere = sWhere + _ProdSearchQuery;
+                sWhere = sWhere + " AND p.code = pd.pcode AND pd.ocode = " + _OCode.ToString();
             }
-            string str4 = string.Empty;
-            str4 = str2;
-            str4 = str4 + " AND d.slip_type <> " + 11.ToString();
-            str2 = str2 + " GROUP BY d.pcode";
-            str4 = str4 + " GROUP BY d.pcode";
+            string sSaleWhere = string.Empty;
+            sSaleWhere = sWhere;
+            sSaleWhere = sSaleWhere + " AND d.slip_type <> " + 11.ToString();
+            sWhere = sWhere + " GROUP BY d.pcode";
+            sSaleWhere = sSaleWhere + " GROUP BY d.pcode";
             str = " SELECT pcode, SUM(table1.cur_qty) as cur_qty FROM (";
             str = str + " SELECT d.pcode, SUM(d.qty) AS cur_qty";
             str = str + " FROM stock_begin AS d";
@@ -919,7 +919,7 @@ namespace Fenvonix.DbObject
             str = str + " FROM ((buy_m AS m";
             str = str + " INNER JOIN buy_d AS d ON (m.midx = d.midx)) ";
             str = str + " INNER JOIN  product_m AS p on (d.pcode = p.code))";
-            if (flag && _ProdSearchQuery.Contains("pd."))
+            if (hasProdSearch && _ProdSearchQuery.Contains("pd."))
             {
                 str = str + ", product_d as pd";
                 if (_ProdSearchTable != string.Empty)
@@ -931,14 +931,14 @@ namespace Fenvonix.DbObject
             {
                 str = str + ", product_category as pc";
             }
-            str = str + str2;
+            str = str + sWhere;
             str = str + " UNION ALL";
             str = str + " SELECT dp.pcode, SUM(dp.qty)*-1 AS cur_qty";
             str = str + " FROM (((sale_m AS m";
             str = str + " INNER JOIN sale_d AS d ON(m.midx = d.midx))";
             str = str + " INNER JOIN sale_d_prod as dp ON (d.midx = dp.midx AND d.seq = dp.seq))";
             str = str + " INNER JOIN  product_m AS p on (dp.pcode = p.code))";
-            if (flag && _ProdSearchQuery.Contains("pd."))
+            if (hasProdSearch && _ProdSearchQuery.Contains("pd."))
             {
                 str = str + ", product_d as pd";
                 if (_ProdSearchTable != string.Empty)
@@ -950,11 +950,11 @@ namespace Fenvonix.DbObject
             {
                 str = str + ", product_category as pc";
             }
-            str = str + str4.Replace("d.pcode", "dp.pcode").Replace("d.scode", "dp.scode");
+            str = str + sSaleWhere.Replace("d.pcode", "dp.pcode").Replace("d.scode", "dp.scode");
             str = str + " UNION ALL";
             str = str + " SELECT e.pcode, SUM(e.qty) AS cur_qty";
             str = str + " FROM (stock_edit AS e INNER JOIN  product_m AS p on (e.pcode = p.code))";
-            if (flag && _ProdSearchQuery.Contains("pd."))
+            if (hasProdSearch && _ProdSearchQuery.Contains("pd."))
             {
                 str = str + ", product_d as pd";
                 if (_ProdSearchTable != string.Empty)
@@ -996,7 +996,7 @@ namespace Fenvonix.DbObject
             {
                 str = str + " AND pc.code2 LIKE '" + _ProdCateCode2.Replace("'", "''") + "%'";
             }
-            if (flag && _ProdSearchQuery.Contains("pd."))
+            if (hasProdSearch && _ProdSearchQuery.Contains("pd."))
             {
                 str = str + _ProdSearchQuery;
                 str = str + " AND p.code = pd.pcode";
