@@ -468,8 +468,7 @@ namespace Fenvonix.DbObject
         public override DataRow GetNewRow(DataTable _dtTable)
         {
             // No defaults are added beyond what the base class sets.
-            DataRow dtRow = base.GetNewRow(_dtTable);
-            return dtRow;
+            return base.GetNewRow(_dtTable);
         }
 
         ///////////////////////////////////public methods//////////////////////////////////////

@@ -237,8 +237,7 @@ namespace Fenvonix.DbObject
     /// <returns></returns>
     public override DataRow GetNewRow(DataTable _dtTable)
     {
-      DataRow dr = base.GetNewRow(_dtTable);
-      return dr;
+      return base.GetNewRow(_dtTable);
     }
 
     /// <summary>

@@ -184,8 +184,7 @@ namespace Fenvonix.DbObject {
         /// 신규로 추가할 자료를 반환합니다.
         /// </summary>
         public override DataRow GetNewRow(DataTable _dtTable) {
-            DataRow row = base.GetNewRow(_dtTable);
-            return row;
+            return base.GetNewRow(_dtTable);
         }
         #endregion
 

@@ -709,8 +709,7 @@ namespace Fenvonix.DbObject
         public static DataRow GetOfficeInfo(int _ocode, Database _db)
         {
             string sql = string.Format("SELECT * FROM offices WHERE code = {0}", _ocode);
-            DataRow dtRow = _db.GetDataRow(sql);
-            return dtRow;
+            return _db.GetDataRow(sql);
         }
         #endregion
     }

@@ -267,8 +267,7 @@ namespace Fenvonix.DbObject
 
         public static double NewGetCost(int _pcode, int _scode, int _ocode, double _fTotQnt, double _fBuyPrice, ref string _sPriceDesc, string sDate, DataRow[] rows, bool chkNoBuyVat)
         {
-            double remainQty = 0.0;
-            remainQty = _fTotQnt;
+            double remainQty = _fTotQnt;
             double fQty = 0.0;
             double fDealprice = 0.0;
             double resultQty = 0.0;
@@ -355,8 +354,7 @@ namespace Fenvonix.DbObject
             sSql = "";
             sSql += " SELECT s.data_created AS dealdate,  s.nidx, s.qty, s.price ";
             sSql += " FROM stock_begin AS s ";
-            string str2 = sSql;
-            sSql = str2 + " WHERE s.yyyymm = " + int.Parse(Options.GetLastBeginMonth(GVar.Db, DateTime.Parse(sDate)).Replace("-", "").Substring(0, 6)).ToString();
+            sSql = sSql + " WHERE s.yyyymm = " + int.Parse(Options.GetLastBeginMonth(GVar.Db, DateTime.Parse(sDate)).Replace("-", "").Substring(0, 6)).ToString();
             sSql += " AND s.qty > 0 ";
             sSql = sSql + " AND s.pcode = " + _pcode.ToString();
             sSql = sSql + " AND s.scode = " + _scode.ToString();
@@ -877,8 +875,7 @@ namespace Fenvonix.DbObject
                 sWhere = sWhere + _ProdSearchQuery;
                 sWhere = sWhere + " AND p.code = pd.pcode AND pd.ocode = " + _OCode.ToString();
             }
-            string sSaleWhere = string.Empty;
-            sSaleWhere = sWhere;
+            string sSaleWhere = sWhere;
             sSaleWhere = sSaleWhere + " AND d.slip_type <> " + 11.ToString();
             sWhere = sWhere + " GROUP BY d.pcode";
             sSaleWhere = sSaleWhere + " GROUP BY d.pcode";

@@ -106,8 +106,7 @@ namespace Fenvonix.Modules
                     return new ServerDataInfo();
                 }
 
-                var result = JsonConvert.DeserializeObject<ServerDataInfo>(File.ReadAllText(filePath, Encoding.UTF8));
-                return result;
+                return JsonConvert.DeserializeObject<ServerDataInfo>(File.ReadAllText(filePath, Encoding.UTF8));
             }
             catch
             {
