@@ -959,16 +959,16 @@ namespace Fenvonix
 
         public static SaleTypesCategory GetSaleTypesCategory(SaleType _saleType)
         {
-            switch ((int)_saleType)
+            switch (_saleType)
             {
-                case (int)SaleType.Cash:
+                case SaleType.Cash:
                     return SaleTypesCategory.NormalCategory;
-                case (int)SaleType.Return:
-                case (int)SaleType.Exchange:
+                case SaleType.Return:
+                case SaleType.Exchange:
                     return SaleTypesCategory.ReturnCategory;
-                case (int)SaleType.FreeMaterial:
-                case (int)SaleType.FreeOrderParts:
-                case (int)SaleType.FreeSwap:
+                case SaleType.FreeMaterial:
+                case SaleType.FreeOrderParts:
+                case SaleType.FreeSwap:
                     return SaleTypesCategory.FreeCategory;
                 default:
                     return SaleTypesCategory.NormalCategory;

@@ -347,7 +347,7 @@ namespace Fenvonix.DbObject
 
             // pointrate is stored as a percent and returned as a fraction, e.g. 5 becomes 0.05;
             // empty or NULL counts as 0.
-            pointrate = double.Parse(string.IsNullOrEmpty(dt.Rows[0]["pointrate"].ToString()) ? "0" : dt.Rows[0]["pointrate"].ToString()) / (double)100;
+            pointrate = double.Parse(string.IsNullOrEmpty(dt.Rows[0]["pointrate"].ToString()) ? "0" : dt.Rows[0]["pointrate"].ToString()) / 100;
             
             return pointrate;
         }

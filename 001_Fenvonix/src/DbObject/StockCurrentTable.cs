@@ -446,7 +446,7 @@ namespace Fenvonix.DbObject
                 {
                     found = true;
                     qty = GMod.ConvertToDouble(table.Rows[0]["qty"].ToString());
-                    price = Math.Round((double)(GMod.ConvertToDouble(table.Rows[0][sCostAmtColumnName].ToString()) / qty), GVar.ConfigDB.OptQtyDecNum);
+                    price = Math.Round(GMod.ConvertToDouble(table.Rows[0][sCostAmtColumnName].ToString()) / qty, GVar.ConfigDB.OptQtyDecNum);
                 }
             }
             if (!found)
@@ -504,8 +504,8 @@ namespace Fenvonix.DbObject
                         inQty = (double)inOutRow["in_qty"];
                         outQty = (double)inOutRow["out_qty"];
                     }
-                    row["cur_qty"] = Math.Round((double)((preQty + inQty) - outQty), GVar.ConfigDB.OptQtyDecNum);
-                    row["stockprice"] = Math.Round((double)(((preQty + inQty) - outQty) * ((double)row["buyprice"])), GVar.ConfigDB.OptQtyDecNum);
+                    row["cur_qty"] = Math.Round((preQty + inQty) - outQty, GVar.ConfigDB.OptQtyDecNum);
+                    row["stockprice"] = Math.Round(((preQty + inQty) - outQty) * (double)row["buyprice"], GVar.ConfigDB.OptQtyDecNum);
                 }
             }
             string sRck = string.Empty;
