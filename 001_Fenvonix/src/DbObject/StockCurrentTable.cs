@@ -595,7 +595,7 @@ namespace Fenvonix.DbObject
             {
                 sSql = sSql + " AND p.code =" + sPcode;
             }
-            sSql = sSql + " AND s.slip_type <> " + 11.ToString();
+            sSql = sSql + " AND s.slip_type <> " + ((int)SaleType.Discard).ToString();
             sSql += " AND p.stock_mng_yn = TRUE";
             sSql += " GROUP BY s.pcode , s.scode ";
             sSql += " UNION ALL";
@@ -683,7 +683,7 @@ namespace Fenvonix.DbObject
             {
                 sSql = sSql + " AND p.code =" + sPcode;
             }
-            sSql = sSql + " AND s.slip_type <> " + 11.ToString();
+            sSql = sSql + " AND s.slip_type <> " + ((int)SaleType.Discard).ToString();
             sSql += " AND p.stock_mng_yn = TRUE";
             sSql += sWHERE;
             sSql += " UNION ALL";
@@ -876,7 +876,7 @@ namespace Fenvonix.DbObject
                 sWhere = sWhere + " AND p.code = pd.pcode AND pd.ocode = " + _OCode.ToString();
             }
             string sSaleWhere = sWhere;
-            sSaleWhere = sSaleWhere + " AND d.slip_type <> " + 11.ToString();
+            sSaleWhere = sSaleWhere + " AND d.slip_type <> " + ((int)SaleType.Discard).ToString();
             sWhere = sWhere + " GROUP BY d.pcode";
             sSaleWhere = sSaleWhere + " GROUP BY d.pcode";
             str = " SELECT pcode, SUM(table1.cur_qty) as cur_qty FROM (";
