@@ -287,7 +287,7 @@ namespace Fenvonix
             // The dead-connection info is cleared only after the database is closed.
             GVar.Db.CloseDB(true);
 
-            Modules.DeadConnetionManager.RemoveConnectionInfo();
+            Modules.DeadConnectionManager.RemoveConnectionInfo();
         }
 
         /// <summary>
@@ -371,7 +371,7 @@ namespace Fenvonix
             // workstation among the connected users.
             GVar.ConnectMng.InsertConnectionList();
 
-            Modules.DeadConnetionManager.SaveConnectionInfo();
+            Modules.DeadConnectionManager.SaveConnectionInfo();
 
             GVar.Db.StartAutoDbPing(TimeSpan.FromMinutes(3), TimeSpan.FromMinutes(30));
 

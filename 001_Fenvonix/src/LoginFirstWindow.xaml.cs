@@ -637,7 +637,7 @@ namespace Fenvonix
 
         private void Window_ContentRendered(object sender, EventArgs e)
         {
-            Fenvonix.Modules.DeadConnetionManager.KillDeadConnection();
+            Fenvonix.Modules.DeadConnectionManager.KillDeadConnection();
 
             if (this.cmbUserID.Text == string.Empty)
             {

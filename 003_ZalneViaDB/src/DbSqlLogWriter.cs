@@ -24,7 +24,7 @@ namespace ZalneVia.DB
     /// </summary>
     public class DbSqlLogWriter
     {
-        private const string LOG_CRYPT_KEY = "<DESKEY>"; // 로그 암호화용 DES 키(8바이트), DeadConnetionManager 의 접속 로그와 같은 자리표시
+        private const string LOG_CRYPT_KEY = "<DESKEY>"; // 로그 암호화용 DES 키(8바이트), DeadConnectionManager 의 접속 로그와 같은 자리표시
         private readonly object m_lock = new object();
         private SqlLogWriteType m_logType = SqlLogWriteType.None;
         private int m_slowTimeSec;

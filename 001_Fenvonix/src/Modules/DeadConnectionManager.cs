@@ -10,7 +10,7 @@ using ZalneVia.DB;
 
 namespace Fenvonix.Modules
 {
-    internal static class DeadConnetionManager
+    internal static class DeadConnectionManager
     {
         private const string CONN_LOG_CRYPT_KEY = "<DESKEY>";
         private static readonly string DIR_PATH = AppDomain.CurrentDomain.BaseDirectory + @"Log\ConnectionLog";
