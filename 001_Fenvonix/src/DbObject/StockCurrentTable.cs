@@ -270,7 +270,7 @@ namespace Fenvonix.DbObject
             double remainQty = _fTotQnt;
             double fQty = 0.0;
             double fDealprice = 0.0;
-            double resultQty = 0.0;
+            double costAmt = 0.0;
             string sRck = string.Empty;
             CostColumn();
             string sSql = string.Empty;
@@ -290,12 +290,12 @@ namespace Fenvonix.DbObject
                     if (int.Parse(row[0].ToString()) == 5)
                     {
                         fDealprice = Math.Abs(double.Parse(row["price2"].ToString())) / double.Parse(row["qty"].ToString());
-                        resultQty += fQty * fDealprice;
+                        costAmt += fQty * fDealprice;
                     }
                     else
                     {
                         fDealprice = double.Parse(row["price"].ToString());
-                        resultQty += fQty * fDealprice;
+                        costAmt += fQty * fDealprice;
                     }
                     remainQty -= fQty;
                     switch (int.Parse(row[0].ToString()))
@@ -349,7 +349,7 @@ namespace Fenvonix.DbObject
                         break;
                     }
                 }
-                return resultQty;
+                return costAmt;
             }
             sSql = "";
             sSql += " SELECT s.data_created AS dealdate,  s.nidx, s.qty, s.price ";
@@ -373,7 +373,7 @@ namespace Fenvonix.DbObject
                         fQty = double.Parse(row2["qty"].ToString());
                     }
                     fDealprice = double.Parse(row2["price"].ToString());
-                    resultQty += fQty * fDealprice;
+                    costAmt += fQty * fDealprice;
                     remainQty -= fQty;
                     _sPriceDesc = _sPriceDesc + "기초재고" + string.Format(" {0:#,##0.#####}", double.Parse(row2["price"].ToString())) + " * " + fQty.ToString() + Environment.NewLine;
                     if (remainQty <= 0.0)
@@ -382,7 +382,7 @@ namespace Fenvonix.DbObject
                     }
                 }
             }
-            return resultQty;
+            return costAmt;
         }
 
         public static string CostColumn()
