@@ -1434,7 +1434,7 @@ namespace Fenvonix.DbObject
 
                 // Lines with slip types 20, 21 or 22 are not recalculated, so supply, VAT and
                 // total are written back as 0.
-                if (slip_type == 20 || slip_type == 21 || slip_type == 22)
+                if (slip_type == (int)SaleType.FreeMaterial || slip_type == (int)SaleType.FreeOrderParts || slip_type == (int)SaleType.FreeSwap)
                 {
                     isChk = false;
                 }
