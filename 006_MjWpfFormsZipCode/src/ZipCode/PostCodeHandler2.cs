@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using Windows = System.Windows;
 
-using PostCodeJSON = Newtonsoft.Json.JsonConvert;
+using Newtonsoft.Json;
 
 namespace MjWpfForms.ZipCode
 {
@@ -63,7 +63,7 @@ namespace MjWpfForms.ZipCode
 
         public void throwWebToCsharp_data(object data)
         {
-            _pcData = PostCodeJSON.DeserializeObject<PostCodeData>(Convert.ToString(data));
+            _pcData = JsonConvert.DeserializeObject<PostCodeData>(Convert.ToString(data));
 
             if (_pcData.userSelectedType == "R")//도로명
             {
