@@ -616,16 +616,16 @@ namespace MjWpfForms.ZipCode
             if (chkDBAll.IsChecked == true)
                 return ArrDB.Length;
 
-            int iFailCnt = 0;
+            int iCheckedCnt = 0;
             CheckBox[] chks = { this.chkDB0, this.chkDB1, this.chkDB2, this.chkDB3, this.chkDB4, this.chkDB5, this.chkDB6,
                               this.chkDB7, this.chkDB8, this.chkDB9, this.chkDB10, this.chkDB11, this.chkDB12, this.chkDB13, this.chkDB14,
                               this.chkDB15, this.chkDB16 };
             foreach (CheckBox c in chks)
             {
                 if (c.IsChecked == true)
-                    iFailCnt++;
+                    iCheckedCnt++;
             }
-            return iFailCnt;
+            return iCheckedCnt;
         }
 
         #region - Form Event -
@@ -698,7 +698,6 @@ namespace MjWpfForms.ZipCode
 
             if (chkDBAll.IsChecked == true)
             {
-                string sMsg = string.Empty;
                 progressBar1.Minimum = 0;
                 progressBar1.Value = 0;
                 progressBar1.Maximum = ArrDB.Length;
@@ -714,8 +713,8 @@ namespace MjWpfForms.ZipCode
                     DBClose();
                     for (int j = 0; j < ArrDB.Length; j++)
                     {
-                        sMsg = sHttpURL + ArrDB[j] + ".zip";
-                        if (FileDownload(sMsg, sDBPath, ArrDB[j]) == null || !File.Exists(sDBPath + "/dbPost" + ArrDB[j] + ".mdb"))
+                        sHTTPPath = sHttpURL + ArrDB[j] + ".zip";
+                        if (FileDownload(sHTTPPath, sDBPath, ArrDB[j]) == null || !File.Exists(sDBPath + "/dbPost" + ArrDB[j] + ".mdb"))
                         {
                             iFailCnt++;
                         }
