@@ -239,13 +239,12 @@ namespace MjWpfControls
             if (dlg.ShowDialog(Window.GetWindow(this)) != true)
                 return false;
 
-            var view = (DataViewBase)View;
             try
             {
                 if (_isXlsx)
-                    view.ExportToXlsx(dlg.FileName, _exportOptionsEx as XlsxExportOptions ?? new XlsxExportOptions());
+                    View.ExportToXlsx(dlg.FileName, _exportOptionsEx as XlsxExportOptions ?? new XlsxExportOptions());
                 else
-                    view.ExportToXls(dlg.FileName, _exportOptionsEx as XlsExportOptions ?? new XlsExportOptions());
+                    View.ExportToXls(dlg.FileName, _exportOptionsEx as XlsExportOptions ?? new XlsExportOptions());
             }
             catch (IOException ex)
             {

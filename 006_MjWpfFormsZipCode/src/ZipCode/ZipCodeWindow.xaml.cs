@@ -255,7 +255,7 @@ namespace MjWpfForms.ZipCode
             }
             else
             {
-                DataBind(sSQL, ArrDB[cmbSido.SelectedIndex - 1].ToString(), (cmbSido.SelectedIndex - 1), sqlArgs);
+                DataBind(sSQL, ArrDB[cmbSido.SelectedIndex - 1], (cmbSido.SelectedIndex - 1), sqlArgs);
             }
 
             if (dt_total.Rows.Count > 0)
@@ -539,8 +539,7 @@ namespace MjWpfForms.ZipCode
                 return null;
             }
 
-            sDBPath = AppDomain.CurrentDomain.BaseDirectory + "\\DBS\\dbPost" + sSidoDB + ".mdb";
-            return sDBPath;
+            return AppDomain.CurrentDomain.BaseDirectory + "\\DBS\\dbPost" + sSidoDB + ".mdb";
         }
 
         void unZipFiles(string zipFilePath, string unZipTargetFolderPath)
