@@ -78,7 +78,7 @@ namespace Fenvonix
                         // Index 3 of the VAT combo is treated as zero-rate mode: a normally taxed
                         // line becomes zero-rated. When the mode is anything else, a line that was
                         // zero-rated only by that mode gets back the product's own tax flag.
-                        if (((ComboBox) this.cmbVattype).SelectedIndex == 3)
+                        if (this.cmbVattype.SelectedIndex == 3)
                         {
                             if (taxType == TaxType.NORMAL_TAX)
                             {
@@ -310,7 +310,7 @@ namespace Fenvonix
             // Pricing logic
             buyPrice = ProductTable.GetPrice(GVar.Db, num2, ocode, 0);
             TaxType taxYn = (TaxType) Convert.ToSByte(_prodFindedRow["tax_yn"]);
-            TaxCalculateType taxCalcType = (TaxCalculateType) ((ComboBox)cmbVattype).SelectedIndex;
+            TaxCalculateType taxCalcType = (TaxCalculateType) cmbVattype.SelectedIndex;
 
             if (contPrice != 0.0)
             {
@@ -318,7 +318,7 @@ namespace Fenvonix
                 // example, 3 × 1,333.335 with 2 decimals gives 4,000.01.
                 FnPrice.GetAmtVatTot(Math.Round(qty * contPrice, GVar.ConfigDB.OptAmtDecNum, MidpointRounding.AwayFromZero), taxYn, taxCalcType, out sup_amt, out vat, out tot_amt, 0.0, this.m_bizMode);
                 bool isApplySpecialPrice;
-                double allDiscount = FnPrice.GetAllDiscount(GVar.Db, this.m_bizMode, dealDate, num, num2, Convert.ToDouble(((TextBox)txtDcRate).Text), qty, contPrice, applyAllDcSpecial, tot_amt, out isApplySpecialPrice, flag3);
+                double allDiscount = FnPrice.GetAllDiscount(GVar.Db, this.m_bizMode, dealDate, num, num2, Convert.ToDouble(txtDcRate.Text), qty, contPrice, applyAllDcSpecial, tot_amt, out isApplySpecialPrice, flag3);
 
                 // A special price replaces the unit price and the discount is kept at 0. Otherwise
                 // the value returned is a discount, applied on top of the customer price.
@@ -421,7 +421,7 @@ namespace Fenvonix
                 int num18 = (int) row["midx"];
                 if (this.m_dtTableDet.Select(string.Format("pcode = {0} AND midx = {1} and seq <> {2}", num2, num18, row["seq"])).Length >= 1)
                 {
-                    MsgBox.ShowInformation(string.Format("중복된 부품이 있습니다.\n중복부품: [{0}] {1} {2}", (object) _prodFindedRow["code1"], (object) _prodFindedRow["name"], (object) _prodFindedRow["norm"]), "");
+                    MsgBox.ShowInformation(string.Format("중복된 부품이 있습니다.\n중복부품: [{0}] {1} {2}", _prodFindedRow["code1"], _prodFindedRow["name"], _prodFindedRow["norm"]), "");
                 }
             }
             row["cust_buy_name"] = _prodFindedRow["cust_buy_name"];
@@ -520,10 +520,10 @@ namespace Fenvonix
                 double qty = (double)_dtRow["qty"];
                 double amt = Math.Round(qty * price, GVar.ConfigDB.OptAmtDecNum, MidpointRounding.AwayFromZero);
                 TaxType taxType = (TaxType)Convert.ToSByte(_dtRow["tax_type"]);
-                TaxCalculateType taxCalcType = (TaxCalculateType)((ComboBox)cmbVattype).SelectedIndex;
+                TaxCalculateType taxCalcType = (TaxCalculateType)cmbVattype.SelectedIndex;
                 FnPrice.GetAmtVatTot(amt, taxType, taxCalcType, out supAmt, out vat, out totAmt, 0.0, this.m_bizMode);
                 bool ApplyAllDcSpecial;
-                double num9 = FnPrice.GetAllDiscount(GVar.Db, this.m_bizMode, dealDate, ccode, pcode, Convert.ToDouble(((TextBox)txtDcRate).Text), qty, price, false, totAmt, out ApplyAllDcSpecial, false);
+                double num9 = FnPrice.GetAllDiscount(GVar.Db, this.m_bizMode, dealDate, ccode, pcode, Convert.ToDouble(txtDcRate.Text), qty, price, false, totAmt, out ApplyAllDcSpecial, false);
                 // In this branch the returned value is a special price, not a discount. It is
                 // offered only when the price itself was edited and the value is positive; a qty
                 // edit keeps the current price.
@@ -572,7 +572,7 @@ namespace Fenvonix
             if (((double) _dtRow["price"]) == 0.0)
             {
                 TaxType taxYn = (TaxType) Convert.ToSByte(_dtRow["tax_type"]);
-                TaxCalculateType taxCalcType = (TaxCalculateType)((ComboBox)cmbVattype).SelectedIndex;
+                TaxCalculateType taxCalcType = (TaxCalculateType)cmbVattype.SelectedIndex;
                 double num4 = (double) _dtRow["sup_amt"];
                 FnPrice.GetAmtVatTot(num4, taxYn, taxCalcType, out value, out num2, out num3, 0.0, this.m_bizMode);
                 double num5 = (double) _dtRow["qty"];
@@ -629,7 +629,7 @@ namespace Fenvonix
             double vat;
             double tot;
             TaxType taxType = (TaxType) Convert.ToSByte(_dtRow["tax_type"]);
-            TaxCalculateType taxCalcType = (TaxCalculateType) ((ComboBox)cmbVattype).SelectedIndex;
+            TaxCalculateType taxCalcType = (TaxCalculateType) cmbVattype.SelectedIndex;
             double dAmt = (double) _dtRow["qty"];
             double num4 = (double) _dtRow["price"];
             double num5 = (double) _dtRow["dc"];
@@ -673,7 +673,7 @@ namespace Fenvonix
                 _dtRow["dc"] = 0;
             }
             TaxType taxType = (TaxType) Convert.ToSByte(_dtRow["tax_type"]);
-            TaxCalculateType taxCalcType = (TaxCalculateType) ((ComboBox)cmbVattype).SelectedIndex;
+            TaxCalculateType taxCalcType = (TaxCalculateType) cmbVattype.SelectedIndex;
             FnPrice.GetPriceAmtVatByTotal(num3, dAmt, taxType, taxCalcType, out dtPrice_, out dtAmt_, out dtVat_);
             _dtRow["price"] = dtPrice_;
             _dtRow["sup_amt"] = dtAmt_;

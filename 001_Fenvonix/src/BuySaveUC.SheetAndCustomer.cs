@@ -34,16 +34,16 @@ namespace Fenvonix
       stringBuilder.Append(", CONCAT('_', m.dealdate) as dealdate_real");
       stringBuilder.Append(", CONCAT('_', m.midx) as midx_real");
       stringBuilder.Append(",p.prod_cate_code, '' AS pclassnm1, '' AS pclassnm2, '' AS pclassnm3");
-      stringBuilder.AppendFormat(" from {0} m", (object)this.MST_TABLE_NAME);
-      stringBuilder.AppendFormat(" inner join {0} d on m.midx=d.midx", (object)this.DET_TABLE_NAME);
+      stringBuilder.AppendFormat(" from {0} m", this.MST_TABLE_NAME);
+      stringBuilder.AppendFormat(" inner join {0} d on m.midx=d.midx", this.DET_TABLE_NAME);
       stringBuilder.Append(" inner join product_m p on d.pcode=p.code");
-      stringBuilder.AppendFormat(" inner join product_d pd on (p.code=pd.pcode and pd.ocode={0})", (object)GVar.LoginUser.OfficeCode);
+      stringBuilder.AppendFormat(" inner join product_d pd on (p.code=pd.pcode and pd.ocode={0})", GVar.LoginUser.OfficeCode);
       stringBuilder.Append(" inner join employees e on d.charge_code=e.code");
       stringBuilder.Append(" inner join storehouses s on d.scode=s.code");
       stringBuilder.Append(" inner join product_maker k on p.maker_code=k.code");
       if (_midx > 0)
       {
-        stringBuilder.AppendFormat(" WHERE m.midx = {0}", (object) _midx);
+        stringBuilder.AppendFormat(" WHERE m.midx = {0}", _midx);
       }
       else
       {
@@ -51,17 +51,17 @@ namespace Fenvonix
         // DealYearMonth has the full ten-character date form. Every later query uses the date
         // range.
         if (this.m_isFirstQuery && this.m_initParm.DealYearMonth.Length == 10)
-          stringBuilder.AppendFormat(" WHERE m.dealdate = '{0}'", (object) this.m_initParm.DealYearMonth);
+          stringBuilder.AppendFormat(" WHERE m.dealdate = '{0}'", this.m_initParm.DealYearMonth);
         else
-          stringBuilder.AppendFormat(" WHERE m.dealdate BETWEEN '{0}' AND '{1}'", (object) this.GetDateText1(), (object) this.GetDateText2());
+          stringBuilder.AppendFormat(" WHERE m.dealdate BETWEEN '{0}' AND '{1}'", this.GetDateText1(), this.GetDateText2());
         // Without a specific slip, results are always limited to the customer in the finder. An
         // empty finder gives code 0 here.
-        stringBuilder.AppendFormat(" AND m.ccode = {0}", (object) this.fbCustomer.GetCodeToInt(0));
+        stringBuilder.AppendFormat(" AND m.ccode = {0}", this.fbCustomer.GetCodeToInt(0));
       }
       // Customers flagged as shared are listed across all offices. Others are limited to the
       // logged-in office.
       if (this.m_dtRowCust != null && !(bool) this.m_dtRowCust["custshare"])
-        stringBuilder.AppendFormat(" AND m.ocode = {0}", (object) GVar.LoginUser.OfficeCode);
+        stringBuilder.AppendFormat(" AND m.ocode = {0}", GVar.LoginUser.OfficeCode);
       bool? isChecked = this.chkSortByDatacreated.IsChecked;
       // Creation-order sorting overrides the sort combo. In every other sort the slip date and
       // midx come first, so each slip's lines stay together.
@@ -136,7 +136,7 @@ namespace Fenvonix
         // The IN list is built from the distinct product codes. For codes 12 and 40 it reads
         // "p.code IN (12, 40)". The block is skipped when there are no rows, so the list is never
         // empty.
-        string sql1 = ((str7 + string.Format(" p.code IN {0}", (object) str10)) + string.Format(" AND pd.ocode = {0}", (object) GVar.LoginUser.OfficeCode));
+        string sql1 = ((str7 + string.Format(" p.code IN {0}", str10)) + string.Format(" AND pd.ocode = {0}", GVar.LoginUser.OfficeCode));
         DataTable dataTable = GVar.Db.GetDataTable(sql1, true, false);
         if (dataTable != null)
         {
@@ -145,7 +145,7 @@ namespace Fenvonix
             int int32 = Convert.ToInt32(this.m_dtTableDet.Rows[index]["pcode"]);
             // DataTable.Select parses its filter expression. The code is an int, so the expression
             // is always a plain numeric comparison.
-            List<DataRow> list = ((IEnumerable<DataRow>) dataTable.Select(string.Format("code = {0}", (object) int32))).ToList<DataRow>();
+            List<DataRow> list = dataTable.Select(string.Format("code = {0}", int32)).ToList<DataRow>();
             if (list != null && list.Count > 0)
               this.m_dtTableDet.Rows[index]["cust_buy_name"] = list[0]["comp_alias"].ToString();
           }
@@ -162,7 +162,7 @@ namespace Fenvonix
       // The primary key makes the key column non-nullable. Re-allowing null here keeps the blank
       // entry row added later by AddNewRow valid before it gets a midx.
       this.m_dtTableDet.Columns[this.m_dbDet.KeyField].AllowDBNull = true;
-      this.dataGrid1.ItemsSource = (object) this.m_dtTableDet;
+      this.dataGrid1.ItemsSource = this.m_dtTableDet;
       // jqty is not returned by the query. It is added after the key is set and after the grid is
       // bound, and only when missing, so repeated loads add it at most once.
       if (this.m_dtTableDet.Columns.IndexOf("jqty") == -1)
@@ -232,8 +232,8 @@ namespace Fenvonix
         // Find depends on the (midx, seq) primary key that LoadDetail creates.
         DataRow row = this.m_dtTableDet.Rows.Find(new object[2]
         {
-          (object) num,
-          (object) _activeDetailSeq
+          num,
+          _activeDetailSeq
         });
         if (row != null)
         {
@@ -244,7 +244,7 @@ namespace Fenvonix
           if (this.tableView1.FocusedRowHandle == 0)
           {
             object row1 = ((DataControlBase) ((GridViewBase) this.tableView1).Grid).GetRow(((DataViewBase) this.tableView1).FocusedRowHandle);
-            this.dataGrid1_CurrentItemChanged((object) this.tableView1, new CurrentItemChangedEventArgs((DataControlBase) null, row1, row1));
+            this.dataGrid1_CurrentItemChanged(this.tableView1, new CurrentItemChangedEventArgs((DataControlBase) null, row1, row1));
           }
           flag = true;
         }
@@ -291,8 +291,8 @@ namespace Fenvonix
         {
           DataRow row = this.m_dtTableDet.Rows.Find(new object[2]
           {
-            (object) numArray[index1, 0],
-            (object) numArray[index1, 1]
+            numArray[index1, 0],
+            numArray[index1, 1]
           });
           if (row != null)
           {
@@ -328,26 +328,26 @@ namespace Fenvonix
         // With shared stock, quantities are summed over all offices for the same product and
         // storehouse. Otherwise only the slip office's row counts.
         stringBuilder.Append("select d.midx, d.seq, SUM(s.qty) AS qty");
-        stringBuilder.AppendFormat(" from {0} d", (object) this.DET_TABLE_NAME);
+        stringBuilder.AppendFormat(" from {0} d", this.DET_TABLE_NAME);
         stringBuilder.AppendFormat(" left join stock_current s on s.pcode=d.pcode and s.scode=d.scode", Array.Empty<object>());
         // Stock is read for every slip on the sheet in one query, using the midx list. With no
         // slips, the method returns before building SQL.
-        stringBuilder.AppendFormat(" where d.midx IN ({0})", (object) str);
+        stringBuilder.AppendFormat(" where d.midx IN ({0})", str);
         stringBuilder.Append(" group by d.midx, d.seq");
       }
       else
       {
         stringBuilder.Append("select d.midx, d.seq, s.qty");
-        stringBuilder.AppendFormat(" from {0} d", (object) this.DET_TABLE_NAME);
+        stringBuilder.AppendFormat(" from {0} d", this.DET_TABLE_NAME);
         // The office is taken from the first detail row, so every slip shown is assumed to belong
         // to that office.
-        stringBuilder.AppendFormat(" left join stock_current s on (s.pcode=d.pcode and s.ocode={0} and s.scode=d.scode)", (object) (int) this.m_dtTableDet.Rows[0]["ocode"]);
-        stringBuilder.AppendFormat(" where d.midx IN ({0})", (object) str);
+        stringBuilder.AppendFormat(" left join stock_current s on (s.pcode=d.pcode and s.ocode={0} and s.scode=d.scode)", (int) this.m_dtTableDet.Rows[0]["ocode"]);
+        stringBuilder.AppendFormat(" where d.midx IN ({0})", str);
       }
       DataTable dataTable = GVar.Db.GetDataTable(stringBuilder.ToString(), true, false);
       if (dataTable == null)
         return;
-      foreach (DataRow row1 in (InternalDataCollectionBase) dataTable.Rows)
+      foreach (DataRow row1 in dataTable.Rows)
       {
         DataRow row2 = this.m_dtTableDet.Rows.Find(new object[2]
         {
@@ -400,7 +400,7 @@ namespace Fenvonix
       this.m_bMoveLastRow = false;
       this.m_bFirstGridFocus = true;
       this.m_iLastRefreshMidx = -1;
-      txtPreBala.Content = (object) string.Empty;
+      txtPreBala.Content = string.Empty;
     }
 
     private void ClearScreen(bool _isKeepCustomer)
@@ -480,7 +480,7 @@ namespace Fenvonix
         stringBuilder.Append(", c.ocode, c.custshare");
         stringBuilder.Append(" from customers c");
         stringBuilder.Append(" inner join employees e1 on c.charge_code = e1.code");
-        stringBuilder.AppendFormat(" where c.code = {0}", (object) _customerCode);
+        stringBuilder.AppendFormat(" where c.code = {0}", _customerCode);
         DataTable dataTable = GVar.Db.GetDataTable(stringBuilder.ToString(), true, false);
         if (dataTable == null)
           return;
@@ -498,21 +498,21 @@ namespace Fenvonix
         this.fbEmployee.SetTextCode(this.m_dtRowCust["charge_code"], this.m_dtRowCust["charge_name"]);
         this.txtDcRate.Text = this.m_dtRowCust["dcrate"].ToString();
         this.txtBusinessNo.Visibility = Visibility.Visible;
-        this.txtBusinessNo.Content = (object) string.Format("사업자번호 : {0}", (object) this.m_dtRowCust["comp_sn"].ToString());
+        this.txtBusinessNo.Content = string.Format("사업자번호 : {0}", this.m_dtRowCust["comp_sn"].ToString());
         this.txtCustAddr.Visibility = Visibility.Visible;
-        this.txtCustAddr.Content = (object) string.Format("주소 : {0}", (object) (this.m_dtRowCust["addr_m"].ToString() + " " + this.m_dtRowCust["addr_d"].ToString()));
+        this.txtCustAddr.Content = string.Format("주소 : {0}", (this.m_dtRowCust["addr_m"].ToString() + " " + this.m_dtRowCust["addr_d"].ToString()));
         this.EnabledCustomerInfo(true);
         if (this.m_dtRowCust["biztype"].ToString() == "2" && this.m_cfgForm.GetValue("현상계잔액보기", "False") == "True")
         {
           if (this.m_bizMode == BizMode.BUY)
-            this.lblBalanceCaption.Content = (object) "미불금(현상계잔액)";
+            this.lblBalanceCaption.Content = "미불금(현상계잔액)";
           else
-            this.lblBalanceCaption.Content = (object) "미수금(현상계잔액):";
+            this.lblBalanceCaption.Content = "미수금(현상계잔액):";
         }
         else if (this.m_bizMode == BizMode.BUY)
-          this.lblBalanceCaption.Content = (object) "미불금";
+          this.lblBalanceCaption.Content = "미불금";
         else
-          this.lblBalanceCaption.Content = (object) "미수금:";
+          this.lblBalanceCaption.Content = "미수금:";
         if (this.cmbHideSumType.SelectedIndex != 1)
         {
           // With the real-balance option on, the balance comes from RepairListTable instead of the
@@ -521,9 +521,9 @@ namespace Fenvonix
           double val1 = Math.Round(num, GVar.ConfigDB.OptAmtDecNum);
           this.m_cur_bal = (double) this.m_dtRowCust["cur_bal"];
           if (this.m_dtRowCust["biztype"].ToString() == "2" && this.m_cfgForm.GetValue("현상계잔액보기", "False") == "True")
-            this.txtBalance.Content = (object) string.Format("{0:#,##0.#####}({1:#,##0.#####})", (object) val1, (object) this.m_cur_bal);
+            this.txtBalance.Content = string.Format("{0:#,##0.#####}({1:#,##0.#####})", val1, this.m_cur_bal);
           else
-            this.txtBalance.Content = (object) string.Format("{0:#,##0.#####}", (object) val1);
+            this.txtBalance.Content = string.Format("{0:#,##0.#####}", val1);
         }
         this.SetIndicateCustMemo(this.m_dtRowCust["memo"].ToString() != string.Empty);
         this.RefreshCustomerMemoWindow(_isShowWin, _customerCode, this.m_dtRowCust["comp_alias"].ToString());
@@ -544,9 +544,9 @@ namespace Fenvonix
         stringBuilder.Append(" SUM(c.cur_recvbl) AS cur_baln");
       stringBuilder.Append(" FROM customers c");
       if (this.fbCustomer.Code != string.Empty)
-        stringBuilder.AppendFormat(" WHERE c.code = {0}", (object) this.fbCustomer.GetCodeToInt(0));
+        stringBuilder.AppendFormat(" WHERE c.code = {0}", this.fbCustomer.GetCodeToInt(0));
       else
-        stringBuilder.AppendFormat(" WHERE c.ocode = {0}", (object) GVar.LoginUser.OfficeCode);
+        stringBuilder.AppendFormat(" WHERE c.ocode = {0}", GVar.LoginUser.OfficeCode);
       object obj = GVar.Db.ExecuteScalarObject(stringBuilder.ToString());
       if (obj == null || obj == DBNull.Value)
         return;
@@ -556,17 +556,17 @@ namespace Fenvonix
         double val2 = Math.Round(val1, GVar.ConfigDB.OptAmtDecNum);
         // The shown balance depends on m_dtRowCust; without it the plain balance is shown.
         if (this.m_dtRowCust != null && this.m_dtRowCust["biztype"].ToString() == "2" && this.m_cfgForm.GetValue("현상계잔액보기", "False") == "True")
-          this.txtBalance.Content = (object) string.Format("{0:#,##0.#####}({1:#,##0.#####})", (object) val2, (object) this.m_cur_bal);
+          this.txtBalance.Content = string.Format("{0:#,##0.#####}({1:#,##0.#####})", val2, this.m_cur_bal);
         else
-          this.txtBalance.Content = (object) string.Format("{0:#,##0.#####}", (object) val2);
+          this.txtBalance.Content = string.Format("{0:#,##0.#####}", val2);
         if (this.m_dtRowCust == null)
           return;
-        this.m_dtRowCust["cur_baln"] = (object) val2;
+        this.m_dtRowCust["cur_baln"] = val2;
       }
       else
       {
         double val = Math.Round((double) obj, GVar.ConfigDB.OptAmtDecNum);
-        this.txtBalance.Content = (object) string.Format("{0:#,##0.#####}", (object) val);
+        this.txtBalance.Content = string.Format("{0:#,##0.#####}", val);
       }
     }
 
@@ -575,7 +575,7 @@ namespace Fenvonix
       // The previous balance is the balance at the end of the day before the given date.
       DateTime _targetDate = _dealdate.AddDays(-1.0);
       double val = CustomersTable.GetCurnBalance(GVar.Db, this.fbCustomer.GetCodeToInt(0), this.m_bizMode, _targetDate, false);
-      this.txtPreBala.Content = (object) string.Format("{0:#,##0.#####}", (object) Math.Round(val, GVar.ConfigDB.OptAmtDecNum));
+      this.txtPreBala.Content = string.Format("{0:#,##0.#####}", Math.Round(val, GVar.ConfigDB.OptAmtDecNum));
     }
 
     private void ClearCustomerInfo(bool _isClearDetail)
@@ -590,8 +590,8 @@ namespace Fenvonix
       this.cmbVattype.SelectedIndex = -1;
       this.fbEmployee.Text = string.Empty;
       this.txtDcRate.Text = "0";
-      txtBalance.Content = (object) string.Empty;
-      txtPreBala.Content = (object) string.Empty;
+      txtBalance.Content = string.Empty;
+      txtPreBala.Content = string.Empty;
       this.ClearSumGridAll();
       this.ClearTotProfit();
       if (_isClearDetail && this.m_dtTableDet != null)
@@ -626,7 +626,7 @@ namespace Fenvonix
       // no customer chosen, are not treated as user edits.
       if (e.RemovedItems.Count == 0 || e.AddedItems.Count == 0 || this.fbCustomer.Code == string.Empty)
         return;
-      if (ZalneVia.MsgBox.ShowYesNo(string.Format("정말 부가세 구분을 [{0}]로 변경하시겠습니까?\n변경시 선택된 자료들의 공급가, 부가세가 다시 계산됩니다.\n그리고, 거래처 기초정보의 부가세 구분도 변경됩니다.", (object) ((ContentControl) e.AddedItems[0]).Content.ToString()), "세액구분 변경", false) == System.Windows.MessageBoxResult.No)
+      if (ZalneVia.MsgBox.ShowYesNo(string.Format("정말 부가세 구분을 [{0}]로 변경하시겠습니까?\n변경시 선택된 자료들의 공급가, 부가세가 다시 계산됩니다.\n그리고, 거래처 기초정보의 부가세 구분도 변경됩니다.", ((ContentControl) e.AddedItems[0]).Content.ToString()), "세액구분 변경", false) == System.Windows.MessageBoxResult.No)
       {
         // The handler is detached while the old item is restored so that reverting does not
         // trigger the prompt again.
@@ -638,7 +638,7 @@ namespace Fenvonix
       {
         // The customer's stored VAT type is updated before the log entry and before the lines are
         // recalculated.
-        GVar.Db.ExecuteNonQuery("UPDATE customers SET vattype = {0} WHERE code = {1}", (object) this.cmbVattype.SelectedIndex, (object) this.fbCustomer.GetCodeToInt(0));
+        GVar.Db.ExecuteNonQuery("UPDATE customers SET vattype = {0} WHERE code = {1}", this.cmbVattype.SelectedIndex, this.fbCustomer.GetCodeToInt(0));
         try
         {
           // Combo items convert to text in "type: content" form, and the value after the colon is
@@ -679,7 +679,7 @@ namespace Fenvonix
       this.m_dbDet.UnSelectEmptyRows(this.m_dtTableDet, this.dataGrid1);
       // The method stops when nothing is selected, when the user declines, or when the selected
       // rows fail the edit check.
-      if (this.dataGrid1.SelectedItems.Count == 0 || _isAsk && ZalneVia.MsgBox.ShowYesNo(string.Format("선택된 자료들의 부가세를 [{0}]으로 다시 계산하시겠습니까?", (object) ((ContentControl) this.cmbVattype.SelectedItem).Content.ToString()), "부가세 재계산", false) == System.Windows.MessageBoxResult.No || !this.CheckEditableSelectedRows(0, true, true))
+      if (this.dataGrid1.SelectedItems.Count == 0 || _isAsk && ZalneVia.MsgBox.ShowYesNo(string.Format("선택된 자료들의 부가세를 [{0}]으로 다시 계산하시겠습니까?", ((ContentControl) this.cmbVattype.SelectedItem).Content.ToString()), "부가세 재계산", false) == System.Windows.MessageBoxResult.No || !this.CheckEditableSelectedRows(0, true, true))
         return;
       foreach (DataRowView selectedItem in (IEnumerable) this.dataGrid1.SelectedItems)
       {

@@ -875,8 +875,8 @@ namespace Fenvonix
             TableBase.ChangedAssign(_dtRowMst, "dealdate", _dtRowDet["dealdate"]);
             TableBase.ChangedAssign(_dtRowMst, "ccode", m_dtRowCust["code"]);
             TableBase.ChangedAssign(_dtRowMst, "car_code", string.IsNullOrEmpty(fbCustomerCar.Code) ? (object)DBNull.Value : fbCustomerCar.GetCodeToInt());
-            TableBase.ChangedAssign(_dtRowMst, "km", GMod.ConvertToDouble(((TextBox)txtKm).Text));
-            TableBase.ChangedAssign(_dtRowMst, "remarks", ((TextBox)txtRemarks).Text);
+            TableBase.ChangedAssign(_dtRowMst, "km", GMod.ConvertToDouble(txtKm.Text));
+            TableBase.ChangedAssign(_dtRowMst, "remarks", txtRemarks.Text);
             TableBase.ChangedAssign(_dtRowMst, "add_repair_yn", chkAddRepairYn.IsChecked);
             TableBase.ChangedAssign(_dtRowMst, "charge_code", GMod.ConvertToInt(fbMstCharger.Code));
             TableBase.ChangedAssign(_dtRowMst, "ocode", _dtRowDet["ocode"]);

@@ -348,7 +348,7 @@ namespace Fenvonix
 
                     // Here the supplier office comes from the PC setting and not from the listed
                     // rows, as it does for issued invoices.
-                    m_sOcode = (string)GVar.ConfigPC.GetValue("세금계산서인쇄_사업장설정", GVar.LoginUser.OfficeCode.ToString());
+                    m_sOcode = GVar.ConfigPC.GetValue("세금계산서인쇄_사업장설정", GVar.LoginUser.OfficeCode.ToString());
                     if (bSingleCust == true)
                     {
                         m_bSingleCust_yn = System.Convert.ToBoolean(GVar.ConfigPC.GetValue("세금계산서_종사업장적용", "True"));
