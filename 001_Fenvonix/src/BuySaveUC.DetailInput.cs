@@ -48,11 +48,11 @@ namespace Fenvonix
             this.dataGrid1.GetRowHandleByListIndex(_listindex);
             // Snapshot of the values as last loaded or accepted; these feed the deltas that decide
             // credit checks, sum refresh and stock refresh after the edit is applied.
-            int num = (int) _dtRow["pcode", DataRowVersion.Original];
-            double num2 = (double) _dtRow["tot_amt", DataRowVersion.Original];
-            double num3 = (double) _dtRow["sup_amt", DataRowVersion.Original];
-            double num4 = (double) _dtRow["qty", DataRowVersion.Original];
-            double num5 = (double) _dtRow["qty"];
+            int pcodeOrigin = (int) _dtRow["pcode", DataRowVersion.Original];
+            double totAmtOrigin = (double) _dtRow["tot_amt", DataRowVersion.Original];
+            double supAmtOrigin = (double) _dtRow["sup_amt", DataRowVersion.Original];
+            double qtyOrigin = (double) _dtRow["qty", DataRowVersion.Original];
+            double qty = (double) _dtRow["qty"];
             _dtRow["data_updater"] = GVar.LoginUser.UserCode;
             if (_fieldName != null)
             {
@@ -63,7 +63,7 @@ namespace Fenvonix
                     if (_fieldName == "qty")
                     {
                         this.m_ListLimitQtyCheckResult.Clear();
-                        this.m_ListLimitQtyCheckResult = GMod.IsCheckQtyInputLimit(num5);
+                        this.m_ListLimitQtyCheckResult = GMod.IsCheckQtyInputLimit(qty);
                         if (!bool.Parse(this.m_ListLimitQtyCheckResult[0]))
                         {
                             MsgBox.ShowError(this.m_ListLimitQtyCheckResult[1], "");
@@ -140,14 +140,14 @@ namespace Fenvonix
                     // A slip type change is allowed only within the same category, or between
                     // normal and free. Any other move is refused and the user is told to delete
                     // the line and enter it again.
-                    bool flag = false;
+                    bool isChangeAllowed = false;
                     SaleType oldValue = (SaleType) Convert.ToSByte(_dtRow["slip_type", DataRowVersion.Original]);
                     SaleType applySaleType = (SaleType) Convert.ToSByte(_dtRow["slip_type"]);
                     SaleTypesCategory saleTypesCategory = GMod.GetSaleTypesCategory(oldValue);
                     SaleTypesCategory category2 = GMod.GetSaleTypesCategory(applySaleType);
                     if (saleTypesCategory == category2)
                     {
-                        flag = true;
+                        isChangeAllowed = true;
                     }
                     else
                     {
@@ -164,7 +164,7 @@ namespace Fenvonix
                                         return false;
                                     }
                                     this.InputProduct(_listindex, this.m_prodFindedTable.Rows[0], false);
-                                    flag = true;
+                                    isChangeAllowed = true;
                                 }
                                 break;
                             case SaleTypesCategory.FreeCategory:
@@ -175,12 +175,12 @@ namespace Fenvonix
                                     // and total.
                                     _dtRow["price"] = 0;
                                     this.CellValueChanged_QtyOrPrice(_dtRow, "price");
-                                    flag = true;
+                                    isChangeAllowed = true;
                                 }
                                 break;
                         }
                     }
-                    if (!flag)
+                    if (!isChangeAllowed)
                     {
                         MsgBox.ShowInformation("해당 구분으로 수정을 할 수 없습니다. 한줄 삭제 후 재등록바랍니다.", "");
                         return false;
@@ -193,20 +193,20 @@ namespace Fenvonix
             // Deltas against the Original row version drive everything below: the credit check
             // uses the change in total, and the sum grid is refreshed only if total, supply amount
             // or quantity actually moved.
-            double num6 = ((double) _dtRow["tot_amt"]) - num2;
-            double num7 = ((double)_dtRow["sup_amt"]) - num3;
-            double num8 = num5 - num4;
+            double totAmtDiff = ((double) _dtRow["tot_amt"]) - totAmtOrigin;
+            double supAmtDiff = ((double)_dtRow["sup_amt"]) - supAmtOrigin;
+            double qtyDiff = qty - qtyOrigin;
             double dAmt = (double) this.m_dtRowCust["cur_baln"];
-            // Sale mode only; num6 is the change in total, so raising a 10,000 line to 12,000
+            // Sale mode only; totAmtDiff is the change in total, so raising a 10,000 line to 12,000
             // checks the balance against +2,000 rather than against the full 12,000.
-            if (((_fieldName != "pname") && (this.m_bizMode == BizMode.SALE)) && CustomersTable.IsOverCreditLimit(this.m_dtRowCust, dAmt, num6))
+            if (((_fieldName != "pname") && (this.m_bizMode == BizMode.SALE)) && CustomersTable.IsOverCreditLimit(this.m_dtRowCust, dAmt, totAmtDiff))
             {
                 return false;
             }
             // Only a quantity change that ends below zero moves the line to the return warehouse.
             // When the no-message option is off the move happens silently; when it is on, the user
             // is asked first.
-            if ((this.m_bizMode == BizMode.SALE) && (num5 != num4) && (num5 < 0.0) && GVar.ConfigDB.OptReturnStoreHouseUse && (GVar.ConfigDB.OptReturnStoreHouseCode != ((int) _dtRow["scode"])))
+            if ((this.m_bizMode == BizMode.SALE) && (qty != qtyOrigin) && (qty < 0.0) && GVar.ConfigDB.OptReturnStoreHouseUse && (GVar.ConfigDB.OptReturnStoreHouseCode != ((int) _dtRow["scode"])))
             {
                 if (!GVar.ConfigDB.OptReturnStoreHouseUseNoMsg || (MsgBox.ShowYesNo("수량이 음수인 자료를 반품창고로 변경하시겠습니까?", "반품창고", true) == MessageBoxResult.Yes))
                 {
@@ -232,15 +232,15 @@ namespace Fenvonix
             }
             // The sum grid is refreshed only when an amount or the quantity changed, so edits to
             // text fields do not trigger a re-sum.
-            if (((num6 != 0.0) || (num7 != 0.0) || (num8 != 0.0)) && (_dtRow["midx"] != DBNull.Value))
+            if (((totAmtDiff != 0.0) || (supAmtDiff != 0.0) || (qtyDiff != 0.0)) && (_dtRow["midx"] != DBNull.Value))
             {
                 this.AddSumGridSale((int) _dtRow["midx"]);
             }
-            int num12 = (int) _dtRow["pcode"];
-            double num13 = (double) _dtRow["qty"];
+            int pcodeAfter = (int) _dtRow["pcode"];
+            double qtyAfter = (double) _dtRow["qty"];
             // Stock depends on the product and the quantity, so it is refreshed only when one of
             // those two changed.
-            if ((num != num12) || (num4 != num13))
+            if ((pcodeOrigin != pcodeAfter) || (qtyOrigin != qtyAfter))
             {
                 this.RefreshRowStock(_dtRow);
                 this.DisplayStock();
@@ -255,44 +255,43 @@ namespace Fenvonix
             // A positive second key marks a row that is already saved. Such a row keeps its
             // quantity unless the PC option forces it to 0; a new row takes the quantity from the
             // lookup result.
-            bool flag = ((int) row[this.m_dbDet.KeyField2]) > 0;
+            bool isSavedRow = ((int) row[this.m_dbDet.KeyField2]) > 0;
             DateTime dealDate = (DateTime) row["dealdate"];
             int ocode = (int) row["ocode"];
-            int num = this.fbCustomer.GetCodeToInt(0);
-            int num2 = (int) _prodFindedRow["code"];
-            double num3 = 0.0;
-            if (flag)
+            int ccode = this.fbCustomer.GetCodeToInt(0);
+            int pcode = (int) _prodFindedRow["code"];
+            double qty = 0.0;
+            if (isSavedRow)
             {
-                num3 = GVar.ConfigPC.GetValue("기본수량0_수정", "False") == "True" ? 0.0 : ((double) row["qty"]);
+                qty = GVar.ConfigPC.GetValue("기본수량0_수정", "False") == "True" ? 0.0 : ((double) row["qty"]);
             }
             else
             {
-                num3 = Convert.ToDouble(_prodFindedRow["qty"]);
+                qty = Convert.ToDouble(_prodFindedRow["qty"]);
                 // For a new row with no quantity, the customer's last quantity for this product
                 // can be used when the form's option is on.
-                if ((num3 == 0.0) && (GVar.ConfigPC.GetValue(this.m_ConfigKey1, "False") == "True"))
+                if ((qty == 0.0) && (GVar.ConfigPC.GetValue(this.m_ConfigKey1, "False") == "True"))
                 {
-                    num3 = this.m_dbDet.GetLastQty(num, num2);
+                    qty = this.m_dbDet.GetLastQty(ccode, pcode);
                 }
                 this.IsMdiActiveYn = false;
             }
-            double qty = num3;
             // A user without the no-stock permission who is also not an admin cannot add a product
             // whose stock check fails.
-            if (!GVar.Auth.CheckAuth("SaleSaveNotRegisterForNoStock", AuthorityType.VIEW_OR_USE, false, true, false) && (!GVar.LoginUser.IsAdmin && !this.ChecKCurrentQty(num2, GMod.ConvertToInt(row["scode"].ToString()), GMod.ConvertToInt(row["ocode"].ToString()), 0.0, qty)))
+            if (!GVar.Auth.CheckAuth("SaleSaveNotRegisterForNoStock", AuthorityType.VIEW_OR_USE, false, true, false) && (!GVar.LoginUser.IsAdmin && !this.ChecKCurrentQty(pcode, GMod.ConvertToInt(row["scode"].ToString()), GMod.ConvertToInt(row["ocode"].ToString()), 0.0, qty)))
             {
                 MsgBox.ShowInformation("재고가 없어서 등록하실 수 없습니다.", "");
                 return false;
             }
             double contPrice = 0.0;
             bool applyAllDcSpecial = false;
-            bool flag3 = false;
+            bool isMultiPrice = false;
             // Only normal, fixed sale and fixed return slips are priced from the customer price.
             // Other slip types stay at 0 and so get no amounts.
             if ((((type = (SaleType) Convert.ToSByte(row["slip_type"])) == SaleType.NORMAL_SALE) || (type == SaleType.FIX_SALE)) || (type == SaleType.FIX_RETURN))
             {
-                contPrice = FnPrice.GetCustPrice(GVar.Db, num2, num, this.m_bizMode, ocode, dealDate, 0, (double) _prodFindedRow["buyprice"], (double) _prodFindedRow["saleprice"], (double) _prodFindedRow["baseprice"], false, false);
-                this.intermediate_list.Add(num2);
+                contPrice = FnPrice.GetCustPrice(GVar.Db, pcode, ccode, this.m_bizMode, ocode, dealDate, 0, (double) _prodFindedRow["buyprice"], (double) _prodFindedRow["saleprice"], (double) _prodFindedRow["baseprice"], false, false);
+                this.intermediate_list.Add(pcode);
                 this.m_iTmpPcode = this.intermediate_list.ToArray();
             }
             else
@@ -308,7 +307,7 @@ namespace Fenvonix
             double buyPrice = 0.0;
 
             // Pricing logic
-            buyPrice = ProductTable.GetPrice(GVar.Db, num2, ocode, 0);
+            buyPrice = ProductTable.GetPrice(GVar.Db, pcode, ocode, 0);
             TaxType taxYn = (TaxType) Convert.ToSByte(_prodFindedRow["tax_yn"]);
             TaxCalculateType taxCalcType = (TaxCalculateType) cmbVattype.SelectedIndex;
 
@@ -318,7 +317,7 @@ namespace Fenvonix
                 // example, 3 × 1,333.335 with 2 decimals gives 4,000.01.
                 FnPrice.GetAmtVatTot(Math.Round(qty * contPrice, GVar.ConfigDB.OptAmtDecNum, MidpointRounding.AwayFromZero), taxYn, taxCalcType, out sup_amt, out vat, out tot_amt, 0.0, this.m_bizMode);
                 bool isApplySpecialPrice;
-                double allDiscount = FnPrice.GetAllDiscount(GVar.Db, this.m_bizMode, dealDate, num, num2, Convert.ToDouble(txtDcRate.Text), qty, contPrice, applyAllDcSpecial, tot_amt, out isApplySpecialPrice, flag3);
+                double allDiscount = FnPrice.GetAllDiscount(GVar.Db, this.m_bizMode, dealDate, ccode, pcode, Convert.ToDouble(txtDcRate.Text), qty, contPrice, applyAllDcSpecial, tot_amt, out isApplySpecialPrice, isMultiPrice);
 
                 // A special price replaces the unit price and the discount is kept at 0. Otherwise
                 // the value returned is a discount, applied on top of the customer price.
@@ -338,10 +337,10 @@ namespace Fenvonix
                 }
             }
 
-            double num17 = (row["tot_amt"] == DBNull.Value) ? 0.0 : ((double)row["tot_amt"]);
+            double totAmtOrigin = (row["tot_amt"] == DBNull.Value) ? 0.0 : ((double)row["tot_amt"]);
             // For an existing row the credit check uses only the increase over the old total; for
             // a new row it uses the whole total.
-            double dtAmt = !flag ? tot_amt : (tot_amt - num17);
+            double dtAmt = !isSavedRow ? tot_amt : (tot_amt - totAmtOrigin);
             if ((this.m_bizMode == BizMode.SALE) && CustomersTable.IsOverCreditLimit(this.m_dtRowCust, (double)this.m_dtRowCust["cur_baln"], dtAmt))
             {
                 return false;
@@ -361,7 +360,7 @@ namespace Fenvonix
             {
                 MsgBox.ShowInformation(string.Format("입력하신 부품의 단가는 [{0}]보다 낮습니다.", "기준단가"), "");
             }
-            row["pcode"] = num2;
+            row["pcode"] = pcode;
             row["pcode1"] = _prodFindedRow["code1"];
             row["pcode2"] = _prodFindedRow["code2"];
             row["prod_cate_code"] = _prodFindedRow["prod_cate_code"];
@@ -390,7 +389,7 @@ namespace Fenvonix
             }
             row["maker_name"] = _prodFindedRow["maker_code_name"];
 
-            if ((!flag) || (GVar.ConfigPC.GetValue("기본수량0_수정", "False") == "True"))
+            if ((!isSavedRow) || (GVar.ConfigPC.GetValue("기본수량0_수정", "False") == "True"))
             {
                 row["qty"] = qty;
             }
@@ -410,16 +409,16 @@ namespace Fenvonix
             }
             row["saleprice"] = _prodFindedRow["saleprice"];
             row["baseprice"] = _prodFindedRow["baseprice"];
-            if ((this.m_bizMode == BizMode.SALE) && ((num2 != 0) && ((GVar.ConfigPC.GetValue("정비시첫거래부품알림", "False") == "True") && this.m_dbDet.IsFirstSalesProduct(num, num2))))
+            if ((this.m_bizMode == BizMode.SALE) && ((pcode != 0) && ((GVar.ConfigPC.GetValue("정비시첫거래부품알림", "False") == "True") && this.m_dbDet.IsFirstSalesProduct(ccode, pcode))))
             {
                 MsgBox.ShowInformation(string.Format("해당 거래처에 처음 거래되는 부품입니다.\n부품명: {0}", _prodFindedRow["name"]) + string.Format("※ 이 메시지를 숨기고 싶을 경우 [기초등록]-[환경설정]의 [{0}]탭에 있는 [{1}]의 체크를 해제하세요.", "3-1. 전표", "정비등록시 첫거래 부품일 경우 알림"), "");
             }
             // The duplicate check skips product codes 0 and 1 and looks only at other lines
             // (different seq) of the same master.
-            if (((this.m_cfgForm.GetValue("부품중복알림", "False") == "True") && (this.m_dtTableDet.Rows.Count >= 2)) && ((num2 > 1) && (row["midx"] != DBNull.Value)))
+            if (((this.m_cfgForm.GetValue("부품중복알림", "False") == "True") && (this.m_dtTableDet.Rows.Count >= 2)) && ((pcode > 1) && (row["midx"] != DBNull.Value)))
             {
-                int num18 = (int) row["midx"];
-                if (this.m_dtTableDet.Select(string.Format("pcode = {0} AND midx = {1} and seq <> {2}", num2, num18, row["seq"])).Length >= 1)
+                int midx = (int) row["midx"];
+                if (this.m_dtTableDet.Select(string.Format("pcode = {0} AND midx = {1} and seq <> {2}", pcode, midx, row["seq"])).Length >= 1)
                 {
                     MsgBox.ShowInformation(string.Format("중복된 부품이 있습니다.\n중복부품: [{0}] {1} {2}", _prodFindedRow["code1"], _prodFindedRow["name"], _prodFindedRow["norm"]), "");
                 }
@@ -523,16 +522,16 @@ namespace Fenvonix
                 TaxCalculateType taxCalcType = (TaxCalculateType)cmbVattype.SelectedIndex;
                 FnPrice.GetAmtVatTot(amt, taxType, taxCalcType, out supAmt, out vat, out totAmt, 0.0, this.m_bizMode);
                 bool ApplyAllDcSpecial;
-                double num9 = FnPrice.GetAllDiscount(GVar.Db, this.m_bizMode, dealDate, ccode, pcode, Convert.ToDouble(txtDcRate.Text), qty, price, false, totAmt, out ApplyAllDcSpecial, false);
+                double allDiscount = FnPrice.GetAllDiscount(GVar.Db, this.m_bizMode, dealDate, ccode, pcode, Convert.ToDouble(txtDcRate.Text), qty, price, false, totAmt, out ApplyAllDcSpecial, false);
                 // In this branch the returned value is a special price, not a discount. It is
                 // offered only when the price itself was edited and the value is positive; a qty
                 // edit keeps the current price.
                 if (ApplyAllDcSpecial)
                 {
                     string message = "할인금액이 존재합니다. 할인 적용하시겠습니까?";
-                    if ((_columnName == "price") && (num9 > 0.0) && (MsgBox.ShowYesNo(message, "할인적용", false) == MessageBoxResult.Yes))
+                    if ((_columnName == "price") && (allDiscount > 0.0) && (MsgBox.ShowYesNo(message, "할인적용", false) == MessageBoxResult.Yes))
                     {
-                        price = num9;
+                        price = allDiscount;
                         amt = Math.Round(qty * price, GVar.ConfigDB.OptAmtDecNum, MidpointRounding.AwayFromZero);
                         FnPrice.GetAmtVatTot(amt, taxType, taxCalcType, out supAmt, out vat, out totAmt, 0.0, BizMode.BOTH);
                         _dtRow["price"] = price;
@@ -541,7 +540,7 @@ namespace Fenvonix
                 }
                 else
                 {
-                    dc = num9;
+                    dc = allDiscount;
                     if (dc != 0.0)
                     {
                         FnPrice.GetAmtVatTot(amt, taxType, taxCalcType, out supAmt, out vat, out totAmt, dc, this.m_bizMode);
@@ -558,9 +557,9 @@ namespace Fenvonix
 
         private bool CellValueChanged_Amount(DataRow _dtRow)
         {
-            double value = 0.0;
-            double num2 = 0.0;
-            double num3 = 0.0;
+            double supAmt = 0.0;
+            double vat = 0.0;
+            double totAmt = 0.0;
             if (this.m_cfgForm.GetValue("부가세_공급가액잠금", "False") == "True")
             {
                 MsgBox.ShowInformation("공급가액은 직접 수정할 수 없습니다.", "");
@@ -573,20 +572,19 @@ namespace Fenvonix
             {
                 TaxType taxYn = (TaxType) Convert.ToSByte(_dtRow["tax_type"]);
                 TaxCalculateType taxCalcType = (TaxCalculateType)cmbVattype.SelectedIndex;
-                double num4 = (double) _dtRow["sup_amt"];
-                FnPrice.GetAmtVatTot(num4, taxYn, taxCalcType, out value, out num2, out num3, 0.0, this.m_bizMode);
-                double num5 = (double) _dtRow["qty"];
+                double amt = (double) _dtRow["sup_amt"];
+                FnPrice.GetAmtVatTot(amt, taxYn, taxCalcType, out supAmt, out vat, out totAmt, 0.0, this.m_bizMode);
+                double qty = (double) _dtRow["qty"];
                 if ((((int) _dtRow["packqty"]) > 0) || (((int) _dtRow["bowlpackqty"]) > 0))
                 {
-                    if (num5 > 0.0)
+                    if (qty > 0.0)
                     {
-                        double num6 = Math.Round((double) (num4 / num5), GVar.ConfigDB.OptPriceDecNum, MidpointRounding.AwayFromZero);
-                        _dtRow["price"] = num6;
+                        _dtRow["price"] = Math.Round(amt / qty, GVar.ConfigDB.OptPriceDecNum, MidpointRounding.AwayFromZero);
                     }
                 }
-                _dtRow["sup_amt"] = value;
-                _dtRow["vat"] = num2;
-                _dtRow["tot_amt"] = num3;
+                _dtRow["sup_amt"] = supAmt;
+                _dtRow["vat"] = vat;
+                _dtRow["tot_amt"] = totAmt;
                 return true;
             }
             // With a unit price set, a direct supply amount edit keeps the VAT as it is and
@@ -596,10 +594,10 @@ namespace Fenvonix
                 MsgBox.ShowInformation("공급가액, 부가세는 직접 입력할 수 없습니다.\n※ 환경설정 > 3-1. 전표 > 공통 설정 > [공급가액, 부가세 직접 입력 차단]에서 설정가능합니다.", "");
                 return false;
             }
-            value = (double) _dtRow["sup_amt"];
-            num2 = (double) _dtRow["vat"];
-            num3 = value + num2;
-            _dtRow["tot_amt"] = num3;
+            supAmt = (double) _dtRow["sup_amt"];
+            vat = (double) _dtRow["vat"];
+            totAmt = supAmt + vat;
+            _dtRow["tot_amt"] = totAmt;
             return true;
         }
 
@@ -615,11 +613,10 @@ namespace Fenvonix
                 MsgBox.ShowInformation("부가세는 직접 수정할 수 없습니다.", "");
                 return false;
             }
-            double num = (double) _dtRow["sup_amt"];
-            double num2 = (double) _dtRow["vat"];
+            double supAmt = (double) _dtRow["sup_amt"];
+            double vat = (double) _dtRow["vat"];
             // The total is simply supply plus VAT; nothing is re-derived from the price.
-            double num3 = num + num2;
-            _dtRow["tot_amt"] = num3;
+            _dtRow["tot_amt"] = supAmt + vat;
             return true;
         }
 
@@ -630,18 +627,18 @@ namespace Fenvonix
             double tot;
             TaxType taxType = (TaxType) Convert.ToSByte(_dtRow["tax_type"]);
             TaxCalculateType taxCalcType = (TaxCalculateType) cmbVattype.SelectedIndex;
-            double dAmt = (double) _dtRow["qty"];
-            double num4 = (double) _dtRow["price"];
-            double num5 = (double) _dtRow["dc"];
+            double qty = (double) _dtRow["qty"];
+            double price = (double) _dtRow["price"];
+            double dc = (double) _dtRow["dc"];
             // A quantity of zero is refused here because no amount exists for the discount to
             // apply to.
-            if (dAmt == 0.0)
+            if (qty == 0.0)
             {
                 MsgBox.ShowInformation("수량이 0인 경우 할인액을 입력할 수 없습니다.", "");
                 return false;
             }
-            double amt = Math.Round((double) (dAmt * num4), GVar.ConfigDB.OptAmtDecNum, MidpointRounding.AwayFromZero);
-            FnPrice.GetAmtVatTot(amt, taxType, taxCalcType, out supAmt, out vat, out tot, num5, this.m_bizMode);
+            double amt = Math.Round(qty * price, GVar.ConfigDB.OptAmtDecNum, MidpointRounding.AwayFromZero);
+            FnPrice.GetAmtVatTot(amt, taxType, taxCalcType, out supAmt, out vat, out tot, dc, this.m_bizMode);
             _dtRow["sup_amt"] = supAmt;
             _dtRow["vat"] = vat;
             _dtRow["tot_amt"] = tot;
@@ -653,15 +650,15 @@ namespace Fenvonix
             double dtPrice_ = 0.0;
             double dtAmt_ = 0.0;
             double dtVat_ = 0.0;
-            double dAmt = (double) _dtRow["qty"];
-            double num3 = (double) _dtRow["tot_amt"];
-            int num4 = (int) _dtRow["pcode"];
+            double qty = (double) _dtRow["qty"];
+            double totAmt = (double) _dtRow["tot_amt"];
+            int pcode = (int) _dtRow["pcode"];
             if (this.m_cfgForm.GetValue("합계입력잠금", "False") == "True")
             {
                 MsgBox.ShowInformation("합계금액은 직접 수정할 수 없습니다.", "");
                 return false;
             }
-            if (dAmt == 0.0)
+            if (qty == 0.0)
             {
                 MsgBox.ShowInformation("수량이 0인 경우 합계금액을 입력할 수 없습니다.", "");
                 return false;
@@ -674,15 +671,15 @@ namespace Fenvonix
             }
             TaxType taxType = (TaxType) Convert.ToSByte(_dtRow["tax_type"]);
             TaxCalculateType taxCalcType = (TaxCalculateType) cmbVattype.SelectedIndex;
-            FnPrice.GetPriceAmtVatByTotal(num3, dAmt, taxType, taxCalcType, out dtPrice_, out dtAmt_, out dtVat_);
+            FnPrice.GetPriceAmtVatByTotal(totAmt, qty, taxType, taxCalcType, out dtPrice_, out dtAmt_, out dtVat_);
             _dtRow["price"] = dtPrice_;
             _dtRow["sup_amt"] = dtAmt_;
             _dtRow["vat"] = dtVat_;
             // The derived unit price can be saved as the product's base price for real products
             // (code above 1) when the per-mode option is on.
-            if (((num4 > 1) && (dtPrice_ > 0.0)) && (((this.m_bizMode == BizMode.SALE) && GVar.ConfigDB.OptCngBasicUnit_Sale) || ((this.m_bizMode == BizMode.BUY) && GVar.ConfigDB.OptCngBasicUnit_Buy)))
+            if (((pcode > 1) && (dtPrice_ > 0.0)) && (((this.m_bizMode == BizMode.SALE) && GVar.ConfigDB.OptCngBasicUnit_Sale) || ((this.m_bizMode == BizMode.BUY) && GVar.ConfigDB.OptCngBasicUnit_Buy)))
             {
-                ProductTable.SaveBasePrice(GVar.Db, dtPrice_, num4, this.m_bizMode);
+                ProductTable.SaveBasePrice(GVar.Db, dtPrice_, pcode, this.m_bizMode);
             }
             return true;
         }

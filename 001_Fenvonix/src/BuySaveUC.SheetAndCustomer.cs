@@ -117,35 +117,32 @@ namespace Fenvonix
       }
       if (intList.Count > 0)
       {
-        string str1 = "";
-        string str2 = "";
-        string str3 = str2 + "SELECT p.code, IFNULL(cc.comp_name, '') AS comp_name, IFNULL(cc.comp_alias, '') AS comp_alias";
-        string str4 = str3 + " FROM product_m AS p";
-        string str5 = str4 + " INNER JOIN product_d AS pd ON p.code = pd.pcode";
-        string str6 = str5 + " LEFT JOIN customers AS cc ON pd.cust_buy_code_d = cc.code";
-        string str7 = str6 + " WHERE";
-        string str8 = str1 + "(";
+        string selectSql = "SELECT p.code, IFNULL(cc.comp_name, '') AS comp_name, IFNULL(cc.comp_alias, '') AS comp_alias";
+        selectSql += " FROM product_m AS p";
+        selectSql += " INNER JOIN product_d AS pd ON p.code = pd.pcode";
+        selectSql += " LEFT JOIN customers AS cc ON pd.cust_buy_code_d = cc.code";
+        selectSql += " WHERE";
+        string codeList = "(";
         for (int index = 0; index < intList.Count; ++index)
         {
-          string str9 = str8 + intList[index].ToString();
+          codeList += intList[index].ToString();
           if (index < intList.Count - 1)
-            str9 += ", ";
-          str8 = str9;
+            codeList += ", ";
         }
-        string str10 = str8 + ")";
+        codeList += ")";
         // The IN list is built from the distinct product codes. For codes 12 and 40 it reads
         // "p.code IN (12, 40)". The block is skipped when there are no rows, so the list is never
         // empty.
-        string sql1 = ((str7 + string.Format(" p.code IN {0}", str10)) + string.Format(" AND pd.ocode = {0}", GVar.LoginUser.OfficeCode));
+        string sql1 = ((selectSql + string.Format(" p.code IN {0}", codeList)) + string.Format(" AND pd.ocode = {0}", GVar.LoginUser.OfficeCode));
         DataTable dataTable = GVar.Db.GetDataTable(sql1, true, false);
         if (dataTable != null)
         {
           for (int index = 0; index < this.m_dtTableDet.Rows.Count; ++index)
           {
-            int int32 = Convert.ToInt32(this.m_dtTableDet.Rows[index]["pcode"]);
+            int pcode = Convert.ToInt32(this.m_dtTableDet.Rows[index]["pcode"]);
             // DataTable.Select parses its filter expression. The code is an int, so the expression
             // is always a plain numeric comparison.
-            List<DataRow> list = dataTable.Select(string.Format("code = {0}", int32)).ToList<DataRow>();
+            List<DataRow> list = dataTable.Select(string.Format("code = {0}", pcode)).ToList<DataRow>();
             if (list != null && list.Count > 0)
               this.m_dtTableDet.Rows[index]["cust_buy_name"] = list[0]["comp_alias"].ToString();
           }
@@ -183,11 +180,11 @@ namespace Fenvonix
 
     private bool RefreshSheet(int _midx = -1, int _activeDetailSeq = -1, int _activeMidx = -1, bool _keepSelectedItems = false)
     {
-      int[,] numArray = (int[,]) null;
+      int[,] selectedSeqs = null;
       // Selected (midx, seq) pairs are captured before ClearSheet empties the table, so they can
       // be reselected after the reload.
       if (_keepSelectedItems)
-        numArray = this.GetSelectedSeqs();
+        selectedSeqs = this.GetSelectedSeqs();
       this.ClearSheet();
       // With no customer and no specific slip, the sheet is left empty and this still counts as
       // success.
@@ -225,14 +222,14 @@ namespace Fenvonix
         }
         this.dataGrid1.ExpandAllGroups();
       }
-      int num = _activeMidx == -1 ? _midx : _activeMidx;
-      bool flag = false;
-      if (num > 0 && _activeDetailSeq > 0)
+      int focusMidx = _activeMidx == -1 ? _midx : _activeMidx;
+      bool isFocused = false;
+      if (focusMidx > 0 && _activeDetailSeq > 0)
       {
         // Find depends on the (midx, seq) primary key that LoadDetail creates.
         DataRow row = this.m_dtTableDet.Rows.Find(new object[2]
         {
-          num,
+          focusMidx,
           _activeDetailSeq
         });
         if (row != null)
@@ -246,13 +243,13 @@ namespace Fenvonix
             object row1 = ((DataControlBase) ((GridViewBase) this.tableView1).Grid).GetRow(((DataViewBase) this.tableView1).FocusedRowHandle);
             this.dataGrid1_CurrentItemChanged(this.tableView1, new CurrentItemChangedEventArgs((DataControlBase) null, row1, row1));
           }
-          flag = true;
+          isFocused = true;
         }
       }
       // This appends every product code a second time on top of what LoadDetail already added.
       for (int index = 0; index < this.m_dtTableDet.Rows.Count; ++index)
         this.intermediate_list.Add(int.Parse(this.m_dtTableDet.Rows[index]["pcode"].ToString()));
-      if (!flag)
+      if (!isFocused)
         this.tableView1.MoveLastRow();
       this.dataGrid1.CurrentColumn = (ColumnBase) this.dataGrid1.GetFirstTabColumn(new MjWpfControls.MjDataGrid.IsTabStopColumnDelegate(this.IsTabStopColumn));
       if (this.dataGrid1.CurrentColumn != null)
@@ -287,12 +284,12 @@ namespace Fenvonix
       {
         // Pairs whose rows no longer exist after the reload are skipped. A negative row handle
         // means the row is not visible in the grid.
-        for (int index1 = 0; index1 < numArray.GetLength(0); ++index1)
+        for (int index1 = 0; index1 < selectedSeqs.GetLength(0); ++index1)
         {
           DataRow row = this.m_dtTableDet.Rows.Find(new object[2]
           {
-            numArray[index1, 0],
-            numArray[index1, 1]
+            selectedSeqs[index1, 0],
+            selectedSeqs[index1, 1]
           });
           if (row != null)
           {
@@ -517,13 +514,13 @@ namespace Fenvonix
         {
           // With the real-balance option on, the balance comes from RepairListTable instead of the
           // stored cur_baln.
-          double num = GVar.ConfigDB.OptRealBalanceYn ? RepairListTable.LastValue(_customerCode, this.m_bizMode, -1) : (double) this.m_dtRowCust["cur_baln"];
-          double val1 = Math.Round(num, GVar.ConfigDB.OptAmtDecNum);
+          double balance = GVar.ConfigDB.OptRealBalanceYn ? RepairListTable.LastValue(_customerCode, this.m_bizMode, -1) : (double) this.m_dtRowCust["cur_baln"];
+          double roundedBalance = Math.Round(balance, GVar.ConfigDB.OptAmtDecNum);
           this.m_cur_bal = (double) this.m_dtRowCust["cur_bal"];
           if (this.m_dtRowCust["biztype"].ToString() == "2" && this.m_cfgForm.GetValue("현상계잔액보기", "False") == "True")
-            this.txtBalance.Content = string.Format("{0:#,##0.#####}({1:#,##0.#####})", val1, this.m_cur_bal);
+            this.txtBalance.Content = string.Format("{0:#,##0.#####}({1:#,##0.#####})", roundedBalance, this.m_cur_bal);
           else
-            this.txtBalance.Content = string.Format("{0:#,##0.#####}", val1);
+            this.txtBalance.Content = string.Format("{0:#,##0.#####}", roundedBalance);
         }
         this.SetIndicateCustMemo(this.m_dtRowCust["memo"].ToString() != string.Empty);
         this.RefreshCustomerMemoWindow(_isShowWin, _customerCode, this.m_dtRowCust["comp_alias"].ToString());
@@ -552,21 +549,21 @@ namespace Fenvonix
         return;
       if (this.fbCustomer.Code != string.Empty)
       {
-        double val1 = GVar.ConfigDB.OptRealBalanceYn ? RepairListTable.LastValue(this.fbCustomer.GetCodeToInt(0), this.m_bizMode, -1) : (double) obj;
-        double val2 = Math.Round(val1, GVar.ConfigDB.OptAmtDecNum);
+        double balance = GVar.ConfigDB.OptRealBalanceYn ? RepairListTable.LastValue(this.fbCustomer.GetCodeToInt(0), this.m_bizMode, -1) : (double) obj;
+        double roundedBalance = Math.Round(balance, GVar.ConfigDB.OptAmtDecNum);
         // The shown balance depends on m_dtRowCust; without it the plain balance is shown.
         if (this.m_dtRowCust != null && this.m_dtRowCust["biztype"].ToString() == "2" && this.m_cfgForm.GetValue("현상계잔액보기", "False") == "True")
-          this.txtBalance.Content = string.Format("{0:#,##0.#####}({1:#,##0.#####})", val2, this.m_cur_bal);
+          this.txtBalance.Content = string.Format("{0:#,##0.#####}({1:#,##0.#####})", roundedBalance, this.m_cur_bal);
         else
-          this.txtBalance.Content = string.Format("{0:#,##0.#####}", val2);
+          this.txtBalance.Content = string.Format("{0:#,##0.#####}", roundedBalance);
         if (this.m_dtRowCust == null)
           return;
-        this.m_dtRowCust["cur_baln"] = val2;
+        this.m_dtRowCust["cur_baln"] = roundedBalance;
       }
       else
       {
-        double val = Math.Round((double) obj, GVar.ConfigDB.OptAmtDecNum);
-        this.txtBalance.Content = string.Format("{0:#,##0.#####}", val);
+        double roundedBalance = Math.Round((double) obj, GVar.ConfigDB.OptAmtDecNum);
+        this.txtBalance.Content = string.Format("{0:#,##0.#####}", roundedBalance);
       }
     }
 

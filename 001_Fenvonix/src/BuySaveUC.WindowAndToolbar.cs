@@ -549,7 +549,7 @@ namespace Fenvonix {
     }
 
     private void btnPrintDeal_Click(object sender, RoutedEventArgs e) {
-      DateTime dt0, dt1;
+      DateTime minDate, maxDate;
 
       // 마지막줄 체크 해제
       if (m_dtTableDet != null && m_dtTableDet.Rows.Count > 0) {
@@ -564,10 +564,10 @@ namespace Fenvonix {
 
       string code = fbCustomer.Code;
       string name = fbCustomer.Text;
-      MinMaxDateSelectedRows(out dt0, out dt1);
+      MinMaxDateSelectedRows(out minDate, out maxDate);
 
       // 권한 체크 : 출력할 전표에 과거 일자의 전표가 선택 된 경우
-      if (GVar.Auth.GetValue("ReceiptManageUC_PastDay_SALE", AuthorityType.VIEW_OR_USE) == false && GMod.GetPastDayYN(dt0) == true) {
+      if (GVar.Auth.GetValue("ReceiptManageUC_PastDay_SALE", AuthorityType.VIEW_OR_USE) == false && GMod.GetPastDayYN(minDate) == true) {
         ZalneVia.MsgBox.ShowInformation("[과거일자 정비전표 발행(명세표)] 권한이 없기 때문에 해당 기능을 사용할 수 없습니다.\n프로그램 관리자에게 사용권한에 대해 문의바랍니다.");
         return;
       }
