@@ -78,7 +78,7 @@ namespace Fenvonix
                         // Index 3 of the VAT combo is treated as zero-rate mode: a normally taxed
                         // line becomes zero-rated. When the mode is anything else, a line that was
                         // zero-rated only by that mode gets back the product's own tax flag.
-                        if (this.cmbVattype.SelectedIndex == 3)
+                        if (this.cmbVattype.SelectedIndex == (int)TaxCalculateType.ZERO_TAX)
                         {
                             if (taxType == TaxType.NORMAL_TAX)
                             {

@@ -94,7 +94,7 @@ namespace Fenvonix
             if (isTab && _fieldName == "vat")
             {
                 //[ 세액없음 ], [ 면세 ], [ 영세] 이면 부가세 포커스 이동 불가
-                if (cmbVattype.SelectedIndex == 3 || cmbVattype.SelectedIndex == 0)
+                if (cmbVattype.SelectedIndex == (int)TaxCalculateType.ZERO_TAX || cmbVattype.SelectedIndex == (int)TaxCalculateType.NO_TAX)
                 {
                     isTab = false;
                 }
@@ -120,7 +120,7 @@ namespace Fenvonix
             if (e.Column == col_vat)
             {
                 bool isCancel = false;
-                if (cmbVattype.SelectedIndex == 3 || cmbVattype.SelectedIndex == 0)
+                if (cmbVattype.SelectedIndex == (int)TaxCalculateType.ZERO_TAX || cmbVattype.SelectedIndex == (int)TaxCalculateType.NO_TAX)
                 {
                     isCancel = true;
                 }

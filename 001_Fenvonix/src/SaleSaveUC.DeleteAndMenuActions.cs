@@ -907,7 +907,7 @@ namespace Fenvonix
 
                 // Index 0 and index 3 disallow VAT for every line; otherwise only lines with a
                 // normal tax type may take VAT.
-                if (cmbVattype.SelectedIndex == 3 || cmbVattype.SelectedIndex == 0)       // "[0  ]세액없음",    "[3 0]영세",
+                if (cmbVattype.SelectedIndex == (int)TaxCalculateType.ZERO_TAX || cmbVattype.SelectedIndex == (int)TaxCalculateType.NO_TAX)       // "[0  ]세액없음",    "[3 0]영세",
                 {
                     bCancel = true;
                 }
@@ -966,7 +966,7 @@ namespace Fenvonix
 
                 // The same VAT rule as the job grid, using the part grid's own tab-stop setting
                 // and default list.
-                if (cmbVattype.SelectedIndex == 3 || cmbVattype.SelectedIndex == 0)       // "[0  ]세액없음",    "[3 0]영세",
+                if (cmbVattype.SelectedIndex == (int)TaxCalculateType.ZERO_TAX || cmbVattype.SelectedIndex == (int)TaxCalculateType.NO_TAX)       // "[0  ]세액없음",    "[3 0]영세",
                 {
                     bCancel = true;
                 }

@@ -829,7 +829,7 @@ namespace Fenvonix
                             // Selection 3 forces normal-tax lines to zero-tax. Leaving it restores
                             // tax_type_origin only for lines that were zero-tax only because of
                             // it.
-                            if (cmbVattype.SelectedIndex == 3)
+                            if (cmbVattype.SelectedIndex == (int)TaxCalculateType.ZERO_TAX)
                             {
                                 if (tax_type == TaxType.NORMAL_TAX)
                                 {

@@ -262,7 +262,7 @@ namespace Fenvonix
                 {
                     if (_fieldName == "vat")
                     {
-                        if (this.cmbVattype.SelectedIndex == 3 || this.cmbVattype.SelectedIndex == 0)
+                        if (this.cmbVattype.SelectedIndex == (int)TaxCalculateType.ZERO_TAX || this.cmbVattype.SelectedIndex == (int)TaxCalculateType.NO_TAX)
                         {
                             ret = false;
                         }
@@ -304,7 +304,7 @@ namespace Fenvonix
                 {
                     if (_fieldName == "vat")
                     {
-                        if (this.cmbVattype.SelectedIndex == 3 || this.cmbVattype.SelectedIndex == 0)
+                        if (this.cmbVattype.SelectedIndex == (int)TaxCalculateType.ZERO_TAX || this.cmbVattype.SelectedIndex == (int)TaxCalculateType.NO_TAX)
                         {
                             ret = false;
                         }
