@@ -15,7 +15,7 @@ using System.Windows.Threading;
 
 namespace Fenvonix
 {
-  public partial class BuySaveUC : MdiChildCommon, IComponentConnector
+  public partial class BuySaveUC : MdiChildCommon
   {
     private bool LoadDetail(int _midx = -1)
     {

@@ -10,7 +10,7 @@ using Fenvonix.DbObject;
 
 namespace Fenvonix
 {
-    public partial class SaleTaxManageUC : MdiChildCommon, IComponentConnector
+    public partial class SaleTaxManageUC : MdiChildCommon
     {
         /// <summary>
         /// Draws the invoice header from the first row of m_dtTable_Print, so the table must hold

@@ -22,7 +22,7 @@ namespace Fenvonix
     /// <summary>
     /// SaleTaxManageUC.xaml에 대한 상호 작용 논리
     /// </summary>
-    public partial class SaleTaxManageUC : MdiChildCommon, System.Windows.Markup.IComponentConnector
+    public partial class SaleTaxManageUC : MdiChildCommon
     {
         /// <summary>
         /// Prints the item lines of the invoice form from m_dtTable_Print. The first three rows

@@ -1,6 +1,6 @@
 namespace Fenvonix
 {
-    public partial class SaleTaxManageUC : MdiChildCommon, System.Windows.Markup.IComponentConnector
+    public partial class SaleTaxManageUC : MdiChildCommon
     {
         public enum PublishMode : int
         {
