@@ -299,7 +299,7 @@ namespace Fenvonix
         private void DisplayTotProfit(bool _isChangedData)
         {
             // 발주일 경우 수익이 없습니다
-            if ((int)m_bizMode == 0)
+            if (m_bizMode == BizMode.BUY)
                 return;
 
             #region 수익 Visible체크

@@ -546,9 +546,9 @@ namespace Fenvonix
             datOrigin = GMod.ConvertDbToDouble(m_dtRowCust["cur_baln"]) + balncDbVal;
             datOrigin = Math.Round(datOrigin, GVar.ConfigDB.OptAmtDecNum);
 
-            // Mode 0 lowers m_cur_bal and the other modes raise it, so the sign follows the
+            // Buy mode lowers m_cur_bal and the other modes raise it, so the sign follows the
             // business direction.
-            if ((int)m_bizMode == 0)
+            if (m_bizMode == BizMode.BUY)
                 m_cur_bal -= balncDbVal;
             else
                 m_cur_bal += balncDbVal;
