@@ -539,12 +539,12 @@ namespace Fenvonix
             #endregion
 
             #region 잔액계산
-            double datOrigin;
+            double newBalance;
 
             // The customer balance moves by the sum_tot change, rounded to the configured number
             // of decimal places.
-            datOrigin = GMod.ConvertDbToDouble(m_dtRowCust["cur_baln"]) + balncDbVal;
-            datOrigin = Math.Round(datOrigin, GVar.ConfigDB.OptAmtDecNum);
+            newBalance = GMod.ConvertDbToDouble(m_dtRowCust["cur_baln"]) + balncDbVal;
+            newBalance = Math.Round(newBalance, GVar.ConfigDB.OptAmtDecNum);
 
             // Buy mode lowers m_cur_bal and the other modes raise it, so the sign follows the
             // business direction.
@@ -557,18 +557,18 @@ namespace Fenvonix
             {
                 if (m_dtRowCust["biztype"].ToString() == "2" && m_cfgForm.GetValue("현상계잔액보기", "False") == "True")
                 {
-                    txtBalance.Content = string.Format("{0:#,##0.#####}({1:#,##0.#####})", datOrigin, m_cur_bal);
+                    txtBalance.Content = string.Format("{0:#,##0.#####}({1:#,##0.#####})", newBalance, m_cur_bal);
                 }
                 else
                 {
-                    txtBalance.Content = string.Format("{0:#,##0.#####}", datOrigin);
+                    txtBalance.Content = string.Format("{0:#,##0.#####}", newBalance);
                 }
             }
 
 
             // The new balance is saved back into the customer row, so the next call measures from
             // this value.
-            m_dtRowCust["cur_baln"] = datOrigin;
+            m_dtRowCust["cur_baln"] = newBalance;
             #endregion
         }
 
