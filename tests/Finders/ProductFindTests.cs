@@ -39,8 +39,7 @@ namespace Fenvonix.Tests.Finders
             GVar.ConfigDB = new Options(m_db);
             GVar.ConfigDB.LoadAllOptions();
 
-            // the rows the part refers to, and part 1 (the unknown part the search leaves out); the program's seed rows are not in the schema
-            m_db.ExecuteNonQuery("INSERT IGNORE INTO product_m (code, name) VALUES (1, '부품불명')");
+            // the rows the part refers to; part 1 (the unknown part the search leaves out) is a seed row
             m_db.ExecuteNonQuery("INSERT INTO product_category (code, name, lv) VALUES (907, '브레이크', 1)");
             m_db.ExecuteNonQuery("INSERT INTO product_category2 (code, name) VALUES (907, '소모품')");
             m_db.ExecuteNonQuery("INSERT INTO product_category3 (code, name) VALUES (907, '국산')");
