@@ -376,7 +376,7 @@ namespace Fenvonix
                         break;
                     }
 
-                    if (((TableBase)m_dbDet).InsertRow(
+                    if (m_dbDet.InsertRow(
                         dtRow,
                         dtRowMaster,
                         true,

@@ -320,7 +320,7 @@ namespace Fenvonix
                         break;
                     }
 
-                    if (!((TableBase)m_dbDet).InsertRow(dtRowMain, dtRowMst, true, false))
+                    if (!m_dbDet.InsertRow(dtRowMain, dtRowMst, true, false))
                     {
                         break;
                     }
