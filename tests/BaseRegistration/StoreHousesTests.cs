@@ -42,5 +42,19 @@ namespace Fenvonix.Tests.BaseRegistration
             Assert.False(table.IsValidInput(SaveMode.ADDNEW, bad));
             Assert.Equal("code", table.LastInvalidErrField);
         }
+
+        [Fact]
+        public void CategoryInUseIsNotDeletedWithItsStorehouses()
+        {
+            FenvonixEnv.Login(m_db);
+            m_db.ExecuteNonQuery("INSERT INTO storehouses_category (code, name) VALUES (71, '외부창고')");
+            m_db.ExecuteNonQuery("INSERT INTO storehouses (code, name, store_cate_code) VALUES (71, '외부창고1', 71)");
+
+            // the category manage window's delete: refused while a storehouse is in the category
+            var table = new StorehousesCategoryGroupTable(m_db);
+            Assert.False(table.DeleteRow("71"));
+            Assert.Equal(TableBase.InvalidErrorType.FOREIGN_KEY, table.LastInvalidErrCode);
+            Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM storehouses WHERE code = 71"));
+        }
     }
 }

@@ -177,10 +177,10 @@ namespace Fenvonix.DbObject
                 MessageBox.Show("시스템의 기본 자료이므로 수정만 가능합니다.");
                 return false;
             }
-            if (TableName.ToString() == "store_cate_code")
+            if (TableName.ToString() == TABLE_NAME)
             {
                 string[,] CheckForeignKeys = new string[,] {
-                    {"storehouses", TABLE_NAME, "창고"},
+                    {"storehouses", "store_cate_code", "창고"},
                     
                 };
 
