@@ -1,6 +1,8 @@
+using System;
 using System.Data;
 using Fenvonix.DbObject;
 using Fenvonix.Modules;
+using MySqlConnector;
 using ZalneVia.DB;
 
 namespace Fenvonix.Tests.BaseRegistration
@@ -41,6 +43,27 @@ namespace Fenvonix.Tests.BaseRegistration
                 if (!string.IsNullOrEmpty(_data.SqlOrderBy)) sql += " ORDER BY " + _data.SqlOrderBy;
             }
             return _db.GetDataTable(sql);
+        }
+
+        /// <summary>
+        /// Another user's open transaction holding what _sql (a SELECT ... FOR UPDATE) reads: until Dispose, a
+        /// statement of _db that needs those rows waits a second and fails (lock wait timeout).
+        /// </summary>
+        public static IDisposable HoldRows(Database _db, string _sql)
+        {
+            var conn = new MySqlConnection(TestDb.ConnectionString(_db.ExecuteScalar("SELECT DATABASE()")));
+            conn.Open();
+            MySqlTransaction tx = conn.BeginTransaction();
+            new MySqlCommand(_sql, conn, tx).ExecuteNonQuery();
+            _db.ExecuteNonQuery("SET SESSION innodb_lock_wait_timeout = 1");
+            return new Held(() => { tx.Rollback(); conn.Dispose(); _db.ExecuteNonQuery("SET SESSION innodb_lock_wait_timeout = DEFAULT"); });
+        }
+
+        private sealed class Held : IDisposable
+        {
+            private readonly Action m_release;
+            public Held(Action _release) { m_release = _release; }
+            public void Dispose() { m_release(); }
         }
     }
 }

@@ -59,5 +59,38 @@ namespace Fenvonix.Tests.BaseRegistration
             Assert.False(table.IsValidInput(SaveMode.ADDNEW, twin));
             Assert.Equal("code1", table.LastInvalidErrField);
         }
+
+        [Fact]
+        public void SupplierLinksStayWhenTheirUpdateFails()
+        {
+            FenvonixEnv.Login(m_db);
+            var table = new ProductTable(m_db);
+            DataRow part = NewPart(table, "OF0001", "오일필터");
+            Assert.True(table.InsertRow(part, true));
+            int pcode = (int)part["code"];
+
+            // ProductSaveWindow.DbSaveBuy: the part's main supplier 31, then the list changed to supplier 32
+            var buys = new ProductBuyTable(m_db);
+            Assert.True(buys.Mutil_Insert(Links(buys, pcode, 31)));
+            using (FenvonixEnv.HoldRows(m_db, "SELECT * FROM product_buy WHERE ocode = 1 AND pcode = " + pcode + " AND ccode = 32 FOR UPDATE"))
+            {
+                Assert.False(buys.Mutil_Update(Links(buys, pcode, 32)));
+            }
+
+            Assert.Equal("31", m_db.ExecuteScalar("SELECT GROUP_CONCAT(ccode) FROM product_buy WHERE pcode = " + pcode));
+            Assert.Equal("31", m_db.ExecuteScalar("SELECT cust_buy_code_d FROM product_d WHERE ocode = 1 AND pcode = " + pcode));
+        }
+
+        private DataTable Links(ProductBuyTable _buys, int _pcode, int _ccode)
+        {
+            DataTable dt = m_db.GetDataTable("select * from product_buy where pcode = -1");
+            DataRow row = _buys.GetNewRow(dt);
+            row["ocode"] = 1;
+            row["pcode"] = _pcode;
+            row["ccode"] = _ccode;
+            row["main_yn"] = true;
+            row["data_creator"] = 1;
+            return dt;
+        }
     }
 }

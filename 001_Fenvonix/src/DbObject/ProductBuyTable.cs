@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.Common;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -106,18 +107,23 @@ namespace Fenvonix.DbObject
             // links cannot be read back.
             DataTable getBeforeTable = ProductTable.GetUpdateQueryResult(TableName, iPcode, iOcode, 0);
 
-            // Update is delete-all then re-insert; if an insert fails partway, the earlier links
-            // are already gone.
-            Mutil_Delete(iPcode, iOcode);
-
-            for (int i = 0; i < _dtTable.Rows.Count; i++)
+            // Update is delete-all then re-insert in one transaction; if an insert fails partway,
+            // the earlier links are put back.
+            using (DbTransaction t = m_db.BeginTransaction())
             {
-                DataRow row = _dtTable.Rows[i];
+                Mutil_Delete(iPcode, iOcode, t);
 
-                if (!InsertCustBuys(row))
+                for (int i = 0; i < _dtTable.Rows.Count; i++)
                 {
-                    return false;
+                    DataRow row = _dtTable.Rows[i];
+
+                    if (!InsertCustBuys(row, t))
+                    {
+                        t.Rollback();
+                        return false;
+                    }
                 }
+                t.Commit();
             }
 
 
@@ -151,7 +157,7 @@ namespace Fenvonix.DbObject
             return true;
         }
 
-        private bool InsertCustBuys(DataRow _dtRow)
+        private bool InsertCustBuys(DataRow _dtRow, DbTransaction _tx = null)
         {
             bool returnValue;
 
@@ -168,7 +174,7 @@ namespace Fenvonix.DbObject
             strBuilder.Append(")");
             query += strBuilder.ToString();
 
-            if (m_db.ExecuteNonQuery(query) <= 0)
+            if (m_db.ExecuteNonQuery(query, _tx) <= 0)
             {
                 returnValue = false;
             }
@@ -187,7 +193,7 @@ namespace Fenvonix.DbObject
                     query = query + " SET cust_buy_code_d = " + iCcode.ToString();
                     query = query + " WHERE pcode = " + iPcode.ToString();
                     query = query + " AND ocode = " + iOcode.ToString();
-                    m_db.ExecuteNonQuery(query);
+                    m_db.ExecuteNonQuery(query, _tx);
                 }
 
 
@@ -203,12 +209,12 @@ namespace Fenvonix.DbObject
             return base.GetNewRow(_dtTable);
         }
 
-        public void Mutil_Delete(int _iPcode, int _iOcode)
+        public void Mutil_Delete(int _iPcode, int _iOcode, DbTransaction _tx = null)
         {
             string query = string.Empty;
 
             query = string.Format("DELETE FROM {0} WHERE pcode = {1} and ocode = {2}", TABLE_NAME, _iPcode, _iOcode);
-            m_db.ExecuteNonQuery(query);
+            m_db.ExecuteNonQuery(query, _tx);
 
             query = "";
             query += "UPDATE product_d";
@@ -217,7 +223,7 @@ namespace Fenvonix.DbObject
             query += " SET cust_buy_code_d = NULL";
             query = query + " WHERE pcode = " + _iPcode.ToString();
             query = query + " AND ocode = " + _iOcode.ToString();
-            m_db.ExecuteNonQuery(query);
+            m_db.ExecuteNonQuery(query, _tx);
         }
         #endregion
 
