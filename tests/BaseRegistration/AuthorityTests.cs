@@ -93,5 +93,24 @@ namespace Fenvonix.Tests.BaseRegistration
             m_db.ExecuteNonQuery("DELETE FROM authority_set WHERE auth_group_code = " + group);
             m_db.ExecuteNonQuery("DELETE FROM authority_user_group WHERE code = " + group);
         }
+
+        [Fact]
+        public void GroupThatCannotBeDeletedKeepsItsRights()
+        {
+            FenvonixEnv.Login(m_db);
+            m_db.ExecuteNonQuery("INSERT INTO authority_user_group (code, name) VALUES (731, '출고담당')");
+            m_db.ExecuteNonQuery("INSERT INTO authority_set (auth_group_code, auth_item_code, input_auth_allow) VALUES (731, 'CashBookSaveUC', True)");
+
+            // AuthorityUserGroupManageWindow's delete while another user holds the group row
+            using (FenvonixEnv.HoldRows(m_db, "SELECT * FROM authority_user_group WHERE code = 731 FOR UPDATE"))
+            {
+                Assert.False(new AuthorityUserGroupTable(m_db).DeleteRow("731"));
+            }
+            Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM authority_set WHERE auth_group_code = 731"));
+
+            // once the row is free, the group goes with its rights
+            Assert.True(new AuthorityUserGroupTable(m_db).DeleteRow("731"));
+            Assert.Equal("0", m_db.ExecuteScalar("SELECT COUNT(*) FROM authority_set WHERE auth_group_code = 731"));
+        }
     }
 }
