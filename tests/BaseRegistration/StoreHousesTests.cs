@@ -56,5 +56,24 @@ namespace Fenvonix.Tests.BaseRegistration
             Assert.Equal(TableBase.InvalidErrorType.FOREIGN_KEY, table.LastInvalidErrCode);
             Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM storehouses WHERE code = 71"));
         }
+
+        [Fact]
+        public void StorehouseThatCannotBeDeletedKeepsItsOfficeLink()
+        {
+            FenvonixEnv.Login(m_db);
+            m_db.ExecuteNonQuery("INSERT INTO storehouses (code, name) VALUES (72, '부품창고C')");
+            m_db.ExecuteNonQuery("INSERT INTO office_x_storehouse (ocode, scode) VALUES (1, 72)");
+
+            // the storehouse list's delete while another user holds the storehouse row
+            using (FenvonixEnv.HoldRows(m_db, "SELECT * FROM storehouses WHERE code = 72 FOR UPDATE"))
+            {
+                Assert.False(new StoreHousesTable(m_db).DeleteRow("72"));
+            }
+            Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM office_x_storehouse WHERE scode = 72"));
+
+            // once the row is free, the storehouse goes with its link
+            Assert.True(new StoreHousesTable(m_db).DeleteRow("72"));
+            Assert.Equal("0", m_db.ExecuteScalar("SELECT COUNT(*) FROM office_x_storehouse WHERE scode = 72"));
+        }
     }
 }
