@@ -260,9 +260,7 @@ namespace Fenvonix.DbObject
             //쿼리를 생성
             sql = "UPDATE customer_car SET ";
             m_db.UpdateAppendN(sb, _dtRow, "ccode");
-            // dealdate goes in through the string appender here, while the insert uses the date
-            // appender.
-            m_db.UpdateAppendA(sb, _dtRow, "dealdate");
+            m_db.UpdateAppendD(sb, _dtRow, "dealdate");
             m_db.UpdateAppendN(sb, _dtRow, "car_cate_code");
             m_db.UpdateAppendA(sb, _dtRow, "name");
             m_db.UpdateAppendA(sb, _dtRow, "number");
