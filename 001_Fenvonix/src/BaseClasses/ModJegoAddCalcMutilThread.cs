@@ -38,11 +38,19 @@ namespace Fenvonix.BaseClasses
 
             // The result is stored before the event is set, so a waiter that reads m_bSuccYn after
             // WaitOne sees this run's outcome.
-            this._bSuccYn = this.Calculate();
-
-            // Set is reached only when Calculate returns; an exception thrown inside it leaves the
-            // event unset and a waiter blocks.
-            _doneEvent.Set();
+            try
+            {
+                this._bSuccYn = this.Calculate();
+            }
+            catch (Exception)
+            {
+                this._bSuccYn = false;
+            }
+            finally
+            {
+                // Set is always reached, so a waiter is released even when Calculate throws.
+                _doneEvent.Set();
+            }
         }
 
         /// <summary>

@@ -241,27 +241,37 @@ namespace Fenvonix.BaseClasses
             int threadIndex = (int)threadContext;
             // A type other than 0, 1 or 2 does no work, leaves the result false and still signals
             // the event. An empty key gives false without opening a connection.
-            if (m_iType == 0)         // 세목생성
+            try
             {
-                // 세목발행 KEY 가 없으면 false
-                if (m_sKey == "") _bSuccYn = false;
-                else _bSuccYn = PrnTax_Mast();
+                if (m_iType == 0)         // 세목생성
+                {
+                    // 세목발행 KEY 가 없으면 false
+                    if (m_sKey == "") _bSuccYn = false;
+                    else _bSuccYn = PrnTax_Mast();
+                }
+                else if(m_iType == 1)    // 세목해제
+                {
+                    // 세목취소 KEY가 없으면 false
+                    if (m_sKey == "") _bSuccYn = false;
+                    else _bSuccYn = UnPrnTax_Mast();
+                }
+                else if(m_iType == 2)    // 계산서저장
+                {
+                    // 계산서저장 KEY가 없으면 false
+                    if (m_sKey == "") _bSuccYn = false;
+                    else _bSuccYn = InsertAccount_Mast();
+                }
             }
-            else if(m_iType == 1)    // 세목해제
+            catch (Exception)
             {
-                // 세목취소 KEY가 없으면 false
-                if (m_sKey == "") _bSuccYn = false;
-                else _bSuccYn = UnPrnTax_Mast();
+                _bSuccYn = false;
             }
-            else if(m_iType == 2)    // 계산서저장
+            finally
             {
-                // 계산서저장 KEY가 없으면 false
-                if (m_sKey == "") _bSuccYn = false;
-                else _bSuccYn = InsertAccount_Mast();
+                // Signalled only after the result field is written, so a waiter reading m_bSuccYn
+                // afterwards sees the final value; also reached when the work throws.
+                _doneEvent.Set();
             }
-            // Signalled only after the result field is written, so a waiter reading m_bSuccYn
-            // afterwards sees the final value.
-            _doneEvent.Set();
         }
         /// <summary>
         /// (Tax) 세목 생성
