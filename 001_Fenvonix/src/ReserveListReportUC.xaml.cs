@@ -747,7 +747,7 @@ namespace Fenvonix
                         dlg.Increase();
                     }
 
-                    if (string.IsNullOrEmpty(lastMidx))
+                    if (!strMidx.Equals(lastMidx))
                     {
                         lastMidx = row.Row["ccode"].ToString();
                     }
