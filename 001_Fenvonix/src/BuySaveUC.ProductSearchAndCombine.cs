@@ -1,6 +1,7 @@
 namespace Fenvonix {
 	using System;
 	using System.Data;
+	using System.Data.Common;
 	using System.Windows;
 	using System.Windows.Input;
 	using DevExpress.Xpf.Bars;
@@ -499,21 +500,29 @@ namespace Fenvonix {
 			DataRow drMastMove			= new SaleMstTable(GVar.Db, m_bizMode).GetDataTable(targetMidx.ToString()).Rows[0];	// 이동 거래원장
 			var dbMastMove				= new SaleDetTable(GVar.Db, m_bizMode);
 
-			// 통합 대상이 아닌 전표의 상세는 삭제
-			for (int i = 0; i < nMasterIndexes.Length; i++) {
-				if (nMasterIndexes[i] != targetMidx) {
-					if (DeleteDetail2(nMasterIndexes[i]) > 0) {
-						// 전표건수 변경 처리
-						DataRow mDr = m_dtTableMst.Rows.Find(nMasterIndexes[i]);
-						if (!IsNewMaster(mDr)) {
-							UpdateMaster("data_updated", mDr);
+			// The source lines are deleted before they are moved, so the deletes and the move run in
+			// one transaction: a move that fails rolls the deletes back and no line is lost.
+			using (DbTransaction t = GVar.Db.BeginTransaction()) {
+				// 통합 대상이 아닌 전표의 상세는 삭제
+				for (int i = 0; i < nMasterIndexes.Length; i++) {
+					if (nMasterIndexes[i] != targetMidx) {
+						if (DeleteDetail2(nMasterIndexes[i]) > 0) {
+							// 전표건수 변경 처리
+							DataRow mDr = m_dtTableMst.Rows.Find(nMasterIndexes[i]);
+							if (!IsNewMaster(mDr)) {
+								UpdateMaster("data_updated", mDr);
+							}
 						}
 					}
 				}
-			}
 
-			if (!DataMoveDetail(targetMidx, drMastMove, dbMastMove, dtRowsDetMove, dtSelected)) {
-				return false;
+				if (!DataMoveDetail(targetMidx, drMastMove, dbMastMove, dtRowsDetMove, dtSelected)) {
+					t.Rollback();
+					// The screen dropped the deleted lines; reload it so it shows them again.
+					RefreshSheetKeep();
+					return false;
+				}
+				t.Commit();
 			}
 
 			if (MsgBox.ShowYesNo("전표통합된 자료로 이동하시겠습니까?", "전표통합 완료", true) == MessageBoxResult.Yes) {

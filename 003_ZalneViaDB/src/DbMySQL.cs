@@ -72,6 +72,8 @@ namespace ZalneVia.DB
             csb.Database = _db;
             csb.UserID = _id;
             csb.Password = _passwd;
+            // BeginTransaction 중에 트랜잭션을 넘기지 않는 명령(테이블 클래스의 조회·저장)도 그 트랜잭션 안에서 실행되게 함
+            csb.IgnoreCommandTransaction = true;
 
             string connString = csb.ConnectionString;
             if (!string.IsNullOrWhiteSpace(_additionConnString))

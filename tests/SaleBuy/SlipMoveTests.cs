@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.Common;
 using Fenvonix.DbObject;
 using Fenvonix.Tests.BaseRegistration;
 using Xunit;
@@ -79,6 +80,41 @@ namespace Fenvonix.Tests.SaleBuy
             Assert.True(dbDet.InsertRow(moved, slip, true, false));
             Assert.Equal("2", m_db.ExecuteScalar("SELECT seq FROM buy_d WHERE midx = " + target + " AND pname = '브레이크패드'"));
             Assert.Equal("1", m_db.ExecuteScalar("SELECT seq FROM buy_d WHERE midx = " + target + " AND pname = '에어필터'"));
+        }
+
+        [Fact]
+        public void CombineKeepsTheSourceLinesWhenTheMoveFails()
+        {
+            FenvonixEnv.Login(m_db);
+            var dbMst = new SaleMstTable(m_db, BizMode.BUY);
+            var dbDet = new SaleDetTable(m_db, BizMode.BUY);
+            var midxs = new int[2];
+            DataRow mst = null;
+            for (int i = 0; i < 2; i++)
+            {
+                mst = dbMst.GetNewRow(m_db.GetDataTable("SELECT * FROM buy_m WHERE midx = -1"));
+                mst["dealdate"] = new DateTime(2026, 3, 18);
+                mst["ccode"] = 1;
+                mst["ocode"] = 1;
+                mst["input_type"] = 1;
+                mst["data_creator"] = 1;
+                mst["data_updater"] = 1;
+                Assert.True(dbMst.InsertRow(mst, true));
+                midxs[i] = (int)mst["midx"];
+            }
+            Assert.True(dbDet.InsertRow(NewLine(dbDet, midxs[1], "에어필터"), mst, true, false));
+
+            // BuySaveUC.DetailsCombine deletes the source slip's lines, then copies them onto the target:
+            // a copy that is refused rolls the delete back
+            using (DbTransaction t = m_db.BeginTransaction())
+            {
+                Assert.True(dbDet.DeleteRow(midxs[1].ToString(), "1", true));
+                DataRow moved = NewLine(dbDet, midxs[0], "에어필터");
+                moved["pcode"] = DBNull.Value;
+                Assert.False(dbDet.IsValidInput(SaveMode.ADDNEW, moved));
+                t.Rollback();
+            }
+            Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM buy_d WHERE midx = " + midxs[1]));
         }
 
         [Fact]
