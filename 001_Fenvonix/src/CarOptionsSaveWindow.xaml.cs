@@ -85,9 +85,8 @@ namespace Fenvonix
 
         private void Window_ContentRendered(object sender, EventArgs e)
         {
-            // This checks input permission under another window's name, not this window's type
-            // name.
-            if (!GVar.Auth.CheckAuth("OfficeCategoryManageWindow", AuthorityType.INPUT))
+            // Input permission is checked under the car options manage screen's code.
+            if (!GVar.Auth.CheckAuth("CarOptionsManageWindow", AuthorityType.INPUT))
             {
                 this.Close();
                 return;

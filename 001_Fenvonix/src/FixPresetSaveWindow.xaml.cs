@@ -281,7 +281,7 @@ namespace Fenvonix
 
         private void Window_ContentRendered(object sender, EventArgs e)
         {
-            if (!GVar.Auth.CheckAuth("ProductManageUC", AuthorityType.INPUT, false, true, true))
+            if (!GVar.Auth.CheckAuth("FixPresetManageUC", AuthorityType.INPUT, false, true, true))
             {
                 this.Close();
                 return;

@@ -112,7 +112,7 @@ namespace Fenvonix
         private void Window_ContentRendered(object sender, EventArgs e)
         {
             // 자료 입력권한의 사전 체크
-            if (GVar.Auth.CheckAuth("OfficeCategoryManageWindow", AuthorityType.INPUT, false, true, true) == false)
+            if (GVar.Auth.CheckAuth("InsuranceManageWindow", AuthorityType.INPUT, false, true, true) == false)
             {
                 this.Close();
                 return;
