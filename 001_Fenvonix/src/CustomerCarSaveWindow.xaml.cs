@@ -233,9 +233,8 @@ namespace Fenvonix {
                     // 총 관리자는 사업장을 마음대로 수정 가능함
                     // 지점 관리자는 본인 지점의 사업장 정보만 수정 가능함
                     if (GVar.LoginUser.IsOfficeAdmin) {
-                        // txtCode holds the vehicle's own code, and it is parsed as an int here.
-                        // An empty or non-numeric code throws.
-                        if (GVar.LoginUser.OfficeCode != int.Parse(txtCode.Text)) {
+                        // A car belongs to the office of its customer, shown in fbCustomers.
+                        if (GVar.LoginUser.OfficeCode != CustomersTable.GetOcode(GVar.Db, fbCustomers.GetCodeToInt(0))) {
                             isAdminCanWork = false;
                             messageAdminCanWork = "[지점 관리자]는 자신의 사업장 정보만 수정이 가능합니다.";
                         }
