@@ -264,8 +264,11 @@ namespace Fenvonix
 				this.txtID.Text = oRow[this.cmbLoginType.SelectedIndex == 0 ? "abID" : "abCert"].ToString();
 				this.txtPwd.Password = oRow[this.cmbLoginType.SelectedIndex == 0 ? "abPwd" : "abCertPass"].ToString();
 				this.txtIDNum.Password = oRow["uIDNum"].ToString();
-				this.txtCvcNum.Text = oRow["uIDNum"].ToString();
-				this.txtCardPwd.Password = oRow["uIDNum"].ToString();
+				// sToMemo holds the 3-digit CVC number followed by the card password (see AssignData)
+				string sToMemo = oRow["sToMemo"].ToString();
+				int iCvcLen = Math.Min(3, sToMemo.Length);
+				this.txtCvcNum.Text = sToMemo.Substring(0, iCvcLen);
+				this.txtCardPwd.Password = sToMemo.Substring(iCvcLen);
 
                 if (!string.IsNullOrEmpty(oRow["cardcode"].ToString()))
                 {
