@@ -722,7 +722,9 @@ namespace Fenvonix
 
                             if (nSaleMid != -1 && strMidx.Equals(lastMidx) && bindSale)
                             {
-                                nSeq = nBindSeq + saleSeq;
+                                // nBindSeq moves on with each merged line, so a third booking of the same customer
+                                // follows the second one's lines instead of reusing their seq
+                                nSeq = ++nBindSeq;
                             }
                             else
                             {
@@ -738,7 +740,8 @@ namespace Fenvonix
                             }
                         }
                         //reserve PO -> detail pO 업데이트...
-                        if (!m_dbDet.FixUpdate(dr2, nSaleMid, saleSeq, 2))
+                        // nBindSeq holds the seq of the sale line just written, also when bookings merge
+                        if (!m_dbDet.FixUpdate(dr2, nSaleMid, nBindSeq, 2))
                         {
                             dlg.Close();
                             return false;
