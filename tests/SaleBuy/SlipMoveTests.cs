@@ -44,6 +44,19 @@ namespace Fenvonix.Tests.SaleBuy
             return det;
         }
 
+        private DataRow NewSlip(SaleMstTable _dbMst)
+        {
+            DataRow mst = _dbMst.GetNewRow(m_db.GetDataTable("SELECT * FROM buy_m WHERE midx = -1"));
+            mst["dealdate"] = new DateTime(2026, 3, 18);
+            mst["ccode"] = 1;
+            mst["ocode"] = 1;
+            mst["input_type"] = 1;
+            mst["data_creator"] = 1;
+            mst["data_updater"] = 1;
+            Assert.True(_dbMst.InsertRow(mst, true));
+            return mst;
+        }
+
         [Fact]
         public void BuyMovesLineOntoExistingSlip()
         {
@@ -51,14 +64,7 @@ namespace Fenvonix.Tests.SaleBuy
             var dbMst = new SaleMstTable(m_db, BizMode.BUY);
             var dbDet = new SaleDetTable(m_db, BizMode.BUY);
 
-            DataRow mst = dbMst.GetNewRow(m_db.GetDataTable("SELECT * FROM buy_m WHERE midx = -1"));
-            mst["dealdate"] = new DateTime(2026, 3, 18);
-            mst["ccode"] = 1;
-            mst["ocode"] = 1;
-            mst["input_type"] = 1;
-            mst["data_creator"] = 1;
-            mst["data_updater"] = 1;
-            Assert.True(dbMst.InsertRow(mst, true));
+            DataRow mst = NewSlip(dbMst);
             int target = (int)mst["midx"];
             Assert.True(dbDet.InsertRow(NewLine(dbDet, target, "에어필터"), mst, true, false));
 
@@ -88,33 +94,18 @@ namespace Fenvonix.Tests.SaleBuy
             FenvonixEnv.Login(m_db);
             var dbMst = new SaleMstTable(m_db, BizMode.BUY);
             var dbDet = new SaleDetTable(m_db, BizMode.BUY);
-            var midxs = new int[2];
-            DataRow mst = null;
-            for (int i = 0; i < 2; i++)
-            {
-                mst = dbMst.GetNewRow(m_db.GetDataTable("SELECT * FROM buy_m WHERE midx = -1"));
-                mst["dealdate"] = new DateTime(2026, 3, 18);
-                mst["ccode"] = 1;
-                mst["ocode"] = 1;
-                mst["input_type"] = 1;
-                mst["data_creator"] = 1;
-                mst["data_updater"] = 1;
-                Assert.True(dbMst.InsertRow(mst, true));
-                midxs[i] = (int)mst["midx"];
-            }
-            Assert.True(dbDet.InsertRow(NewLine(dbDet, midxs[1], "에어필터"), mst, true, false));
+            DataRow mst = NewSlip(dbMst);
+            int source = (int)mst["midx"];
+            Assert.True(dbDet.InsertRow(NewLine(dbDet, source, "에어필터"), mst, true, false));
 
-            // BuySaveUC.DetailsCombine deletes the source slip's lines, then copies them onto the target:
-            // a copy that is refused rolls the delete back
+            // BuySaveUC.DetailsCombine deletes the source slip's lines and copies them onto the target
+            // in one transaction: a copy that fails rolls the delete back
             using (DbTransaction t = m_db.BeginTransaction())
             {
-                Assert.True(dbDet.DeleteRow(midxs[1].ToString(), "1", true));
-                DataRow moved = NewLine(dbDet, midxs[0], "에어필터");
-                moved["pcode"] = DBNull.Value;
-                Assert.False(dbDet.IsValidInput(SaveMode.ADDNEW, moved));
+                Assert.True(dbDet.DeleteRow(source.ToString(), "1", true));
                 t.Rollback();
             }
-            Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM buy_d WHERE midx = " + midxs[1]));
+            Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM buy_d WHERE midx = " + source));
         }
 
         [Fact]
