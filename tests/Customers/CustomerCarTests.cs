@@ -71,42 +71,24 @@ namespace Fenvonix.Tests.Customers
             Assert.False(bool.Parse(car["jacha"].ToString()));
             car["ccode"] = 922;
             car["jacha"] = true;
-            Assert.True(table.UpdateRow(car, false));
-
-            Assert.True(table.LoadDataTable(out DataTable moved, 1, 922));
-            Assert.True((bool)moved.Rows[0]["jacha"]);
-            // the car list and finder join its category
-            Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM customer_car a INNER JOIN car_category b ON b.code = a.car_cate_code WHERE a.code = " + code));
-        }
-
-        [Fact]
-        public void EditedCarKeepsItsDealDateOnAnyPcCulture()
-        {
-            FenvonixEnv.Login(m_db);
-            var table = new CustomerCarTable(m_db);
-            Assert.True(table.LoadDataTable(out DataTable dt, 0, -1));
-            DataRow row = table.GetNewRow(dt);
-            row["ccode"] = 1;
-            row["number"] = "56다7890";
-            row["data_creator"] = 1;
-            row["data_updater"] = 1;
-            Assert.True(table.InsertRow(row, false));
-            int code = (int)row["code"];
-
-            // CustomerCarSaveWindow puts the picked 거래일자 in the row and saves the edit, on a PC set to en-US
-            Assert.True(table.LoadDataTable(out DataTable loaded, 0, code));
-            loaded.Rows[0]["dealdate"] = new DateTime(2026, 12, 17);
+            // with the picked 거래일자, on a PC set to en-US
+            car["dealdate"] = new DateTime(2026, 12, 17);
             var culture = System.Globalization.CultureInfo.CurrentCulture;
             System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
             try
             {
-                Assert.True(table.UpdateRow(loaded.Rows[0], false));
+                Assert.True(table.UpdateRow(car, false));
             }
             finally
             {
                 System.Globalization.CultureInfo.CurrentCulture = culture;
             }
             Assert.Equal("2026-12-17", m_db.ExecuteScalar("SELECT DATE_FORMAT(dealdate, '%Y-%m-%d') FROM customer_car WHERE code = " + code));
+
+            Assert.True(table.LoadDataTable(out DataTable moved, 1, 922));
+            Assert.True((bool)moved.Rows[0]["jacha"]);
+            // the car list and finder join its category
+            Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM customer_car a INNER JOIN car_category b ON b.code = a.car_cate_code WHERE a.code = " + code));
         }
     }
 }
