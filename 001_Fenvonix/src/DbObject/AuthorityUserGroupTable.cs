@@ -101,8 +101,8 @@ namespace Fenvonix.DbObject
             }
             using (DbTransaction t = m_db.BeginTransaction())
             {
-                m_db.ExecuteNonQuery(string.Format("DELETE FROM authority_set WHERE auth_group_code = {0}", _code), t); // 권한그룹에 속한 항목 전부 삭제
-                if (m_db.ExecuteNonQuery(string.Format("DELETE FROM {0} WHERE {1} = {2}", TableName, KeyField, _code), t) <= 0)
+                m_db.ExecuteDeleteN("authority_set", "auth_group_code", _code); // 권한그룹에 속한 항목 전부 삭제
+                if (m_db.ExecuteDeleteN(TableName, KeyField, _code) <= 0)
                 {
                     t.Rollback();
                     MessageBox.Show("자료를 삭제 할 수 없습니다.\n참조자료가 존재하거나, 삭제도중 오류가 발생했습니다.");

@@ -111,13 +111,13 @@ namespace Fenvonix.DbObject
             // the earlier links are put back.
             using (DbTransaction t = m_db.BeginTransaction())
             {
-                Mutil_Delete(iPcode, iOcode, t);
+                Mutil_Delete(iPcode, iOcode);
 
                 for (int i = 0; i < _dtTable.Rows.Count; i++)
                 {
                     DataRow row = _dtTable.Rows[i];
 
-                    if (!InsertCustBuys(row, t))
+                    if (!InsertCustBuys(row))
                     {
                         t.Rollback();
                         return false;
@@ -157,7 +157,7 @@ namespace Fenvonix.DbObject
             return true;
         }
 
-        private bool InsertCustBuys(DataRow _dtRow, DbTransaction _tx = null)
+        private bool InsertCustBuys(DataRow _dtRow)
         {
             bool returnValue;
 
@@ -174,7 +174,7 @@ namespace Fenvonix.DbObject
             strBuilder.Append(")");
             query += strBuilder.ToString();
 
-            if (m_db.ExecuteNonQuery(query, _tx) <= 0)
+            if (m_db.ExecuteNonQuery(query) <= 0)
             {
                 returnValue = false;
             }
@@ -193,7 +193,7 @@ namespace Fenvonix.DbObject
                     query = query + " SET cust_buy_code_d = " + iCcode.ToString();
                     query = query + " WHERE pcode = " + iPcode.ToString();
                     query = query + " AND ocode = " + iOcode.ToString();
-                    m_db.ExecuteNonQuery(query, _tx);
+                    m_db.ExecuteNonQuery(query);
                 }
 
 
@@ -209,12 +209,12 @@ namespace Fenvonix.DbObject
             return base.GetNewRow(_dtTable);
         }
 
-        public void Mutil_Delete(int _iPcode, int _iOcode, DbTransaction _tx = null)
+        public void Mutil_Delete(int _iPcode, int _iOcode)
         {
             string query = string.Empty;
 
             query = string.Format("DELETE FROM {0} WHERE pcode = {1} and ocode = {2}", TABLE_NAME, _iPcode, _iOcode);
-            m_db.ExecuteNonQuery(query, _tx);
+            m_db.ExecuteNonQuery(query);
 
             query = "";
             query += "UPDATE product_d";
@@ -223,7 +223,7 @@ namespace Fenvonix.DbObject
             query += " SET cust_buy_code_d = NULL";
             query = query + " WHERE pcode = " + _iPcode.ToString();
             query = query + " AND ocode = " + _iOcode.ToString();
-            m_db.ExecuteNonQuery(query, _tx);
+            m_db.ExecuteNonQuery(query);
         }
         #endregion
 

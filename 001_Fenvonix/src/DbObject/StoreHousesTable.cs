@@ -166,10 +166,10 @@ namespace Fenvonix.DbObject
 			//빠져나가지 않았다면! 확장창고 테이블은 자기가 꼭 지워줌.
 			using (DbTransaction t = m_db.BeginTransaction())
 			{
-				m_db.ExecuteNonQuery(string.Format("DELETE FROM office_x_storehouse WHERE scode = {0}", _code), t);
-				m_db.ExecuteNonQuery(string.Format("DELETE FROM stock_current WHERE scode = {0}", _code), t);
+				m_db.ExecuteDeleteN("office_x_storehouse", "scode", _code);
+				m_db.ExecuteDeleteN("stock_current", "scode", _code);
 
-				if (m_db.ExecuteNonQuery(string.Format("DELETE FROM {0} WHERE {1} = {2}", TableName, KeyField, _code), t) <= 0)
+				if (m_db.ExecuteDeleteN(TableName, KeyField, _code) <= 0)
 				{
 					t.Rollback();
 					MessageBox.Show("자료를 삭제 할 수 없습니다.\n참조자료가 존재하거나, 삭제도중 오류가 발생했습니다.");
