@@ -71,6 +71,8 @@ namespace Fenvonix.Tests.Customers
             Assert.False(bool.Parse(car["jacha"].ToString()));
             car["ccode"] = 922;
             car["jacha"] = true;
+            // 원산지 changed to 수입
+            car["car_origin"] = 1;
             // with the picked 거래일자, on a PC set to en-US
             car["dealdate"] = new DateTime(2026, 12, 17);
             var culture = System.Globalization.CultureInfo.CurrentCulture;
@@ -84,6 +86,7 @@ namespace Fenvonix.Tests.Customers
                 System.Globalization.CultureInfo.CurrentCulture = culture;
             }
             Assert.Equal("2026-12-17", m_db.ExecuteScalar("SELECT DATE_FORMAT(dealdate, '%Y-%m-%d') FROM customer_car WHERE code = " + code));
+            Assert.Equal("1", m_db.ExecuteScalar("SELECT car_origin FROM customer_car WHERE code = " + code));
 
             Assert.True(table.LoadDataTable(out DataTable moved, 1, 922));
             Assert.True((bool)moved.Rows[0]["jacha"]);

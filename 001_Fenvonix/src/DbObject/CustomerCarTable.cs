@@ -262,6 +262,7 @@ namespace Fenvonix.DbObject
             m_db.UpdateAppendN(sb, _dtRow, "ccode");
             m_db.UpdateAppendD(sb, _dtRow, "dealdate");
             m_db.UpdateAppendN(sb, _dtRow, "car_cate_code");
+            m_db.UpdateAppendN(sb, _dtRow, "car_origin");
             m_db.UpdateAppendA(sb, _dtRow, "name");
             m_db.UpdateAppendA(sb, _dtRow, "number");
             m_db.UpdateAppendA(sb, _dtRow, "number2");
