@@ -146,6 +146,17 @@ namespace Fenvonix.Tests.SaleBuy
             Assert.True(dbDet.IsValidInput(SaveMode.ADDNEW, det));
             Assert.True(dbDet.InsertRow(det, mst, true, false));
             Assert.Equal("2", m_db.ExecuteScalar("SELECT qty FROM buy_d WHERE midx = " + midx + " AND pname = '엔진오일'"));
+
+            // the line moved to a stocked part, then turned into a discard (negative quantity): stock follows the stored quantity
+            GVar.ConfigDB.OptStockAlert = 0;   // 적정재고부족알림 off: no alert window
+            m_db.ExecuteNonQuery("INSERT INTO product_m (code, name, set_yn) VALUES (912, '에어필터', 0)");
+            det["pcode"] = 912;
+            Assert.True(dbDet.UpdateRow(det, mst, true));
+            Assert.Equal("2", m_db.ExecuteScalar("SELECT qty FROM stock_current WHERE pcode = 912 AND ocode = 1 AND scode = 1"));
+            det["slip_type"] = (int)SaleType.Discard;
+            det["qty"] = -2.0;
+            Assert.True(dbDet.UpdateRow(det, mst, true));
+            Assert.Equal("-2", m_db.ExecuteScalar("SELECT qty FROM stock_current WHERE pcode = 912 AND ocode = 1 AND scode = 1"));
         }
 
         [Fact]

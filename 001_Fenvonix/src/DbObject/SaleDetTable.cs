@@ -508,9 +508,9 @@ namespace Fenvonix.DbObject {
                 else if (slip_type_old == SaleType.Discard && slip_type_new != SaleType.Discard) {
                     StockCurrentTable.UpdateQty(this.m_db, pcode, qty_delta, scode, ocode, false);
                 } else if (slip_type_old != SaleType.Discard && slip_type_new == SaleType.Discard) {
-                    // A row becoming Discard applies the quantity delta with its sign reversed,
-                    // against the original part and storehouse.
-                    StockCurrentTable.UpdateQty(this.m_db, pcode_old, qty_delta * -1, scode_old, ocode, false);
+                    // A row becoming Discard applies the quantity delta like the other types, as
+                    // its stock follows the stored qty (negative for a discard).
+                    StockCurrentTable.UpdateQty(this.m_db, pcode_old, qty_delta, scode_old, ocode, false);
                 } else {
                     StockCurrentTable.UpdateQty(this.m_db, pcode_old, qty_delta, scode_old, ocode, false);
                 }
