@@ -124,9 +124,8 @@ namespace Fenvonix.BaseClasses
                     sSql = sSql + " AND scode = " + Convert.ToInt32(oRow["scode"]).ToString();
                     sSql = sSql + " AND yyyymm = 0";
                 }
-                // The silent call is used, and the method returns true no matter how the writes
-                // went.
-                m_db.ExecuteNonQuerySilent(sSql);
+                // The silent call is used; a failed write stops here and returns false.
+                if (m_db.ExecuteNonQuerySilent(sSql) <= 0) { return false; }
             }
 
             return true;
