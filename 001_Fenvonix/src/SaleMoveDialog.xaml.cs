@@ -4,6 +4,7 @@ using MjWpfControls;
 using MjWpfForms;
 using System;
 using System.Data;
+using System.Data.Common;
 using System.Windows;
 using System.Windows.Controls;
 using Fenvonix.DbObject;
@@ -231,9 +232,18 @@ namespace Fenvonix
             if (!IsValid())
                 return false;
 
-            NewMasterIndex = DataMoveMain();
-            if (NewMasterIndex == -1)
-                return false;
+            // The new master, the copied lines and their logs are written in one transaction, so
+            // a failed move leaves no partial slip behind.
+            using (DbTransaction t = GVar.Db.BeginTransaction())
+            {
+                NewMasterIndex = DataMoveMain();
+                if (NewMasterIndex == -1)
+                {
+                    t.Rollback();
+                    return false;
+                }
+                t.Commit();
+            }
 
             return true;
         }
