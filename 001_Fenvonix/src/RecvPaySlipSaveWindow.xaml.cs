@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.Common;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -354,30 +355,39 @@ namespace Fenvonix
             if (IsValid() == false) return;
 
             bool bSucc = false;
-            switch (m_saveMode)
+            // The balance restores and both offset rows are written in one transaction, so a
+            // failed step rolls back the ones before it.
+            using (DbTransaction t = GVar.Db.BeginTransaction())
             {
-                case SaveMode.ADDNEW:
-                    bSucc = DbInsert();
-                    break;
-                case SaveMode.EDIT:
-                    if (fbCustomers.Code != m_ccode)
-                    {
-                        // When the customer changes, the old customer's balances are restored
-                        // first. If that update touches no rows, saving stops and neither offset
-                        // row is updated.
-                        if (Before_Customers_Update() == false)
+                switch (m_saveMode)
+                {
+                    case SaveMode.ADDNEW:
+                        bSucc = DbInsert();
+                        break;
+                    case SaveMode.EDIT:
+                        if (fbCustomers.Code != m_ccode)
                         {
-                            bSucc = false;
-                            break;
+                            // When the customer changes, the old customer's balances are restored
+                            // first. If that update touches no rows, saving stops and neither offset
+                            // row is updated.
+                            if (Before_Customers_Update() == false)
+                            {
+                                bSucc = false;
+                                break;
+                            }
+                            // The per-office balance restore only runs when the addon is on. Its
+                            // result is not checked, so the save goes on even if that update touches
+                            // no rows.
+                            if(GVar.ConfigDB.AddonOfficeCustomerBalanceManage)
+                                Before_Office_Customers_Update();
                         }
-                        // The per-office balance restore only runs when the addon is on. Its
-                        // result is not checked, so the save goes on even if that update touches
-                        // no rows.
-                        if(GVar.ConfigDB.AddonOfficeCustomerBalanceManage)
-                            Before_Office_Customers_Update();
-                    }
-                    bSucc = DbUpdate();
-                    break;
+                        bSucc = DbUpdate();
+                        break;
+                }
+                if (bSucc)
+                    t.Commit();
+                else
+                    t.Rollback();
             }
 
             if (bSucc == false)
@@ -563,7 +573,7 @@ namespace Fenvonix
             m_dtTable.Rows[0]["data_updater_name"] = GVar.LoginUser.UserName;
 
             // An edit updates the sale-side row (receive) and the buy-side row (payment) in turn.
-            // If the second update fails, the first one has already been written.
+            // If the second update fails, btnSave_Click rolls the first one back.
             if (m_dbObject.UpdateRow_OffSet(m_dtTable.Rows[0], m_CurNidx[0], true, BizMode.SALE) == false) return false; // Update!!!
             if (m_dbObject.UpdateRow_OffSet(m_dtTable.Rows[0], m_CurNidx[1], true, BizMode.BUY) == false) return false; // Update!!!
 
