@@ -3,6 +3,7 @@ using ZalneVia;
 using MjWpfForms;
 using System;
 using System.Data;
+using System.Data.Common;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -68,7 +69,7 @@ namespace Fenvonix {
 		private void btnOK_Click(object sender, RoutedEventArgs e) {
 			if (!DoMove()) {
 				// Undoes in-memory edits from a failed attempt so a retry starts from the original
-				// values; rows already written to the database are not undone here.
+				// values; DoMove has already rolled back the rows written to the database.
 				m_mastTable.RejectChanges();
 				m_detTable.RejectChanges();
 				return;
@@ -135,8 +136,16 @@ namespace Fenvonix {
 		private bool DoMove() {
 			if (!IsValid()) return false;
 
-			NewMasterIndex = DataMoveMain();
-			if (NewMasterIndex == -1) return false;
+			// The master and all detail lines are written in one transaction, so a failed line
+			// rolls back the master and the lines before it.
+			using (DbTransaction t = GVar.Db.BeginTransaction()) {
+				NewMasterIndex = DataMoveMain();
+				if (NewMasterIndex == -1) {
+					t.Rollback();
+					return false;
+				}
+				t.Commit();
+			}
 
 			return true;
 		}
