@@ -779,7 +779,8 @@ namespace Fenvonix
             if (exportToSale & jumpToSale)
             {
                 // 정비등록화면으로 이동...
-                MdiChildCommon frm = new SaleSaveUC(BizMode.SALE, nSaleMid);
+                // Without merging the loop sets nSaleMid back to -1, so the slip made for a single booking is taken from nSaleMidOut
+                MdiChildCommon frm = new SaleSaveUC(BizMode.SALE, nSaleMid != -1 ? nSaleMid : nSaleMidOut);
                 MdiChildCommon retFrm = ((MainWindow)Application.Current.MainWindow).MdiChildShow(frm);
 
                 // 이미 열려 있는 상태였을 때
