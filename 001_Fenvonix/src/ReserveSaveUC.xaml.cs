@@ -253,7 +253,7 @@ namespace Fenvonix
 
             // 추가상태에서 만들어진 자료를 바로 닫으면
             // 아무런 내용이 없는 데이터를 바로 삭제
-            if (MasterIndex != -1 && m_dtTableDet.Rows.Count <= 1)
+            if (MasterIndex != -1 && m_dtTableDet != null && m_dtTableDet.Rows.Count <= 1)
             {
                 // 에러는 무시
                 m_dbMst.DeleteEmptyMaster(MasterIndex);
