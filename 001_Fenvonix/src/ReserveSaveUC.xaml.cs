@@ -1216,9 +1216,12 @@ namespace Fenvonix
                 }
                 else
                 {
-                    if (TableBase.ChangedAssign(m_dtRowMst, "ccode", m_ccode))
+                    // The picked car and its customer are loaded first, then written to the saved booking
+                    RefreshCustomerInfo(fbCustomerCar.GetCodeToInt(0));
+                    TableBase.ChangedAssign(m_dtRowMst, "ccode", m_ccode);
+                    if (TableBase.ChangedAssign(m_dtRowMst, "car_code", m_car_code) && !UpdateMaster("car_code"))
                     {
-                        TableBase.ChangedAssign(m_dtRowMst, "car_code", m_car_code);
+                        m_dtRowMst.RejectChanges();
                     }
 
                     return;

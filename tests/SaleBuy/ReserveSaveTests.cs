@@ -53,6 +53,12 @@ namespace Fenvonix.Tests.SaleBuy
             int midx = (int)mst["midx"];
             Assert.Equal("홍길동", m_db.ExecuteScalar("SELECT reserve_name FROM reserve_m WHERE midx = " + midx));
 
+            // a car of another customer picked on the saved booking is written with that customer
+            mst["ccode"] = 2;
+            mst["car_code"] = 2;
+            Assert.True(dbMst.UpdateField(mst, "car_code"));
+            Assert.Equal("2 2", m_db.ExecuteScalar("SELECT CONCAT(ccode, ' ', car_code) FROM reserve_m WHERE midx = " + midx));
+
             DataTable dtDet = m_db.GetDataTable("SELECT * FROM reserve_d WHERE midx = -1");
             DataRow det = dbDet.GetNewRow(dtDet);
             det["midx"] = midx;

@@ -85,7 +85,7 @@ namespace Fenvonix.DbObject
         }
 
         /// <summary>
-        /// Writes one changed field plus data_updater. Fields not in the switch add nothing. That
+        /// Writes one changed field (car_code together with ccode) plus data_updater. Fields not in the switch add nothing. That
         /// leaves the SET clause holding only data_updater.
         /// </summary>
         public bool UpdateField(DataRow _dtRow, string _fieldName, bool _isCheckedValidity = false)
@@ -118,8 +118,13 @@ namespace Fenvonix.DbObject
                 case "route":
                 case "reserve_state":
                 case "ccode":
-                case "car_code":
                     m_db.UpdateAppendN(sbSet, _dtRow, _fieldName);
+                    break;
+
+                // A car is written with its customer, as a car picked on a saved booking may belong to another one
+                case "car_code":
+                    m_db.UpdateAppendN(sbSet, _dtRow, "ccode");
+                    m_db.UpdateAppendN(sbSet, _dtRow, "car_code");
                     break;
 
                 case "reserve_name":
