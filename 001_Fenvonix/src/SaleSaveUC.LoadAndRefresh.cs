@@ -345,7 +345,7 @@ namespace Fenvonix {
             sb.Append(", CONCAT('_', m.dealdate) as dealdate_real");
             sb.Append(", CONCAT('_', m.midx) as midx_real");
             sb.Append(",'' AS fclassnm1, '' AS fclassnm2, '' AS fclassnm3");
-            if (m_cfgForm.GetValue("세금계산서작성일자조회", "False") == "True"){
+            if (m_bizMode == BizMode.SALE && m_cfgForm.GetValue("세금계산서작성일자조회", "False") == "True"){
                 sb.Append(" ,stm.writedate");
             }
             sb.Append(", (d.molit_resultcode IS NOT NULL) as molit_yn");
