@@ -345,11 +345,6 @@ namespace Fenvonix.UserControls.Preferences
                     return;
                 } else if (result == MessageBoxResult.Yes)
                 {
-
-                    // 기존 로고 FTP 삭제
-                    Fenvonix.BaseClasses.ModFtpOrdFile.FileDelete_ChaLogo();
-                    GVar.ConfigDB.SetValue("예약사이트_로고", "");
-
                     string fileAddr = "";
 
                     // 필터를 생성합니다.
@@ -377,6 +372,11 @@ namespace Fenvonix.UserControls.Preferences
                         MessageBox.Show(errMsg);
                         return;
                     } 
+
+                    // 기존 로고 FTP 삭제 (only once a new file has been chosen and read)
+                    Fenvonix.BaseClasses.ModFtpOrdFile.FileDelete_ChaLogo();
+                    GVar.ConfigDB.SetValue("예약사이트_로고", "");
+
                     // Drops the leading dot, e.g. "logo.png" gives "png". The extension is stored
                     // separately from the file key.
                     fileExt = System.IO.Path.GetExtension(fileAddr).Substring(1);
