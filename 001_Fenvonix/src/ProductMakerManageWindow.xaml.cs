@@ -307,11 +307,17 @@ namespace Fenvonix
             string strWhere = string.Empty;
 
             // The search filter is applied only when there is search text and at least one field
-            // is ticked in the find settings; otherwise every row is returned.
+            // is ticked in the find settings; otherwise no search condition is added.
             if ((txtFind.Text != string.Empty) &&
                 (m_FindSetupWindow.SelCount() > 0))
             {
                 strWhere += " AND (" + m_FindSetupWindow.GetSQL(txtFind.Text) + ")";
+            }
+
+            // Index 0 ("숨긴 자료 제외") leaves out hidden units; only units carry the hide flag.
+            if (m_manageMode == ProductMakerOrUnit.UNIT_MANAGE && cmbHideData.SelectedIndex == 0)
+            {
+                strWhere += " AND a.use_stop_yn = 0";
             }
 
             if (strWhere != string.Empty)
