@@ -1357,10 +1357,11 @@ namespace Fenvonix
 
                     //중간 행 변경시 잔액 다시 계산
                     this.RefreshBalance(iHandle);
-                }
 
-                // 수금, 지굼 연계 자료 생성 후 경비의 해당 계정과목 자동포커스 이동
-                m_InsertedKey = Convert.ToInt64(m_dtTable.Rows[iHandle][this.m_dbObject.KeyField]);
+                    // 수금, 지굼 연계 자료 생성 후 경비의 해당 계정과목 자동포커스 이동
+                    // Only a row that was inserted has a key; a failed insert leaves it DBNull.
+                    m_InsertedKey = Convert.ToInt64(m_dtTable.Rows[iHandle][this.m_dbObject.KeyField]);
+                }
 				return;
 			}
 			#endregion ---------------
