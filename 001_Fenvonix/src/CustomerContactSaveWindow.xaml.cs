@@ -101,9 +101,11 @@ namespace Fenvonix
 					this.Title += "- 『신규등록』";
 					// In NEW_UPDATEMODE combined with ADDNEW, the new row is added to the caller's
 					// table, while RefreshData and AssignData still use the row at Seq - 1.
-					m_dbObject.GetNewRow(m_dtTable);
-					m_dtTable.Rows[0]["ccode"] = this.Ccode;	// 부모키 필드는 이렇게 했다.... 내용 복사하지 않게 수정할때 유의해야 한다.
-					m_dtTable.Rows[0].AcceptChanges();
+					// The key goes on the row just added, not on Rows[0], which in a caller's
+					// table is an existing contact.
+					DataRow drNew = m_dbObject.GetNewRow(m_dtTable);
+					drNew["ccode"] = this.Ccode;	// 부모키 필드는 이렇게 했다.... 내용 복사하지 않게 수정할때 유의해야 한다.
+					drNew.AcceptChanges();
 					break;
 				case SaveMode.EDIT:
 					this.Title += "- 『수정』";
