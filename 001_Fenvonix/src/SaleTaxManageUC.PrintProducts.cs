@@ -102,7 +102,7 @@ namespace Fenvonix
                             // zero tax is left blank so the column stays empty for zero-tax lines.
                             if (m_bchkTaxZero)
                                 _wnd.Document.AddBorder(_wnd.Border(_dLeft + 143.5, _dUp + 67.5 + (dtHeight * i), 28.5, 9, _wnd.SetComma(dr["vat"].ToString()), _color, 12, TextAlignment.Right, false, false, false, true, true, "", VerticalAlignment.Center));
-                            else if (dr["vat"] != null && double.Parse(dr["vat"].ToString()) != 0)
+                            else if (dr["vat"] != DBNull.Value && double.Parse(dr["vat"].ToString()) != 0)
                                 _wnd.Document.AddBorder(_wnd.Border(_dLeft + 143.5, _dUp + 67.5 + (dtHeight * i), 28.5, 9, _wnd.SetComma(dr["vat"].ToString()), _color, 12, TextAlignment.Right, false, false, false, true, true, "", VerticalAlignment.Center));
                         }
                         else
@@ -126,7 +126,7 @@ namespace Fenvonix
                         {
                             if (m_bchkTaxZero)
                                 _wnd.Document.AddBorder(_wnd.Border(_dLeft + 143.5, _dUp + 67.5 + (dtHeight * i), 28.5, 9, _wnd.SetComma(dr["vat"].ToString()), _color, 12, TextAlignment.Right, false, false, false, true, true, "", VerticalAlignment.Center));
-                            else if (dr["vat"] != null && double.Parse(dr["vat"].ToString()) != 0)
+                            else if (dr["vat"] != DBNull.Value && double.Parse(dr["vat"].ToString()) != 0)
                                 _wnd.Document.AddBorder(_wnd.Border(_dLeft + 143.5, _dUp + 67.5 + (dtHeight * i), 28.5, 9, _wnd.SetComma(dr["vat"].ToString()), _color, 12, TextAlignment.Right, false, false, false, true, true, "", VerticalAlignment.Center));
                         }
                         else
@@ -271,7 +271,7 @@ namespace Fenvonix
                         {
                             if (m_bchkTaxZero)
                                 _wnd.Document.AddBorder(_wnd.Border(_dLeft + 143.5, _dUp + 67.5 + (dtHeight * k), 28.5, 9, _wnd.SetComma(dr["vat"].ToString()), _color, 12, TextAlignment.Right, false, false, false, true, true, "", VerticalAlignment.Center));
-                            else if (dr["vat"] != null && double.Parse(dr["vat"].ToString()) != 0)
+                            else if (dr["vat"] != DBNull.Value && double.Parse(dr["vat"].ToString()) != 0)
                                 _wnd.Document.AddBorder(_wnd.Border(_dLeft + 143.5, _dUp + 67.5 + (dtHeight * k), 28.5, 9, _wnd.SetComma(dr["vat"].ToString()), _color, 12, TextAlignment.Right, false, false, false, true, true, "", VerticalAlignment.Center));
                         }
                         else
@@ -293,7 +293,7 @@ namespace Fenvonix
                         {
                             if (m_bchkTaxZero)
                                 _wnd.Document.AddBorder(_wnd.Border(_dLeft + 143.5, _dUp + 67.5 + (dtHeight * k), 28.5, 9, _wnd.SetComma(dr["vat"].ToString()), _color, 12, TextAlignment.Right, false, false, false, true, true, "", VerticalAlignment.Center));
-                            else if (dr["vat"] != null && double.Parse(dr["vat"].ToString()) != 0)
+                            else if (dr["vat"] != DBNull.Value && double.Parse(dr["vat"].ToString()) != 0)
                                 _wnd.Document.AddBorder(_wnd.Border(_dLeft + 143.5, _dUp + 67.5 + (dtHeight * k), 28.5, 9, _wnd.SetComma(dr["vat"].ToString()), _color, 12, TextAlignment.Right, false, false, false, true, true, "", VerticalAlignment.Center));
 
                         }
@@ -426,7 +426,7 @@ namespace Fenvonix
                             {
                                 if (m_bchkTaxZero)
                                     _wnd.Document.AddBorder(_wnd.Border(_dLeft + 143.5, _dUp + 67.5 + (dtHeight * i), 28.5, 9, _wnd.SetComma(dr["vat"].ToString()), _color, 12, TextAlignment.Right, false, false, false, true, true, "", VerticalAlignment.Center));
-                                else if (dr["vat"] != null && double.Parse(dr["vat"].ToString()) != 0)
+                                else if (dr["vat"] != DBNull.Value && double.Parse(dr["vat"].ToString()) != 0)
                                     _wnd.Document.AddBorder(_wnd.Border(_dLeft + 143.5, _dUp + 67.5 + (dtHeight * i), 28.5, 9, _wnd.SetComma(dr["vat"].ToString()), _color, 12, TextAlignment.Right, false, false, false, true, true, "", VerticalAlignment.Center));
                             }
                             else
@@ -448,7 +448,7 @@ namespace Fenvonix
                             {
                                 if (m_bchkTaxZero)
                                     _wnd.Document.AddBorder(_wnd.Border(_dLeft + 143.5, _dUp + 67.5 + (dtHeight * i), 28.5, 9, _wnd.SetComma(dr["vat"].ToString()), _color, 12, TextAlignment.Right, false, false, false, true, true, "", VerticalAlignment.Center));
-                                else if (dr["vat"] != null && double.Parse(dr["vat"].ToString()) != 0)
+                                else if (dr["vat"] != DBNull.Value && double.Parse(dr["vat"].ToString()) != 0)
                                     _wnd.Document.AddBorder(_wnd.Border(_dLeft + 143.5, _dUp + 67.5 + (dtHeight * i), 28.5, 9, _wnd.SetComma(dr["vat"].ToString()), _color, 12, TextAlignment.Right, false, false, false, true, true, "", VerticalAlignment.Center));
 
                             }
