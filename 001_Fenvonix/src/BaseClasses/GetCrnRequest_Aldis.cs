@@ -146,6 +146,8 @@ namespace Fenvonix.BaseClasses
             catch (Exception ex)
             {
                 strTmp = ex.Message.ToString();
+                sMsg = strTmp;
+                rslt = false;
             }
             return rslt;
         }
