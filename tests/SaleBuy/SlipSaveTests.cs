@@ -168,5 +168,14 @@ namespace Fenvonix.Tests.SaleBuy
             Assert.True(GMod.GetPastDayYN(today.AddDays(-1).AddHours(15)));
             Assert.False(GMod.GetPastDayYN(today.AddHours(15)));
         }
+
+        [Fact]
+        public void ServiceCompleteSmsWithoutSavedTextIsTheCompleteNotice()
+        {
+            // SaleSaveUC's 정비완료 문자 (type 1) when 환경설정 holds no SMS_정비완료_문구
+            FenvonixEnv.Login(m_db);
+            Assert.Equal("[정비완료]\n12가3456 고객님 정비가 완료되었습니다.\n편하신 시간에 방문부탁드립니다.\n- 본점 -",
+                Fenvonix.BaseClasses.ModSMSLink.GetSMSMessage(1, "본점", "12가3456", "2026-03-15", ""));
+        }
     }
 }

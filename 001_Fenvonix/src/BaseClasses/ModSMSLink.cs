@@ -192,12 +192,12 @@ namespace Fenvonix.BaseClasses
 		public static string GetSMSMessage(int type, string officeNm, string carCode, string resDate = "", string resTime = "")
 		{
 			String msg = string.Empty;
-			// An unknown type leaves the message empty. Both defaults hold the same booking-notice
-			// text unless a value is configured.
+			// An unknown type leaves the message empty. Without a configured value, type 1 takes the
+			// same service-complete default as the preferences panel.
 			switch (type)
 			{
 				case 0: msg = GVar.ConfigDB.GetValue("SMS_예약접수_문구", "[예약접수안내]\n{차번호} 고객님 {예약시간} 예약이 접수되었습니다.\n시간내 방문하시기 바랍니다."); break;
-				case 1: msg = GVar.ConfigDB.GetValue("SMS_정비완료_문구", "[예약접수안내]\n{차번호} 고객님 {예약시간} 예약이 접수되었습니다.\n시간내 방문하시기 바랍니다."); break;
+				case 1: msg = GVar.ConfigDB.GetValue("SMS_정비완료_문구", "[정비완료]\n{차번호} 고객님 정비가 완료되었습니다.\n편하신 시간에 방문부탁드립니다.\n- {사업장명} -"); break;
 				default: break;
 			}
 
