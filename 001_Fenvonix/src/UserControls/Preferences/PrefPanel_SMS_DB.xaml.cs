@@ -140,9 +140,12 @@ namespace Fenvonix.UserControls.Preferences
 			string ctime = DateTime.Now.ToString("yyyyMMddHHmmss");
 			string usign = Crypto.GetSHA1Hash(ctime + Crypto.GetSHA1Hash(this.txtSMSPwd.Password));
 			string parmters = string.Format("&uid={0}&usign={1}&ctime={2}", txtSMSID.Text, usign, ctime);
-			// On a network error GetWebPostResultSt returns the exception text, which is not JSON,
-			// so Parse throws here.
-			ob = JObject.Parse(GetWebPostResultSt("cert_tels.php", parmters, Encoding.UTF8, Encoding.UTF8));
+			// On a network error GetWebPostResultSt returns an empty string, which leaves the list
+			// empty.
+			string sRslt = GetWebPostResultSt("cert_tels.php", parmters, Encoding.UTF8, Encoding.UTF8);
+			if (sRslt == string.Empty)
+				return;
+			ob = JObject.Parse(sRslt);
 			if (ob.Equals(null))
 			{
 				count = 0;
@@ -172,8 +175,8 @@ namespace Fenvonix.UserControls.Preferences
 		}
 
 		/// <summary>
-		/// Posts form-encoded data to the vendor API; any exception comes back as its text instead
-		/// of being thrown.
+		/// Posts form-encoded data to the vendor API; any exception comes back as an empty string
+		/// instead of being thrown.
 		/// </summary>
 		private string GetWebPostResultSt(string _url, string _postData, System.Text.Encoding _writeEncode, System.Text.Encoding _readEncode)
 		{
@@ -200,9 +203,9 @@ namespace Fenvonix.UserControls.Preferences
 				strmresult.Close();
 				wr.Close();
 			}
-			catch (System.Exception e)
+			catch (System.Exception)
 			{
-				return e.ToString();
+				return string.Empty;
 			}
 
 			return result;
@@ -222,6 +225,9 @@ namespace Fenvonix.UserControls.Preferences
 			string url = "login.php";
 			string parmters = string.Format("&uid={0}&usign={1}&ctime={2}", id, usign, ctime);
 			result = GetWebPostResultSt(url, parmters, Encoding.UTF8, Encoding.UTF8);
+			// An empty result is a failed post, so the account is not confirmed.
+			if (result == string.Empty)
+				return false;
 
 			ob = JObject.Parse(result);
 
