@@ -116,6 +116,14 @@ namespace Fenvonix.Tests.Customers
             Assert.Equal("월말정산", back["user_define1"]);
             // an unticked column keeps its stored value
             Assert.Equal(500000d, Convert.ToDouble(back["limit_amt"]));
+
+            // a delete that fails on the customer row keeps its contacts
+            m_db.ExecuteNonQuery("INSERT INTO customer_contact (seq, ccode, name) VALUES (1, " + code + ", '김담당')");
+            using (FenvonixEnv.HoldRows(m_db, "SELECT * FROM customers WHERE code = " + code + " FOR UPDATE"))
+            {
+                Assert.False(table.DeleteRow(code));
+            }
+            Assert.Equal("1", m_db.ExecuteScalar("SELECT COUNT(*) FROM customer_contact WHERE ccode = " + code));
             Assert.True(table.DeleteRow(code));
         }
     }

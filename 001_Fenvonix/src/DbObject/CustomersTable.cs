@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.Common;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
@@ -1912,16 +1913,22 @@ namespace Fenvonix.DbObject
 				return false;
 			}
 
-			m_db.ExecuteDeleteN("customer_begin_balance", "ccode", _code);
-			m_db.ExecuteDeleteN("customer_contact", "ccode", _code);
-			m_db.ExecuteNonQuery("UPDATE product_d SET cust_buy_code_d = null WHERE cust_buy_code_d = " + ToCodeList(_code));
-
-			DataRow dtRowCust = GVar.Db.GetDataRow("SELECT code1, comp_alias, biztype FROM customers WHERE code = " + ToCodeList(_code));
-
-			if (m_db.ExecuteDeleteN(TableName, KeyField, _code) <= 0)
+			DataRow dtRowCust;
+			using (DbTransaction t = m_db.BeginTransaction())
 			{
-				MessageBox.Show("자료를 삭제 할 수 없습니다.\n참조자료가 존재하거나, 삭제도중 오류가 발생했습니다.");
-				return false;
+				m_db.ExecuteDeleteN("customer_begin_balance", "ccode", _code);
+				m_db.ExecuteDeleteN("customer_contact", "ccode", _code);
+				m_db.ExecuteNonQuery("UPDATE product_d SET cust_buy_code_d = null WHERE cust_buy_code_d = " + ToCodeList(_code));
+
+				dtRowCust = GVar.Db.GetDataRow("SELECT code1, comp_alias, biztype FROM customers WHERE code = " + ToCodeList(_code));
+
+				if (m_db.ExecuteDeleteN(TableName, KeyField, _code) <= 0)
+				{
+					t.Rollback();
+					MessageBox.Show("자료를 삭제 할 수 없습니다.\n참조자료가 존재하거나, 삭제도중 오류가 발생했습니다.");
+					return false;
+				}
+				t.Commit();
 			}
 
 			WriteDeleteLogRow(_code, dtRowCust[1].ToString(), dtRowCust[2].ToString());
