@@ -291,8 +291,8 @@ namespace Fenvonix.DbObject
             row = _db.GetDataRow(tempStr);
             if (row != null)
             {
-                // Only type 0, and type 2 when the date falls inside the period, set a price. Type
-                // 1 and any other value leave -1, which means no special price.
+                // Type 0, type 1 outside silent mode, and type 2 when the date falls inside the
+                // period set a price. Any other value leaves -1, which means no special price.
                 switch (specialPriceType)
                 {
                     case 0:     // 마지막 특별단가로 적용
@@ -301,6 +301,7 @@ namespace Fenvonix.DbObject
                     case 1:     // 항상 묻기
                         if (_bSilentMode) break;
                         bool.Parse(GVar.ConfigDB.GetValue("단가변동표무조건띄움", false.ToString(), true));
+                        result = (double)row["price"];
                         break;
 
                     case 2:     // 기간확인
