@@ -1743,7 +1743,7 @@ namespace Fenvonix
                 {
                     m_bForceCellValueChanged = false;
                     dataGrid1.View.HideEditor();
-                    tableView1.FocusedRowHandle = rowHandle;
+                    tableView1.FocusedRowHandle = e.RowHandle;
 
                     // 엔터키 였으면 현재 셀에 머물러 있도록
                     if (dataGrid1.IsEnterKeyPressed)
@@ -2522,9 +2522,9 @@ namespace Fenvonix
             if (!isExportSelRows)
             {
                 string strFilter = string.Empty;
-                // The bulk path exports every saved line (seq not 0) that has never been exported
-                // (dest keys 0/0), in seq order.
-                strFilter = "seq <> 0 AND dest_midx = 0 AND dest_seq = 0";
+                // The bulk path exports every saved line (seq above 0; the blank entry row has a
+                // negative seq) that has never been exported (dest keys 0/0), in seq order.
+                strFilter = "seq > 0 AND dest_midx = 0 AND dest_seq = 0";
                 string strSort = "seq";
 
                 dwRows = m_dtTableDet.Select(strFilter, strSort);
@@ -2668,7 +2668,7 @@ namespace Fenvonix
 
                 if (tempTable != null && tempTable.Rows.Count > 0)
                 {
-                    foreach (DataRow dr1 in m_dtTableDet.Rows)
+                    foreach (DataRow dr1 in dwRows)
                     {
                         if (dr1.RowState == DataRowState.Deleted)
                         {
